@@ -1,0 +1,9 @@
+using UnityEngine;
+using EvleNor.Utilities;
+
+/// <summary>
+/// Empty abstract base type for VR GUI components.
+/// </summary>
+public abstract class VRGUI : MonoBehaviour
+{
+}
