@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using EvleNor;
+using SydaNex.Helpers;
 
 namespace SydaNex {
     public class DispensingHistoryPopulator : MenuPopulator

@@ -2,6 +2,7 @@ using UnityEngine;
 using SydaNex;
 using System.Xml;
 using SydaNex.Helpers;
+using EvleNor.Helpers;
 
 namespace SydaNex
 {

@@ -136,7 +136,7 @@ namespace SydaNex {
                             int i = 0;
                             // Any int is accepted. Text that does not parse leaves the stored
                             // start unchanged.
-                            if (FormValidation.ValidateAsInt(s, ref i, int.MinValue, int.MaxValue))
+                            if (FormValidation.ValidateAsInt(s, out i, int.MinValue, int.MaxValue))
                             {
                                 rcmItem.SetDaysSinceStarted(i);
                             }

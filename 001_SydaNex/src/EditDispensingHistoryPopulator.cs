@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using EvleNor;
 using SydaNex;
+using SydaNex.Helpers;
 
 namespace SydaNex
 {

@@ -83,7 +83,7 @@ namespace SydaNex
 
                 // Text that does not parse is ignored, so the model keeps its last valid value
                 // while the user types.
-                if (FormValidation.ValidateAsInt(s, ref daysSince))
+                if (FormValidation.ValidateAsInt(s, out daysSince))
                 {
                     lr.SetDaysSinceTest(daysSince);
                 }

@@ -88,7 +88,7 @@ namespace SydaNex
             dateInput.onValueChanged.AddListener((string s) =>
             {
                 int val = 0;
-                if (FormValidation.ValidateAsInt(s, ref val))
+                if (FormValidation.ValidateAsInt(s, out val))
                     obs.SetDaysSince(val);
             });
             timeInput.onValueChanged.AddListener((string s) =>
@@ -146,7 +146,7 @@ namespace SydaNex
             BPSystolic.onValueChanged.AddListener((string s) =>
             {
                 int val = 0;
-                if (FormValidation.ValidateAsInt(s, ref val))
+                if (FormValidation.ValidateAsInt(s, out val))
                 {
                     obs.bloodPressure.systolic = val;
                     SetBPSystolic(val);
@@ -160,7 +160,7 @@ namespace SydaNex
             BPDiastolic.onValueChanged.AddListener((string s) =>
             {
                 int val = 0;
-                if (FormValidation.ValidateAsInt(s, ref val))
+                if (FormValidation.ValidateAsInt(s, out val))
                 {
                     obs.bloodPressure.diastolic = val;
                 }
@@ -200,7 +200,7 @@ namespace SydaNex
                 int val = 0;
                 // Only values from 1 to 4 are accepted, which matches the four bands in
                 // SetConsciousness.
-                if (FormValidation.ValidateAsInt(s, ref val, min: 1, max: 4))
+                if (FormValidation.ValidateAsInt(s, out val, min: 1, max: 4))
                 {
                     obs.consciousness.i = val;
                     SetConsciousness(val);

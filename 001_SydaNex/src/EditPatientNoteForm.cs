@@ -49,7 +49,7 @@ namespace SydaNex
                 int val = 0;
                 // Text that is not a whole number is ignored, and the last valid day offset is
                 // kept.
-                if(FormValidation.ValidateAsInt(s, ref val))
+                if(FormValidation.ValidateAsInt(s, out val))
                     note.SetDaysSince(val);
             });
             timeInput.onValueChanged.AddListener((string s) => { note.time = s; });

@@ -41,7 +41,7 @@ namespace SydaNex
             }
 
             // Destroy all the old prefabs
-            ClearTransform(saveAmount: saveAmount);
+            ClearTransform(saveX: saveAmount);
             
             // Add the new prefab versions
             foreach (StringEncapsulator se in list)

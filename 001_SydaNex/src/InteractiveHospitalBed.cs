@@ -18,7 +18,7 @@ namespace SydaNex
             if (occupied == true)
             {
                 // With no translation the raw term key is shown.
-                return LocalizationManager.TermExists("ErrorMessage/Already taken") ?
+                return I2.Loc.LocalizationManager.TermExists("ErrorMessage/Already taken") ?
                             I2.Loc.LocalizationManager.GetTranslation("ErrorMessage/Already taken") :
                             "ErrorMessage/Already taken";
 
@@ -39,7 +39,7 @@ namespace SydaNex
             }
             else
             {
-                return LocalizationManager.TermExists("ErrorMessage/I cant") ?
+                return I2.Loc.LocalizationManager.TermExists("ErrorMessage/I cant") ?
                              I2.Loc.LocalizationManager.GetTranslation("ErrorMessage/I cant") :
                             "ErrorMessage/I cant";
 

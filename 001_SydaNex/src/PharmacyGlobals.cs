@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 using EvleNor;
-using EvleNor.Models;
 using EvleNor.Helpers;
 
 namespace SydaNex

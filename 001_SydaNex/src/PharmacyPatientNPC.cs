@@ -5,6 +5,7 @@ using System.Collections.Specialized;
 using UnityEngine;
 using EvleNor;
 using EvleNor.Helpers;
+using SydaNex.Helpers;
 using System.Xml;
 using I2.Loc;
 

@@ -54,13 +54,13 @@ namespace SydaNex
 			XmlNode xmlNode = xmlDoc.SelectSingleNode(xPath);
 
 			// Populate the scenario scriptable object from the xml data.
-			string npcID = Helpers.XmlHelper.CheckAndSetString(xmlNode, "@id");
-			string objectName = Helpers.XmlHelper.CheckAndSetString(xmlNode, "@name");
-			string npcClass = Helpers.XmlHelper.CheckAndSetString(xmlNode, "@class");
-			string savedAvatar = Helpers.XmlHelper.CheckAndSetString(xmlNode, "@avatar");
-			string clothes = Helpers.XmlHelper.CheckAndSetString(xmlNode, "@clothes", true);
-			bool spawnOnLoad = Helpers.XmlHelper.CheckAndSetBool(xmlNode, "spawn/@atLoad", true, true);
-			string spawnPoint = Helpers.XmlHelper.CheckAndSetString(xmlNode, "spawn");
+			string npcID = EvleNor.Helpers.XmlHelper.CheckAndSetString(xmlNode, "@id");
+			string objectName = EvleNor.Helpers.XmlHelper.CheckAndSetString(xmlNode, "@name");
+			string npcClass = EvleNor.Helpers.XmlHelper.CheckAndSetString(xmlNode, "@class");
+			string savedAvatar = EvleNor.Helpers.XmlHelper.CheckAndSetString(xmlNode, "@avatar");
+			string clothes = EvleNor.Helpers.XmlHelper.CheckAndSetString(xmlNode, "@clothes", true);
+			bool spawnOnLoad = EvleNor.Helpers.XmlHelper.CheckAndSetBool(xmlNode, "spawn/@atLoad", true, true);
+			string spawnPoint = EvleNor.Helpers.XmlHelper.CheckAndSetString(xmlNode, "spawn");
 			
 			/*This spawns all prescriber NPCs and attatches the conversationalist
 			 * Creates or finds a singleton prescriber NPC from the scene and calls the class Conversationalist, 

@@ -5,7 +5,7 @@ namespace SydaNex {
 public class PopulatePrescription : MenuPopulator
 {
 
-	public void Populate(global::Prescription p)
+	public void Populate(Prescription p)
 	{
 		// The error is only shown, and the form is still filled, with an empty product name.
 		if (p.product == null)

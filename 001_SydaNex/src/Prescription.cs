@@ -30,6 +30,7 @@ namespace SydaNex
         public string patient_address1 = "1 Street St";
         public string patient_address2 = "";
 
+        public enum PRESCRIPTION_TYPE { PBS = 1, RPBS = 2 }
         public int prescription_type = 1;
         public string directions = "1 d";
 

@@ -24,7 +24,7 @@ namespace SydaNex
 
             this.npc = npc;
             // Destroy all of the children but the last one
-            ClearTransform(saveAmount: 1);
+            ClearTransform(saveX: 1);
 
             // keep the add row at the last position
             Transform addRow = transform.GetChild(transform.childCount - 1);

@@ -19,6 +19,7 @@ namespace SydaNex
         /// 0 for medication, 1 for ATC Code
         /// </summary>
         public int codeType;
+        public static class CODE_TYPE { public const int UUID = 0, ATC = 1; }
         /// <summary>
         /// Insertion order is what the directions editor reorders; the key lookup relies on
         /// InstructionsLabel.Equals.

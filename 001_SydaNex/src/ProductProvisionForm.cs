@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using EvleNor;
-using UnitySQLite;
 
 namespace SydaNex
 {

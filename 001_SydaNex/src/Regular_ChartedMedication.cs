@@ -25,15 +25,15 @@ namespace SydaNex
 			base.LoadFromXml(node);
 			// Goes through SetDaysSinceStarted so startDate follows the loaded count and the
 			// scenario's current region.
-			SetDaysSinceStarted(Helpers.XmlHelper.CheckAndSetInt(node, "daysSinceStarted", true));
-			dosage = Helpers.XmlHelper.CheckAndSetString(node, "dosage", true);
-			route = Helpers.XmlHelper.CheckAndSetString(node, "route", true);
-			frequency = Helpers.XmlHelper.CheckAndSetString(node, "frequency", true);
-			indication = Helpers.XmlHelper.CheckAndSetString(node, "indication", true);
-			prescriber = Helpers.XmlHelper.CheckAndSetString(node, "prescriber", true);
+			SetDaysSinceStarted(EvleNor.Helpers.XmlHelper.CheckAndSetInt(node, "daysSinceStarted", true));
+			dosage = EvleNor.Helpers.XmlHelper.CheckAndSetString(node, "dosage", true);
+			route = EvleNor.Helpers.XmlHelper.CheckAndSetString(node, "route", true);
+			frequency = EvleNor.Helpers.XmlHelper.CheckAndSetString(node, "frequency", true);
+			indication = EvleNor.Helpers.XmlHelper.CheckAndSetString(node, "indication", true);
+			prescriber = EvleNor.Helpers.XmlHelper.CheckAndSetString(node, "prescriber", true);
 		}
 		
-		public override XmlNode ToXml(Helpers.XmlHelper xmlOut)
+		public override XmlNode ToXml(EvleNor.Helpers.XmlHelper xmlOut)
 		{
 			XmlNode itemNode = base.ToXml(xmlOut);
 			itemNode.AppendChild(xmlOut.CreateSimpleNode("daysSinceStarted", daysSinceStarted.ToString("F0", CultureInfo.InvariantCulture)));

@@ -27,7 +27,7 @@ public class SuggestProductAddRequest : SimWebRequest
          case 201:
          case 202:
             Menu.DisplayErrorMessage(LocalizationManager.GetTranslation("Menus/Product DB/Add suggestion received"), LocalizationManager.GetTranslation("ConfirmBox/Received"));
-            Globals.sessionManager.LogAction("submitted product add request");
+            Globals.sessionManager.LogAction("submitted product add request", "");
             // Uses Unity's object truth test, so a destroyed product is skipped too.
             if (newTP)
             {

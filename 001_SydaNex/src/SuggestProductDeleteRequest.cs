@@ -38,7 +38,7 @@ public class SuggestProductDeleteRequest : SimWebRequest
          case 201:
          case 202:
             Menu.DisplayErrorMessage(LocalizationManager.GetTranslation("Menus/Product DB/Delete suggestion received"), LocalizationManager.GetTranslation("ConfirmBox/Received"));
-            Globals.sessionManager.LogAction("submitted product delete request");
+            Globals.sessionManager.LogAction("submitted product delete request", "");
             break;
          case 406:
          case 412:

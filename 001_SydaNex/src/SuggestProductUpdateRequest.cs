@@ -38,7 +38,7 @@ public class SuggestProductUpdateRequest : SimWebRequest
             case 201:
             case 202:
                 Menu.DisplayErrorMessage(LocalizationManager.GetTranslation("Menus/Product DB/Update suggestion received"), LocalizationManager.GetTranslation("ConfirmBox/Received"));
-                Globals.sessionManager.LogAction("submitted product update request");
+                Globals.sessionManager.LogAction("submitted product update request", "");
                 break;
             case 406:
             case 412:

@@ -28,6 +28,22 @@ namespace ZenneDor.Flora
         public int ActiveCellsDataCounter;
         [System.NonSerialized]
         public CoreFloraCellData[] ActiveCellsData;
+        [System.NonSerialized]
+        public bool PGFBJJBCHHH;
+        [System.NonSerialized]
+        public float NGMOIHLKKNO;
+        [System.NonSerialized]
+        public float ADCDPJEDDLM;
+        [System.NonSerialized]
+        public int GJODKKBBEEO;
+        [System.NonSerialized]
+        public int IAGNBICNANK;
+        [System.NonSerialized]
+        public BitArray EPDFEDPNBLP;
+        [System.NonSerialized]
+        public Vector3[,] BPOLLMNBEJP;
+        [System.NonSerialized]
+        public CoreFloraCellData[] ICDMMFBAHJN;
     }
 
     [System.Serializable]
@@ -35,7 +51,7 @@ namespace ZenneDor.Flora
     {
         public void CameraCellUpdate(Camera cam, Plane[] cFPlanes, ref CoreCameraCellData cellData, ref CoreFloraTerrainData pwTerrainData)
         {
-            Vector3 relativeCameraPosition = cam.transform.position - pwTerrainData.Origin;
+            Vector3 relativeCameraPosition = cam.transform.position - pwTerrainData.Position;
 
             cellData.ActiveCellsDataCounter = -1;
 
@@ -50,14 +66,14 @@ namespace ZenneDor.Flora
 
                     float camToCell = (cellData.CellCentres[j, i] - relativeCameraPosition).sqrMagnitude;
 
-                    if (camToCell < pwTerrainData.RenderingDistanceSqr)
+                    if (camToCell < pwTerrainData.MAXDrawDistSqr)
                     {
-                        if (FrustumSphereTest(cFPlanes, cellData.CellCentres[j, i] + pwTerrainData.Origin, cellData.Radius))
+                        if (FrustumSphereTest(cFPlanes, cellData.CellCentres[j, i] + pwTerrainData.Position, cellData.Radius))
                         {
                             cellData.ActiveCellsDataCounter++;
-                            cellData.ActiveCellsData[cellData.ActiveCellsDataCounter].LinearCoord = cellLinearCoord;
+                            cellData.ActiveCellsData[cellData.ActiveCellsDataCounter].Index = cellLinearCoord;
                             cellData.ActiveCellsBool.Set(cellLinearCoord, true);
-                            cellData.ActiveCellsData[cellData.ActiveCellsDataCounter].CamToCellSqrDist = camToCell;
+                            cellData.ActiveCellsData[cellData.ActiveCellsDataCounter].DistSqr = camToCell;
                         }
                         else
                         {
@@ -86,7 +102,7 @@ namespace ZenneDor.Flora
                 {
                     int cellLinearCoord = ((i * cellData.Count) + j);
 
-                    Vector3 cellCentre = (cellData.CellCentres[j, i] + pwTerrainData.Origin);
+                    Vector3 cellCentre = (cellData.CellCentres[j, i] + pwTerrainData.Position);
 
                     if (cellData.ActiveCellsBool[cellLinearCoord])
                     {
@@ -133,7 +149,7 @@ namespace ZenneDor.Flora
             {
                 for (int l = 0; l < cellData.Count; l++)
                 {
-                    cellData.CellBounds[((k) * cellData.Count) + l] = new Bounds(cellData.CellCentres[l, k] + pwTerrainData.Origin, new Vector3(cellData.Size, cellData.Size, cellData.Size));
+                    cellData.CellBounds[((k) * cellData.Count) + l] = new Bounds(cellData.CellCentres[l, k] + pwTerrainData.Position, new Vector3(cellData.Size, cellData.Size, cellData.Size));
                 }
             }
         }

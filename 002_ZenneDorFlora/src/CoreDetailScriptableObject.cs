@@ -178,6 +178,51 @@ namespace ZenneDor.Flora
         [NonSerialized]
         protected float m_maxDistSQR = 1;
 
+        public Material[] FADEPLKCAOO;
+        public Mesh AMGOGHINMLA;
+        public Color IPCLJLLBLCK;
+        public Color BMEPHLAMFIN;
+        public float CBMOEDNDBMD;
+        public float BNMCLCLDJKG;
+        public float KAMGOELFLKF;
+        public float OCGJFONKLBJ;
+        public float NKLKDOEPOHG;
+        public int DIJCCGHFGPH;
+        public Shader FNGGHKNMCHH;
+        public Color MLHDCOMCJKA;
+        public float LCOMPCMDLPM;
+        public bool MKBKFLKGLOE;
+        public int HBNLCPDECGF;
+        public int INICEJINLBD;
+        public float CJDAGHLPBOJ;
+        public float OAODHKMIIMM;
+        public int APACGMNCIKK;
+        public ShadowCastingMode JJLEHDHJHGP;
+        public int DMDIELGHOHM;
+        public CoreCommonFloraData.SourceDataType FHBECLLOFKF;
+        public float AEGDHPDIJMF;
+        public AnimationCurve IBOMEGJEJOK;
+        public float JNKMPDFLANA;
+        public float KOEEANEEHFH;
+        public float ILIEEPICKBF;
+        public bool CAEDACJPKEC;
+        public float LLFENNADDOA;
+        public float IBFHGEKKIKA;
+        public float DFLEABKBAKG;
+        public bool LEDLOOIMFMM;
+        public bool LKOMHFMODAG;
+        public AnimationCurve HHICIMCKNKB;
+        public bool JADFJEKIMMG;
+        public AnimationCurve LPCMHDJHAPH;
+        public bool IAKAKHJKDLP;
+        public CoreDetailObjectData.SlopeType DLPPNCHPHEA;
+        public float BOOLPCKNEOA;
+        public float IJDEECCGKHA;
+        public float NCJCPHCKODM;
+        public float CPJBGFDOIOH;
+        public AnimationCurve PPGKGKJGEHI;
+        public float ENEBPAANPGA;
+
         #endregion
         #endregion
         #region --Methods--

@@ -73,6 +73,14 @@ namespace ZenneDor.Flora
         /// </summary>
         [NonSerialized]
         public Matrix4x4[,,][] Tree;
+        [NonSerialized]
+        public Vector3 GHCKLNONOHE;
+        [NonSerialized]
+        public int LFBNHJLLPGE;
+        [NonSerialized]
+        public Bounds HEPLCEEPEMI;
+        [NonSerialized]
+        public Vector3 ADCDPJEDDLM;
 
         /// <summary>
         /// Several getters below return the same HeightmapResolution field. Changing the meaning of

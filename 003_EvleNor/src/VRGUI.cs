@@ -1,5 +1,4 @@
 using UnityEngine;
-using EvleNor.Utilities;
 
 /// <summary>
 /// Empty abstract base type for VR GUI components.

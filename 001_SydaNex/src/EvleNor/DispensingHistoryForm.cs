@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using I2.Loc;
 using SydaNex;
+using SydaNex.Helpers;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;

@@ -9,8 +9,8 @@ namespace EvleNor
 		{
 			// Editing lists only the scenarios created by the local user, at the REVIEW moderation
 			// level; these are set in Awake so they apply before the base menu uses them.
-			selectedSource = ScenarioSource.createdByLocalUser;
-			selectedModerationLevel = ModerationLevel.REVIEW;
+			selectedSource = ScenarioSource.LocalOnly;
+			selectedModerationLevel = ModerationLevel.UnmoderatedOnly;
 		}
 	}
 }

@@ -32,9 +32,9 @@ namespace EvleNor
 
 		private void Update()
 		{
-			// The result is shown once, on the first frame after the request leaves Unset, and
+			// The result is shown once, on the first frame after the request's status leaves 0, and
 			// then the request is dropped so later frames do not overwrite the message.
-			if (pendingRedeemLicenseRequest != null && pendingRedeemLicenseRequest.status != SimWebRequest.Status.Unset)
+			if (pendingRedeemLicenseRequest != null && pendingRedeemLicenseRequest.status != 0)
 			{
 				feedback.color = pendingRedeemLicenseRequest.redeemLicenseSuccess ? SuccessColor : ErrorColor;
 				feedback.text = pendingRedeemLicenseRequest.redeemLicenseMessage;

@@ -89,7 +89,7 @@ namespace EvleNor
                 {
                     Globals.scenario.AddScoreEvent(-3, LocalizationManager.GetTranslation("ScoreCard/Fighting is not the answer"), LocalizationManager.GetTranslation("ScoreCard/Attacked") + " " + npc.objectName, false);
                     npc.SetMood(0, 0, 0.1f);
-                    npc.SetDestination(new WalkerDestination().SetParameters(npc.id, "outside.left", 2f, 1f, false, false, "", 0.9f, 0.9f, false, true));
+                    npc.SetDestination(new WalkerDestination().SetParameters(npc.id, "outside.left", 2f, 1f, false, false, "", 0.9f, 0.9f, false, true, "", 0f, 0f, 0f));
                 }
             }
             StartCoroutine(Globals.scenario.DelayedEndScenario(2.5f));
@@ -100,7 +100,7 @@ namespace EvleNor
             // if already dead don't respond to shots
             if (dead) return;
 
-            if (gun.GetType() != typeof(TakeableThermometer))
+            if (gun?.GetType() != typeof(TakeableThermometer))
             {
                 if (npc != null) {
                     Globals.sessionManager.LogAction("shot", npc.objectName);

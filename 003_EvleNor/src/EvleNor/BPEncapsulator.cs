@@ -39,10 +39,10 @@ namespace EvleNor
         // element name.
         type = node.Name;
 
-        systolic = node.CheckAndSetInt("systolic");
-        diastolic = node.CheckAndSetInt("diastolic");
+        systolic = XmlHelper.CheckAndSetInt(node, "systolic");
+        diastolic = XmlHelper.CheckAndSetInt(node, "diastolic");
 
-        string doQs = node.CheckAndSetString("dependencies");
+        string doQs = XmlHelper.CheckAndSetString(node, "dependencies");
         // A fresh expression replaces the one made in OnEnable, so a reload never keeps an older
         // dependency.
         dependency = ScriptableObject.CreateInstance<Expression>();

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ITS.Utils;
 using UnityEngine;
 
 namespace EvleNor {
@@ -56,7 +55,7 @@ namespace EvleNor {
             waypoints = ShuffleArray(waypoints);
             
             // Add a random waypoint in the "Pedestrian" despawn waypoint list as the last waypoint for the NPC
-            destinationQueue = waypoints.Add(despawnWaypoints[UnityEngine.Random.Range(0, despawnWaypoints.Length)]);
+            destinationQueue = waypoints.Append(despawnWaypoints[UnityEngine.Random.Range(0, despawnWaypoints.Length)]).ToArray();
         }
 
         /// <summary>

@@ -242,7 +242,7 @@ namespace EvleNor
             AttackableEntity ae = GetComponent<AttackableEntity>();
             if (ae != null)
             {
-                ae.Shot();
+                ae.Shot(null);
             }
             return "";
         }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Xml;
 using FrostweepGames.Plugins.GoogleCloud.TextToSpeech;
+using Enumerators = FrostweepGames.Plugins.GoogleCloud.TextToSpeech.Enumerators;
 using I2.Loc;
 using JetBrains.Annotations;
 using EvleNor.Helpers;

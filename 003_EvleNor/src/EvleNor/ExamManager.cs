@@ -29,7 +29,7 @@ namespace EvleNor {
             // A num_attempts of zero is shown as unlimited.
             var attemptsText = examDetails.num_attempts != 0 ? examDetails.num_attempts.ToString() : SafeLocalize.Localize("Menus/Exam/Unlimited");
             var examIntro = SafeLocalize.Localize("Menus/Exam/Start Exam Intro")+"\n\n"+ SafeLocalize.Localize("Menus/Exam/Num Scenarios")+"\t"+ examDetails.scenario_list.Length +"\n"+SafeLocalize.Localize("Menus/Exam/Time Limit")+"\t"+examDetails.time_limit+"\n"+SafeLocalize.Localize("Menus/Exam/Num Attempts")+"\t\t"+attemptsText+"\n\n"+SafeLocalize.Localize("Menus/Exam/Ready to start");
-            var t = Menu.OpenConfirmBox("ConfirmBox/Commence Exam Title", examIntro, "ConfirmBox/Yes Label", "ConfirmBox/No Label", 
+            Menu.OpenConfirmBox("ConfirmBox/Commence Exam Title", examIntro, "ConfirmBox/Yes Label", "ConfirmBox/No Label", 
                 delegate () {
                     // Declining the prompt leaves the exam state reset, but no scenario is loaded
                     // and no timer is started.

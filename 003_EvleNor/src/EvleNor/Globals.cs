@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using DefaultNamespace;
 using HighlightingSystem;
 using JetBrains.Annotations;
-using TF;
 using UnityEngine;
 using UnityEngine.Purchasing;
 

@@ -676,7 +676,7 @@ namespace EvleNor
 		public static void DisplayErrorMessage(string message, string heading = "Error", bool onTop = false)
 		{
 			if (Globals.fader.isBlack)
-				Globals.fader.StartFader(false, fadeTime: 3.0f);
+				Globals.fader.StartFader(false, 3.0f);
 
 			Debug.Log("Displaying Error Message " + message);
 			ErrorMenu em = Globals.MenuGameObject.GetComponent<ErrorMenu>();

@@ -7,7 +7,6 @@ using UnityEngine.AI;
 using EvleNor;
 using EvleNor.Helpers;
 
-using EvleNor.UGUI;
 
 namespace EvleNor {
     public class PlayerManager : MonoBehaviour

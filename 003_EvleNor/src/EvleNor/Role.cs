@@ -20,7 +20,8 @@ namespace EvleNor
             Nurse = 1 << 3,
             Pharmacist = 1 << 4,
             Patient = 1 << 5,
-            MedRep = 1 << 6
+            MedRep = 1 << 6,
+            All = None | Spectator | Doctor | Nurse | Pharmacist | Patient | MedRep
         }
 
         public static string ToString(int roleID)

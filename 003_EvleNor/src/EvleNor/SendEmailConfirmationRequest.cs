@@ -1,4 +1,3 @@
-using EvleNor.UserAccounts;
 using UnityEngine;
 using UnityEngine.Networking;
 

@@ -275,7 +275,7 @@ namespace EvleNor
                     var timeSinceSessionRequestStarted = 0f;
                     // Sends one request at a time, waiting up to about 6 seconds in 0.5 s steps
                     // for the previous one before sending anyway.
-                    while (currentRecordSessionRequest != null && currentRecordSessionRequest.status == RecordSessionRequest.RequestStatus.InProgress)
+                    while (currentRecordSessionRequest != null && currentRecordSessionRequest.status == 0)
                     {
                         // don't wait forever
                         if (timeSinceSessionRequestStarted > 6f)

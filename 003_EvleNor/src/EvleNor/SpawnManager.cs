@@ -93,7 +93,7 @@ namespace EvleNor
 		}
 
 		protected IEnumerator LoadAddressableNPC(AssetReferenceGameObject ar, string key){
-		    var loadAvatarTask = ProgressBarHUD.AddTask("Load " + key, key, true, warningMessage: I2.Loc.LocalizationManager.GetTranslation("Menus/Loading avatars warning"), allowsCancel: true);
+		    var loadAvatarTask = ProgressBarHUD.AddTask("Load " + key, key, true, note: I2.Loc.LocalizationManager.GetTranslation("Menus/Loading avatars warning"));
 
             // This waits for a free slot. With a limit of 1, avatars load one at a time.
             while (downloadingAvatarCount >= MAX_CONCURRENT_DOWNLOADS)
@@ -186,7 +186,7 @@ namespace EvleNor
 			Menu.DisplayErrorMessage(
 				I2.Loc.LocalizationManager.GetTranslation("ErrorMessage/Could not find NPC")
 				+ " " + name +
-				". " + "ErrorMessage/It may still be downloading".Localize());
+				". " + SafeLocalize.Localize("ErrorMessage/It may still be downloading"));
 
 			// These two names are the fallbacks. If they are also missing, null is returned so the
 			// recursion stops.

@@ -4,6 +4,7 @@ using System.IO;
 using UnityEngine.Networking;
 using System.Collections.Generic;
 using FrostweepGames.Plugins.GoogleCloud.TextToSpeech;
+using Enumerators = FrostweepGames.Plugins.GoogleCloud.TextToSpeech.Enumerators;
 using System;
 using I2.Loc;
 using EvleNor.Helpers;
@@ -97,7 +98,7 @@ namespace EvleNor
 				}
 				if (hasDuplicate) {
 					File.Delete (Globals.scenario.fullDirectory + "/Audio/" + clip);
-					print ("Deleted " + clip);
+					Debug.Log ("Deleted " + clip);
 				}
 			}
 		}
@@ -166,7 +167,7 @@ namespace EvleNor
 				// The existing clip is removed before the new request, so a failed synthesis
 				// leaves no audio file.
 				DeleteClip();
-				print ("Deleted " + Globals.scenario.fullDirectory + "/Audio/" + clip + ". Fetching new audio for: " + text_to_speak);
+				Debug.Log ("Deleted " + Globals.scenario.fullDirectory + "/Audio/" + clip + ". Fetching new audio for: " + text_to_speak);
 
 				if (voice.ssmlGender == Enumerators.SsmlVoiceGender.NONE) {
 					Debug.Log ("SpeechLine::GenerateAudio::Could not generate voice line because no google voice has been set for " + speech.GetNPC().npcID);
@@ -178,7 +179,7 @@ namespace EvleNor
 			}
 			else
 			{
-				print("SpeechLine::GenerateAudio::Content hasn't changed. Skipping.");
+				Debug.Log("SpeechLine::GenerateAudio::Content hasn't changed. Skipping.");
 			}
 		}
 

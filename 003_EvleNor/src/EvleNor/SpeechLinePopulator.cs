@@ -3,6 +3,7 @@ namespace EvleNor
     using System.Collections;
     using System.Collections.Generic;
     using UnityEngine;
+    using EvleNor.Helpers;
 
     public class SpeechLinePopulator : MenuPopulator
     {
@@ -12,8 +13,8 @@ namespace EvleNor
 
         public void Populate(Speech s) {
 
-            // startIndex 0 clears every child; this list has no add button to keep.
-            ClearTransform(startIndex: 0);
+            // saveX 0 clears every child; this list has no add button to keep.
+            ClearTransform(saveX: 0);
             speech = s;
             foreach (SpeechLine l in s.speechLines) {
                 StartCoroutine(DelayedCreateItem(l));

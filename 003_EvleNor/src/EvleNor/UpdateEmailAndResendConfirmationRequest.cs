@@ -1,6 +1,5 @@
 using System;
 using I2.Loc;
-using EvleNor.UserAccounts;
 using UnityEngine;
 using UnityEngine.Networking;
 

@@ -23,7 +23,7 @@ namespace EvleNor
                 buttonTransform = transform.GetChild(transform.childCount - saveAmount);
             }
 
-            ClearTransform(startIndex: saveAmount);
+            ClearTransform(saveX: saveAmount);
 
             foreach (ImageResponse r in imageResponses) {
                 GameObject go = Instantiate(itemPrefab, transform, false);

@@ -37,7 +37,7 @@ namespace SimulationPlatform {
 				// nothing.
 				if (Globals.authenticationInfo != null) {
 					Debug.Log($"Logging out due to inactivity period of {timeSinceActive} seconds");
-					Globals.sessionManager.Logout(displayMessage:true);
+					Globals.sessionManager.Logout(true);
 				} 
 			}
 

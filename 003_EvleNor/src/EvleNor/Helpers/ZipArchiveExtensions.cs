@@ -83,7 +83,7 @@ namespace EvleNor.Helpers
         /// Returns 0 on success and -1 on any exception. includeRoot puts the folder name itself
         /// inside the archive.
         /// </summary>
-        public static int CompressDir(string fullDirectory, string newFilename, bool includeRoot = true)
+        public static int CompressDir(this string fullDirectory, string newFilename, bool includeRoot = true)
         {
             Debug.Log("DownloadHelper::CompressDirNative::1");
 

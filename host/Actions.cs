@@ -1,0 +1,101 @@
+// The user's input, one typed action a line (see README): call, click, type, pick, toggle, key,
+// wait, show. Each action is followed by frames, so that the game answers it.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using EvleNor;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public class Actions
+    {
+        public static List<string> Split(string line)
+        {
+            var words = new List<string>();
+            var word = new StringBuilder();
+            bool quoted = false, any = false;
+            foreach (var ch in line.Trim())
+            {
+                if (ch == '"') { quoted = !quoted; any = true; }
+                else if (ch == ' ' && !quoted) { if (any) words.Add(word.ToString()); word.Clear(); any = false; }
+                else { word.Append(ch); any = true; }
+            }
+            if (any) words.Add(word.ToString());
+            return words;
+        }
+
+        static GameObject Find(string path) => GameObject.Find(path) ?? throw new ArgumentException("no active object " + path);
+
+        // Runs frames for the given game time, letting real time pass for the server's replies.
+        public void Settle(float seconds)
+        {
+            for (var t = 0f; t < seconds; t += 1 / 30f)
+            {
+                EngineLoop.Step(1 / 30f);
+                System.Threading.Thread.Sleep(5);
+            }
+        }
+
+        public string Run(string line)
+        {
+            var w = Split(line);
+            if (w.Count == 0) return "";
+            string Arg(int i) => w.Count > i ? w[i] : throw new ArgumentException("missing argument in: " + line);
+            string output = "";
+            switch (w[0])
+            {
+                case "call":
+                    var method = Arg(2).Split('.');
+                    var component = Find(Arg(1)).GetComponents<Component>().First(c => c.GetType().Name == method[0]);
+                    var candidates = component.GetType().GetMethods().Where(m => m.Name == method[1] && m.GetParameters().Length == w.Count - 3);
+                    var chosen = candidates.FirstOrDefault() ?? throw new ArgumentException("no method " + Arg(2) + " with " + (w.Count - 3) + " arguments");
+                    var args = chosen.GetParameters().Select((p, i) => Convert.ChangeType(w[i + 3], p.ParameterType, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                    chosen.Invoke(component, args);
+                    break;
+                case "click":
+                    Find(Arg(1)).GetComponent<Button>().Press();
+                    break;
+                case "type":
+                    Find(Arg(1)).GetComponent<InputField>().Type(Arg(2));
+                    break;
+                case "pick": Find(Arg(1)).GetComponent<Dropdown>().value = int.Parse(Arg(2)); break;
+                case "toggle": Find(Arg(1)).GetComponent<Toggle>().isOn = Arg(2) == "on"; break;
+                case "key": Input.PressKey(Enum.Parse<KeyCode>(Arg(1))); break;
+                case "wait": Settle(float.Parse(Arg(1), System.Globalization.CultureInfo.InvariantCulture)); return "";
+                case "show": return Show();
+                default: throw new ArgumentException("unknown action " + w[0]);
+            }
+            Settle(1f);
+            return output;
+        }
+
+        static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+
+        // The screen: each open menu with the texts, fields and buttons on its canvas.
+        public static string Show()
+        {
+            var screen = new StringBuilder();
+            foreach (var menu in UnityEngine.Object.FindObjectsOfType<Menu>().Where(m => m.isOpen))
+            {
+                screen.AppendLine("[" + menu.GetType().Name + "]");
+                if (menu.canvasUI == null || !menu.canvasUI.activeInHierarchy) continue;
+                foreach (var c in menu.canvasUI.GetComponentsInChildren<Component>())
+                {
+                    var path = PathOf(c.transform);
+                    switch (c)
+                    {
+                        case InputField f: screen.AppendLine($"  field {path} = \"{f.text}\""); break;
+                        case Text t when !string.IsNullOrEmpty(t.text): screen.AppendLine($"  text {path}: {t.text}"); break;
+                        case Button b: screen.AppendLine($"  button {path}" + (b.IsInteractable() ? "" : " (disabled)")); break;
+                        case Toggle g: screen.AppendLine($"  toggle {path} " + (g.isOn ? "on" : "off")); break;
+                        case Dropdown d: screen.AppendLine($"  dropdown {path} = " + (d.options.Count > d.value ? d.options[d.value].text : d.value.ToString())); break;
+                    }
+                }
+            }
+            return screen.ToString();
+        }
+    }
+}
