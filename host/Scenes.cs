@@ -31,8 +31,7 @@ namespace Host
 
         static readonly Type[] Menus =
         {
-            typeof(WebLoginMenu), typeof(RegisterAccountMenu), typeof(ForgotPasswordMenu), typeof(EulaMenu), typeof(EmailConfirmationMenu),
-            typeof(ErrorMenu), typeof(ConfirmDialogBox), typeof(InputDialogBox), typeof(CopyableTextfieldBox), typeof(ProgressBarHUD),
+            typeof(RegisterAccountMenu), typeof(ForgotPasswordMenu), typeof(ErrorMenu), typeof(ConfirmDialogBox), typeof(InputDialogBox), typeof(CopyableTextfieldBox), typeof(ProgressBarHUD),
             typeof(NewVersionMenu), typeof(ControlSettingsMenu), typeof(AccessibilitySettingsMenu), typeof(AudioSettingsMenu),
             typeof(GraphicsSettingsMenu), typeof(GraphicsQualitySettingsMenu), typeof(VirtualRealitySettingsMenu), typeof(PleaseBuyMenu),
             typeof(FeedbackFormMenu), typeof(NewScenarioMenu), typeof(ImageMenu), typeof(EventLogMenu), typeof(ExamSummaryMenu),
@@ -68,43 +67,74 @@ namespace Host
             game = name;
             SceneManager.sceneNames = new List<string> { game == "pharmacy" ? "Pharmacy Loading Scene" : "Hospital Loading Scene", "Pharmacy", "Clinic", "Hospital", "City" };
             SceneManager.sceneBuilder = Build;
+            Resources.provider = Placeholder;
             SceneManager.LoadScene(0);
             EngineLoop.Step();
         }
 
+        // The loading scene holds the loader of the game system: a prefab with the managers, the menus
+        // and the objects the platform finds by name.
         public static void Build(string scene)
         {
+            if (!scene.Contains("Loading")) return;
             var pharmacy = game == "pharmacy";
-            var managers = new GameObject("Managers");
+            var system = new GameObject("Game System");
+            EngineLoop.MarkAsPrefab(system);
+            system.AddComponent<DontDestroyOnLoad>();
+            var managers = Child(system, "Managers");
             foreach (var t in (pharmacy ? PharmacyManagers : HospitalManagers).Concat(Managers)) managers.AddComponent(t);
             Child(managers, "Scenario").AddComponent(pharmacy ? typeof(SydaNex.PharmacyScenario) : typeof(HospitalSim.HospitalScenario));
             if (pharmacy) Child(managers, "ProductDatabase").AddComponent<SydaNex.ProductDatabase>();
             managers.GetComponent<WebserverManager>().simulationID = pharmacy ? 1 : 2;
 
-            var menu = new GameObject("Main Menu");
-            var sideBar = new GameObject("Edit Mode Side Bar");
+            var menu = Child(system, "Main Menu");
+            var sideBar = Child(system, "Edit Mode Side Bar");
             Child(Child(sideBar, "EditButton"), "Text").AddComponent<UnityEngine.UI.Text>();
             foreach (var t in Menus.Concat(pharmacy ? PharmacyMenus : HospitalMenus))
             {
                 var m = (Menu)menu.AddComponent(t);
                 m.canvasUI = Child(menu, t.Name);
                 m.canvasUI.SetActive(false);
-                m.editModeSideBar = sideBar;
+            }
+            // The menus the singleton holds sit on their own canvas, enabled when the menu opens.
+            foreach (var t in new[] { typeof(WebLoginMenu), typeof(EulaMenu), typeof(EmailConfirmationMenu) })
+            {
+                var canvas = Child(menu, t.Name);
+                canvas.SetActive(false);
+                var m = (Menu)canvas.AddComponent(t);
+                m.canvasUI = canvas;
             }
             menu.AddComponent<SimMainMenuSingleton>();
-            new GameObject("Context Menu").AddComponent<EvleNor.ContextMenu>();
-            new GameObject("Game Text").AddComponent<TextController>();
-            new GameObject("Object Text").AddComponent<TextController>();
-            new GameObject("AudioSourceRoundRobin").AddComponent<AudioSourceRoundRobin>();
-            new GameObject("GUI_FadeScreen").AddComponent<Fader>();
-            var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+            Child(system, "Context Menu").AddComponent<EvleNor.ContextMenu>();
+            Child(system, "Game Text").AddComponent<TextController>();
+            Child(system, "Object Text").AddComponent<TextController>();
+            Child(system, "AudioSourceRoundRobin").AddComponent<AudioSourceRoundRobin>();
+            Child(system, "GUI_FadeScreen").AddComponent<Fader>();
+            var camera = Child(system, "Main Camera");
+            camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
             camera.AddComponent<HighlightingSystem.HighlightingRenderer>();
-            new GameObject("Top Banner").AddComponent<Animator>();
-            new GameObject("mobile-control-icons");
-            new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
-            new GameObject("DeepLinkController").AddComponent<DeepLinkController>();
-            foreach (var c in Object.FindObjectsOfType<MonoBehaviour>(true)) FillReferences(c, 0);
+            Child(system, "Top Banner").AddComponent<Animator>();
+            Child(system, "mobile-control-icons").AddComponent<Animator>();
+            Child(system, "EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+            Child(system, "DeepLinkController").AddComponent<DeepLinkController>();
+            foreach (var c in system.GetComponentsInChildren<MonoBehaviour>(true)) FillReferences(system, c, 0);
+            foreach (var m in system.GetComponentsInChildren<Menu>(true)) m.editModeSideBar = sideBar;
+            Child(menu.GetComponent<ProgressBarHUD>().subtaskGO, "label").AddComponent<UnityEngine.UI.Text>();
+            LoadGameSystem.isLoaded = false;
+            new GameObject("Game System Loader").AddComponent<LoadGameSystem>().gameSystemPrefab = system;
+        }
+
+        // The Resources the code loads, as blank placeholders: no art, no sound.
+        static Object Placeholder(string path, Type type)
+        {
+            if (type == typeof(AudioClip)) return AudioClip.Create(path, 0, 1, 44100, false);
+            if (type != typeof(GameObject) && type != typeof(Object))
+                return type.GetConstructor(Type.EmptyTypes) != null ? (Object)Activator.CreateInstance(type) : null;
+            var prefab = new GameObject(path);
+            EngineLoop.MarkAsPrefab(prefab);
+            if (path == "Speech Bubble") prefab.AddComponent<SpeechBubbleController>();
+            return prefab;
         }
 
         static GameObject Child(GameObject parent, string name)
@@ -116,24 +146,34 @@ namespace Host
 
         // Unset serialized references get a fresh object of the field's type named after the field;
         // a reference to one of the project's own behaviours points at the one in the scene, if any.
-        public static void FillReferences(MonoBehaviour c, int depth)
+        public static void FillReferences(GameObject root, MonoBehaviour c, int depth)
         {
             var parent = c is Menu m && m.canvasUI != null ? m.canvasUI : c.gameObject;
             for (var type = c.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
                 foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     var ft = f.FieldType;
-                    if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsNotSerialized || !typeof(Object).IsAssignableFrom(ft)
-                        || ft.IsAbstract || f.GetValue(c) as Object != null) continue;
+                    if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsNotSerialized || f.IsInitOnly) continue;
+                    if (!typeof(Object).IsAssignableFrom(ft))
+                    {
+                        // The engine serializes no null: an empty array, list or string, a new serializable object.
+                        if (f.GetValue(c) != null) continue;
+                        if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+                        else if (ft == typeof(string)) f.SetValue(c, "");
+                        else if ((ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) || (ft.IsSerializable && ft.IsClass && !typeof(Delegate).IsAssignableFrom(ft)))
+                            f.SetValue(c, ft.GetConstructor(Type.EmptyTypes)?.Invoke(null));
+                        continue;
+                    }
+                    if (ft.IsAbstract || f.GetValue(c) as Object != null) continue;
                     Object value = null;
-                    if (ft.Assembly == typeof(Globals).Assembly) value = Object.FindObjectsOfType<Component>(true).FirstOrDefault(ft.IsInstanceOfType);
+                    if (ft.Assembly == typeof(Globals).Assembly) value = root.GetComponentsInChildren<Component>(true).FirstOrDefault(ft.IsInstanceOfType);
                     if (value != null) { }
                     else if (ft == typeof(GameObject)) value = Child(parent, f.Name);
-                    else if (typeof(Transform).IsAssignableFrom(ft)) value = Child(parent, f.Name).transform;
+                    else if (ft == typeof(Transform)) value = Child(parent, f.Name).transform;
                     else if (typeof(Component).IsAssignableFrom(ft))
                     {
                         var component = Child(parent, f.Name).AddComponent(ft);
-                        if (component is MonoBehaviour b && depth < 2) FillReferences(b, depth + 1);
+                        if (component is MonoBehaviour b && depth < 2) FillReferences(root, b, depth + 1);
                         value = component;
                     }
                     else if (ft.GetConstructor(Type.EmptyTypes) != null)

@@ -1,6 +1,5 @@
 // Stand-in for the engine's UnityEngine.Rect, Bounds, Plane, Ray, GeometryUtility, LayerMask and Resolution (Unity): real arithmetic.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -26,7 +25,7 @@ namespace UnityEngine
 
 		public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
 
-		public Vector3 size { get => extents * 2f; set => extents = value * 0.5f; }
+		public Vector3 size => extents * 2f;
 		public Vector3 min => center - extents;
 		public Vector3 max => center + extents;
 
@@ -50,8 +49,8 @@ namespace UnityEngine
 
 		public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
 
-		public Vector3 origin { get => m_Origin; set => m_Origin = value; }
-		public Vector3 direction { get => m_Direction; set => m_Direction = value.normalized; }
+		public Vector3 origin => m_Origin;
+		public Vector3 direction => m_Direction;
 	}
 
 	public static class GeometryUtility

@@ -35,7 +35,6 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		readonly Dictionary<string, object> props = new Dictionary<string, object>();
-		readonly HashSet<string> keywords = new HashSet<string>();
 
 		public Material(Shader shader) { this.shader = shader; }
 		public Material(Material source)
@@ -44,7 +43,6 @@ namespace UnityEngine
 			shader = source.shader;
 			renderQueue = source.renderQueue;
 			props = new Dictionary<string, object>(source.props);
-			keywords = new HashSet<string>(source.keywords);
 		}
 
 		public Shader shader { get; set; }
@@ -55,14 +53,11 @@ namespace UnityEngine
 		public void SetColor(string name, Color value) => props[name] = value;
 		public Color GetColor(string name) => Get(name, Color.white);
 		public void SetVector(string name, Vector4 value) => props[name] = value;
-		public void EnableKeyword(string keyword) => keywords.Add(keyword);
-		public void DisableKeyword(string keyword) => keywords.Remove(keyword);
 	}
 
 	public sealed class Mesh : Object
 	{
 		public int[] triangles { get; set; } = new int[0];
-		public Bounds bounds { get; set; }
 		public int blendShapeCount => 0;
 		public uint GetIndexCount(int submesh) => submesh == 0 ? (uint)triangles.Length : 0u;
 		public uint GetIndexStart(int submesh) => 0u;
@@ -79,11 +74,10 @@ namespace UnityEngine
 	[Flags]
 	public enum ComputeBufferType { Default = 0, Raw = 1, Append = 2, Counter = 4, Constant = 8, Structured = 16, IndirectArguments = 256 }
 
-	public sealed class ComputeBuffer : IDisposable
+	public sealed class ComputeBuffer
 	{
 		byte[] data;
 
-		public ComputeBuffer(int count, int stride) : this(count, stride, ComputeBufferType.Default) { }
 		public ComputeBuffer(int count, int stride, ComputeBufferType type)
 		{
 			if (count <= 0 || stride <= 0) throw new ArgumentException("ComputeBuffer count and stride must be positive.");
@@ -96,7 +90,6 @@ namespace UnityEngine
 		public int stride { get; }
 		public bool IsValid() => data != null;
 		public void Release() => data = null;
-		public void Dispose() => Release();
 
 		public void SetData(Array source) => SetData(source, 0, 0, source.Length);
 		public void SetData(Array source, int managedBufferStartIndex, int computeBufferStartIndex, int count) =>

@@ -1,5 +1,5 @@
-// Stand-in for the engine's XR settings and the Input System's pen and touchscreen (Unity): no headset, pen or
-// touchscreen is attached here, so XR stays off and the devices' current is null.
+// Stand-in for the engine's XR settings, the Input System's pen and touchscreen, Profiling, Playables and
+// ParticleSystem (Unity): no headset, pen or touchscreen is attached (XR off, current is null); particles are plain.
 using UnityEngine.InputSystem.Controls;
 using UnityEngine.InputSystem.LowLevel;
 

@@ -1,20 +1,21 @@
-// Stand-in for the engine's Texture, Texture2D, RenderTexture, Sprite, Font and TextAsset (Unity): they keep
+// Stand-in for the engine's Texture, Texture2D, RenderTexture, Sprite and TextAsset (Unity): they keep
 // their sizes and bytes; no pixels are decoded or drawn.
 using System;
 using System.Text;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
 
 	public class Texture : Object
 	{
-		public virtual int width { get; set; }
-		public virtual int height { get; set; }
+		public int width { get; set; }
+		public int height { get; set; }
 	}
 
 	public class Texture2D : Texture
 	{
+		readonly TextureFormat format;
 		byte[] encoded;
 		byte[] raw;
 
@@ -24,13 +25,11 @@ namespace UnityEngine
 			Resize(width, height);
 		}
 
-		readonly TextureFormat format;
-
 		void Resize(int w, int h)
 		{
-			base.width = w;
-			base.height = h;
-			raw = new byte[Math.Max(0, w * h) * (format == TextureFormat.RGB24 ? 3 : format == TextureFormat.Alpha8 ? 1 : 4)];
+			width = w;
+			height = h;
+			raw = new byte[Math.Max(0, w * h) * (format == TextureFormat.RGB24 ? 3 : 4)];
 		}
 
 		public bool LoadImage(byte[] data)
