@@ -22,6 +22,7 @@ namespace UnityEngine
 	{
 		public Vector3 center;
 		public Vector3 extents;
+		public override string ToString() => "Center: " + center + ", Extents: " + extents;
 
 		public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
 
