@@ -59,7 +59,9 @@ namespace Host
                     Find(Arg(1)).GetComponent<Button>().Press();
                     break;
                 case "type":
-                    Find(Arg(1)).GetComponent<InputField>().Type(Arg(2));
+                    var field = Find(Arg(1));
+                    if (field.GetComponent<InputField>() is InputField f) f.Type(Arg(2));
+                    else field.GetComponent<TMPro.TMP_InputField>().text = Arg(2);
                     break;
                 case "pick": Find(Arg(1)).GetComponent<Dropdown>().value = int.Parse(Arg(2)); break;
                 case "toggle": Find(Arg(1)).GetComponent<Toggle>().isOn = Arg(2) == "on"; break;
@@ -72,7 +74,8 @@ namespace Host
             return output;
         }
 
-        static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+        // The path under the game system's root, as click, type and call take it.
+        static string PathOf(Transform t) => t.parent.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 
         // The screen: each open menu with the texts, fields and buttons on its canvas.
         public static string Show()
@@ -88,7 +91,9 @@ namespace Host
                     switch (c)
                     {
                         case InputField f: screen.AppendLine($"  field {path} = \"{f.text}\""); break;
+                        case TMPro.TMP_InputField f: screen.AppendLine($"  field {path} = \"{f.text}\""); break;
                         case Text t when !string.IsNullOrEmpty(t.text): screen.AppendLine($"  text {path}: {t.text}"); break;
+                        case TMPro.TMP_Text t when !string.IsNullOrEmpty(t.text): screen.AppendLine($"  text {path}: {t.text}"); break;
                         case Button b: screen.AppendLine($"  button {path}" + (b.IsInteractable() ? "" : " (disabled)")); break;
                         case Toggle g: screen.AppendLine($"  toggle {path} " + (g.isOn ? "on" : "off")); break;
                         case Dropdown d: screen.AppendLine($"  dropdown {path} = " + (d.options.Count > d.value ? d.options[d.value].text : d.value.ToString())); break;

@@ -15,7 +15,7 @@ namespace Host
                 Console.WriteLine("Usage: dotnet run --project host -- pharmacy|hospital");
                 return 1;
             }
-            var server = Scenes.StartServer();
+            var server = Environment.GetEnvironmentVariable("SIM_SERVER_REDIRECT") == null ? Scenes.StartServer() : null;
             if (server != null) Console.WriteLine("Stand-in game server on " + server.Url);
             Scenes.Load(game);
             var actions = new Actions();

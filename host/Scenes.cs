@@ -20,7 +20,7 @@ namespace Host
         {
             typeof(SpawnManager), typeof(SessionManager), typeof(SydaNex.PharmacyWebserverManager), typeof(PlayerManager),
             typeof(SfxManager), typeof(RoundRobinManager), typeof(MusicPlayer), typeof(WeaponManager), typeof(StyleManager),
-            typeof(SimSceneManager), typeof(ExamManager),
+            typeof(SimSceneManager), typeof(ExamManager), typeof(SimulationPlatform.ActivityDetector),
         };
         static readonly Type[] PharmacyManagers =
         {
@@ -35,12 +35,16 @@ namespace Host
             typeof(NewVersionMenu), typeof(ControlSettingsMenu), typeof(AccessibilitySettingsMenu), typeof(AudioSettingsMenu),
             typeof(GraphicsSettingsMenu), typeof(GraphicsQualitySettingsMenu), typeof(VirtualRealitySettingsMenu), typeof(PleaseBuyMenu),
             typeof(FeedbackFormMenu), typeof(NewScenarioMenu), typeof(ImageMenu), typeof(EventLogMenu), typeof(ExamSummaryMenu),
+            typeof(EditScenarioMenu), typeof(EditResponsesMenu), typeof(DialogOptionsMenu), typeof(InventoryMenu), typeof(WaypointNavigationMenu), typeof(BuyMenu),
         };
         static readonly Type[] PharmacyMenus =
         {
             typeof(SydaNex.MainMenu), typeof(SydaNex.PharmacyRegionSettingsMenu), typeof(SydaNex.PlayerProfileSettingsMenu),
             typeof(SydaNex.LoadScenarioMenu), typeof(LoadForEditScenarioMenu), typeof(SydaNex.HighScoresMenu),
             typeof(SydaNex.PharmacyDialogMenu), typeof(SydaNex.PharmacyScoreCardMenu), typeof(RedeemLicenseMenu),
+            typeof(SydaNex.DispensingComputerMenu), typeof(SydaNex.PrescriptionMenu), typeof(SydaNex.PatientChartMenu), typeof(SydaNex.DoseAdministrationMenu),
+            typeof(SydaNex.EditProductMenu), typeof(SydaNex.EditProductProvisionMenu), typeof(SydaNex.EditPrescriptionsMenu), typeof(SydaNex.EditStartingVitalsMenu),
+            typeof(SydaNex.EditDispensingHistoryMenu), typeof(SydaNex.EditPatientChartMenu),
         };
         static readonly Type[] HospitalMenus =
         {
@@ -48,11 +52,9 @@ namespace Host
             typeof(LoadScenarioMenu), typeof(HighScoresMenu), typeof(DialogMenu), typeof(ScoreCardMenu),
         };
 
-        // Starts the stand-in server on a free loopback port and points the code's server URL at it,
-        // unless the setting is already given.
+        // Starts the stand-in server on a free loopback port and points the code's server URL at it.
         public static Server.GameServer StartServer()
         {
-            if (Environment.GetEnvironmentVariable("SIM_SERVER_REDIRECT") != null) return null;
             var server = new Server.GameServer();
             var url = server.Start();
             var probe = new GameObject("probe").AddComponent<SydaNex.PharmacyWebserverManager>();
@@ -61,10 +63,13 @@ namespace Host
             return server;
         }
 
-        // Loads the game's first scene, as the engine does at start.
+        // Loads the game's first scene, as the engine does at start (with the statics a start has fresh).
         public static void Load(string name)
         {
             game = name;
+            Globals.authenticationInfo = null;
+            Globals.regionBasedCanvasMenus.Clear();
+            LoadGameSystem.isLoaded = false;
             SceneManager.sceneNames = new List<string> { game == "pharmacy" ? "Pharmacy Loading Scene" : "Hospital Loading Scene", "Pharmacy", "Clinic", "Hospital", "City" };
             SceneManager.sceneBuilder = Build;
             Resources.provider = Placeholder;
@@ -121,7 +126,6 @@ namespace Host
             foreach (var c in system.GetComponentsInChildren<MonoBehaviour>(true)) FillReferences(system, c, 0);
             foreach (var m in system.GetComponentsInChildren<Menu>(true)) m.editModeSideBar = sideBar;
             Child(menu.GetComponent<ProgressBarHUD>().subtaskGO, "label").AddComponent<UnityEngine.UI.Text>();
-            LoadGameSystem.isLoaded = false;
             new GameObject("Game System Loader").AddComponent<LoadGameSystem>().gameSystemPrefab = system;
         }
 
@@ -145,7 +149,7 @@ namespace Host
         }
 
         // Unset serialized references get a fresh object of the field's type named after the field;
-        // a reference to one of the project's own behaviours points at the one in the scene, if any.
+        // a reference to one of the project's own behaviours points at the one in the scene, if there is one.
         public static void FillReferences(GameObject root, MonoBehaviour c, int depth)
         {
             var parent = c is Menu m && m.canvasUI != null ? m.canvasUI : c.gameObject;
@@ -166,7 +170,14 @@ namespace Host
                     }
                     if (ft.IsAbstract || f.GetValue(c) as Object != null) continue;
                     Object value = null;
-                    if (ft.Assembly == typeof(Globals).Assembly) value = root.GetComponentsInChildren<Component>(true).FirstOrDefault(ft.IsInstanceOfType);
+                    if (ft.Assembly == typeof(Globals).Assembly)
+                    {
+                        // The one in the scene; none where several could be meant (a menu's lastMenu) or for a
+                        // world object (an NPC, a product) that a scenario places.
+                        var found = root.GetComponentsInChildren<Component>(true).Where(ft.IsInstanceOfType).Take(2).ToArray();
+                        if (found.Length > 1 || typeof(InteractiveObject).IsAssignableFrom(ft)) continue;
+                        value = found.FirstOrDefault();
+                    }
                     if (value != null) { }
                     else if (ft == typeof(GameObject)) value = Child(parent, f.Name);
                     else if (ft == typeof(Transform)) value = Child(parent, f.Name).transform;

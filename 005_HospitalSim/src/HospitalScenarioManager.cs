@@ -14,6 +14,8 @@ namespace HospitalSim
             {
 #if UNITY_STANDALONE
                 scenarioFolder = Application.persistentDataPath + "/HospitalSimulator/Scenarios/";
+                localScenarioFolder = Application.persistentDataPath + "/HospitalSimulator/LocalScenarios/";
+                localFilename = scenarioFolder + "scenario_manifest.xml";
 
 #endif
 #if UNITY_WEBGL

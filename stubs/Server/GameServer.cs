@@ -29,7 +29,7 @@ namespace Server
         public int currentBuild = 394, maxInactivitySeconds = 900;
         public string eulaVersion = "1", eulaText = "End-user licence agreement: use this training software for training only.";
         public readonly List<Account> accounts = new List<Account>();
-        public readonly List<string> emailsSent = new List<string>();
+        public readonly List<string> emailsSent = new List<string>(), calls = new List<string>();
         public readonly List<Dictionary<string, string>> scores = new List<Dictionary<string, string>>();
         readonly Dictionary<string, Account> sessions = new Dictionary<string, Account>(), tokens = new Dictionary<string, Account>();
         WebApplication app;
@@ -72,6 +72,7 @@ namespace Server
             string F(string key) => f.TryGetValue(key, out var v) ? v : null;
             lock (accounts)
             {
+                calls.Add(method);
                 sessions.TryGetValue(context.Request.Cookies[SessionCookie] ?? "", out var user);
                 bool badSimulation = f.ContainsKey("simulationID") && !(int.TryParse(F("simulationID"), out var sim) && sim > 0);
                 if (badSimulation) return Message("Unknown simulation", 412);
@@ -98,8 +99,10 @@ namespace Server
                         return tokens.TryGetValue(F("persistent_login_token") ?? "", out var owner) ? LoggedIn(context, owner, true, 200) : Message("Unknown login token", 403);
                     case "iforgot":
                         if (!accounts.Any(a => a.email == F("email"))) return Results.Text("\"No account has that email address\"", statusCode: 400);
-                        emailsSent.Add(F("email") + ": password reset");
+                        Mail(F("email") + ": password reset");
                         return Results.Text("\"A password reset link has been sent to " + F("email") + "\"");
+                    case "keep_alive":
+                        return Json(new { max_inactivity_seconds = maxInactivitySeconds });
                     case "current_version":
                         return Json(new { currentBuild = currentBuild.ToString(), url = Url + "download" });
                     case "manifest":
@@ -120,8 +123,6 @@ namespace Server
                     case "logout":
                         sessions.Remove(context.Request.Cookies[SessionCookie]);
                         return Message("Logged out", 200);
-                    case "keep_alive":
-                        return Json(new { max_inactivity_seconds = maxInactivitySeconds });
                     case "save_preference":
                         user.preferences[F("name") ?? ""] = F("value") ?? "";
                         return Message("Preference saved", 200);
@@ -152,7 +153,14 @@ namespace Server
             }
         }
 
-        void SendConfirmation(Account account) => emailsSent.Add($"{account.email}: confirm at {Url}confirm_email?user={account.id}");
+        void SendConfirmation(Account account) => Mail($"{account.email}: confirm at {Url}confirm_email?user={account.id}");
+
+        // The mail the server sends, also written out, so that a user of the host can follow its link.
+        void Mail(string mail)
+        {
+            emailsSent.Add(mail);
+            Console.WriteLine("Email to " + mail);
+        }
 
         IResult LoggedIn(HttpContext context, Account account, bool persistent, int status)
         {

@@ -74,7 +74,15 @@ namespace UnityEngine
 		}
 		public static ScriptableObject CreateInstance(Type type)
 		{
-			var so = (ScriptableObject)Activator.CreateInstance(type, true);
+			ScriptableObject so;
+			if (type.GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, Type.EmptyTypes) != null)
+				so = (ScriptableObject)Activator.CreateInstance(type, true);
+			else
+			{
+				// Like the engine, a class with only parameterised constructors is made without running them.
+				so = (ScriptableObject)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+				typeof(ScriptableObject).GetConstructor(Type.EmptyTypes).Invoke(so, null);
+			}
 			Engine.Send(so, "Awake");
 			Engine.Send(so, "OnEnable");
 			return so;

@@ -103,6 +103,6 @@ namespace UnityEngine.SceneManagement
 				try { h.DynamicInvoke(args); } catch (System.Reflection.TargetInvocationException e) { Debug.LogException(e.InnerException); }
 		}
 
-		internal static void Clear() { pending.Clear(); loaded.Clear(); active = building = default; }
+		internal static void Clear() { pending.Clear(); loaded.Clear(); active = building = default; sceneLoaded = null; }
 	}
 }
