@@ -178,7 +178,7 @@ namespace Host
                         if (found.Length > 1 || typeof(InteractiveObject).IsAssignableFrom(ft)) continue;
                         value = found.FirstOrDefault();
                     }
-                    if (value != null) { }
+                    if (value != null) f.SetValue(c, value);
                     else if (ft == typeof(GameObject)) value = Child(parent, f.Name);
                     else if (ft == typeof(Transform)) value = Child(parent, f.Name).transform;
                     else if (typeof(Component).IsAssignableFrom(ft))
