@@ -178,16 +178,15 @@ namespace Host
                         if (found.Length > 1 || typeof(InteractiveObject).IsAssignableFrom(ft)) continue;
                         value = found.FirstOrDefault();
                     }
-                    if (value != null) f.SetValue(c, value);
-                    else if (ft == typeof(GameObject)) value = Child(parent, f.Name);
-                    else if (ft == typeof(Transform)) value = Child(parent, f.Name).transform;
-                    else if (typeof(Component).IsAssignableFrom(ft))
+                    if (value == null && ft == typeof(GameObject)) value = Child(parent, f.Name);
+                    else if (value == null && ft == typeof(Transform)) value = Child(parent, f.Name).transform;
+                    else if (value == null && typeof(Component).IsAssignableFrom(ft))
                     {
                         var component = Child(parent, f.Name).AddComponent(ft);
                         if (component is MonoBehaviour b && depth < 2) FillReferences(root, b, depth + 1);
                         value = component;
                     }
-                    else if (ft.GetConstructor(Type.EmptyTypes) != null)
+                    else if (value == null && ft.GetConstructor(Type.EmptyTypes) != null)
                     {
                         value = (Object)Activator.CreateInstance(ft);
                         value.name = f.Name;
