@@ -44,7 +44,6 @@ namespace Host
             var w = Split(line);
             if (w.Count == 0) return "";
             string Arg(int i) => w.Count > i ? w[i] : throw new ArgumentException("missing argument in: " + line);
-            string output = "";
             switch (w[0])
             {
                 case "call":
@@ -71,7 +70,7 @@ namespace Host
                 default: throw new ArgumentException("unknown action " + w[0]);
             }
             Settle(1f);
-            return output;
+            return "";
         }
 
         // The path under the game system's root, as click, type and call take it.
