@@ -1,85 +1,14 @@
-using System;
-using System.IO;
-using System.Linq;
 using System.Net.Http;
 using EvleNor;
 using Host;
-using Server;
 using UnityEngine;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Tests
 {
-    // The account jobs, driven as a user drives the pharmacy game through host's typed actions,
-    // against the stand-in server on loopback. Each test starts the game afresh with its own data folder.
-    public class AccountTests : IDisposable
+    // The account jobs, driven as a user drives the pharmacy game.
+    public class AccountTests : GameTest
     {
-        static readonly GameServer server = Scenes.StartServer();
-        readonly string data = Path.Combine(Path.GetTempPath(), "account-tests-" + Guid.NewGuid().ToString("N"));
-        readonly Actions actions = new Actions();
-        readonly string name = "user" + Guid.NewGuid().ToString("N")[..8];
-
-        public AccountTests()
-        {
-            Environment.SetEnvironmentVariable("SIM_DATA_DIR", data);
-            server.currentBuild = BuildInfo.buildNumber;
-            server.maxInactivitySeconds = 900;
-            Start();
-        }
-
-        public void Dispose()
-        {
-            EngineLoop.Reset();
-            try { Directory.Delete(data, true); } catch (IOException) { } // a download may still be writing
-        }
-
-        // A start of the game, as `dotnet run --project host -- pharmacy` does.
-        void Start()
-        {
-            EngineLoop.Reset();
-            Scenes.Load("pharmacy");
-            actions.Settle(0.5f);
-        }
-
-        static T Menu<T>() where T : Menu => Globals.MenuGameObject.GetComponent<T>();
-        void Do(string line) => actions.Run(line);
-        static void WaitFor(Func<bool> condition, string what) => Assert.True(EngineLoop.RunUntil(condition, 10), "waited for " + what);
-
-        Account Account() { lock (server.accounts) return server.accounts.Single(a => a.username == name); }
-        static bool Called(string method) { lock (server.accounts) return server.calls.Contains(method); }
-
-        // An account that has already been through the EULA, email confirmation and first-time setup.
-        Account Registered(string password)
-        {
-            var account = new Account { username = name, email = name + "@example.com", password = password, confirmedEmail = true };
-            account.preferences["LatestAcceptedEula"] = server.eulaVersion;
-            account.preferences["FirstTimeSetupCompleted"] = "1";
-            lock (server.accounts)
-            {
-                account.id = (server.accounts.Count + 1).ToString();
-                server.accounts.Add(account);
-            }
-            return account;
-        }
-
-        void Register(string email, string password, string repeated)
-        {
-            Do("click \"Main Menu/WebLoginMenu/registerButton\"");
-            foreach (var (field, value) in new[] { ("Username", name), ("Email", email), ("FirstName", "Ada"), ("LastName", "Lovelace"), ("Password", password), ("Repassword", repeated) })
-                Do($"call \"Main Menu\" RegisterAccountMenu.Set{field} {value}");
-            Do("call \"Main Menu\" RegisterAccountMenu.RegisterAccount");
-        }
-
-        void LogIn(string password, bool remember)
-        {
-            Do("type \"Main Menu/WebLoginMenu/usernameInput\" " + name);
-            Do("type \"Main Menu/WebLoginMenu/passwordInput\" " + password);
-            Do("toggle \"Main Menu/WebLoginMenu/rememberMeToggle\" " + (remember ? "on" : "off"));
-            Do("click \"Main Menu/WebLoginMenu/loginButton\"");
-        }
-
         [Fact]
         public void RegisterAcceptTheEulaChangeAndConfirmTheEmailThenFirstTimeSetup()
         {

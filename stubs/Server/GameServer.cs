@@ -23,7 +23,7 @@ namespace Server
         public readonly ConcurrentDictionary<string, string> preferences = new ConcurrentDictionary<string, string>();
     }
 
-    public class GameServer
+    public partial class GameServer
     {
         public const string SessionCookie = "ci_session_sg", TokenCookie = "sg_persistent_login";
         public int currentBuild = 394, maxInactivitySeconds = 900;
@@ -105,18 +105,13 @@ namespace Server
                         return Json(new { max_inactivity_seconds = maxInactivitySeconds });
                     case "current_version":
                         return Json(new { currentBuild = currentBuild.ToString(), url = Url + "download" });
-                    case "manifest":
-                        return Results.Text("<scenarios></scenarios>", "text/xml");
-                    case "products/manifest":
-                        return Results.Text("<databases></databases>", "text/xml");
-                    case "products/forms_version":
-                        return Json(new { version = 0 });
-                    case "products/forms":
-                        return Results.Text("<forms version=\"0\"></forms>", "text/xml");
                     case "redeem_license_key":
                     case "license_redemption":
                         return Message("This licence could not be validated", 403);
                 }
+                // The content: scenarios (GameServer.Library.cs), authoring (GameServer.Authoring.cs), products (GameServer.Products.cs).
+                var answer = Library(context, method, F, user) ?? Authoring(context, method, F, user) ?? Products(context, method, F, user);
+                if (answer != null) return answer;
                 if (user == null) return Message("Not logged in", 403);
                 switch (method)
                 {
