@@ -20,6 +20,10 @@ namespace Server
     {
         public string id, username, email, firstName, lastName, password;
         public bool confirmedEmail, guest;
+        public bool paid { get; private set; }
+
+        // A paid account: only a test's own call makes one; no request, setting or start does.
+        public void SetPaidForTest() => paid = true;
         public readonly ConcurrentDictionary<string, string> preferences = new ConcurrentDictionary<string, string>();
     }
 
@@ -169,7 +173,7 @@ namespace Server
                 context.Response.Cookies.Append(TokenCookie, token, new CookieOptions { Path = "/" });
             }
             var preferences = account.preferences.Select(p => new { simp_name = p.Key, plap_value = p.Value }).ToArray();
-            return Json(new { session_id = session, player_id = account.id, preferences, username = account.username, email_address = account.email, confirmed_email = account.confirmedEmail, formsVersion = 0, is_free_trial = true }, status);
+            return Json(new { session_id = session, player_id = account.id, preferences, username = account.username, email_address = account.email, confirmed_email = account.confirmedEmail, formsVersion = 0, is_free_trial = !account.paid }, status);
         }
     }
 }
