@@ -114,7 +114,7 @@ namespace Host
             Child(system, "Game Text").AddComponent<TextController>();
             Child(system, "Object Text").AddComponent<TextController>();
             Child(system, "AudioSourceRoundRobin").AddComponent<AudioSourceRoundRobin>();
-            Child(system, "GUI_FadeScreen").AddComponent<Fader>();
+            Child(system, "GUI_FadeScreen").AddComponent<UnityEngine.UI.Image>().gameObject.AddComponent<Fader>();
             var camera = Child(system, "Main Camera");
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();

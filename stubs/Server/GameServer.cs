@@ -144,9 +144,6 @@ namespace Server
                         return Message("Session recorded", 200);
                     case "website_login":
                         return Json(new { message = "", token = NewId(32) });
-                    case "add_score":
-                        scores.Add(new Dictionary<string, string>(f) { ["user"] = user.id });
-                        return Json(new { simc_simv_id = int.TryParse(F("simv_id"), out var v) ? v : 0, simc_created_dt = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss"), simc_score = int.TryParse(F("scenario_score"), out var s) ? s : 0, simc_usr_id = int.Parse(user.id), simc_id = scores.Count });
                 }
                 return Message("Unknown method " + method, 404);
             }
