@@ -81,7 +81,7 @@ namespace Host
         // and the objects the platform finds by name.
         public static void Build(string scene)
         {
-            if (!scene.Contains("Loading")) return;
+            if (!scene.Contains("Loading")) { ScenarioScenes.Build(scene); return; }
             var pharmacy = game == "pharmacy";
             var system = new GameObject("Game System");
             EngineLoop.MarkAsPrefab(system);
@@ -114,7 +114,7 @@ namespace Host
             Child(system, "Game Text").AddComponent<TextController>();
             Child(system, "Object Text").AddComponent<TextController>();
             Child(system, "AudioSourceRoundRobin").AddComponent<AudioSourceRoundRobin>();
-            Child(system, "GUI_FadeScreen").AddComponent<Fader>();
+            Child(system, "GUI_FadeScreen").AddComponent<UnityEngine.UI.Image>().gameObject.AddComponent<Fader>();
             var camera = Child(system, "Main Camera");
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
@@ -126,6 +126,7 @@ namespace Host
             foreach (var c in system.GetComponentsInChildren<MonoBehaviour>(true)) FillReferences(system, c, 0);
             foreach (var m in system.GetComponentsInChildren<Menu>(true)) m.editModeSideBar = sideBar;
             Child(menu.GetComponent<ProgressBarHUD>().subtaskGO, "label").AddComponent<UnityEngine.UI.Text>();
+            ScenarioScenes.GameSystem(system);
             new GameObject("Game System Loader").AddComponent<LoadGameSystem>().gameSystemPrefab = system;
         }
 
@@ -137,11 +138,16 @@ namespace Host
                 return type.GetConstructor(Type.EmptyTypes) != null ? (Object)Activator.CreateInstance(type) : null;
             var prefab = new GameObject(path);
             EngineLoop.MarkAsPrefab(prefab);
-            if (path == "Speech Bubble") prefab.AddComponent<SpeechBubbleController>();
+            if (path == "Speech Bubble")
+            {
+                Child(prefab, "Bubble").AddComponent<UnityEngine.UI.Image>();
+                Child(prefab, "Text").AddComponent<TextFx.TextFxTextMeshProUGUI>();
+                prefab.AddComponent<SpeechBubbleController>();
+            }
             return prefab;
         }
 
-        static GameObject Child(GameObject parent, string name)
+        internal static GameObject Child(GameObject parent, string name)
         {
             var go = new GameObject(name);
             go.transform.SetParent(parent.transform, false);
@@ -178,7 +184,8 @@ namespace Host
                         if (found.Length > 1 || typeof(InteractiveObject).IsAssignableFrom(ft)) continue;
                         value = found.FirstOrDefault();
                     }
-                    if (value == null && ft == typeof(GameObject)) value = Child(parent, f.Name);
+                    if (value == null && ft == typeof(GameObject) && f.Name.EndsWith("Prefab")) EngineLoop.MarkAsPrefab((GameObject)(value = new GameObject(f.Name)));
+                    else if (value == null && ft == typeof(GameObject)) value = Child(parent, f.Name);
                     else if (value == null && ft == typeof(Transform)) value = Child(parent, f.Name).transform;
                     else if (value == null && typeof(Component).IsAssignableFrom(ft))
                     {

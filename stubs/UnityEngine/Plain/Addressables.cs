@@ -1,5 +1,6 @@
-// Stand-in for the engine's Addressables package (UnityEngine.AddressableAssets, ResourceManagement): there is no
-// content catalog here, so every operation is done at once: a download has nothing to fetch, a load fails.
+// Stand-in for the engine's Addressables package (UnityEngine.AddressableAssets, ResourceManagement): every
+// operation is done at once: a download has nothing to fetch; a load finds its key in the catalog the host
+// sets (as Resources does) or fails.
 using System;
 using System.Collections;
 using UnityEngine.ResourceManagement.AsyncOperations;
@@ -63,8 +64,12 @@ namespace UnityEngine.AddressableAssets
 		public static AsyncOperationHandle DownloadDependenciesAsync(object key, bool autoReleaseHandle = false) =>
 			new AsyncOperationHandle(AsyncOperationStatus.Succeeded, null);
 
+		public static Func<object, object> catalog;
+
 		public static AsyncOperationHandle<TObject> LoadAssetAsync<TObject>(object key) =>
-			new AsyncOperationHandle<TObject>(AsyncOperationStatus.Failed, default,
+			catalog?.Invoke((key as AssetReference)?.RuntimeKey ?? key) is TObject found
+				? new AsyncOperationHandle<TObject>(AsyncOperationStatus.Succeeded, found, null)
+				: new AsyncOperationHandle<TObject>(AsyncOperationStatus.Failed, default,
 				new InvalidOperationException("No addressable content catalog holds the key " + ((key as AssetReference)?.RuntimeKey ?? key) + "."));
 	}
 }
