@@ -123,6 +123,7 @@ namespace Host
             Child(system, "mobile-control-icons").AddComponent<Animator>();
             Child(system, "EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
             Child(system, "DeepLinkController").AddComponent<DeepLinkController>();
+            Editor.Build(system, menu, pharmacy);
             foreach (var c in system.GetComponentsInChildren<MonoBehaviour>(true)) FillReferences(system, c, 0);
             foreach (var m in system.GetComponentsInChildren<Menu>(true)) m.editModeSideBar = sideBar;
             Child(menu.GetComponent<ProgressBarHUD>().subtaskGO, "label").AddComponent<UnityEngine.UI.Text>();

@@ -1,5 +1,7 @@
-// Stand-in for the FrostweepGames Google Cloud text-to-speech plug-in (remote speech synthesis; no service here).
+// Stand-in for the FrostweepGames Google Cloud text-to-speech plug-in (remote speech synthesis; no service here):
+// it offers one voice per gender and answers each synthesis with silent mp3 audio whose length follows the text.
 using System;
+using System.Linq;
 
 namespace FrostweepGames.Plugins.GoogleCloud.TextToSpeech
 {
@@ -12,14 +14,30 @@ namespace FrostweepGames.Plugins.GoogleCloud.TextToSpeech
 		public event Action<PostSynthesizeResponse, long> SynthesizeSuccessEvent;
 		public event Action<string, long> SynthesizeFailedEvent;
 
+		// One voice per gender, for the asked language (en-AU when none is asked).
 		public void GetVoices(GetVoicesRequest request)
 		{
-			GetVoicesSuccessEvent?.Invoke(new GetVoicesResponse { voices = new Voice[0] }, 0);
+			var language = string.IsNullOrEmpty(request.languageCode) ? "en-AU" : request.languageCode;
+			var genders = new[] { Enumerators.SsmlVoiceGender.FEMALE, Enumerators.SsmlVoiceGender.MALE, Enumerators.SsmlVoiceGender.NEUTRAL };
+			var voices = genders.Select((g, i) => new Voice { name = language + "-Wavenet-" + (char)('A' + i), ssmlGender = g, naturalSampleRateHertz = 24000, languageCodes = new[] { language } });
+			GetVoicesSuccessEvent?.Invoke(new GetVoicesResponse { voices = voices.ToArray() }, 0);
 		}
 
+		// Silence as mp3 (MPEG-1 layer III, 32 kbit/s, 44.1 kHz, mono): frames of a header and zeroed
+		// side information and data, 1152 samples each; about 15 characters of text a second.
 		public void Synthesize(string content, VoiceConfig voice)
 		{
-			SynthesizeFailedEvent?.Invoke("No speech synthesis service here", 0);
+			if (string.IsNullOrWhiteSpace(content))
+			{
+				SynthesizeFailedEvent?.Invoke("There is no text to speak", 400);
+				return;
+			}
+			double seconds = 0.5 + content.Length / 15.0;
+			int frames = (int)Math.Ceiling(seconds * 44100 / 1152), frameLength = 144 * 32000 / 44100;
+			var audio = new byte[frames * frameLength];
+			for (int f = 0; f < frames; f++)
+				new byte[] { 0xFF, 0xFB, 0x10, 0xC0 }.CopyTo(audio, f * frameLength);
+			SynthesizeSuccessEvent?.Invoke(new PostSynthesizeResponse { audioContent = Convert.ToBase64String(audio) }, 0);
 		}
 	}
 

@@ -1,0 +1,157 @@
+// Builds, in code, the scenario editor's canvases in the game system (the tabs of the editor menu,
+// the dialog option, response and event log menus, the list of scenarios to edit) and the prefabs
+// their populators instantiate, with the project's real forms. No art.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using EvleNor;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public static class Editor
+    {
+        // The form a prefab field holds, by the field's name.
+        static readonly Dictionary<string, Type> Forms = new Dictionary<string, Type>
+        {
+            ["dialogOptionFormPrefab"] = typeof(DialogOptionForm), ["responseFormPrefab"] = typeof(ResponseForm),
+            ["speechFormPrefab"] = typeof(SpeechForm), ["speechLineFormPrefab"] = typeof(SpeechLineForm),
+            ["destinationsFormPrefab"] = typeof(DestinationForm), ["editDestinationPrefab"] = typeof(DestinationForm),
+            ["moodModifiersFormPrefab"] = typeof(MoodModifiersForm), ["vitalModifiersFormPrefab"] = typeof(VitalModifiersForm),
+            ["interactEventFormPrefab"] = typeof(InteractEventForm), ["spawnEventForm"] = typeof(SpawnEventForm),
+            ["eventResponseFormPrefab"] = typeof(EventResponseForm), ["editNPCPrefab"] = typeof(MainNPCForm),
+        };
+        // Item prefabs: the named children that the populators fill.
+        static readonly Dictionary<string, string[]> Items = new Dictionary<string, string[]>
+        {
+            ["collaboratorItemPrefab"] = new[] { "Username", "DeleteButton" },
+            ["localScenarioItemButtonPrefab"] = new[] { "CloneButton", "EditButton", "ScenarioName", "ScenarioLang", "ScenarioRegion", "ScenarioVersion" },
+            ["paginationButtonPrefab"] = new[] { "Text" },
+            ["noScenariosFoundPrefab"] = new[] { "Text" },
+            ["eventLogItem"] = new string[0],
+        };
+        // The options a prefab's fixed dropdowns hold, by the field's name.
+        static readonly Dictionary<string, string[]> Options = new Dictionary<string, string[]>
+        {
+            ["npcClassDropdown"] = new[] { "normal", "pharmacy-patient", "hospital-patient", "telephone-prescriber" },
+            ["gestureDropdown"] = new[] { "no gesture" },
+            ["facialDropdown"] = new[] { "no animation" },
+            ["playerRoleDropdown"] = new[] { "Pharmacist", "Doctor", "Nurse" },
+            ["difficultyDropdown"] = new[] { "Beginner", "Intermediate", "Advanced" },
+        };
+
+        static GameObject root;
+
+        public static void Build(GameObject system, GameObject menu, bool pharmacy)
+        {
+            root = system;
+            // Loading a created scenario fades the screen through the fader's image.
+            var fader = system.transform.Find("GUI_FadeScreen").gameObject;
+            if (fader.GetComponent<Image>() == null) fader.AddComponent<Image>();
+            if (pharmacy) Forms["editNPCPrefab"] = typeof(SydaNex.PharmacyMainNPCForm);
+            var edit = menu.GetComponent<EditScenarioMenu>();
+            Fill(Tab(edit.canvasUI, "Scenario Metadata").AddComponent<GeneralContentForm>());
+            var actors = Tab(edit.canvasUI, "Actors");
+            var npcs = Tab(actors, "NPCs");
+            var names = npcs.AddComponent<Dropdown>();
+            edit.npcsDropdown = npcs.AddComponent<NPCsDropdown>();
+            edit.npcsDropdown.dropdown = names;
+            var npc = Tab(actors, "NPC");
+            Tab(npc, "SubmitButton").AddComponent<Button>();
+            var populator = (EditNPCPopulator)npc.AddComponent(pharmacy ? typeof(SydaNex.PharmacyEditNPCPopulator) : typeof(EditNPCPopulator));
+            // Its buttons stand beside the forms it rebuilds.
+            foreach (var f in Serialized(populator.GetType()))
+                if (f.FieldType == typeof(Button)) f.SetValue(populator, Tab(actors, f.Name).AddComponent<Button>());
+            edit.npcsDropdown.editNPCPopulator = populator;
+            Fill(populator);
+            Fill(edit.npcsDropdown);
+            Populator<EventResponsePopulator>(Tab(edit.canvasUI, "Events"));
+            menu.GetComponent<DialogOptionsMenu>().populator = Populator<DialogOptionsPopulator>(menu.GetComponent<DialogOptionsMenu>().canvasUI);
+            menu.GetComponent<EditResponsesMenu>().populator = Populator<ResponsesPopulator>(menu.GetComponent<EditResponsesMenu>().canvasUI);
+            menu.GetComponent<EventLogMenu>().populator = Populator<EventLogPopulator>(menu.GetComponent<EventLogMenu>().canvasUI);
+            if (menu.GetComponent<LoadForEditScenarioMenu>() is LoadForEditScenarioMenu load)
+            {
+                Items["serverScenarioItemButtonPrefab"] = Items["localScenarioItemButtonPrefab"];
+                var list = Populator<LoadForEditScenarioPopulator>(load.canvasUI);
+                list.menu = load;
+                load.populator = list;
+            }
+        }
+
+        static GameObject Tab(GameObject parent, string name)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent.transform, false);
+            return go;
+        }
+
+        // A populator on its own object, whose last child is its add button.
+        static T Populator<T>(GameObject parent) where T : MenuPopulator
+        {
+            var go = Tab(parent, "populator");
+            var populator = go.AddComponent<T>();
+            Tab(go, "AddButton").AddComponent<Button>();
+            Fill(populator);
+            return populator;
+        }
+
+        static IEnumerable<FieldInfo> Serialized(Type type)
+        {
+            for (; type != typeof(MonoBehaviour); type = type.BaseType)
+                foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized && !f.IsInitOnly) yield return f;
+        }
+
+        // A behaviour's prefabs, populators and fixed options; the rest as the scene fills it.
+        static void Fill(MonoBehaviour c)
+        {
+            foreach (var f in Serialized(c.GetType()))
+            {
+                if (f.GetValue(c) as UnityEngine.Object != null) continue;
+                if (f.FieldType == typeof(GameObject) && (Forms.ContainsKey(f.Name) || Items.ContainsKey(f.Name)))
+                    f.SetValue(c, Prefab(f.Name));
+                else if (typeof(MenuPopulator).IsAssignableFrom(f.FieldType))
+                    f.SetValue(c, typeof(Editor).GetMethod(nameof(Populator), BindingFlags.Static | BindingFlags.NonPublic)?.MakeGenericMethod(f.FieldType).Invoke(null, new object[] { c.gameObject }));
+                else if (f.FieldType == typeof(Dropdown) && Options.TryGetValue(f.Name, out var options))
+                {
+                    var dropdown = Tab(c.gameObject, f.Name).AddComponent<Dropdown>();
+                    dropdown.AddOptions(new List<string>(options));
+                    f.SetValue(c, dropdown);
+                }
+                else if (f.FieldType == typeof(Dropdown) && f.Name == "regionDropdown")
+                {
+                    var region = Tab(c.gameObject, f.Name);
+                    f.SetValue(c, region.AddComponent<Dropdown>());
+                    region.AddComponent<RegionDropdown>();
+                }
+            }
+            Scenes.FillReferences(root, c, 0);
+        }
+
+        // A prefab (outside the scene) with its form, or with the named children an item shows.
+        static GameObject Prefab(string name)
+        {
+            var prefab = new GameObject(name);
+            EngineLoop.MarkAsPrefab(prefab);
+            var outer = root;
+            root = prefab;
+            if (Forms.TryGetValue(name, out var form))
+            {
+                prefab.AddComponent<RectTransform>();
+                Fill((MonoBehaviour)prefab.AddComponent(form));
+                if (form == typeof(DialogOptionForm) || form == typeof(ResponseForm)) Fill(prefab.AddComponent<Accordion>());
+            }
+            else
+            {
+                prefab.AddComponent<Button>();
+                if (Items[name].Length == 0) prefab.AddComponent<Text>();
+                foreach (var child in Items[name])
+                    if (child.EndsWith("Button")) Tab(prefab, child).AddComponent<Button>();
+                    else Tab(prefab, child).AddComponent<Text>();
+            }
+            root = outer;
+            return prefab;
+        }
+    }
+}
