@@ -89,7 +89,9 @@ namespace Host
             var managers = Child(system, "Managers");
             foreach (var t in (pharmacy ? PharmacyManagers : HospitalManagers).Concat(Managers)) managers.AddComponent(t);
             Child(managers, "Scenario").AddComponent(pharmacy ? typeof(SydaNex.PharmacyScenario) : typeof(HospitalSim.HospitalScenario));
-            if (pharmacy) Child(managers, "ProductDatabase").AddComponent<SydaNex.ProductDatabase>();
+            if (pharmacy) Child(managers, "ProductDatabase").AddComponent<SydaNex.ProductDatabase>().shelves = new InteractiveInventory[11]; // found by name in a scenario scene
+            if (pharmacy) managers.GetComponent<SydaNex.DrugForms>().unitCSV = GameData("units.txt");
+            if (pharmacy) managers.GetComponent<SydaNex.ATCCode>().ATCCodeCSV = GameData("ATCCodes.csv");
             managers.GetComponent<WebserverManager>().simulationID = pharmacy ? 1 : 2;
 
             var menu = Child(system, "Main Menu");
@@ -128,6 +130,9 @@ namespace Host
             Child(menu.GetComponent<ProgressBarHUD>().subtaskGO, "label").AddComponent<UnityEngine.UI.Text>();
             new GameObject("Game System Loader").AddComponent<LoadGameSystem>().gameSystemPrefab = system;
         }
+
+        // A TextAsset the pharmacy game ships, from its plain file beside 001's code.
+        static TextAsset GameData(string file) => new TextAsset(System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "001_SydaNex", "data", file))) { name = file };
 
         // The Resources the code loads, as blank placeholders: no art, no sound.
         static Object Placeholder(string path, Type type)
