@@ -112,6 +112,7 @@ namespace Host
                 m.canvasUI = canvas;
             }
             menu.AddComponent<SimMainMenuSingleton>();
+            if (pharmacy) Pharmacy.Build(system, menu);
             Child(system, "Context Menu").AddComponent<EvleNor.ContextMenu>();
             Child(system, "Game Text").AddComponent<TextController>();
             Child(system, "Object Text").AddComponent<TextController>();
@@ -146,7 +147,7 @@ namespace Host
             return prefab;
         }
 
-        static GameObject Child(GameObject parent, string name)
+        internal static GameObject Child(GameObject parent, string name)
         {
             var go = new GameObject(name);
             go.transform.SetParent(parent.transform, false);
@@ -180,7 +181,7 @@ namespace Host
                         // The one in the scene; none where several could be meant (a menu's lastMenu) or for a
                         // world object (an NPC, a product) that a scenario places.
                         var found = root.GetComponentsInChildren<Component>(true).Where(ft.IsInstanceOfType).Take(2).ToArray();
-                        if (found.Length > 1 || typeof(InteractiveObject).IsAssignableFrom(ft)) continue;
+                        if (found.Length > 1 || typeof(InteractiveObject).IsAssignableFrom(ft) || typeof(Walker).IsAssignableFrom(ft)) continue;
                         value = found.FirstOrDefault();
                     }
                     if (value == null && ft == typeof(GameObject)) value = Child(parent, f.Name);

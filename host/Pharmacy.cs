@@ -1,0 +1,126 @@
+// Builds, in code, the pharmacy game's menu parts in the game system (the dispensing computer, the
+// product database and product edit menus, prescriptions, dose administration, patient charts and
+// the pharmacy editor menus): each menu's own forms and populators, and the prefabs the populators
+// instantiate, with the project's real forms. No art.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using EvleNor;
+using SydaNex;
+using UnityEngine;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+namespace Host
+{
+    public static class Pharmacy
+    {
+        // The form a populator's prefab holds, by "<populator type>.<field>".
+        static readonly Dictionary<string, Type> Forms = new Dictionary<string, Type>
+        {
+            ["EditProductPopulator.editProductPrefab"] = typeof(EditProductForm), ["DrugComponentPopulator.formPrefab"] = typeof(DrugComponentForm),
+            ["PrescriptionsPopulator.prescriptionFormPrefab"] = typeof(PrescriptionForm), ["ProductProvisionPopulator.productProvisionFormPrefab"] = typeof(ProductProvisionForm),
+            ["DirectionsPopulator.directionsFormPrefab"] = typeof(DirectionsForm), ["EditDoseAdministrationPopulator.formPrefab"] = typeof(EditDoseAdministrationForm),
+            ["EditDispensingHistoryPopulator.editDispensingHistoryPrefab"] = typeof(DispensingHistoryForm),
+            ["EditDispensingHistoryPopulator.dispensingHistoryPatientDetailsForm"] = typeof(DispensingPatientDetailsForm),
+            ["EditAllergiesPopulator.itemPrefab"] = typeof(EditAllergiesForm), ["EditChartedMedicinesPopulator.itemPrefab"] = typeof(EditChartedMedicationForm),
+            ["EditHomeMedicinesPopulator.itemPrefab"] = typeof(EditChartedMedicationForm), ["EditLabResultsPopulator.resultPrefab"] = typeof(EditLabResultForm),
+            ["EditNotesPopulator.notePrefab"] = typeof(EditPatientNoteForm), ["EditObservationsPopulator.prefab"] = typeof(EditObservationForm),
+            ["EditStringEncapsulatedHistoryPopulator.itemPrefab"] = typeof(EditStringEncapsulatorForm),
+            ["EditImageAttachmentsPopulator.itemPrefab"] = typeof(PatientImageForm), ["DoseTablePopulator.doseTableLinePrefab"] = typeof(DoseTableLineForm),
+        };
+        // Item prefabs: the named children (path, and Button or Text) that the populators fill.
+        static readonly Dictionary<string, string[]> Items = new Dictionary<string, string[]>
+        {
+            ["ProductSearchResultsPopulator.productResultPrefab"] = new[] { "Label", "VerticalLayout/InfoButtonContents/Text", "InfoButton" },
+            ["ProductSearchResultsPopulator.ATCResultPrefab"] = new[] { "Label", "VerticalLayout/InfoButtonContents/Text", "InfoButton" },
+            ["ProductSearchResultsPopulator.searchResultColumnPrefab"] = new string[0],
+            ["DispensingHistoryPopulator.headingPrefab"] = new string[0],
+            ["DispensingHistoryPopulator.dispensingHistoryItemPrefab"] = new[] { "Date", "Product", "Instructions", "Quantity", "RptDsp", "By" },
+        };
+        // Named children a part reads by path.
+        static readonly Dictionary<Type, string[]> Children = new Dictionary<Type, string[]>
+        {
+            [typeof(PatientHistoryPopulator)] = new[] { "Patient name/Patient Name", "Notes Right side" },
+        };
+        // The frequency codes of the label's frequency dropdowns, as their localised terms.
+        static readonly List<string> Frequencies = new[] { "d", "bd", "tds", "qid", "m", "n", "mn", "prn", "Q4H", "Q6H", "WKLY" }.Select(f => "Instructions/Abbreviations/" + f).ToList();
+
+        static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
+
+        public static void Build(GameObject system, GameObject menu)
+        {
+            prefabs.Clear();
+            var database = menu.AddComponent<EditProductDatabaseMenu>();
+            database.canvasUI = Scenes.Child(menu, nameof(EditProductDatabaseMenu));
+            database.canvasUI.SetActive(false);
+            foreach (var m in menu.GetComponents<Menu>().Where(m => m.GetType().Assembly == typeof(PharmacyGlobals).Assembly && m.GetType().Namespace == "SydaNex"))
+                Fill(system, m, 0);
+        }
+
+        static IEnumerable<FieldInfo> Serialized(Type type)
+        {
+            for (; type != typeof(MonoBehaviour); type = type.BaseType)
+                foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized && !f.IsInitOnly) yield return f;
+        }
+
+        // A part's own forms and populators (a menu is found, not made), its prefabs and fixed options;
+        // the rest as the scene fills it.
+        static void Fill(GameObject root, MonoBehaviour c, int depth)
+        {
+            var parent = c is Menu menu && menu.canvasUI != null ? menu.canvasUI : c.gameObject;
+            if (Children.TryGetValue(c.GetType(), out var children))
+                foreach (var path in children) Path(c.gameObject, path).AddComponent<Text>();
+            foreach (var f in Serialized(c.GetType()))
+            {
+                if (f.GetValue(c) as Object != null) continue;
+                var key = c.GetType().Name + "." + f.Name;
+                var ft = f.FieldType;
+                if (ft == typeof(GameObject) && (Forms.ContainsKey(key) || Items.ContainsKey(key)))
+                    f.SetValue(c, Prefab(key));
+                else if (ft == typeof(Dropdown) && f.Name.EndsWith("reqDropdown"))
+                {
+                    var dropdown = Scenes.Child(parent, f.Name).AddComponent<Dropdown>();
+                    dropdown.gameObject.AddComponent<I2.Loc.LocalizeDropdown>()._Terms = new List<string>(Frequencies);
+                    dropdown.AddOptions(Frequencies);
+                    f.SetValue(c, dropdown);
+                }
+                else if (depth < 6 && typeof(MonoBehaviour).IsAssignableFrom(ft) && !ft.IsAbstract && ft.Assembly == typeof(PharmacyGlobals).Assembly
+                         && !typeof(Menu).IsAssignableFrom(ft) && !typeof(InteractiveObject).IsAssignableFrom(ft) && !typeof(Walker).IsAssignableFrom(ft))
+                {
+                    var part = (MonoBehaviour)Scenes.Child(parent, f.Name).AddComponent(ft);
+                    f.SetValue(c, part);
+                    Fill(root, part, depth + 1);
+                }
+            }
+            Scenes.FillReferences(root, c, 0);
+        }
+
+        static GameObject Path(GameObject parent, string path)
+        {
+            foreach (var name in path.Split('/'))
+                parent = parent.transform.Find(name)?.gameObject ?? Scenes.Child(parent, name);
+            return parent;
+        }
+
+        // A prefab (outside the scene) with its form, or with the named children an item shows.
+        static GameObject Prefab(string key)
+        {
+            if (prefabs.TryGetValue(key, out var built) && built != null) return built;
+            var prefab = prefabs[key] = new GameObject(key.Split('.')[1]);
+            EngineLoop.MarkAsPrefab(prefab);
+            prefab.AddComponent<RectTransform>();
+            if (Forms.TryGetValue(key, out var form)) Fill(prefab, (MonoBehaviour)prefab.AddComponent(form), 1);
+            else
+            {
+                if (Items[key].Length > 0) prefab.AddComponent<Button>();
+                foreach (var child in Items[key])
+                    if (child.EndsWith("Button")) Path(prefab, child).AddComponent<Button>();
+                    else Path(prefab, child).AddComponent<Text>();
+            }
+            return prefab;
+        }
+    }
+}
