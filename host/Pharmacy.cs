@@ -57,6 +57,36 @@ namespace Host
             database.canvasUI.SetActive(false);
             foreach (var m in menu.GetComponents<Menu>().Where(m => m.GetType().Assembly == typeof(PharmacyGlobals).Assembly && m.GetType().Namespace == "SydaNex"))
                 Fill(system, m, 0);
+            // The label's extra comments: one toggle a label, named "<text>[<code>]".
+            var label = menu.GetComponent<DispensingComputerMenu>().instructionsLabelForm;
+            var comments = Scenes.Child(label.gameObject, "Extra Comments").AddComponent<ExtraCommentsReporter>();
+            comments.instructionsLabelForm = label;
+            foreach (var comment in new[] { "May cause drowsiness[L1]", "No alcohol[L2]", "With food[IAF]", "When required[PRN]" })
+                Scenes.Child(comments.gameObject, comment).AddComponent<Toggle>();
+        }
+
+        // The values a pharmacy scene's objects hold (set in a scene, before the rest is filled).
+        public static void SetUp()
+        {
+            foreach (var o in Object.FindObjectsOfType<InteractiveObject>().Where(o => o.objectName == ""))
+                o.objectName = o.displayName = o.name.Replace('_', ' ');
+            foreach (var computer in Object.FindObjectsOfType<InteractiveDispensingComputer>())
+            {
+                computer.RobotWaypointName = "Robot Dispensary Waypoint";
+                computer.boxDropOffPosition = Scenes.Child(computer.gameObject, "Box Drop Off");
+            }
+            foreach (var robot in Object.FindObjectsOfType<DispensingRobot>())
+            {
+                robot.sp = Scenes.Child(robot.gameObject, "Robot Hand").AddComponent<SpawnPoint>();
+                robot.boxPrefab = new GameObject("Product Box");
+                EngineLoop.MarkAsPrefab(robot.boxPrefab);
+                Scenes.FillReferences(robot.boxPrefab, robot.boxPrefab.AddComponent<PhysicalTakeableProduct>(), 0);
+            }
+            foreach (var bed in Object.FindObjectsOfType<InteractiveHospitalBed>())
+            {
+                bed.interactivePatientChart = GameObject.Find(bed.name + " Patient Chart")?.GetComponent<InteractivePatientChart>();
+                bed.nursesStationPatientChart = GameObject.Find("Nurses Station Patient Chart")?.GetComponent<InteractivePatientChart>();
+            }
         }
 
         static IEnumerable<FieldInfo> Serialized(Type type)

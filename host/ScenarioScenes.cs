@@ -45,6 +45,22 @@ namespace Host
         .Concat(new[] { "default", "Spectator", "None", "Pharmacist", "Doctor", "Nurse", "Patient", "MedRep" }.SelectMany((role, i) => Place(All, role, 2 + i, 2)))
         .Concat(Place(All, "Counter", 5, 8)).Concat(Place(All, "Waiting Room", 12, 8))
         .Concat(Place("Hospital Clinic", "Bed 1", 20, 15)).Concat(Place("City", "Street", 30, 30))
+        // The pharmacy: shelves with their robot waypoints, the dispensing computer and robot; a bed with its charts.
+        .Concat(Enumerable.Range(0, 6).SelectMany(n => new[]
+        {
+            new Row("Pharmacy", "Shelf_" + n, null, new Vector3(2 * n, 0, 14), typeof(InteractiveInventory)),
+            new Row("Pharmacy", "Shelf " + n + " Waypoint", null, new Vector3(2 * n, 0, 13)),
+        }))
+        .Concat(new[]
+        {
+            new Row("Pharmacy", "Dispensing Computer", null, new Vector3(6, 1, 9), typeof(SydaNex.InteractiveDispensingComputer)),
+            new Row("Pharmacy", "Dispensing Robot", null, new Vector3(14, 0, 14), typeof(Animator), typeof(UnityEngine.AI.NavMeshAgent), typeof(SydaNex.DispensingRobot)),
+            new Row("Pharmacy", "Robot Dispensary Waypoint", null, new Vector3(7, 0, 10)),
+            new Row("Pharmacy", "Robot Dock Waypoint", null, new Vector3(14, 0, 14)),
+            new Row("Hospital Clinic", "Bed 1", null, new Vector3(20, 0, 16), typeof(SydaNex.InteractiveHospitalBed)),
+            new Row("Hospital Clinic", "Bed 1 Patient Chart", null, new Vector3(20, 1, 17), typeof(SydaNex.InteractivePatientChart)),
+            new Row("Hospital Clinic", "Nurses Station Patient Chart", null, new Vector3(25, 1, 10), typeof(SydaNex.InteractivePatientChart)),
+        })
         .ToList();
 
         // The NPC avatars the shipped scenarios name, and the player avatars the profile offers.
@@ -62,6 +78,7 @@ namespace Host
                 go.transform.position = row.position;
                 foreach (var t in row.components) go.AddComponent(t);
             }
+            Pharmacy.SetUp();
             foreach (var c in Object.FindObjectsOfType<MonoBehaviour>().Where(c => c.gameObject.scene.name == scene))
                 Scenes.FillReferences(c.gameObject, c, 0);
         }

@@ -185,10 +185,11 @@ namespace Host
                     Object value = null;
                     if (ft.Assembly == typeof(Globals).Assembly)
                     {
-                        // The one in the scene; none where several could be meant (a menu's lastMenu) or for a
-                        // world object (an NPC, a product) that a scenario places.
+                        // The one in the scene; none where several could be meant (a menu's lastMenu), for a
+                        // world object (an NPC, a product, a robot) that a scenario places, or for a menu the scene
+                        // does not hold (a scenario scene's object finds the game system's at run time).
                         var found = root.GetComponentsInChildren<Component>(true).Where(ft.IsInstanceOfType).Take(2).ToArray();
-                        if (found.Length > 1 || typeof(InteractiveObject).IsAssignableFrom(ft) || typeof(Walker).IsAssignableFrom(ft)) continue;
+                        if (found.Length > 1 || typeof(InteractiveObject).IsAssignableFrom(ft) || typeof(Walker).IsAssignableFrom(ft) || (found.Length == 0 && typeof(Menu).IsAssignableFrom(ft))) continue;
                         value = found.FirstOrDefault();
                     }
                     if (value == null && ft == typeof(GameObject) && f.Name.EndsWith("Prefab")) EngineLoop.MarkAsPrefab((GameObject)(value = new GameObject(f.Name)));

@@ -86,5 +86,54 @@ namespace Tests
             Do("click " + Product + "deleteButton\"");
             WaitFor(() => Actions.Show().Contains("Delete suggestion failed! No product has the id " + added.id), "the unknown id refused");
         }
+    
+        [Fact]
+        public void ProvidedProductsAreJudgedByTheProvisionRulesOrTheDefaultScore()
+        {
+            Products();
+            PharmacyPatientNPC npc = null;
+            var rules = new System.Xml.XmlDocument();
+            rules.LoadXml("<products>" +
+                "<provided_product id='485' type='0' strength='500'><score modifier='10'>Paracetamol for the headache</score><dependencies/>" +
+                "<instructions><text>2//qid//0//False//1//d</text><score modifier='5'>Right label</score></instructions>" +
+                "<doseAdministration minDose='1' maxDose='2' route='0'><score modifier='3'>Right dose</score></doseAdministration></provided_product>" +
+                "<provided_product id='R06' type='1' strength='0'><score modifier='4'>An antihistamine</score><dependencies/></provided_product></products>");
+            void Patient()
+            {
+                npc = new GameObject("Patient").AddComponent<PharmacyPatientNPC>();
+                foreach (System.Xml.XmlNode n in rules.SelectNodes("products/provided_product"))
+                {
+                    var rule = ScriptableObject.CreateInstance<ProductProvision>();
+                    rule.LoadFromXml(n);
+                    npc.productProvisionRules.Add(rule.id, rule);
+                }
+            }
+            Patient();
+            TakeableProduct Give(string id, string label, float dose)
+            {
+                var box = new GameObject("box " + id).AddComponent<PhysicalTakeableProduct>();
+                box.CopyFrom(PharmacyGlobals.productDatabase.FindById(id));
+                box.instructionsLabel = ScriptableObject.CreateInstance<InstructionsLabel>();
+                box.instructionsLabel.LoadFromCodedText(label);
+                box.administeringDose = dose;
+                npc.productsProvided.Add(box);
+                return box;
+            }
+            Give("485", "2//qid//0//False//1//d", 4);
+            Give("494", "1//d//0//False//1//d", 0);
+            Give("495", "1//d//0//False//1//d", 0);
+            Give("487", "1//d//0//False//1//d", 0);
+            npc.EvaluateProvidedProducts();
+            var scores = Globals.scenario.scoreEvents.Values.Select(e => e.score.score + " " + e.score.rationale).ToList();
+            Assert.Equal(new[] { "10 Paracetamol for the headache", "5 Right label", "-5 Dose Administration/Incorrect dose administered",
+                "4 An antihistamine", "-5 ScoreCard/Dispensed same group", "-2 ScoreCard/Wrong product" }.OrderBy(x => x), scores.OrderBy(x => x));
+
+            Globals.scenario.scoreEvents.Clear();
+            Patient();
+            Give("485", "1//bd//0//False//1//d", 2);
+            npc.EvaluateProvidedProducts();
+            Assert.Contains(Globals.scenario.scoreEvents.Values, e => e.score.score == 0 && e.score.rationale == "Incorrect usage instructions on label.");
+            Assert.Contains(Globals.scenario.scoreEvents.Values, e => e.score.score == 3 && e.score.rationale == "Right dose");
+        }
     }
 }
