@@ -6,6 +6,7 @@ using Host;
 using SydaNex;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Tests
 {
@@ -14,18 +15,15 @@ namespace Tests
     {
         const string Product = "\"Main Menu/EditProductMenu/populator/editProductPrefab(Clone)/";
 
-        // Logged in with the "au" product database on its shelves.
-        void Products()
+        const string Computer = "\"Main Menu/DispensingComputerMenu/";
+
+        // Logged in, in the tutorial scenario's pharmacy with the "au" product database on its shelves.
+        void Pharmacy()
         {
             LoggedIn();
-            for (var i = 0; i < 6; i++)
-            {
-                var shelf = new GameObject("Shelf_" + i).AddComponent<InteractiveInventory>();
-                shelf.contents = new List<TakeableObject>();
-                shelf.objectName = "Shelf " + i;
-            }
-            Do("call \"Main Menu\" EditProductDatabaseMenu.open true");
-            WaitFor(() => PharmacyGlobals.productDatabase.ready, "the products");
+            WaitFor(() => ScenarioManager.allScenarios.Any(s => s.scenarioName == "Tutorial Scenario"), "the tutorial");
+            Scenario.StartLoadingScenario(ScenarioManager.allScenarios.Single(s => s.scenarioName == "Tutorial Scenario"));
+            WaitFor(() => PharmacyGlobals.productDatabase.ready && GameObject.Find("Shelf_0") != null, "the pharmacy with its products");
         }
 
         static void SetServerVersion(string region, int version) { lock (server.accounts) server.productDatabases[region].Root.SetAttributeValue("version", version); }
@@ -44,9 +42,81 @@ namespace Tests
         }
 
         [Fact]
+        public void TheProductsStandOnTheirShelvesAndANewerServerVersionIsDownloadedAgain()
+        {
+            Pharmacy();
+            Assert.Equal(new[] { "Salbutamol 100 microgram inhaler [200]", "Amlodipine 5 mg tablets [30]" }, GameObject.Find("Shelf_3").GetComponent<InteractiveInventory>().contents.Select(p => p.objectName));
+            Assert.Equal("paracetamol 500mg", PharmacyGlobals.productDatabase.FindById("485").examineText);
+
+            // The same version loads the local file; a newer one on the server downloads it again.
+            lock (server.accounts) server.calls.Clear();
+            PharmacyGlobals.productDatabaseManager.Initialize("us");
+            WaitFor(() => PharmacyGlobals.productDatabase.ready, "the us products");
+            Assert.Equal("Acetaminophen 325 mg tablets [20]", PharmacyGlobals.productDatabase.FindById("601").objectName);
+            PharmacyGlobals.productDatabaseManager.Initialize("au");
+            WaitFor(() => PharmacyGlobals.productDatabase.ready, "the au products");
+            Assert.False(Called("products/database/au"));
+            SetServerVersion("au", 99);
+            PharmacyGlobals.productDatabaseManager.FetchManifest();
+            WaitFor(() => ProductDatabaseManager.allDatabases["au-database"] == 99, "the new manifest");
+            PharmacyGlobals.productDatabaseManager.Initialize("us");
+            PharmacyGlobals.productDatabaseManager.Initialize("au");
+            WaitFor(() => Called("products/database/au") && PharmacyGlobals.productDatabase.ready, "the au products downloaded again");
+            Assert.Contains("version=\"99\"", System.IO.File.ReadAllText(PharmacyGlobals.productDatabase.fullFilename));
+        }
+
+        [Fact]
+        public void TheDispensingComputerFindsAProductBuildsItsLabelAndTheRobotBringsTheBox()
+        {
+            Pharmacy();
+            Object.FindObjectOfType<InteractiveDispensingComputer>().use();
+            Assert.True(Menu<DispensingComputerMenu>().isOpen);
+            Do("type " + Computer + "productSearchForm/searchInput\" \"salbu inhaler\"");
+            var results = Actions.Show();
+            Assert.Contains("Label: Salbutamol 100 microgram inhaler [200]", results);
+            Assert.DoesNotContain("Label: Amlodipine", results);
+            Do("type " + Computer + "productSearchForm/searchInput\" \"beta-2\"");
+            Assert.Contains("Label: Selective beta-2-adrenoreceptor agonists [R03AC]", Actions.Show());
+            Do("type " + Computer + "productSearchForm/searchInput\" salbu");
+            Assert.Contains("Generic Search Result salbutamol/Label: salbutamol", Actions.Show());
+            Do("click " + Computer + "productSearchForm/resultsPopulator/searchResultColumnPrefab(Clone)/Product Search Result 491\"");
+            Do("pick " + Computer + "instructionsLabelForm/doseDropdown\" 5");
+            Do("pick " + Computer + "instructionsLabelForm/freqDropdown\" 1");
+            Do("type " + Computer + "instructionsLabelForm/durationInput\" 7");
+            Do("toggle " + Computer + "instructionsLabelForm/Extra Comments/No alcohol[L2]\" on");
+            const string label = "Instructions/Verb/Inhale Instructions/Abbreviations/TWO Instructions/Noun/plural/Inhaler Instructions/Abbreviations/TWICE a day Instructions/For 7 Instructions/Days Instructions/Abbreviations/*No alcohol";
+            Assert.Contains("labelText: " + label, Actions.Show());
+
+            Do("call \"Main Menu\" DispensingComputerMenu.FetchProduct");
+            Assert.False(Menu<DispensingComputerMenu>().isOpen);
+            var robot = Object.FindObjectOfType<DispensingRobot>();
+            WaitFor(() => GameObject.Find("Salbutamol 100 microgram inhaler [200]") is GameObject b && b.GetComponent<Rigidbody>() != null, "the box dropped off");
+            var box = GameObject.Find("Salbutamol 100 microgram inhaler [200]").GetComponent<PhysicalTakeableProduct>();
+            Assert.True(Vector3.Distance(GameObject.Find("Dispensing Computer/Box Drop Off").transform.position, box.transform.position) < 0.01f);
+            Assert.Equal(label, box.instructions);
+            Assert.Equal("2//bd//7//False//1//d//L2", box.instructionsLabel.ToCodedText());
+            Assert.Equal("Menus/Dispensing Computer/No patient selected", box.patientName);
+            WaitFor(() => !robot.GetComponent<Animator>().GetBool("Powered"), "the robot docked");
+        }
+
+        [Fact]
+        public void TheRobotWithoutItsDispensaryWaypointSwitchesOff()
+        {
+            Pharmacy();
+            var robot = Object.FindObjectOfType<DispensingRobot>();
+            Object.Destroy(GameObject.Find("Robot Dispensary Waypoint"));
+            robot.FetchProduct(PharmacyGlobals.productDatabase.FindById("493"), "Robot Dispensary Waypoint", GameObject.Find("Dispensing Computer/Box Drop Off").transform);
+            Do("wait 5");
+            WaitFor(() => !robot.gameObject.activeSelf, "the robot switched off");
+            Assert.NotNull(robot.sp.transform.Find("Omeprazole 20 mg capsules [30]"));
+        }
+
+        [Fact]
         public void AProductIsSuggestedAppliedByTheServerAndDeletedWithAReason()
         {
-            Products();
+            LoggedIn();
+            Do("call \"Main Menu\" EditProductDatabaseMenu.open true");
+            WaitFor(() => ProductDatabaseManager.allDatabases.ContainsKey("au-database"), "the manifest");
             var version = ProductDatabaseManager.allDatabases["au-database"];
             Do("call \"Main Menu\" EditProductDatabaseMenu.AddNewProduct");
             Do("type " + Product + "nameInput\" \"Naproxen 250 mg tablets\"");
@@ -90,7 +160,7 @@ namespace Tests
         [Fact]
         public void ProvidedProductsAreJudgedByTheProvisionRulesOrTheDefaultScore()
         {
-            Products();
+            Pharmacy();
             PharmacyPatientNPC npc = null;
             var rules = new System.Xml.XmlDocument();
             rules.LoadXml("<products>" +

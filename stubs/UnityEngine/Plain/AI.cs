@@ -1,5 +1,5 @@
 // Stand-in for the engine's navigation, UnityEngine.AI (Unity): agents keep their destination and settings;
-// no path is computed and nothing moves. The whole world counts as walkable.
+// no path is computed: an agent walks straight to its destination at its speed. The whole world counts as walkable.
 namespace UnityEngine.AI
 {
 	public enum ObstacleAvoidanceType { NoObstacleAvoidance = 0, LowQualityObstacleAvoidance = 1, MedQualityObstacleAvoidance = 2, GoodQualityObstacleAvoidance = 3, HighQualityObstacleAvoidance = 4 }
@@ -49,6 +49,14 @@ namespace UnityEngine.AI
 		}
 
 		public void ResetPath() { hasPath = false; path = new NavMeshPath(); }
+
+		void Update()
+		{
+			if (isStopped || !hasPath) return;
+			var way = destination - transform.position;
+			var step = speed * Time.deltaTime;
+			transform.position = way.magnitude <= step ? destination : transform.position + way.normalized * step;
+		}
 	}
 
 	public sealed class NavMeshObstacle : Behaviour { }
