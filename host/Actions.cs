@@ -55,16 +55,28 @@ namespace Host
                     chosen.Invoke(component, args);
                     break;
                 case "click":
-                    Find(Arg(1)).GetComponent<Button>().Press();
+                    var clicked = Find(Arg(1));
+                    if (clicked.GetComponent<Button>() is Button button) button.Press();
+                    else
+                    {
+                        // A click on a text's link (its id) or on another object that takes clicks.
+                        TMPro.TMP_TextUtilities.linkUnderPointer = w.Count > 2 ? w[2] : null;
+                        foreach (var handler in clicked.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>())
+                            handler.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+                    }
                     break;
                 case "type":
                     var field = Find(Arg(1));
                     if (field.GetComponent<InputField>() is InputField f) f.Type(Arg(2));
+                    else if (field.GetComponent<Slider>() is Slider s) s.value = float.Parse(Arg(2), System.Globalization.CultureInfo.InvariantCulture);
                     else field.GetComponent<TMPro.TMP_InputField>().text = Arg(2);
                     break;
                 case "pick": Find(Arg(1)).GetComponent<Dropdown>().value = int.Parse(Arg(2)); break;
                 case "toggle": Find(Arg(1)).GetComponent<Toggle>().isOn = Arg(2) == "on"; break;
-                case "key": Input.PressKey(Enum.Parse<KeyCode>(Arg(1))); break;
+                case "key":
+                    if (Enum.TryParse<KeyCode>(Arg(1), out var key)) Input.PressKey(key);
+                    else Input.PressButton(Arg(1)); // a button of the engine's input manager, e.g. "Reset OculusVR Orientation"
+                    break;
                 case "wait": Settle(float.Parse(Arg(1), System.Globalization.CultureInfo.InvariantCulture)); return "";
                 case "show": return Show();
                 default: throw new ArgumentException("unknown action " + w[0]);
@@ -76,14 +88,16 @@ namespace Host
         // The path under the game system's root, as click, type and call take it.
         static string PathOf(Transform t) => t.parent.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 
-        // The screen: each open menu with the texts, fields and buttons on its canvas.
+        // The screen: each open menu with the texts, fields, buttons, toggles, sliders and dropdowns
+        // (their options) on its canvas; a hidden canvas (CaptureUtil's F11) shows nothing.
         public static string Show()
         {
             var screen = new StringBuilder();
             foreach (var menu in UnityEngine.Object.FindObjectsOfType<Menu>().Where(m => m.isOpen))
             {
                 screen.AppendLine("[" + menu.GetType().Name + "]");
-                if (menu.canvasUI == null || !menu.canvasUI.activeInHierarchy) continue;
+                if (menu.canvasUI == null || !menu.canvasUI.activeInHierarchy || menu.canvasUI.GetComponent<Canvas>()?.enabled == false) continue;
+                if (menu is ChatHUD chat) foreach (var entry in chat.chatEntries) screen.AppendLine("  chat " + entry);
                 foreach (var c in menu.canvasUI.GetComponentsInChildren<Component>())
                 {
                     var path = PathOf(c.transform);
@@ -95,7 +109,8 @@ namespace Host
                         case TMPro.TMP_Text t when !string.IsNullOrEmpty(t.text): screen.AppendLine($"  text {path}: {t.text}"); break;
                         case Button b: screen.AppendLine($"  button {path}" + (b.IsInteractable() ? "" : " (disabled)")); break;
                         case Toggle g: screen.AppendLine($"  toggle {path} " + (g.isOn ? "on" : "off")); break;
-                        case Dropdown d: screen.AppendLine($"  dropdown {path} = " + (d.options.Count > d.value ? d.options[d.value].text : d.value.ToString())); break;
+                        case Dropdown d: screen.AppendLine($"  dropdown {path} = " + (d.options.Count > d.value ? d.options[d.value].text : d.value.ToString()) + " [" + string.Join(", ", d.options.Select((o, i) => i + ": " + o.text)) + "]"); break;
+                        case Slider s: screen.AppendLine(FormattableString.Invariant($"  slider {path} = {s.value} ({s.minValue} to {s.maxValue})")); break;
                     }
                 }
             }

@@ -12,8 +12,8 @@ namespace I2.Loc
 
 	public static class LocalizationManager
 	{
-		private static readonly string[] languages = { "English" };
-		private static readonly string[] codes = { "en" };
+		private static readonly string[] languages = { "English", "Spanish" };
+		private static readonly string[] codes = { "en", "es" };
 
 		public static List<ILocalizationParamsManager> ParamManagers = new List<ILocalizationParamsManager>();
 

@@ -56,7 +56,13 @@ namespace TMPro
 
 	public static class TMP_TextUtilities
 	{
-		// No characters are placed on the screen here, so no point lies over a link.
-		public static int FindIntersectingLink(TMP_Text text, Vector3 position, Camera camera) { return -1; }
+		// No characters are placed on the screen here: the host says which link (by its id) lies under the
+		// pointer when it clicks a text; the answer is that link's index in the text, or -1.
+		public static string linkUnderPointer;
+
+		public static int FindIntersectingLink(TMP_Text text, Vector3 position, Camera camera)
+		{
+			return Array.FindIndex(text.textInfo.linkInfo, l => l.id == linkUnderPointer);
+		}
 	}
 }

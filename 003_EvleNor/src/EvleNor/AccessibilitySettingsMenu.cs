@@ -56,8 +56,6 @@ namespace EvleNor
             //read and store the player's tutorial setting
             if (Globals.sessionManager != null && Globals.sessionManager.HasPreference("tutorialMode"))
             {
-                // Reads the key "tutorialMode", while Save writes "TutorialMode". Keys are kept as
-                // they stand.
                 AccessibilitySettingsMenu.tutorialMode = int.Parse(Globals.sessionManager.GetPreference("tutorialMode"));
             }
 
@@ -100,7 +98,7 @@ namespace EvleNor
         {
             PlayerPrefs.SetInt("FontSize",AccessibilitySettingsMenu.baseFontSize);
             Globals.sessionManager.SavePreference("ReadSpeed", AccessibilitySettingsMenu.readSpeed.ToString());
-            Globals.sessionManager.SavePreference("TutorialMode", AccessibilitySettingsMenu.tutorialMode.ToString());
+            Globals.sessionManager.SavePreference("tutorialMode", AccessibilitySettingsMenu.tutorialMode.ToString());
         }
 
         public void SetReadSpeed(float f)

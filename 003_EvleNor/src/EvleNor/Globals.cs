@@ -287,9 +287,10 @@ namespace EvleNor
         /// </summary>
         public virtual void OnInitialAuthenticate(string username, string email, string sessionId, string playerId, bool confirmedEmail, IEnumerable<Preference> preferences, bool isFreeTrial)
         {
+            // The username is set first, so that the preferences loaded at authentication are the account's.
+            if (sessionManager != null) { sessionManager.username = username; }
             OnAuthenticate(username, email, sessionId, playerId, confirmedEmail, preferences, isFreeTrial);
 
-            if (sessionManager != null) { sessionManager.username = username; }
             PlayerPrefs.SetString("user", username);
 
             // check eula before proceeding

@@ -38,6 +38,14 @@ namespace GalvaVik
             DontDestroyOnLoad(this);
         }
 
+        void Update()
+        {
+            if (Input.GetKeyDown(screenshotKey))
+            {
+                StartCoroutine(TakeScreenShot());
+            }
+        }
+
         /// <summary>
         /// Hides dontCapture, turns the named overlay canvas into world space, waits waitFrames
         /// frames, then renders each resolution and writes each file on its own thread before

@@ -8,7 +8,7 @@ namespace UnityEngine
 	public enum KeyCode
 	{
 		None = 0, Backspace = 8, Tab = 9, Escape = 27, Minus = 45, A = 97, D = 100, S = 115, W = 119,
-		KeypadMinus = 269, F9 = 290, F10 = 291, F11 = 292, RightShift = 303, LeftShift = 304, JoystickButton1 = 331,
+		KeypadMinus = 269, F9 = 290, F10 = 291, F11 = 292, F12 = 293, RightShift = 303, LeftShift = 304, JoystickButton1 = 331,
 	}
 
 	public struct Touch

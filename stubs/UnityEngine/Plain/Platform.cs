@@ -12,7 +12,7 @@ namespace UnityEngine.XR
 
 	public static class InputTracking
 	{
-		public static void Recenter() { }
+		public static void Recenter() => Debug.Log("InputTracking: the tracking space is recentred");
 	}
 }
 

@@ -68,10 +68,12 @@ namespace UnityEngine
 		public static void SetQualityLevel(int index, bool applyExpensiveChanges) => level = index;
 	}
 
+	// A capture writes a blank image of the screen's size (times superSize): nothing is drawn here.
 	public static class ScreenCapture
 	{
-		public static void CaptureScreenshot(string filename) { }
-		public static void CaptureScreenshot(string filename, int superSize) { }
+		public static void CaptureScreenshot(string filename) => CaptureScreenshot(filename, 1);
+		public static void CaptureScreenshot(string filename, int superSize) =>
+			System.IO.File.WriteAllBytes(filename, Texture2D.BlankPng(Screen.width * System.Math.Max(1, superSize), Screen.height * System.Math.Max(1, superSize)));
 	}
 
 	public static class RenderSettings

@@ -1,6 +1,7 @@
 // Stand-in for the engine's Texture, Texture2D, RenderTexture, Sprite and TextAsset (Unity): they keep
 // their sizes and bytes; no pixels are decoded or drawn.
 using System;
+using System.Linq;
 using System.Text;
 
 namespace UnityEngine
@@ -68,7 +69,44 @@ namespace UnityEngine
 		public void Apply() { }
 		public void ReadPixels(Rect source, int destX, int destY) => encoded = null;
 		public byte[] GetRawTextureData() => (byte[])raw.Clone();
-		public byte[] EncodeToPNG() => encoded != null && encoded[0] == 0x89 ? (byte[])encoded.Clone() : new byte[0];
+		public byte[] EncodeToPNG() => encoded != null && encoded[0] == 0x89 ? (byte[])encoded.Clone() : BlankPng(width, height);
+
+		// A black PNG of the given size (8-bit RGB, no filter), as a blank capture or an undrawn texture encodes.
+		internal static byte[] BlankPng(int w, int h)
+		{
+			var png = new System.IO.MemoryStream();
+			png.Write(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10 });
+			void Chunk(string type, byte[] data)
+			{
+				var body = Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
+				png.Write(BigEndian((uint)data.Length));
+				png.Write(body);
+				png.Write(BigEndian(Crc32(body)));
+			}
+			Chunk("IHDR", BigEndian((uint)w).Concat(BigEndian((uint)h)).Concat(new byte[] { 8, 2, 0, 0, 0 }).ToArray());
+			var pixels = new System.IO.MemoryStream();
+			using (var z = new System.IO.Compression.ZLibStream(pixels, System.IO.Compression.CompressionLevel.Fastest, true))
+			{
+				var row = new byte[1 + w * 3];
+				for (int y = 0; y < h; y++) z.Write(row);
+			}
+			Chunk("IDAT", pixels.ToArray());
+			Chunk("IEND", new byte[0]);
+			return png.ToArray();
+		}
+
+		static uint Crc32(byte[] data)
+		{
+			uint crc = 0xFFFFFFFF;
+			foreach (byte b in data)
+			{
+				crc ^= b;
+				for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
+			}
+			return ~crc;
+		}
+
+		static byte[] BigEndian(uint v) => new[] { (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v };
 		public byte[] EncodeToJPG() => encoded != null && encoded[0] == 0xFF ? (byte[])encoded.Clone() : new byte[0];
 	}
 
