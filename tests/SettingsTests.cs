@@ -28,6 +28,7 @@ namespace Tests
         {
             foreach (var (f, v) in statics) f.SetValue(null, v);
             AudioListener.volume = volume;
+            Screen.fullScreen = true;
             UnityEngine.XR.XRSettings.enabled = false;
         }
 
@@ -76,6 +77,131 @@ namespace Tests
             WaitFor(() => Menu<EvleNor.MainMenu>().isOpen, "the main menu");
             WaitFor(() => Account().preferences.GetValueOrDefault("autoTranslate") == "False", "the saved region settings");
             Assert.Equal(("1", "us"), (Account().preferences["language"], Account().preferences["region"]));
+        }
+
+        [Fact]
+        public void GraphicsSettingsApplyAndSaveAndTheirSubMenus()
+        {
+            LoggedIn();
+            Open<GraphicsSettingsMenu>("graphicsSettingsButton");
+            var screen = Actions.Show();
+            Assert.Contains("slider Main Menu/GraphicsSettingsMenu/shaderQualitySlider = 1000 (100 to 1000)", screen);
+            Assert.Contains("dropdown Main Menu/GraphicsSettingsMenu/fullScreenDropdown = Full screen [0: Full screen, 1: Windowed]", screen);
+            Assert.Contains("toggle Main Menu/GraphicsSettingsMenu/displayFpsToggle on", screen);
+            const string G = "\"Main Menu/GraphicsSettingsMenu/";
+            Do("type " + G + "shaderQualitySlider\" 300");
+            Assert.Equal(300, Shader.globalMaximumLOD);
+            Menu<GraphicsSettingsMenu>().SetShaderQuality(20); // below the lowest known acceptable value
+            Assert.Equal(100, Shader.globalMaximumLOD);
+            Do("pick " + G + "fullScreenDropdown\" 1");
+            Assert.False(Screen.fullScreen);
+            Do("toggle " + G + "displayAvatarToggle\" off");
+            Do("toggle " + G + "displayFpsToggle\" off");
+            Assert.False(Menu<GraphicsSettingsMenu>().fpsCounter.activeSelf);
+            Do("type " + G + "maxNPCsSlider\" 12");
+            Menu<GraphicsSettingsMenu>().SetMaxNonCriticalCars(45);
+            Assert.Equal((12, 30), (GraphicsSettingsMenu.maxNonCriticalNPCs, GraphicsSettingsMenu.maxNonCriticalCars));
+
+            Do("click " + G + "resolutionButton\"");
+            WaitFor(() => Menu<ResolutionMenu>().isOpen, "the resolution menu");
+            Assert.Contains("dropdown Main Menu/ResolutionMenu/resolutionDropdown = 1280 * 720 [0: 1280 * 720, 1: 1920 * 1080]", Actions.Show());
+            Do("pick \"Main Menu/ResolutionMenu/resolutionDropdown\" 1");
+            Assert.Equal((1920, 1080, 1), (Screen.width, Screen.height, PlayerPrefs.GetInt("resolutionSelected")));
+            Do("click \"Main Menu/ResolutionMenu/backButton\"");
+            WaitFor(() => Menu<GraphicsSettingsMenu>().isOpen, "the graphics menu");
+            Do("click " + G + "qualityButton\"");
+            WaitFor(() => Menu<GraphicsQualitySettingsMenu>().isOpen, "the quality menu");
+            Do("type \"Main Menu/GraphicsQualitySettingsMenu/qualityLevelSlider\" 2");
+            Do("click \"Main Menu/GraphicsQualitySettingsMenu/backButton\"");
+            Assert.Equal((2, 2), (QualitySettings.GetQualityLevel(), PlayerPrefs.GetInt("qualityLevel")));
+
+            Do("click " + G + "backButton\"");
+            WaitFor(() => Menu<EvleNor.MainMenu>().isOpen, "the main menu");
+            WaitFor(() => Account().preferences.GetValueOrDefault("displayFps") == "0", "the saved display settings");
+            Assert.Equal("0", Account().preferences["displayAvatar"]);
+            Assert.Equal((100, 12, 1), (PlayerPrefs.GetInt("shaderLOD"), PlayerPrefs.GetInt("maxNPCs"), PlayerPrefs.GetInt("full_screen")));
+        }
+
+        [Fact]
+        public void LowFramesPerSecondOfferTheGraphicsSettingsOnce()
+        {
+            LoggedIn();
+            Open<GraphicsSettingsMenu>("graphicsSettingsButton"); // the FPS display shows, with its tracker
+            Do("click \"Main Menu/GraphicsSettingsMenu/backButton\"");
+            WaitFor(() => Menu<EvleNor.MainMenu>().isOpen, "the main menu");
+            foreach (var frame in new[] { 8f, 6f, 6f }) EngineLoop.Step(frame); // counting starts, then two slow periods
+            WaitFor(() => ConfirmDialogBox.instance.isOpen, "the low performance offer");
+            Assert.Equal(1, PlayerPrefs.GetInt("hasAsked"));
+            Do("click \"Main Menu/ConfirmDialogBox/okButton\"");
+            WaitFor(() => Menu<GraphicsSettingsMenu>().isOpen, "the graphics menu");
+        }
+
+        [Fact]
+        public void AudioVolumesReachTheListenerAndTheSources()
+        {
+            LoggedIn();
+            Open<AudioSettingsMenu>("audioSettingsButton");
+            Assert.Contains("slider Main Menu/AudioSettingsMenu/musicVolumeSlider = 0.35 (0 to 1)", Actions.Show());
+            foreach (var (slider, value) in new[] { ("master", "0.5"), ("sfx", "0.3"), ("music", "0.2"), ("voice", "0.4") })
+                Do($"type \"Main Menu/AudioSettingsMenu/{slider}VolumeSlider\" {value}");
+            Assert.Equal((0.5f, 0.2f), (AudioListener.volume, MusicPlayer.audioSource.volume));
+            Do("click \"Main Menu/AudioSettingsMenu/backButton\"");
+            WaitFor(() => Menu<EvleNor.MainMenu>().isOpen, "the main menu");
+            Assert.Contains(Globals.audioSourceRoundRobin.GetComponentsInChildren<AudioSource>(true), a => a.volume == 0.3f); // the menu's closing sound
+            WaitFor(() => Account().preferences.GetValueOrDefault("VoiceVolume") == "0.4", "the saved volumes");
+            Assert.Equal(("0.5", "0.3", "0.2"), (Account().preferences["AudioVolume"], Account().preferences["SfxVolume"], Account().preferences["MusicVolume"]));
+        }
+
+        [Fact]
+        public void AccessibilityFontSizeTutorialBugButtonAndPG13()
+        {
+            LoggedIn();
+            Open<AccessibilitySettingsMenu>("accessibilitySettingsButton");
+            const string A = "\"Main Menu/AccessibilitySettingsMenu/";
+            Assert.Contains("slider Main Menu/AccessibilitySettingsMenu/fontSizeSlider = 22 (10 to 40)", Actions.Show());
+            Do("type " + A + "fontSizeSlider\" 30");
+            Do("type " + A + "readSpeedSlider\" 1.5");
+            Do("click " + A + "tutorialOffButton\"");
+            Assert.Equal(0, AccessibilitySettingsMenu.tutorialMode);
+            Do("toggle " + A + "displayBugButtonToggle\" off");
+            Do("toggle " + A + "pg13Toggle\" on");
+            Do("call \"Main Menu\" AccessibilitySettingsMenu.SetFontSize 55"); // clamped to 40
+            Assert.Equal(40, AccessibilitySettingsMenu.baseFontSize);
+            Do("type " + A + "fontSizeSlider\" 31");
+            Do("click " + A + "backButton\"");
+            WaitFor(() => Menu<EvleNor.MainMenu>().isOpen, "the main menu");
+            Assert.Equal(31, GameObject.Find("Main Menu/MainMenu/fontSizeSample").GetComponent<UnityEngine.UI.Text>().fontSize);
+            Assert.DoesNotContain("bugButton", Actions.Show());
+            Assert.True(AccessibilitySettingsMenu.PG13mode);
+            Assert.Equal((31, 0, 1), (PlayerPrefs.GetInt("FontSize"), PlayerPrefs.GetInt("DisplayBugButton"), PlayerPrefs.GetInt("PG13Mode")));
+            WaitFor(() => Account().preferences.GetValueOrDefault("ReadSpeed") == "1.5", "the saved read speed");
+            Assert.Equal("0", Account().preferences["tutorialMode"]); // one key, written by the buttons and the menu
+            Assert.False(Account().preferences.ContainsKey("TutorialMode"));
+        }
+
+        [Fact]
+        public void ControlSchemeShowsTheBasicControlsAndVirtualRealityAppliesAndRecentres()
+        {
+            var account = Registered("secret1");
+            account.preferences["OculusVR"] = "1";
+            LogIn("secret1", false);
+            WaitFor(() => Menu<EvleNor.MainMenu>().isOpen, "the main menu");
+            Assert.True(VirtualRealitySettingsMenu.oculusVR);
+            Open<ControlSettingsMenu>("controlSettingsButton");
+            Assert.Contains("toggle Main Menu/ControlSettingsMenu/gamerControlsToggle on", Actions.Show());
+            Do("toggle \"Main Menu/ControlSettingsMenu/gamerControlsToggle\" off");
+            Do("click \"Main Menu/ControlSettingsMenu/saveButton\"");
+            WaitFor(() => Menu<EvleNor.MainMenu>().isOpen, "the main menu");
+            Assert.False(ControlSettingsMenu.gamerControls);
+            Assert.Contains("[BasicControlSchemeMenu]", Actions.Show());
+            WaitFor(() => Account().preferences.GetValueOrDefault("gamerControls") == "0", "the saved control scheme");
+
+            Open<VirtualRealitySettingsMenu>("virtualRealitySettingsButton");
+            Do("click \"Main Menu/VirtualRealitySettingsMenu/backButton\"");
+            Assert.True(UnityEngine.XR.XRSettings.enabled);
+            Assert.False(ControlSettingsMenu.headBob);
+            Assert.Equal(DisableableMouseLook.RotationAxes.MouseX, DisableableMouseLook.axes);
+            Assert.Contains("recentred", Printed("key \"Reset OculusVR Orientation\""));
         }
     }
 }

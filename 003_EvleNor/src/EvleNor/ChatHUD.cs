@@ -11,7 +11,7 @@ namespace EvleNor
 	public class ChatHUD : HUD
 	{
 		/// <summary>
-		/// Opens the HUD once a connection or server starts. Chat messages are not handled yet.
+		/// Opens the HUD once a connection or server starts; each chat message is added to its entries.
 		/// </summary>
 		private string chatText = "";
 		private Vector2 chatScrollPosition;
@@ -20,6 +20,7 @@ namespace EvleNor
 		// RPCs
 		public void ChatMessage(string sender, string message)
 		{
+			chatEntries.Add(sender + ": " + message);
 		}
 
 		// Callbacks

@@ -63,8 +63,9 @@ namespace UnityEngine
 		public static void DeleteKey(string key) { if (Prefs.Remove(key)) Save(); }
 		public static void SetInt(string key, int value) => Set(key, value);
 		public static void SetString(string key, string value) => Set(key, value);
-		public static int GetInt(string key, int defaultValue = 0) => Prefs.TryGetValue(key, out object v) && v is long l ? (int)l : defaultValue;
-		public static float GetFloat(string key, float defaultValue = 0f) => Prefs.TryGetValue(key, out object v) && v is double d ? (float)d : defaultValue;
+		// A value set in this run, or read back from the file (where numbers come back as long and double).
+		public static int GetInt(string key, int defaultValue = 0) => Prefs.TryGetValue(key, out object v) && (v is long || v is int) ? Convert.ToInt32(v) : defaultValue;
+		public static float GetFloat(string key, float defaultValue = 0f) => Prefs.TryGetValue(key, out object v) && (v is double || v is float) ? Convert.ToSingle(v) : defaultValue;
 		public static string GetString(string key, string defaultValue = "") => Prefs.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
 		internal static void Clear() => prefs = null;
 	}
