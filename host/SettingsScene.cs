@@ -18,7 +18,7 @@ namespace Host
         {
             wiring = system.AddComponent<PersistentCalls>();
             var main = (EvleNor.Menu)menu.GetComponent("MainMenu");
-            foreach (var m in menu.GetComponents<EvleNor.Menu>().Where(m => m.canvasUI != null))
+            foreach (var m in system.GetComponentsInChildren<EvleNor.Menu>(true).Where(m => m.canvasUI != null))
                 if (m.canvasUI.GetComponent<Canvas>() == null) m.canvasUI.AddComponent<Canvas>();
             foreach (var t in new[] { "RegionSettingsMenu", "GraphicsSettingsMenu", "AudioSettingsMenu", "AccessibilitySettingsMenu", "ControlSettingsMenu", "VirtualRealitySettingsMenu", "PlayerProfileSettingsMenu" })
             {

@@ -203,5 +203,144 @@ namespace Tests
             Assert.Equal(DisableableMouseLook.RotationAxes.MouseX, DisableableMouseLook.axes);
             Assert.Contains("recentred", Printed("key \"Reset OculusVR Orientation\""));
         }
+
+        [Fact]
+        public void PlayerProfileNameAvatarAndManageAccountOnTheWebsite()
+        {
+            LoggedIn();
+            Open<PlayerProfileSettingsMenu>("playerProfileSettingsButton");
+            const string P = "\"Main Menu/PlayerProfileSettingsMenu/";
+            var screen = Actions.Show();
+            Assert.Contains("field Main Menu/PlayerProfileSettingsMenu/playerNameInput = \"Player\"", screen);
+            Assert.Contains("dropdown Main Menu/PlayerProfileSettingsMenu/avatarDropdown = Player Male [0: Player Male, 1: Player Female]", screen);
+            Assert.Equal(Role.FromStringToIndex("Pharmacist"), PlayerProfileSettingsMenu.playerDefaultRole);
+            Do("type " + P + "playerNameInput\" Ada");
+            Do("pick " + P + "avatarDropdown\" 1");
+            Assert.Equal(("Ada", 1), (PlayerProfileSettingsMenu.playerName, PlayerProfileSettingsMenu.playerAvatar));
+
+            Do("click " + P + "manageAccountButton\"");
+            WaitFor(() => ConfirmDialogBox.instance.isOpen, "the confirmation");
+            var printed = Printed("click \"Main Menu/ConfirmDialogBox/okButton\"");
+            Assert.Matches("OpenURL: https://www.simserver.example/admin/manage_users/details\\?loginToken=[0-9a-f]{32}", printed);
+            Assert.True(Called("website_login"));
+
+            Do("click " + P + "saveButton\"");
+            WaitFor(() => Account().preferences.GetValueOrDefault("playerAvatar") == "1", "the saved profile");
+            Assert.Equal("Ada", Account().preferences["playerName"]);
+        }
+
+        [Fact]
+        public void SettingsComeBackAfterLoggingOutAndInOnAnotherDevice()
+        {
+            LoggedIn();
+            Open<AudioSettingsMenu>("audioSettingsButton");
+            Do("type \"Main Menu/AudioSettingsMenu/musicVolumeSlider\" 0.2");
+            Do("click \"Main Menu/AudioSettingsMenu/backButton\"");
+            Open<PlayerProfileSettingsMenu>("playerProfileSettingsButton");
+            Do("type \"Main Menu/PlayerProfileSettingsMenu/playerNameInput\" Ada");
+            Do("click \"Main Menu/PlayerProfileSettingsMenu/saveButton\"");
+            WaitFor(() => Account().preferences.GetValueOrDefault("playerName") == "Ada", "the saved settings");
+            Do("call Managers SessionManager.Logout true");
+            WaitFor(() => SimMainMenuSingleton.instance.LoginMenu.isOpen, "the login menu");
+            Do("call Managers SessionManager.SavePreference playerName Bob"); // logged out: kept on this device only
+            Assert.Equal("Bob", PlayerPrefs.GetString("playerName"));
+            Assert.Equal("Ada", Account().preferences["playerName"]);
+
+            RestoreStatics(); // a start of the game on another device
+            Environment.SetEnvironmentVariable("SIM_DATA_DIR", Path.Combine(data, "other device"));
+            Start();
+            LogIn("secret1", false);
+            WaitFor(() => Menu<EvleNor.MainMenu>().isOpen, "the main menu");
+            Assert.Equal(0.2f, MusicPlayer.audioSource.volume);
+            Open<AudioSettingsMenu>("audioSettingsButton");
+            Assert.Contains("slider Main Menu/AudioSettingsMenu/musicVolumeSlider = 0.2 (0 to 1)", Actions.Show());
+            Do("click \"Main Menu/AudioSettingsMenu/backButton\"");
+            Open<PlayerProfileSettingsMenu>("playerProfileSettingsButton");
+            Assert.Contains("field Main Menu/PlayerProfileSettingsMenu/playerNameInput = \"Ada\"", Actions.Show());
+        }
+
+        [Fact]
+        public void TheBugButtonAndTheEmailLinkOpenTheReportWhichIsKeptLocally()
+        {
+            LoggedIn();
+            Do("click " + Main + "bugButton\"");
+            WaitFor(() => Menu<FeedbackFormMenu>().isOpen && Menu<FeedbackFormMenu>().feedbackForm.Form.gameObject.activeSelf, "the feedback form");
+            Assert.Single(Directory.GetFiles(Application.persistentDataPath, "debug-*.png"));
+            var printed = Printed("click \"Main Menu/FeedbackFormMenu/feedbackForm/Form/submitButton\"");
+            Assert.Contains("Feedback: Error: Failed to upload report!", printed); // no upload service: kept locally
+            Assert.False(Menu<FeedbackFormMenu>().isOpen);
+            var report = Directory.GetDirectories(Path.Combine(Application.persistentDataPath, "Feedback")).Single();
+            var text = File.ReadAllText(Path.Combine(report, "report.txt"));
+            foreach (var line in new[] { "Username: " + name, "Email: " + name + "@example.com", "Gamer Controls: True", "Build number: " + BuildInfo.buildNumber })
+                Assert.Contains(line, text);
+            AssertBlankPng(Path.Combine(report, "screenshot.png"), Screen.width, Screen.height);
+
+            Do("call Managers SessionManager.Logout true");
+            WaitFor(() => SimMainMenuSingleton.instance.LoginMenu.isOpen, "the login menu");
+            Account().confirmedEmail = false;
+            LogIn("secret1", false);
+            WaitFor(() => SimMainMenuSingleton.instance.EmailConfirmationMenu.isOpen, "email confirmation");
+            // The instructions' translation holds the link (no language source here: the term stands in).
+            GameObject.Find("Main Menu/EmailConfirmationMenu/instructionsText").GetComponent<TMPro.TMP_Text>().text = "Trouble? <link=\"bug_report\">Report a problem</link>";
+            Do("click \"Main Menu/EmailConfirmationMenu\" elsewhere");
+            Assert.False(Menu<FeedbackFormMenu>().isOpen);
+            Do("click \"Main Menu/EmailConfirmationMenu\" bug_report");
+            WaitFor(() => Menu<FeedbackFormMenu>().isOpen, "the feedback form");
+        }
+
+        static void AssertBlankPng(string file, int width, int height)
+        {
+            var png = File.ReadAllBytes(file);
+            Assert.Equal("PNG", System.Text.Encoding.ASCII.GetString(png, 1, 3));
+            Assert.Equal((width, height), (png[16] << 24 | png[17] << 16 | png[18] << 8 | png[19], png[20] << 24 | png[21] << 16 | png[22] << 8 | png[23]));
+        }
+
+        [Fact]
+        public void ScreenshotKeysWriteTheirFilesAndToggleTheOverlaysAndTheCamera()
+        {
+            var printed = Printed("key F9");
+            var shot = Directory.GetFiles(".", "screenshot*.png").OrderBy(File.GetLastWriteTimeUtc).Last();
+            try { AssertBlankPng(shot, Screen.width, Screen.height); }
+            finally { File.Delete(shot); }
+
+            Do("key F11");
+            Assert.Equal("[WebLoginMenu]", Actions.Show().Trim()); // the overlay canvases are hidden
+            Do("key F11");
+            Assert.Contains("loginButton", Actions.Show());
+            var main = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<Camera>();
+            Do("key F10");
+            Assert.True(GameObject.Find("Capture Tools/Promo Camera").GetComponent<Camera>().enabled);
+            Assert.False(main.enabled);
+            Do("key F10");
+            Assert.True(main.enabled);
+
+            Do("key F12");
+            foreach (var (w, h) in new[] { (1280, 720), (1920, 1080) })
+            {
+                var file = Path.Combine(Application.persistentDataPath, $"screenshot_1_{w}x{h}.ppm");
+                WaitFor(() => File.Exists(file) && new FileInfo(file).Length == $"P6\n{w} {h}\n255\n".Length + w * h * 3, file);
+            }
+        }
+
+        [Fact]
+        public void LinksOpenTheirAddressesLabelsShowTheirValuesAndChatShowsItsEntries()
+        {
+            LoggedIn();
+            var screen = Actions.Show();
+            Assert.Contains("text Main Menu/MainMenu/buildLabel: Build " + BuildInfo.buildNumber, screen);
+            Assert.Contains("text Main Menu/MainMenu/sessionLabel: Session " + Globals.authenticationInfo.sessionId, screen);
+            Assert.Contains("OpenURL: https://www.simserver.example/", Printed("click " + Main + "websiteButton\""));
+            Assert.Contains("OpenURL: https://www.simserver.example/", Printed("click " + Main + "helpText\" https://www.simserver.example/"));
+            Assert.DoesNotContain("OpenURL", Printed("click " + Main + "helpText\""));
+
+            Do("call ChatHUD ChatHUD.ChatMessage alice \"hello there\"");
+            Do("call ChatHUD ChatHUD.open true");
+            Assert.Contains("chat alice: hello there", Actions.Show());
+
+            server.currentBuild = BuildInfo.buildNumber + 1;
+            Start();
+            WaitFor(() => Menu<NewVersionMenu>().isOpen, "the new version menu");
+            Assert.Contains("OpenURL: " + server.Url + "download", Printed("click \"Main Menu/NewVersionMenu/getNewVersionButton\""));
+        }
     }
 }
