@@ -131,6 +131,7 @@ namespace Host
             foreach (var m in system.GetComponentsInChildren<Menu>(true)) m.editModeSideBar = sideBar;
             Child(menu.GetComponent<ProgressBarHUD>().subtaskGO, "label").AddComponent<UnityEngine.UI.Text>();
             ScenarioScenes.GameSystem(system);
+            SettingsScene.Build(system, menu);
             new GameObject("Game System Loader").AddComponent<LoadGameSystem>().gameSystemPrefab = system;
         }
 
