@@ -75,6 +75,7 @@ namespace Host
             Resources.provider = Placeholder;
             SceneManager.LoadScene(0);
             EngineLoop.Step();
+            if (EngineLoop.RunUntil(() => LoadGameSystem.isLoaded, 1)) WireLibrary();
         }
 
         // The loading scene holds the loader of the game system: a prefab with the managers, the menus
@@ -110,6 +111,7 @@ namespace Host
                 m.canvasUI = canvas;
             }
             menu.AddComponent<SimMainMenuSingleton>();
+            Library(menu, pharmacy);
             Child(system, "Context Menu").AddComponent<EvleNor.ContextMenu>();
             Child(system, "Game Text").AddComponent<TextController>();
             Child(system, "Object Text").AddComponent<TextController>();
@@ -127,6 +129,88 @@ namespace Host
             foreach (var m in system.GetComponentsInChildren<Menu>(true)) m.editModeSideBar = sideBar;
             Child(menu.GetComponent<ProgressBarHUD>().subtaskGO, "label").AddComponent<UnityEngine.UI.Text>();
             new GameObject("Game System Loader").AddComponent<LoadGameSystem>().gameSystemPrefab = system;
+        }
+
+        // The scenario library: the load menu's list with the item prefabs its populator instantiates;
+        // the main menu's buy, create and edit buttons (shown or hidden by the free-trial flag);
+        // the buttons of the purchase and licence-key menus.
+        static void Library(GameObject menu, bool pharmacy)
+        {
+            clicks.Clear();
+            var load = menu.GetComponent<LoadScenarioMenu>();
+            var list = (PopulateScenarioList)Child(load.canvasUI, "ScenarioList").AddComponent(pharmacy ? typeof(SydaNex.PharmacyPopulateScenarioList) : typeof(PopulateScenarioList));
+            load.populator = list;
+            list.menu = load;
+            list.scenarioItemButtonPrefab = Prefab("ScenarioItem", "HeaderLine/LoadScenarioButton", "HeaderLine/ScenarioName", "HeaderLine/ScenarioLang", "HeaderLine/ScenarioRegion",
+                "HeaderLine/ScenarioVersion", "HeaderLine/Rating", "ExpandingLine/DescGroup/ScenarioDesc", "ExpandingLine/AuthorGroup/ScenarioAuthors", "ExpandingLine/AuthorGroup/ShareLink");
+            list.lockedScenarioItemButtonPrefab = Prefab("LockedScenarioItem", "ScenarioName", "ScenarioDesc", "ScenarioLang", "ScenarioRegion", "ScenarioVersion", "Rating");
+            list.lockedScenarioItemButtonPrefab.AddComponent<UnityEngine.UI.Button>();
+            list.goldStarPrefab = Prefab("GoldStar");
+            list.goldStarPrefab.AddComponent<UnityEngine.UI.Text>().text = "*";
+            list.silverStarPrefab = Prefab("SilverStar");
+            list.silverStarPrefab.AddComponent<UnityEngine.UI.Text>().text = "-";
+            list.noScenariosFoundPrefab = Prefab("NoScenariosFound");
+            list.noScenariosFoundPrefab.AddComponent<UnityEngine.UI.Text>().text = "No scenarios found";
+            list.paginationButtonPrefab = Prefab("PageButton", "Text");
+            list.paginationButtonPrefab.AddComponent<UnityEngine.UI.Button>();
+
+            var main = menu.GetComponent<EvleNor.MainMenu>();
+            main.canvasUI.AddComponent<MenuActivator>();
+            Button(main.canvasUI, "BuyButton", null).gameObject.AddComponent<BuyButtonActivator>();
+            Button(main.canvasUI, "RedeemLicenseButton", () => On<EvleNor.MainMenu>().openSubMenu("RedeemLicenseMenu"));
+            if (main is SydaNex.MainMenu pharmacyMain)
+            {
+                pharmacyMain.EditScenarioButton = Button(main.canvasUI, "EditScenarioButton", () => On<SydaNex.MainMenu>().OpenEditScenarioMenu());
+                Button(main.canvasUI, "CreateScenarioButton", () => On<SydaNex.MainMenu>().CreateNewScenario()).gameObject.AddComponent<EditScenarioButtonActivator>();
+            }
+            var buy = menu.GetComponent<PleaseBuyMenu>().canvasUI;
+            Button(buy, "buyNowButton", () => On<PleaseBuyMenu>().BuyNow());
+            Button(buy, "buyForOrganisationButton", () => On<PleaseBuyMenu>().BuyViaWebsite(true));
+            Button(buy, "emailUsButton", () => On<PleaseBuyMenu>().EmailUs());
+            Button(buy, "closeButton", () => On<PleaseBuyMenu>().close());
+            // The store's products: the list's last three children are its error text, loading text and item template.
+            var store = menu.GetComponent<BuyMenu>();
+            store.populator = Child(store.canvasUI, "ProductList").AddComponent<BuyPopulator>();
+            foreach (var fixedChild in new[] { "errorText", "loadingText", "itemTemplate" }) Child(store.populator.gameObject, fixedChild);
+            store.populator.buyItemPrefab = Prefab("BuyItem", "BuyButton", "Title", "Desc", "Price");
+            if (menu.GetComponent<RedeemLicenseMenu>() is RedeemLicenseMenu redeem)
+            {
+                redeem.input = Child(redeem.canvasUI, "keyInput").AddComponent<UnityEngine.UI.InputField>();
+                Button(redeem.canvasUI, "submitButton", () => On<RedeemLicenseMenu>().Submit());
+            }
+        }
+
+        // A prefab with the children (by path) the code finds in it: a Button for a button, else a Text.
+        static GameObject Prefab(string name, params string[] paths)
+        {
+            var prefab = new GameObject(name);
+            EngineLoop.MarkAsPrefab(prefab);
+            foreach (var path in paths)
+            {
+                var t = prefab.transform;
+                foreach (var part in path.Split('/')) t = t.Find(part) ?? Child(t.gameObject, part).transform;
+                if (path.EndsWith("Button") || path.EndsWith("Link")) t.gameObject.AddComponent<UnityEngine.UI.Button>();
+                else if (!path.EndsWith("Rating")) t.gameObject.AddComponent<UnityEngine.UI.Text>();
+            }
+            return prefab;
+        }
+
+        // The listeners a scene wires in its editor are added to the game system's copy once it is loaded
+        // (listeners added in code are not copied); each finds its menu when clicked.
+        static readonly List<(string path, UnityEngine.Events.UnityAction onClick)> clicks = new List<(string, UnityEngine.Events.UnityAction)>();
+        static T On<T>() where T : Component => Globals.MenuGameObject.GetComponent<T>();
+
+        static UnityEngine.UI.Button Button(GameObject canvas, string name, UnityEngine.Events.UnityAction onClick)
+        {
+            if (onClick != null) clicks.Add((canvas.name + "/" + name, onClick));
+            return Child(canvas, name).AddComponent<UnityEngine.UI.Button>();
+        }
+
+        static void WireLibrary()
+        {
+            foreach (var (path, onClick) in clicks) Globals.MenuGameObject.transform.Find(path).GetComponent<UnityEngine.UI.Button>().onClick.AddListener(onClick);
+            clicks.Clear();
+            if (On<RedeemLicenseMenu>() is RedeemLicenseMenu redeem) redeem.input.onValueChanged.AddListener(redeem.SetKey);
         }
 
         // The Resources the code loads, as blank placeholders: no art, no sound.

@@ -193,6 +193,7 @@ namespace EvleNor
 
         protected void Start()
         {
+            iapManager = new IAPManager();
             InitGame();
         }
 

@@ -1,5 +1,6 @@
 // Stand-in for the engine's in-app purchasing receipt checks (UnityEngine.Purchasing.Security, Unity IAP).
-// Nothing is decoded and no receipt is valid here.
+// Nothing is decoded: as on a standalone player, validation on the device is not implemented and the
+// game's server judges the receipt.
 namespace UnityEngine.Purchasing.Security
 {
 	public class IAPSecurityException : System.Exception
@@ -23,6 +24,6 @@ namespace UnityEngine.Purchasing.Security
 	{
 		public CrossPlatformValidator(byte[] googlePublicKey, byte[] appleRootCert, string appBundleId) { }
 
-		public IPurchaseReceipt[] Validate(string unityIAPReceipt) => throw new IAPSecurityException("No store here to validate the receipt.");
+		public IPurchaseReceipt[] Validate(string unityIAPReceipt) => throw new System.NotImplementedException("No receipt validation on this platform.");
 	}
 }
