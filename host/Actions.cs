@@ -55,7 +55,10 @@ namespace Host
                     chosen.Invoke(component, args);
                     break;
                 case "click":
-                    Find(Arg(1)).GetComponent<Button>().Press();
+                    // A button under the path by its label (click <path> <label>); an object with no button is tapped in the world.
+                    var clicked = w.Count > 2 ? Find(Arg(1)).GetComponentsInChildren<Button>().First(b => b.GetComponentsInChildren<Component>().Any(t => (t as Text)?.text == w[2] || (t as TMPro.TMP_Text)?.text == w[2])).gameObject : Find(Arg(1));
+                    if (clicked.GetComponent<Button>() is Button button) button.Press();
+                    else ScenarioScenes.Tap(clicked);
                     break;
                 case "type":
                     var field = Find(Arg(1));

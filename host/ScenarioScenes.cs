@@ -6,7 +6,9 @@ using System.Collections.Generic;
 using System.Linq;
 using EvleNor;
 using UnityEngine;
+using TMPro;
 using UnityEngine.AddressableAssets;
+using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
 namespace Host
@@ -77,6 +79,84 @@ namespace Host
             spawnManager.addressableLabels = NPCAvatars;
             spawnManager.addressableNPCAssetRefs = NPCAvatars.Select(n => new AssetReferenceGameObject(n)).ToArray();
             Addressables.catalog = key => prefabs.TryGetValue(key as string ?? "", out var p) ? p : null;
+
+            system.transform.Find("Main Camera").gameObject.AddComponent<DisableableMouseLook>();
+
+            // The context menu's buttons, one an action of the object looked at.
+            var context = system.GetComponentInChildren<EvleNor.ContextMenu>(true).canvasUI;
+            var contextPopulator = context.AddComponent<ContextMenuPopulator>();
+            contextPopulator.titleText = UI(context, "Title", typeof(Text)).GetComponent<Text>();
+            contextPopulator.buttonListTransform = UI(context, "Buttons").transform;
+            contextPopulator.contextMenuButtonPrefab = Prefab("Context Menu Button", "", typeof(Button));
+            UI(contextPopulator.contextMenuButtonPrefab, "ButtonText", typeof(Text));
+
+            // The dialog menu: its class tabs above, its option buttons below.
+            var dialog = system.GetComponentInChildren<DialogMenu>(true).canvasUI;
+            var tabs = UI(dialog, "TabGroupLayout");
+            UI(tabs, "CloseButton", typeof(Button));
+            UI(tabs, "AddDialogOptionButton", typeof(Button));
+            UI(tabs, "ExpandableBlankSpace", typeof(LayoutElement));
+            var scroll = UI(dialog, "Scroll View", typeof(ScrollRect)).GetComponent<ScrollRect>();
+            scroll.verticalScrollbar = UI(dialog, "Scroll View/Scrollbar", typeof(Scrollbar)).GetComponent<Scrollbar>();
+            var dialogPopulator = UI(dialog, "Scroll View/Viewport/Options").AddComponent<DialogMenuPopulator>();
+            dialogPopulator.scrollRect = scroll;
+            dialogPopulator.headingTabsTransform = tabs.transform;
+            dialogPopulator.viewportTransform = UI(dialog, "Scroll View/Viewport", typeof(RectTransform)).GetComponent<RectTransform>();
+            dialogPopulator.invisibleCloseButton = UI(dialog, "InvisibleCloseButton", typeof(Button)).GetComponent<Button>();
+            dialogPopulator.tabPrefab = Prefab("Dialog Tab", "TabHeading/Text", typeof(Button), typeof(SelectableColorModifier));
+            dialogPopulator.tabPrefab.GetComponent<SelectableColorModifier>().element = dialogPopulator.tabPrefab.GetComponent<Button>();
+            UI(dialogPopulator.tabPrefab, "TabHeading/IndicatorSpacer/Indicator/Text", typeof(TextMeshProUGUI));
+            dialogPopulator.dialogOptionPrefab = Prefab("Dialog Option", "ButtonText", typeof(RectTransform), typeof(Button), typeof(Animator));
+            UI(dialogPopulator.dialogOptionPrefab, "EditButton", typeof(Button)).SetActive(false);
+            UI(dialogPopulator.dialogOptionPrefab, "EditResponseButton", typeof(Button)).SetActive(false);
+            Scenes.FillReferences(system, dialogPopulator, 0);
+
+            // The score card: the score items, the summary beside them and the card's buttons.
+            var scoreCard = system.GetComponentInChildren<ScoreCardMenu>(true);
+            Object.DestroyImmediate(scoreCard.scoreCardPopulator.gameObject);
+            var card = scoreCard.canvasUI;
+            var scores = scoreCard.scoreCardPopulator = UI(card, "ScoreItems").AddComponent<ScoreCardPopulator>();
+            scores.summaryTransform = UI(card, "SummaryPanel").transform;
+            foreach (var name in new[] { "Points", "Percentage" }) UI(card, "SummaryPanel/" + name, typeof(Text));
+            UI(card, "SummaryPanel/OverallMark", typeof(TextMeshProUGUI));
+            scores.timeTaken = UI(card, "TimeTaken", typeof(Text)).GetComponent<Text>();
+            scores.isBestHeader = UI(card, "IsBestHeader");
+            scores.scoreItemPrefab = Prefab("Score Item", "", typeof(RectTransform));
+            foreach (var name in new[] { "Action", "Feedback", "Score" }) UI(scores.scoreItemPrefab, name, typeof(Text));
+            UI(scores.scoreItemPrefab, "IsBestToggle", typeof(Toggle));
+            scores.followUpScenarioMessagePrefab = Prefab("Follow Up Message", "", typeof(Text));
+            scores.followUpScenarioMessagePrefab.GetComponent<Text>().text = "Score Card/Follow up scenario";
+            // The buttons a scene wires to TryAgain, ContinueToNext and close (typed: call "Main Menu" <menu>.TryAgain).
+            scores.tryAgainButtonGO = UI(card, "TryAgainButton", typeof(Button));
+            scores.playNextButtonGO = UI(card, "PlayNextButton", typeof(Button));
+            scores.examSummaryButtonGO = UI(card, "ExamSummaryButton", typeof(Button));
+            scores.learningObjectivesButtonGO = UI(card, "LearningObjectivesButton", typeof(Button));
+            scores.referencesButtonGO = UI(card, "ReferencesButton", typeof(Button));
+        }
+
+        // A UI object at a path under the parent (made where missing), with the given components.
+        static GameObject UI(GameObject parent, string path, params Type[] components)
+        {
+            foreach (var name in path.Split('/', StringSplitOptions.RemoveEmptyEntries))
+                parent = parent.transform.Find(name)?.gameObject ?? Scenes.Child(parent, name);
+            foreach (var t in components) if (parent.GetComponent(t) == null) parent.AddComponent(t);
+            return parent;
+        }
+
+        // A UI prefab with its label (a TextMeshPro text at the given path) and components.
+        static GameObject Prefab(string name, string label, params Type[] components)
+        {
+            var prefab = new GameObject(name);
+            EngineLoop.MarkAsPrefab(prefab);
+            if (label != "") UI(prefab, label, typeof(TextMeshProUGUI));
+            return UI(prefab, "", components);
+        }
+
+        // A click on a world object: the pointer rests on it and the user taps, as on the screen.
+        public static void Tap(GameObject target)
+        {
+            Physics.pointer = target.GetComponent<Collider>() ?? target.AddComponent<BoxCollider>();
+            ControlSchemeHandler.isTapping = true;
         }
 
         static GameObject Avatar(string name, params Type[] components)

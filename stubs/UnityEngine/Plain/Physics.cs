@@ -1,5 +1,5 @@
 // Stand-in for the engine's physics (Unity): bodies and colliders keep what is set; nothing is simulated and
-// queries find nothing.
+// queries find nothing but the collider under the pointer.
 namespace UnityEngine
 {
 	public class Rigidbody : Component
@@ -27,6 +27,8 @@ namespace UnityEngine
 		public Vector3 size { get; set; } = Vector3.one;
 		internal override Bounds LocalBounds() => new Bounds(transform.position + transform.rotation * center, Vector3.Scale(size, transform.lossyScale));
 	}
+
+	public class SphereCollider : Collider { }
 
 	public class CharacterController : Collider
 	{
@@ -56,7 +58,13 @@ namespace UnityEngine
 		public const int DefaultRaycastLayers = -5;
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers);
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = default; return false; }
+		// The collider under the pointer, which a ray from the screen hits (the host sets it on a click); none else is hit.
+		public static Collider pointer;
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
+		{
+			hitInfo = pointer != null && pointer.gameObject.activeInHierarchy ? new RaycastHit { collider = pointer, point = pointer.transform.position } : default;
+			return hitInfo.collider != null;
+		}
 		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance) { hitInfo = default; return false; }
 		public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance) { hitInfo = default; return false; }
 		public static Collider[] OverlapSphere(Vector3 position, float radius) => new Collider[0];
