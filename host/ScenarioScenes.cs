@@ -47,6 +47,15 @@ namespace Host
         .Concat(new[] { "default", "Spectator", "None", "Pharmacist", "Doctor", "Nurse", "Patient", "MedRep" }.SelectMany((role, i) => Place(All, role, 2 + i, 2)))
         .Concat(Place(All, "Counter", 5, 8)).Concat(Place(All, "Waiting Room", 12, 8))
         .Concat(Place("Hospital Clinic", "Bed 1", 20, 15)).Concat(Place("City", "Street", 30, 30))
+        .Concat(new[]
+        {
+            // The objects a player interacts with (objectName: the object's name).
+            new Row(All, "Sink", null, new Vector3(3, 1, 10), typeof(InteractiveSink)),
+            new Row(All, "Pen", null, new Vector3(5, 1, 7), typeof(TakeableObject)),
+            new Row("Pharmacy Clinic", "Phone", null, new Vector3(4, 1, 7), typeof(InteractivePhone)),
+            new Row("Hospital Clinic", "Vitals Monitor", null, new Vector3(21, 1, 15), typeof(InteractiveVitalsMonitor)),
+            new Row("Hospital Clinic", "Bed", null, new Vector3(20, 0, 15), typeof(InteractiveBed)),
+        })
         .ToList();
 
         // The NPC avatars the shipped scenarios name, and the player avatars the profile offers.
@@ -63,6 +72,12 @@ namespace Host
                 if (row.tag != null) go.tag = row.tag;
                 go.transform.position = row.position;
                 foreach (var t in row.components) go.AddComponent(t);
+                if (go.GetComponent<InteractiveObject>() is InteractiveObject io)
+                {
+                    io.objectName = io.displayName = io.examineText = row.name;
+                    io.canExamine = true;
+                    if (io is TakeableObject takeable) takeable.visualInspectionImage = new Texture2D(64, 64, TextureFormat.RGBA32, false);
+                }
             }
             foreach (var c in Object.FindObjectsOfType<MonoBehaviour>().Where(c => c.gameObject.scene.name == scene))
                 Scenes.FillReferences(c.gameObject, c, 0);
@@ -132,6 +147,11 @@ namespace Host
             scores.examSummaryButtonGO = UI(card, "ExamSummaryButton", typeof(Button));
             scores.learningObjectivesButtonGO = UI(card, "LearningObjectivesButton", typeof(Button));
             scores.referencesButtonGO = UI(card, "ReferencesButton", typeof(Button));
+
+            // The high scores: the scenario and version choices above the board of scores.
+            var highScores = system.GetComponentInChildren<HighScoresMenu>(true);
+            foreach (var name in new[] { "Player", "Version", "Region", "Score" }) UI(highScores.scoreBoardPopulator.scoreItemPrefab, name, typeof(Text));
+            UI(highScores.canvasUI, "ScenariosDropdown", typeof(Dropdown), typeof(ScenariosDropdown));
         }
 
         // A UI object at a path under the parent (made where missing), with the given components.

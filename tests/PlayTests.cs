@@ -17,7 +17,8 @@ namespace Tests
   <name>Play Test Scenario</name><description>Talk to the patient at the counter.</description><scene>Pharmacy</scene>
   <version>1.00</version><spawn></spawn><max_score>10</max_score><learning_objectives>Greet the patient.</learning_objectives>
   <references></references><difficulty>0</difficulty><role>4</role><timeLimit>LIMIT</timeLimit><roles><role name='Pharmacist' difficulty='0'/></roles></meta>
-  <actions/>
+  <actions><interact_response npcid='player' command='take' object='Pen' explicit='' target=''>
+    <response id='pen1'><score modifier='2'>Picked up the pen</score></response></interact_response></actions>
   <NPCs><NPC id='patient1' name='Pat' class='patient' avatar='middle_aged_man'><examine>A man waiting at the counter.</examine>
     <spawn atLoad='True'>Counter</spawn><voice name='en-AU-Standard-B' ssmlGender='MALE' naturalSampleRateHertz='24000' languageCode='en-AU'/>
     <dialog>
@@ -30,9 +31,11 @@ namespace Tests
         const string Options = "Main Menu/PharmacyDialogMenu/Scroll View/Viewport/Options";
 
         // Logs in and loads the local scenario, as its item in the scenario list does.
-        void Play(int timeLimit = 0)
+        void Play(int timeLimit = 0, bool gamerControls = true)
         {
-            LoggedIn();
+            Registered("secret1").preferences["gamerControls"] = gamerControls ? "1" : "0";
+            LogIn("secret1", false);
+            WaitFor(() => Menu<EvleNor.MainMenu>().isOpen, "the main menu");
             var dir = ScenarioManager.localScenarioFolder + "Play Test Scenario_en_au";
             Directory.CreateDirectory(dir);
             File.WriteAllText(dir + "/scenario.xml", Scenario.Replace("LIMIT", timeLimit.ToString()));
@@ -75,6 +78,21 @@ namespace Tests
             Assert.Equal("I have a headache.", Patient.npcText.textRenderer.text);
             Assert.Equal(5, Globals.scenario.runningScoreTotal);
             Assert.Contains("Goodbye.", Actions.Show());
+        }
+
+        [Fact]
+        public void InteractWithAnObjectThroughTheContextMenu()
+        {
+            Play(gamerControls: false);
+            Do("click Pen");
+            Assert.True(Globals.contextMenu.isOpen);
+            var menu = Actions.Show();
+            foreach (var action in new[] { "examine", "take", "use", "look at" }) Assert.Contains(": Functions/" + action, menu);
+
+            Do("click \"Context Menu\" Functions/take");
+            Assert.True(EvleNor.Scenario.usedEvents.ContainsKey("player.pen.take"));
+            Assert.Equal(2, Globals.scenario.runningScoreTotal);
+            Assert.Contains(Globals.playerManager.inventory, o => o.objectName == "Pen");
         }
 
         [Fact]
