@@ -89,7 +89,9 @@ namespace Host
             var managers = Child(system, "Managers");
             foreach (var t in (pharmacy ? PharmacyManagers : HospitalManagers).Concat(Managers)) managers.AddComponent(t);
             Child(managers, "Scenario").AddComponent(pharmacy ? typeof(SydaNex.PharmacyScenario) : typeof(HospitalSim.HospitalScenario));
-            if (pharmacy) Child(managers, "ProductDatabase").AddComponent<SydaNex.ProductDatabase>();
+            if (pharmacy) Child(managers, "ProductDatabase").AddComponent<SydaNex.ProductDatabase>().shelves = new InteractiveInventory[11]; // found by name in a scenario scene
+            if (pharmacy) managers.GetComponent<SydaNex.DrugForms>().unitCSV = GameData("units.txt");
+            if (pharmacy) managers.GetComponent<SydaNex.ATCCode>().ATCCodeCSV = GameData("ATCCodes.csv");
             managers.GetComponent<WebserverManager>().simulationID = pharmacy ? 1 : 2;
 
             var menu = Child(system, "Main Menu");
@@ -110,6 +112,7 @@ namespace Host
                 m.canvasUI = canvas;
             }
             menu.AddComponent<SimMainMenuSingleton>();
+            if (pharmacy) Pharmacy.Build(system, menu);
             Child(system, "Context Menu").AddComponent<EvleNor.ContextMenu>();
             Child(system, "Game Text").AddComponent<TextController>();
             Child(system, "Object Text").AddComponent<TextController>();
@@ -123,12 +126,16 @@ namespace Host
             Child(system, "mobile-control-icons").AddComponent<Animator>();
             Child(system, "EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
             Child(system, "DeepLinkController").AddComponent<DeepLinkController>();
+            Editor.Build(system, menu, pharmacy);
             foreach (var c in system.GetComponentsInChildren<MonoBehaviour>(true)) FillReferences(system, c, 0);
             foreach (var m in system.GetComponentsInChildren<Menu>(true)) m.editModeSideBar = sideBar;
             Child(menu.GetComponent<ProgressBarHUD>().subtaskGO, "label").AddComponent<UnityEngine.UI.Text>();
             ScenarioScenes.GameSystem(system);
             new GameObject("Game System Loader").AddComponent<LoadGameSystem>().gameSystemPrefab = system;
         }
+
+        // A TextAsset the pharmacy game ships, from its plain file beside 001's code.
+        static TextAsset GameData(string file) => new TextAsset(System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "001_SydaNex", "data", file))) { name = file };
 
         // The Resources the code loads, as blank placeholders: no art, no sound.
         static Object Placeholder(string path, Type type)
@@ -181,7 +188,7 @@ namespace Host
                         // The one in the scene; none where several could be meant (a menu's lastMenu) or for a
                         // world object (an NPC, a product) that a scenario places.
                         var found = root.GetComponentsInChildren<Component>(true).Where(ft.IsInstanceOfType).Take(2).ToArray();
-                        if (found.Length > 1 || typeof(InteractiveObject).IsAssignableFrom(ft)) continue;
+                        if (found.Length > 1 || typeof(InteractiveObject).IsAssignableFrom(ft) || typeof(Walker).IsAssignableFrom(ft)) continue;
                         value = found.FirstOrDefault();
                     }
                     if (value == null && ft == typeof(GameObject) && f.Name.EndsWith("Prefab")) EngineLoop.MarkAsPrefab((GameObject)(value = new GameObject(f.Name)));
