@@ -55,15 +55,19 @@ namespace Host
                     chosen.Invoke(component, args);
                     break;
                 case "click":
+                    // A button under the path by its label (click <path> <label>), the object's own button, a text's
+                    // link (click <path> <link id>) or another control that takes clicks; anything else is tapped in the world.
                     var clicked = Find(Arg(1));
-                    if (clicked.GetComponent<Button>() is Button button) button.Press();
-                    else
+                    var labelled = w.Count > 2 ? clicked.GetComponentsInChildren<Button>().FirstOrDefault(b => b.GetComponentsInChildren<Component>().Any(t => (t as Text)?.text == w[2] || (t as TMPro.TMP_Text)?.text == w[2])) : null;
+                    var handlers = clicked.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>();
+                    if ((labelled ?? clicked.GetComponent<Button>()) is Button button) button.Press();
+                    else if (handlers.Length > 0)
                     {
-                        // A click on a text's link (its id) or on another object that takes clicks.
                         TMPro.TMP_TextUtilities.linkUnderPointer = w.Count > 2 ? w[2] : null;
-                        foreach (var handler in clicked.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>())
+                        foreach (var handler in handlers)
                             handler.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
                     }
+                    else ScenarioScenes.Tap(clicked);
                     break;
                 case "type":
                     var field = Find(Arg(1));
