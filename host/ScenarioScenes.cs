@@ -56,6 +56,22 @@ namespace Host
             new Row("Hospital Clinic", "Vitals Monitor", null, new Vector3(21, 1, 15), typeof(InteractiveVitalsMonitor)),
             new Row("Hospital Clinic", "Bed", null, new Vector3(20, 0, 15), typeof(InteractiveBed)),
         })
+        // The pharmacy: shelves with their robot waypoints, the dispensing computer and robot; a bed with its charts.
+        .Concat(Enumerable.Range(0, 6).SelectMany(n => new[]
+        {
+            new Row("Pharmacy", "Shelf_" + n, null, new Vector3(2 * n, 0, 14), typeof(InteractiveInventory)),
+            new Row("Pharmacy", "Shelf " + n + " Waypoint", null, new Vector3(2 * n, 0, 13)),
+        }))
+        .Concat(new[]
+        {
+            new Row("Pharmacy", "Dispensing Computer", null, new Vector3(6, 1, 9), typeof(SydaNex.InteractiveDispensingComputer)),
+            new Row("Pharmacy", "Dispensing Robot", null, new Vector3(14, 0, 14), typeof(Animator), typeof(UnityEngine.AI.NavMeshAgent), typeof(SydaNex.DispensingRobot)),
+            new Row("Pharmacy", "Robot Dispensary Waypoint", null, new Vector3(7, 0, 10)),
+            new Row("Pharmacy", "Robot Dock Waypoint", null, new Vector3(14, 0, 14)),
+            new Row("Hospital Clinic", "Bed 1", null, new Vector3(20, 0, 16), typeof(SydaNex.InteractiveHospitalBed)),
+            new Row("Hospital Clinic", "Bed 1 Patient Chart", null, new Vector3(20, 1, 17), typeof(SydaNex.InteractivePatientChart)),
+            new Row("Hospital Clinic", "Nurses Station Patient Chart", null, new Vector3(25, 1, 10), typeof(SydaNex.InteractivePatientChart)),
+        })
         .ToList();
 
         // The NPC avatars the shipped scenarios name, and the player avatars the profile offers.
@@ -79,6 +95,7 @@ namespace Host
                     if (io is TakeableObject takeable) takeable.visualInspectionImage = new Texture2D(64, 64, TextureFormat.RGBA32, false);
                 }
             }
+            Pharmacy.SetUp();
             foreach (var c in Object.FindObjectsOfType<MonoBehaviour>().Where(c => c.gameObject.scene.name == scene))
                 Scenes.FillReferences(c.gameObject, c, 0);
         }
