@@ -44,6 +44,16 @@ namespace Host
         {
             [typeof(PatientHistoryPopulator)] = new[] { "Patient name/Patient Name", "Notes Right side" },
         };
+        static readonly string[] Routes = { "Oral", "Sublingual", "Inhaled", "Topical", "Intravenous", "Intramuscular", "Subcutaneous" };
+        // The options a part's fixed dropdowns hold, by the field's name.
+        static readonly Dictionary<string, string[]> Options = new Dictionary<string, string[]>
+        {
+            ["routeAdminDropdown"] = Routes, ["routeDropdown"] = Routes,
+            ["classDropdown"] = new[] { "plain_text", "regular_charted_medication", "au_pbs_regular" },
+            ["panelSelect"] = new[] { "Individual", "Full blood count", "U and Es", "LFTs", "Lipid profile", "Iron studies" },
+        };
+        static readonly string[] PrescriptionFields = { "DoctorName", "DoctorAddress1", "DoctorAddress2", "DoctorPhone", "PrescriberNo", "PatientMedicare", "PatientName",
+            "PatientAddress1", "PatientAddress2", "Date", "PBS", "RPBS", "ProductName", "GenericAllowed", "UsageInstructions", "Repeats", "Quantity", "DoctorSignature", "DoctorName2", "DoctorQualification" };
         // The frequency codes of the label's frequency dropdowns, as their localised terms.
         static readonly List<string> Frequencies = new[] { "d", "bd", "tds", "qid", "m", "n", "mn", "prn", "Q4H", "Q6H", "WKLY" }.Select(f => "Instructions/Abbreviations/" + f).ToList();
 
@@ -57,6 +67,22 @@ namespace Host
             database.canvasUI.SetActive(false);
             foreach (var m in menu.GetComponents<Menu>().Where(m => m.GetType().Assembly == typeof(PharmacyGlobals).Assembly && m.GetType().Namespace == "SydaNex"))
                 Fill(system, m, 0);
+            // The buttons a scene wires: fetch and label; the prescription's next and previous.
+            var wiring = menu.AddComponent<PersistentCalls>();
+            var computer = menu.GetComponent<DispensingComputerMenu>();
+            wiring.Add(computer.fetchAndLabelButton.gameObject, computer, nameof(DispensingComputerMenu.FetchProduct));
+            // The prescription: its heading names it among the region menus; a form a region ("au" with PBS marks, "us").
+            var prescription = menu.GetComponent<PrescriptionMenu>();
+            prescription.heading = new GUIContent("Prescription");
+            prescription.canvasParentTransform = prescription.canvasUI.transform;
+            foreach (var region in new[] { "au", "us" })
+            {
+                var form = Scenes.Child(prescription.canvasUI, region);
+                form.AddComponent<PopulatePrescription>();
+                foreach (var child in PrescriptionFields) Scenes.Child(form, child).AddComponent<Text>();
+            }
+            foreach (var (button, method) in new[] { ("NextButton", nameof(PrescriptionMenu.NextPrescription)), ("PrevButton", nameof(PrescriptionMenu.PrevPrescription)) })
+                wiring.Add(Scenes.Child(prescription.canvasUI, button).AddComponent<Button>().gameObject, prescription, method);
             // The label's extra comments: one toggle a label, named "<text>[<code>]".
             var label = menu.GetComponent<DispensingComputerMenu>().instructionsLabelForm;
             var comments = Scenes.Child(label.gameObject, "Extra Comments").AddComponent<ExtraCommentsReporter>();
@@ -73,14 +99,18 @@ namespace Host
             foreach (var computer in Object.FindObjectsOfType<InteractiveDispensingComputer>())
             {
                 computer.RobotWaypointName = "Robot Dispensary Waypoint";
+                computer.defaultBehaviour = "use computer";
                 computer.boxDropOffPosition = Scenes.Child(computer.gameObject, "Box Drop Off");
             }
+            foreach (var box in Object.FindObjectsOfType<PhysicalTakeableProduct>()) box.defaultBehaviour = ""; // a click offers its actions
             foreach (var robot in Object.FindObjectsOfType<DispensingRobot>())
             {
                 robot.sp = Scenes.Child(robot.gameObject, "Robot Hand").AddComponent<SpawnPoint>();
                 robot.boxPrefab = new GameObject("Product Box");
                 EngineLoop.MarkAsPrefab(robot.boxPrefab);
-                Scenes.FillReferences(robot.boxPrefab, robot.boxPrefab.AddComponent<PhysicalTakeableProduct>(), 0);
+                var box = robot.boxPrefab.AddComponent<PhysicalTakeableProduct>();
+                box.defaultBehaviour = ""; // a click offers its actions: take, give to, administer
+                Scenes.FillReferences(robot.boxPrefab, box, 0);
             }
             foreach (var bed in Object.FindObjectsOfType<InteractiveHospitalBed>())
             {
@@ -110,6 +140,12 @@ namespace Host
                 var ft = f.FieldType;
                 if (ft == typeof(GameObject) && (Forms.ContainsKey(key) || Items.ContainsKey(key)))
                     f.SetValue(c, Prefab(key));
+                else if (ft == typeof(Dropdown) && Options.TryGetValue(f.Name, out var options))
+                {
+                    var dropdown = Scenes.Child(parent, f.Name).AddComponent<Dropdown>();
+                    dropdown.AddOptions(options.ToList());
+                    f.SetValue(c, dropdown);
+                }
                 else if (ft == typeof(Dropdown) && f.Name.EndsWith("reqDropdown"))
                 {
                     var dropdown = Scenes.Child(parent, f.Name).AddComponent<Dropdown>();

@@ -68,6 +68,7 @@ namespace Host
             new Row("Pharmacy", "Dispensing Robot", null, new Vector3(14, 0, 14), typeof(Animator), typeof(UnityEngine.AI.NavMeshAgent), typeof(SydaNex.DispensingRobot)),
             new Row("Pharmacy", "Robot Dispensary Waypoint", null, new Vector3(7, 0, 10)),
             new Row("Pharmacy", "Robot Dock Waypoint", null, new Vector3(14, 0, 14)),
+            new Row("Pharmacy", "Paracetamol Box", null, new Vector3(5, 1, 8.5f), typeof(SydaNex.ManualPhysicalTakeableProduct)),
             new Row("Hospital Clinic", "Bed 1", null, new Vector3(20, 0, 16), typeof(SydaNex.InteractiveHospitalBed)),
             new Row("Hospital Clinic", "Bed 1 Patient Chart", null, new Vector3(20, 1, 17), typeof(SydaNex.InteractivePatientChart)),
             new Row("Hospital Clinic", "Nurses Station Patient Chart", null, new Vector3(25, 1, 10), typeof(SydaNex.InteractivePatientChart)),

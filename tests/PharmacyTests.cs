@@ -17,6 +17,49 @@ namespace Tests
 
         const string Computer = "\"Main Menu/DispensingComputerMenu/";
 
+        // A scenario saved under LocalScenarios: a patient at the counter with a prescription for the
+        // salbutamol inhaler, his dispensing history and the rule that scores its provision.
+        const string DispensingScenario = @"<scenario><meta><region>au</region><language>en</language><authors>Training team</authors>
+  <name>Dispensing Test Scenario</name><description>Dispense a prescription.</description><scene>Pharmacy</scene>
+  <version>1.00</version><spawn></spawn><max_score>20</max_score><learning_objectives>Dispense the inhaler.</learning_objectives>
+  <references></references><difficulty>0</difficulty><role>4</role><timeLimit>0</timeLimit><roles><role name='Pharmacist' difficulty='0'/></roles></meta>
+  <actions/>
+  <NPCs><NPC id='patient1' name='Pat' class='pharmacy-patient' avatar='middle_aged_man'><examine>A man waiting at the counter.</examine>
+    <spawn atLoad='True'>Counter</spawn><voice name='en-AU-Standard-B' ssmlGender='MALE' naturalSampleRateHertz='24000' languageCode='en-AU'/>
+    <dialog>
+      <option id='script'><class>Greeting</class><text>May I see your prescription?</text><dependencies></dependencies><roles><pharmacist/></roles>
+        <response id='script1'><speech npcid='patient1'><line><text>Here it is.</text></line></speech><image imageName='prescription.1' delay='0'/></response></option>
+      <option id='bye'><class>Greeting</class><text>Goodbye.</text><dependencies></dependencies><roles><pharmacist/></roles>
+        <response id='bye1'><event>end_scenario</event></response></option>
+    </dialog>
+    <given_names>Pat</given_names><last_name>Smith</last_name><notes>Asthma since childhood.</notes>
+    <action><products><provided_product id='491' type='0' strength='100'><score modifier='10'>Supplied the salbutamol inhaler</score><dependencies/>
+      <instructions><text>2//qid//0//False//1//d</text><score modifier='5'>Labelled two puffs four times a day</score></instructions></provided_product>
+      <provided_product id='485' type='0' strength='500'><score modifier='2'>Paracetamol for the headache</score><dependencies/>
+      <doseAdministration minDose='1' maxDose='2' route='0'><score modifier='3'>Two tablets by mouth</score>
+        <response id='dose1'><speech npcid='patient1'><line><text>Thank you, my headache is easing.</text></line></speech></response></doseAdministration></provided_product></products></action>
+    <prescription id='1' class='au'><prescriber>Dr Jane Doe</prescriber><prescriber_no>123456</prescriber_no><address1>1 Main St</address1><address2>Springfield</address2>
+      <patient_medicare>2950 12345 1</patient_medicare><patient_name>Pat Smith</patient_name><days_since_script_issued>2</days_since_script_issued>
+      <product_id>491</product_id><directions>2 puffs qid</directions><quantity>1</quantity><repeats>2</repeats><prescription_type>1</prescription_type></prescription>
+    <dispensing_history><days_since_dispensed>30</days_since_dispensed><drug_name>Salbutamol 100 microgram inhaler</drug_name><quantity>1</quantity>
+      <repeats>2</repeats><dispensed>1</dispensed><instructions>2 puffs qid</instructions><pharmacist_initials>JD</pharmacist_initials></dispensing_history>
+  </NPC></NPCs></scenario>";
+
+        static PharmacyPatientNPC Patient => (PharmacyPatientNPC)Conversationalist.allConversationalists["patient1"];
+
+        // Logged in, in the local dispensing scenario, with the patient's data loaded.
+        void Dispensing()
+        {
+            LoggedIn();
+            var dir = ScenarioManager.localScenarioFolder + "Dispensing Test Scenario_en_au";
+            System.IO.Directory.CreateDirectory(dir);
+            System.IO.File.WriteAllText(dir + "/scenario.xml", DispensingScenario);
+            EvleNor.Scenario.SetEditMode(false);
+            EvleNor.Scenario.StartLoadingScenario(Globals.scenarioManager.FindLocalScenarios().Single());
+            WaitFor(() => Conversationalist.allConversationalists.ContainsKey("patient1") && Patient.ready && Patient.prescriptions.Count == 1, "the patient's data");
+            if (Menu<ErrorMenu>().isOpen) Do("click \"Main Menu/ErrorMenu/okButton\"");
+        }
+
         // Logged in, in the tutorial scenario's pharmacy with the "au" product database on its shelves.
         void Pharmacy()
         {
@@ -204,6 +247,72 @@ namespace Tests
             npc.EvaluateProvidedProducts();
             Assert.Contains(Globals.scenario.scoreEvents.Values, e => e.score.score == 0 && e.score.rationale == "Incorrect usage instructions on label.");
             Assert.Contains(Globals.scenario.scoreEvents.Values, e => e.score.score == 3 && e.score.rationale == "Right dose");
+        }
+    
+        [Fact]
+        public void DispenseThePrescriptionGiveItToThePatientAndTheScoreCardJudgesIt()
+        {
+            Dispensing();
+            Do("click \"" + Patient.gameObject.name + "\"");
+            Assert.Same(Patient, Menu<DispensingComputerMenu>().GetPatient());
+            Do("click \"Main Menu/PharmacyDialogMenu\" \"May I see your prescription?\"");
+            Assert.Contains("au/PBS: X", Actions.Show());
+            Do("key Escape");
+            Do("click \"Main Menu/PharmacyDialogMenu/TabGroupLayout/CloseButton\"");
+            Do("click \"Dispensing Computer\"");
+            Assert.Contains("Patient Name: Smith, Pat", Actions.Show());
+            Do("type " + Computer + "productSearchForm/searchInput\" salbu");
+            Do("click " + Computer + "productSearchForm/resultsPopulator/searchResultColumnPrefab(Clone)/Product Search Result 491\"");
+            Do("pick " + Computer + "instructionsLabelForm/doseDropdown\" 5");
+            Do("pick " + Computer + "instructionsLabelForm/freqDropdown\" 3");
+            Do("click " + Computer + "fetchAndLabelButton\"");
+            Do("wait 10");
+            const string box = "Salbutamol 100 microgram inhaler [200]";
+            Do("click \"" + box + "\"");
+            Do("click \"Context Menu\" \"Functions/give to\"");
+            Do("click \"" + Patient.gameObject.name + "\"");
+            Assert.True(EvleNor.Scenario.usedEvents.ContainsKey("patient1.salbutamol.given"));
+            Assert.Equal(box, Patient.productsProvided.Single().objectName);
+
+            Do("click \"" + Patient.gameObject.name + "\"");
+            Do("click \"Main Menu/PharmacyDialogMenu\" Goodbye.");
+            WaitFor(() => Menu<ScoreCardMenu>().isOpen, "the score card");
+            var card = Actions.Show();
+            Assert.Contains("Feedback: Supplied the salbutamol inhaler", card);
+            Assert.Contains("Feedback: Labelled two puffs four times a day", card);
+            Assert.Contains("Points: 15 / 20", card);
+            WaitFor(() => Called("add_score"), "the score sent");
+        }
+    
+        [Fact]
+        public void APreplacedBoxIsFilledFromTheDatabaseAndSamplingItCosts()
+        {
+            Dispensing();
+            var box = GameObject.Find("Paracetamol Box").GetComponent<ManualPhysicalTakeableProduct>();
+            Assert.Equal("Paracetamol 500 mg tablets [20]", box.objectName);
+            Assert.Equal("paracetamol 500mg", box.examineText);
+            Do("click \"Paracetamol Box\"");
+            Do("click \"Context Menu\" Functions/use");
+            Assert.Contains(Globals.scenario.scoreEvents.Values, e => e.score.score == -3 && e.score.rationale == "ScoreCard/Youre not meant to sample");
+            Assert.NotNull(Camera.main.GetComponent<CameraFilterPack_Blur_Focus>());
+        }
+
+        [Fact]
+        public void AdministerADoseAndThePatientResponds()
+        {
+            Dispensing();
+            Do("click \"Paracetamol Box\"");
+            Do("click \"Context Menu\" Functions/administer");
+            Do("click \"" + Patient.gameObject.name + "\"");
+            Assert.True(Menu<DoseAdministrationMenu>().isOpen);
+            Assert.Contains("administerButton (disabled)", Actions.Show());
+            Do("pick \"Main Menu/DoseAdministrationMenu/doseAdministrationForm/routeAdminDropdown\" 0");
+            Do("type \"Main Menu/DoseAdministrationMenu/doseAdministrationForm/doseInput\" 2");
+            Do("click \"Main Menu/DoseAdministrationMenu/doseAdministrationForm/administerButton\"");
+            Assert.Equal("Thank you, my headache is easing.", Patient.npcText.textRenderer.text);
+            Assert.True(EvleNor.Scenario.usedEvents.ContainsKey("patient1.paracetamol.administered"));
+            Patient.EvaluateProvidedProducts();
+            Assert.Contains(Globals.scenario.scoreEvents.Values, e => e.score.score == 3 && e.score.rationale == "Two tablets by mouth");
         }
     }
 }

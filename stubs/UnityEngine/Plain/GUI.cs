@@ -19,6 +19,7 @@ namespace UnityEngine
 		public GUIStyle box { get; set; } = new GUIStyle();
 	}
 
+	[System.Serializable]
 	public class GUIContent
 	{
 		public GUIContent(string text) { this.text = text; }
