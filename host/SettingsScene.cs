@@ -82,7 +82,6 @@ namespace Host
             var name = Shown<InputField, TextFromScript>(profile, "playerNameInput", "playerName");
             Wire(name, profile, "SetPlayerName");
             var spawn = system.GetComponentInChildren<SpawnManager>(true);
-            if (spawn.playerPrefabs.Length == 0) spawn.playerPrefabs = new[] { "Player Male", "Player Female" }.Select(Avatar).ToArray();
             var avatars = Control<Dropdown>(profile.canvasUI, "avatarDropdown");
             avatars.AddOptions(spawn.GetPlayerPrefabsArray().ToList());
             Wire(avatars.gameObject, profile, "SetPlayerAvatar");
@@ -174,15 +173,6 @@ namespace Host
                 case TextFromScript t: t.uiInput = (InputField)(object)control; break;
             }
             return control.gameObject;
-        }
-
-        // A player avatar prefab, as SpawnManager offers it (PlayerNetworked with its profile picture).
-        static GameObject Avatar(string name)
-        {
-            var prefab = new GameObject(name);
-            EngineLoop.MarkAsPrefab(prefab);
-            prefab.AddComponent<PlayerNetworked>().profilePic = new Texture2D(1, 1, TextureFormat.RGB24, false);
-            return prefab;
         }
     }
 }
