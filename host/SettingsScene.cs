@@ -93,7 +93,7 @@ namespace Host
             Wire(Control<Button>(menu.GetComponent<NewVersionMenu>().canvasUI, "getNewVersionButton"), menu.GetComponent<NewVersionMenu>(), "GetNewVersion");
 
             var feedback = menu.GetComponent<FeedbackFormMenu>();
-            Child(feedback.feedbackForm.gameObject, "Player Info").AddComponent<EvleNorPlayerInfoCollector>();
+            Scenes.Child(feedback.feedbackForm.gameObject, "Player Info").AddComponent<EvleNorPlayerInfoCollector>();
             Wire(Control<Button>(feedback.feedbackForm.Form.gameObject, "submitButton"), feedback.feedbackForm, "Submit");
             Wire(Control<Button>(feedback.feedbackForm.Form.gameObject, "cancelButton"), feedback, "openLastMenu");
 
@@ -110,14 +110,14 @@ namespace Host
             build.text = "Build %%buildnumber%%";
             build.gameObject.AddComponent<BuildNumberGrabber>();
 
-            var chat = Child(system, "ChatHUD");
+            var chat = Scenes.Child(system, "ChatHUD");
             Canvas(chat, chat.AddComponent<ChatHUD>());
 
             // The screenshot tools: F9 (TakeScreenshot), F11 and F10 (CaptureUtil), F12 (TakeMultiScreenshot).
-            var tools = Child(system, "Capture Tools");
+            var tools = Scenes.Child(system, "Capture Tools");
             tools.AddComponent<TakeScreenshot>();
             tools.AddComponent<CaptureUtil>();
-            Child(tools, "Promo Camera").AddComponent<Camera>().enabled = false;
+            Scenes.Child(tools, "Promo Camera").AddComponent<Camera>().enabled = false;
             var multi = tools.AddComponent<TakeMultiScreenshot>();
             multi.folder = Application.persistentDataPath;
             multi.screenshotKey = KeyCode.F12;
@@ -126,21 +126,14 @@ namespace Host
             foreach (var b in tools.GetComponents<MonoBehaviour>()) Scenes.FillReferences(system, b, 0);
         }
 
-        static T Control<T>(GameObject parent, string name) where T : Component => Child(parent, name).AddComponent<T>();
-
-        static GameObject Child(GameObject parent, string name)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            return go;
-        }
+        static T Control<T>(GameObject parent, string name) where T : Component => Scenes.Child(parent, name).AddComponent<T>();
 
         static void Wire(Component control, Component target, string method, string argument = null) => wiring.Add(control.gameObject, target, method, argument);
         static void Wire(GameObject control, Component target, string method, string argument = null) => wiring.Add(control, target, method, argument);
 
         static EvleNor.Menu Canvas(GameObject menu, EvleNor.Menu m)
         {
-            m.canvasUI = Child(menu, m.GetType().Name);
+            m.canvasUI = Scenes.Child(menu, m.GetType().Name);
             m.canvasUI.SetActive(false);
             m.canvasUI.AddComponent<Canvas>();
             Scenes.FillReferences(menu.transform.root.gameObject, m, 0);

@@ -134,6 +134,10 @@ namespace Tests
             Assert.Equal(1, PlayerPrefs.GetInt("hasAsked"));
             Do("click \"Main Menu/ConfirmDialogBox/okButton\"");
             WaitFor(() => Menu<GraphicsSettingsMenu>().isOpen, "the graphics menu");
+            Do("click \"Main Menu/GraphicsSettingsMenu/backButton\"");
+            foreach (var frame in new[] { 6f, 6f }) EngineLoop.Step(frame);
+            actions.Settle(0.5f);
+            Assert.False(ConfirmDialogBox.instance.isOpen); // asked once only
         }
 
         [Fact]
