@@ -48,7 +48,7 @@ namespace Host
         };
         static readonly Type[] HospitalMenus =
         {
-            typeof(HospitalSim.MainMenu), typeof(RegionSettingsMenu), typeof(HospitalSim.PlayerProfileSettingsMenu),
+            typeof(EvleNor.MainMenu), typeof(RegionSettingsMenu), typeof(HospitalSim.PlayerProfileSettingsMenu),
             typeof(LoadScenarioMenu), typeof(HighScoresMenu), typeof(DialogMenu), typeof(ScoreCardMenu),
         };
 
@@ -70,6 +70,7 @@ namespace Host
             Globals.authenticationInfo = null;
             Globals.regionBasedCanvasMenus.Clear();
             LoadGameSystem.isLoaded = false;
+            ScenarioManager.scenarioFolder = null;
             SceneManager.sceneNames = new List<string> { game == "pharmacy" ? "Pharmacy Loading Scene" : "Hospital Loading Scene", "Pharmacy", "Clinic", "Hospital", "City" };
             SceneManager.sceneBuilder = Build;
             Resources.provider = Placeholder;
@@ -161,6 +162,7 @@ namespace Host
 
             var main = menu.GetComponent<EvleNor.MainMenu>();
             main.canvasUI.AddComponent<MenuActivator>();
+            Button(main.canvasUI, "LoadScenarioButton", () => On<EvleNor.MainMenu>().openSubMenu("LoadScenarioMenu"));
             Button(main.canvasUI, "BuyButton", null).gameObject.AddComponent<BuyButtonActivator>();
             Button(main.canvasUI, "RedeemLicenseButton", () => On<EvleNor.MainMenu>().openSubMenu("RedeemLicenseMenu"));
             if (main is SydaNex.MainMenu pharmacyMain)

@@ -37,7 +37,7 @@ namespace Tests
 
         void OpenLibrary()
         {
-            Do("call \"Main Menu\" MainMenu.openSubMenu LoadScenarioMenu");
+            Do("click \"Main Menu/MainMenu/LoadScenarioButton\"");
             WaitFor(() => Menu<EvleNor.LoadScenarioMenu>().isOpen && Listed().Count == 3, "the library with the server's scenarios");
         }
 
@@ -90,6 +90,18 @@ namespace Tests
             WaitFor(() => Listed().SequenceEqual(new[] { "Mine" }), "the local scenario");
             Do("call \"Main Menu\" LoadScenarioMenu.SetSource 0");
             Assert.Equal(4, Listed().Count);
+        }
+
+        [Fact]
+        public void TheHospitalGameListsItsOwnScenario()
+        {
+            Start("hospital");
+            Registered("secret1");
+            LogIn("secret1", false);
+            WaitFor(() => Menu<EvleNor.MainMenu>().isOpen, "the hospital main menu");
+            Do("click \"Main Menu/MainMenu/LoadScenarioButton\"");
+            WaitFor(() => Listed().SequenceEqual(new[] { "Ward Admission" }), "the hospital scenario");
+            Assert.Contains(Library + "/ScenarioItem(Clone)/HeaderLine/ScenarioName: Ward Admission", Actions.Show());
         }
 
         [Fact]
