@@ -23,6 +23,7 @@ namespace Host
             public string scenes, name, tag;
             public Vector3 position;
             public Type[] components;
+            public Action<GameObject> setup;
             public Row(string scenes, string name, string tag, Vector3 position, params Type[] components)
             {
                 this.scenes = scenes; this.name = name; this.tag = tag; this.position = position; this.components = components;
@@ -53,8 +54,13 @@ namespace Host
             new Row(All, "Sink", null, new Vector3(3, 1, 10), typeof(InteractiveSink)),
             new Row(All, "Pen", null, new Vector3(5, 1, 7), typeof(TakeableObject)),
             new Row("Pharmacy Clinic", "Phone", null, new Vector3(4, 1, 7), typeof(InteractivePhone)),
-            new Row("Hospital Clinic", "Vitals Monitor", null, new Vector3(21, 1, 15), typeof(InteractiveVitalsMonitor)),
             new Row("Hospital Clinic", "Bed", null, new Vector3(20, 0, 15), typeof(InteractiveBed)),
+            new Row("Hospital Clinic", "Vitals Monitor", null, new Vector3(21, 1, 15), typeof(InteractiveVitalsMonitor)),
+            new Row("Hospital Clinic", "Bed/GEO_HospitalBlanket", null, new Vector3(20, 0, 15), typeof(SkinnedMeshRenderer)),
+            // The hospital game's props: a bed's pillow, and a street light that turns on in the dark.
+            new Row("Hospital", "Bed/Pillow", null, new Vector3(20, 1, 14), typeof(Animator), typeof(HospitalSim.PillowController))
+                { setup = pillow => { pillow.GetComponent<HospitalSim.PillowController>().pillowDepressed = 0.5f; pillow.GetComponentInParent<InteractiveBed>().pillowAnimator = pillow.GetComponent<Animator>(); } },
+            new Row("Hospital City", "Street Light", null, new Vector3(30, 0, 40), typeof(Animator), typeof(HospitalSim.StreetLightController)),
         })
         .ToList();
 
@@ -68,13 +74,16 @@ namespace Host
         {
             foreach (var row in Rows.Where(r => r.scenes.Split(' ').Contains(scene)))
             {
-                var go = new GameObject(row.name);
+                var path = row.name.Split('/');
+                var go = new GameObject(path[^1]);
+                if (path.Length > 1) go.transform.SetParent(GameObject.Find(path[0]).transform, false);
                 if (row.tag != null) go.tag = row.tag;
                 go.transform.position = row.position;
                 foreach (var t in row.components) go.AddComponent(t);
+                row.setup?.Invoke(go);
                 if (go.GetComponent<InteractiveObject>() is InteractiveObject io)
                 {
-                    io.objectName = io.displayName = io.examineText = row.name;
+                    io.objectName = io.displayName = io.examineText = go.name;
                     io.canExamine = true;
                     if (io is TakeableObject takeable) takeable.visualInspectionImage = new Texture2D(64, 64, TextureFormat.RGBA32, false);
                 }
@@ -105,8 +114,10 @@ namespace Host
             contextPopulator.contextMenuButtonPrefab = Prefab("Context Menu Button", "", typeof(Button));
             UI(contextPopulator.contextMenuButtonPrefab, "ButtonText", typeof(Text));
 
-            // The dialog menu: its class tabs above, its option buttons below.
+            // The dialog menu: its class tabs above, its option buttons below. Its canvas is active from
+            // the start (closed by its animator, as a scene holds it), so the populator is there at once.
             var dialog = system.GetComponentInChildren<DialogMenu>(true).canvasUI;
+            dialog.SetActive(true);
             var tabs = UI(dialog, "TabGroupLayout");
             UI(tabs, "CloseButton", typeof(Button));
             UI(tabs, "AddDialogOptionButton", typeof(Button));

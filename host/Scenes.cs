@@ -70,6 +70,7 @@ namespace Host
             Globals.authenticationInfo = null;
             Globals.regionBasedCanvasMenus.Clear();
             LoadGameSystem.isLoaded = false;
+            ScenarioManager.scenarioFolder = null;
             SceneManager.sceneNames = new List<string> { game == "pharmacy" ? "Pharmacy Loading Scene" : "Hospital Loading Scene", "Pharmacy", "Clinic", "Hospital", "City" };
             SceneManager.sceneBuilder = Build;
             Resources.provider = Placeholder;

@@ -11,38 +11,20 @@ namespace Tests
     // and score, high scores, exams, deep links.
     public class PlayTests : GameTest
     {
-        // A scenario saved under LocalScenarios: a patient at the counter, a greeting that scores and
-        // a goodbye, offered once greeted, that ends the scenario.
-        const string Scenario = @"<scenario><meta><region>au</region><language>en</language><authors>Training team</authors>
-  <name>Play Test Scenario</name><description>Talk to the patient at the counter.</description><scene>Pharmacy</scene>
-  <version>1.00</version><spawn></spawn><max_score>10</max_score><learning_objectives>Greet the patient.</learning_objectives>
-  <references></references><difficulty>0</difficulty><role>4</role><timeLimit>LIMIT</timeLimit><roles><role name='Pharmacist' difficulty='0'/></roles></meta>
-  <actions><interact_response npcid='player' command='take' object='Pen' explicit='' target=''>
-    <response id='pen1'><score modifier='2'>Picked up the pen</score></response></interact_response></actions>
-  <NPCs><NPC id='patient1' name='Pat' class='patient' avatar='middle_aged_man'><examine>A man waiting at the counter.</examine>
-    <spawn atLoad='True'>Counter</spawn><voice name='en-AU-Standard-B' ssmlGender='MALE' naturalSampleRateHertz='24000' languageCode='en-AU'/>
-    <dialog>
-      <option id='greet'><class>Greeting</class><text>Hello, how can I help?</text><dependencies></dependencies><roles><pharmacist/></roles>
-        <response id='greet1'><speech npcid='patient1'><line><text>I have a headache.</text></line></speech><score modifier='5'>Greeted the patient</score></response></option>
-      <option id='bye'><class>Greeting</class><text>Goodbye.</text><dependencies>player.patient1.greet</dependencies><roles><pharmacist/></roles>
-        <response id='bye1'><event>end_scenario</event></response></option>
-    </dialog></NPC></NPCs></scenario>";
-
         const string Options = "Main Menu/PharmacyDialogMenu/Scroll View/Viewport/Options";
 
-        // Logs in and loads the local scenario, as its item in the scenario list does.
-        void Play(int timeLimit = 0, bool gamerControls = true)
+        // Logs in and loads the server's free tutorial, as its item in the scenario list does; the
+        // learning objectives show first.
+        void Play(bool gamerControls = true)
         {
             Registered("secret1").preferences["gamerControls"] = gamerControls ? "1" : "0";
             LogIn("secret1", false);
-            WaitFor(() => Menu<EvleNor.MainMenu>().isOpen, "the main menu");
-            var dir = ScenarioManager.localScenarioFolder + "Play Test Scenario_en_au";
-            Directory.CreateDirectory(dir);
-            File.WriteAllText(dir + "/scenario.xml", Scenario.Replace("LIMIT", timeLimit.ToString()));
+            WaitFor(() => ScenarioManager.allScenarios.Any(s => s.scenarioName == "Tutorial Scenario"), "the manifest");
             EvleNor.Scenario.SetEditMode(false);
-            EvleNor.Scenario.StartLoadingScenario(Globals.scenarioManager.FindLocalScenarios().Single());
+            EvleNor.Scenario.StartLoadingScenario(ScenarioManager.allScenarios.Single(s => s.scenarioName == "Tutorial Scenario"));
             WaitFor(() => EvleNor.Scenario.usedEvents.ContainsKey("scenario.loaded"), "the scenario loaded");
-            if (Menu<ErrorMenu>().isOpen) Do("click \"Main Menu/ErrorMenu/okButton\""); // no product database for the region yet
+            Assert.Contains("Greet the customer, ask about the symptoms", Actions.Show());
+            Do("click \"Main Menu/ErrorMenu/okButton\"");
         }
 
         static Conversationalist Patient => Conversationalist.allConversationalists["patient1"];
@@ -71,13 +53,15 @@ namespace Tests
             Assert.True(Menu<DialogMenu>().isOpen);
             var screen = Actions.Show();
             Assert.Contains("Tab Greeting", screen);
-            Assert.Contains("Hello, how can I help?", screen);
-            Assert.DoesNotContain("Goodbye.", screen);
+            Assert.Contains("Hello, how can I help you today?", screen);
+            Assert.DoesNotContain("Do you have any other symptoms?", screen);
 
             Do("click \"" + Options + "/Dialog Option greet\"");
-            Assert.Equal("I have a headache.", Patient.npcText.textRenderer.text);
-            Assert.Equal(5, Globals.scenario.runningScoreTotal);
-            Assert.Contains("Goodbye.", Actions.Show());
+            Assert.Equal("Hi. I have had a headache since this morning.", Patient.npcText.textRenderer.text);
+            Assert.Equal(4, Globals.scenario.runningScoreTotal);
+            Assert.Contains("Tab Questions", Actions.Show());
+            Do("click \"Main Menu/PharmacyDialogMenu/TabGroupLayout/Tab Questions\"");
+            Assert.Contains("Do you have any other symptoms?", Actions.Show());
         }
 
         [Fact]
@@ -91,37 +75,57 @@ namespace Tests
 
             Do("click \"Context Menu\" Functions/take");
             Assert.True(EvleNor.Scenario.usedEvents.ContainsKey("player.pen.take"));
-            Assert.Equal(2, Globals.scenario.runningScoreTotal);
+            Assert.Equal(1, Globals.scenario.runningScoreTotal);
             Assert.Contains(Globals.playerManager.inventory, o => o.objectName == "Pen");
         }
 
         [Fact]
-        public void EndTheScenarioSeeTheScoreCardAndTryAgain()
+        public void EndTheScenarioSeeTheScoreCardAndPlayTheFollowUp()
         {
             Play();
             Do("click \"" + Patient.gameObject.name + "\"");
-            Do("click \"Main Menu/PharmacyDialogMenu\" \"Hello, how can I help?\"");
-            Do("click \"Main Menu/PharmacyDialogMenu\" Goodbye.");
+            Do("click \"Main Menu/PharmacyDialogMenu\" \"Hello, how can I help you today?\"");
+            Do("click \"Main Menu/PharmacyDialogMenu\" \"Thank you, goodbye.\"");
             WaitFor(() => Menu<ScoreCardMenu>().isOpen, "the score card");
             var card = Actions.Show();
-            Assert.Contains("Points: 5 / 10", card);
-            Assert.Contains("Feedback: Greeted the patient", card);
+            Assert.Contains("Points: 4 / 10", card);
+            Assert.Contains("Feedback: Greeted the customer", card);
             WaitFor(() => Account().preferences.TryGetValue("scenariosCompleted", out var n) && n == "1", "scenariosCompleted counted");
-            lock (server.accounts) Assert.Contains(server.scores, s => s["user"] == Account().id && s["scenario_score"] == "5");
+            lock (server.accounts) Assert.Contains(server.scores, s => s["user"] == Account().id && s["scenario_score"] == "4");
 
-            Do("call \"Main Menu\" PharmacyScoreCardMenu.TryAgain");
-            WaitFor(() => !Globals.scenario.scenarioEnded && EvleNor.Scenario.usedEvents.ContainsKey("scenario.loaded"), "the scenario again");
-            Assert.Equal(0, Globals.scenario.runningScoreTotal);
+            Assert.Contains("button Main Menu/PharmacyScoreCardMenu/PlayNextButton", card);
+
+            Do("call \"Main Menu\" PharmacyScoreCardMenu.ContinueToNext");
+            WaitFor(() => Globals.scenario.scenarioManifestItem.scenarioName == "Hospital Tutorial Scenario" && EvleNor.Scenario.usedEvents.ContainsKey("scenario.loaded"), "the follow-up scenario");
+            Assert.Equal("Hospital", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         }
 
         [Fact]
-        public void TheTimeLimitEndsTheScenario()
+        public void TheHospitalGameChecksThePatientsVitalsUntilTheTimeLimitEndsItsScenario()
         {
-            Play(timeLimit: 2);
-            Assert.False(Globals.scenario.scenarioEnded);
-            actions.Settle(3);
-            Assert.True(Globals.scenario.scenarioEnded);
-            WaitFor(() => Menu<ScoreCardMenu>().isOpen, "the score card");
+            Start("hospital");
+            Registered("secret1").preferences["gamerControls"] = "0";
+            LogIn("secret1", false);
+            WaitFor(() => ScenarioManager.allScenarios.Any(s => s.scenarioName == "Ward Admission"), "the hospital manifest");
+            EvleNor.Scenario.StartLoadingScenario(ScenarioManager.allScenarios.Single(s => s.scenarioName == "Ward Admission"));
+            WaitFor(() => EvleNor.Scenario.usedEvents.ContainsKey("scenario.loaded"), "the scenario loaded");
+            if (Menu<ErrorMenu>().isOpen) Do("click \"Main Menu/ErrorMenu/okButton\"");
+            Assert.Equal(0.5f, GameObject.Find("Bed/Pillow").GetComponent<Animator>().GetFloat("depressed"));
+
+            Do("click Sink");
+            Do("click \"Context Menu\" \"Functions/wash hands\"");
+            Assert.Equal(0, Globals.playerManager.GetHandGerms());
+            Do("click \"Vitals Monitor\"");
+            Do("click \"Context Menu\" \"Functions/check temperature\"");
+            Do("click \"" + Patient.gameObject.name + "\"");
+            Assert.Equal("Temperature: 38.2", Globals.gameText.text);
+            Assert.Equal(5, Globals.scenario.runningScoreTotal);
+
+            for (var minutes = 0; minutes < 11 && !Globals.scenario.scenarioEnded; minutes++) EngineLoop.Step(60);
+            WaitFor(() => Menu<ScoreCardMenu>().isOpen, "the score card at the time limit");
+            Do("call \"Main Menu\" ScoreCardMenu.TryAgain");
+            WaitFor(() => !Globals.scenario.scenarioEnded && EvleNor.Scenario.usedEvents.ContainsKey("scenario.loaded"), "the scenario again");
+            Assert.Equal(0, Globals.scenario.runningScoreTotal);
         }
     }
 }

@@ -37,7 +37,7 @@ namespace EvleNor
 					{
 						GameObject button = Instantiate(contextMenuButtonPrefab);
 						button.transform.SetParent(buttonListTransform, false);
-						Button b = button.GetComponentInChildren<Button>();
+						Button b = button.GetComponentInChildren<Button>(true);
 
 						// Somehow clone the function reference so AddListener works
 						var clonedFunc = new System.Func<InteractiveObject, string>(option.Value);

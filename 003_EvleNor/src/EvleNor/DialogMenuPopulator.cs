@@ -254,9 +254,8 @@ namespace EvleNor
 
 		public void SetupDialogOptions()
 		{
-			// Skips rebuilding while the menu is closed; a null menuScript does not skip, but the
-			// filter below reads it anyway.
-			if (menuScript != null && !menuScript.isOpen) return;
+			// Skips rebuilding while the menu is closed or before any dialog has opened.
+			if (menuScript == null || !menuScript.isOpen) return;
 			// Clear all previous buttons
 			EnableScrollViewLayoutElements();
 			ClearTransform(dialogOptionsTransform, 0);
