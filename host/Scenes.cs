@@ -71,6 +71,8 @@ namespace Host
             Globals.regionBasedCanvasMenus.Clear();
             LoadGameSystem.isLoaded = false;
             ScenarioManager.scenarioFolder = null;
+            ScenarioManager.downloadedManifest = false;
+            ScenarioManager.allScenarios.Clear();
             SceneManager.sceneNames = new List<string> { game == "pharmacy" ? "Pharmacy Loading Scene" : "Hospital Loading Scene", "Pharmacy", "Clinic", "Hospital", "City" };
             SceneManager.sceneBuilder = Build;
             Resources.provider = Placeholder;

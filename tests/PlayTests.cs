@@ -127,5 +127,31 @@ namespace Tests
             WaitFor(() => !Globals.scenario.scenarioEnded && EvleNor.Scenario.usedEvents.ContainsKey("scenario.loaded"), "the scenario again");
             Assert.Equal(0, Globals.scenario.runningScoreTotal);
         }
+
+        // LinkReader as a user runs it: it writes the link where the running game looks for it.
+        void RunLinkReader(string link)
+        {
+            var start = new System.Diagnostics.ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
+            start.ArgumentList.Add(Path.Combine(System.AppContext.BaseDirectory, "LinkReader.dll"));
+            start.ArgumentList.Add(link);
+            start.Environment["XDG_CONFIG_HOME"] = data;
+            using var process = System.Diagnostics.Process.Start(start);
+            process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
+        }
+
+        [Fact]
+        public void ALinkLoadsItsScenarioAlsoWhenItComesBeforeTheManifest()
+        {
+            System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", data);
+            RunLinkReader("pharmsim://?scenarioID=1");
+            Registered("secret1");
+            LogIn("secret1", false);
+            WaitFor(() => Globals.scenario.scenarioManifestItem.scenarioName == "Tutorial Scenario" && EvleNor.Scenario.usedEvents.ContainsKey("scenario.loaded"), "the linked tutorial");
+
+            RunLinkReader("pharmsim://?scenarioID=2");
+            WaitFor(() => Globals.scenario.scenarioManifestItem.scenarioName == "Hospital Tutorial Scenario" && EvleNor.Scenario.usedEvents.ContainsKey("scenario.loaded"), "the linked hospital tutorial");
+            Assert.Equal("Hospital", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        }
     }
 }
