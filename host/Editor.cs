@@ -42,21 +42,20 @@ namespace Host
         };
 
         static GameObject root;
+        static NPCsDropdown names;
 
         public static void Build(GameObject system, GameObject menu, bool pharmacy)
         {
             root = system;
-            // Loading a created scenario fades the screen through the fader's image.
-            var fader = system.transform.Find("GUI_FadeScreen").gameObject;
-            if (fader.GetComponent<Image>() == null) fader.AddComponent<Image>();
             if (pharmacy) Forms["editNPCPrefab"] = typeof(SydaNex.PharmacyMainNPCForm);
             var edit = menu.GetComponent<EditScenarioMenu>();
             Fill(Tab(edit.canvasUI, "Scenario Metadata").AddComponent<GeneralContentForm>());
             var actors = Tab(edit.canvasUI, "Actors");
             var npcs = Tab(actors, "NPCs");
-            var names = npcs.AddComponent<Dropdown>();
+            var shown = npcs.AddComponent<Dropdown>();
             edit.npcsDropdown = npcs.AddComponent<NPCsDropdown>();
-            edit.npcsDropdown.dropdown = names;
+            edit.npcsDropdown.dropdown = shown;
+            names = edit.npcsDropdown;
             var npc = Tab(actors, "NPC");
             Tab(npc, "SubmitButton").AddComponent<Button>();
             var populator = (EditNPCPopulator)npc.AddComponent(pharmacy ? typeof(SydaNex.PharmacyEditNPCPopulator) : typeof(EditNPCPopulator));
@@ -66,7 +65,7 @@ namespace Host
             edit.npcsDropdown.editNPCPopulator = populator;
             Fill(populator);
             Fill(edit.npcsDropdown);
-            Populator<EventResponsePopulator>(Tab(edit.canvasUI, "Events"));
+            Populator<EventResponsePopulator>(edit.canvasUI, "Events");
             menu.GetComponent<DialogOptionsMenu>().populator = Populator<DialogOptionsPopulator>(menu.GetComponent<DialogOptionsMenu>().canvasUI);
             menu.GetComponent<EditResponsesMenu>().populator = Populator<ResponsesPopulator>(menu.GetComponent<EditResponsesMenu>().canvasUI);
             menu.GetComponent<EventLogMenu>().populator = Populator<EventLogPopulator>(menu.GetComponent<EventLogMenu>().canvasUI);
@@ -87,9 +86,9 @@ namespace Host
         }
 
         // A populator on its own object, whose last child is its add button.
-        static T Populator<T>(GameObject parent) where T : MenuPopulator
+        static T Populator<T>(GameObject parent, string name = "populator") where T : MenuPopulator
         {
-            var go = Tab(parent, "populator");
+            var go = Tab(parent, name);
             var populator = go.AddComponent<T>();
             Tab(go, "AddButton").AddComponent<Button>();
             Fill(populator);
@@ -109,10 +108,12 @@ namespace Host
             foreach (var f in Serialized(c.GetType()))
             {
                 if (f.GetValue(c) as UnityEngine.Object != null) continue;
+                // A form's list of actors is the editor's own (its populator sets it again).
+                if (f.FieldType == typeof(NPCsDropdown)) f.SetValue(c, names);
                 if (f.FieldType == typeof(GameObject) && (Forms.ContainsKey(f.Name) || Items.ContainsKey(f.Name)))
                     f.SetValue(c, Prefab(f.Name));
                 else if (typeof(MenuPopulator).IsAssignableFrom(f.FieldType))
-                    f.SetValue(c, typeof(Editor).GetMethod(nameof(Populator), BindingFlags.Static | BindingFlags.NonPublic)?.MakeGenericMethod(f.FieldType).Invoke(null, new object[] { c.gameObject }));
+                    f.SetValue(c, typeof(Editor).GetMethod(nameof(Populator), BindingFlags.Static | BindingFlags.NonPublic)?.MakeGenericMethod(f.FieldType).Invoke(null, new object[] { c.gameObject, f.Name }));
                 else if (f.FieldType == typeof(Dropdown) && Options.TryGetValue(f.Name, out var options))
                 {
                     var dropdown = Tab(c.gameObject, f.Name).AddComponent<Dropdown>();

@@ -68,6 +68,7 @@ namespace Host
         {
             game = name;
             Globals.authenticationInfo = null;
+            Scenario.editMode = false;
             Globals.regionBasedCanvasMenus.Clear();
             LoadGameSystem.isLoaded = false;
             SceneManager.sceneNames = new List<string> { game == "pharmacy" ? "Pharmacy Loading Scene" : "Hospital Loading Scene", "Pharmacy", "Clinic", "Hospital", "City" };

@@ -75,20 +75,24 @@ public class PharmacyMainNPCForm : MainNPCForm
         // subclass and the form is set up again for the new component.
         if(npc.classType == "hospital-patient" && hp == null)
         {
-            hp = gameObject.AddComponent<HospitalPatientNPC>();
+            hp = npc.gameObject.AddComponent<HospitalPatientNPC>();
             hp.CloneFrom(npc);
             npc.Unload();
             UnityEngine.Object.Destroy(npc);
             SetupForm(hp);
+            // The editor is redrawn, as after a change of class, so its buttons act on the new component.
+            RedrawUI();
             return;
         }
         else if(npc.classType == "pharmacy-patient" && pc == null)
         {
-            pc = gameObject.AddComponent<PharmacyPatientNPC>();
+            pc = npc.gameObject.AddComponent<PharmacyPatientNPC>();
             pc.CloneFrom(npc);
             npc.Unload();
             UnityEngine.Object.Destroy(npc);
             SetupForm(pc);
+            // The editor is redrawn, as after a change of class, so its buttons act on the new component.
+            RedrawUI();
             return;
         }
 

@@ -18,7 +18,7 @@ namespace EvleNor {
         // Populate with the scenario's interact responses
         public void Populate() {
 
-            ClearTransform();
+            ClearTransform(null, 1);
 
             // The last child is captured before the forms are added. It is moved back to the end
             // afterwards so it stays below the new forms.

@@ -21,7 +21,7 @@ namespace EvleNor
 		{
 			this.response = r;
 
-			ClearTransform( null );
+			ClearTransform( null, 1 );
 
 			// Assumes the add button is the last child that is left after ClearTransform.
 			this.buttonTransform = this.transform.GetChild( this.transform.childCount - 1 );

@@ -18,7 +18,7 @@ namespace EvleNor
         public void Populate (List<Response> responses) {
             this.responses = responses;
 
-            ClearTransform();
+            ClearTransform(null, 1);
 
             // Captured before ClearTransform leaves only the button, then moved after the new
             // rows.

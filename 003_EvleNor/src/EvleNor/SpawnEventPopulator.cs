@@ -13,7 +13,7 @@ namespace EvleNor
 
         public void Populate (Response r) {
             response = r;
-            ClearTransform();
+            ClearTransform(null, 1);
 
             // The add button is the last child and is kept after the rows.
             buttonTransform = transform.GetChild(transform.childCount - 1);

@@ -14,7 +14,7 @@ namespace EvleNor
 
         public void Populate (Response r) {
             this.r = r;
-            ClearTransform();
+            ClearTransform(null, 1);
             buttonTransform = transform.GetChild(transform.childCount - 1);
             
             foreach (Speech s in r.speeches) {

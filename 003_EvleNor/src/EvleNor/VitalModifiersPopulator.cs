@@ -13,7 +13,7 @@ namespace EvleNor
         public void Populate(Response r)
         {
             this.response = r;
-            ClearTransform();
+            ClearTransform(null, 1);
 
             buttonTransform = transform.GetChild(transform.childCount - 1);
 
