@@ -68,6 +68,7 @@ namespace Host
         {
             game = name;
             Globals.authenticationInfo = null;
+            Scenario.editMode = false;
             Globals.regionBasedCanvasMenus.Clear();
             LoadGameSystem.isLoaded = false;
             ScenarioManager.scenarioFolder = null;
