@@ -48,7 +48,7 @@ namespace Host
         };
         static readonly Type[] HospitalMenus =
         {
-            typeof(HospitalSim.MainMenu), typeof(RegionSettingsMenu), typeof(HospitalSim.PlayerProfileSettingsMenu),
+            typeof(EvleNor.MainMenu), typeof(RegionSettingsMenu), typeof(HospitalSim.PlayerProfileSettingsMenu),
             typeof(LoadScenarioMenu), typeof(HighScoresMenu), typeof(DialogMenu), typeof(ScoreCardMenu),
         };
 
@@ -68,8 +68,12 @@ namespace Host
         {
             game = name;
             Globals.authenticationInfo = null;
+            Scenario.editMode = false;
             Globals.regionBasedCanvasMenus.Clear();
             LoadGameSystem.isLoaded = false;
+            ScenarioManager.scenarioFolder = null;
+            ScenarioManager.downloadedManifest = false;
+            ScenarioManager.allScenarios.Clear();
             SceneManager.sceneNames = new List<string> { game == "pharmacy" ? "Pharmacy Loading Scene" : "Hospital Loading Scene", "Pharmacy", "Clinic", "Hospital", "City" };
             SceneManager.sceneBuilder = Build;
             Resources.provider = Placeholder;
@@ -162,6 +166,7 @@ namespace Host
 
             var main = menu.GetComponent<EvleNor.MainMenu>();
             main.canvasUI.AddComponent<MenuActivator>();
+            Button(main.canvasUI, "LoadScenarioButton", () => On<EvleNor.MainMenu>().openSubMenu("LoadScenarioMenu"));
             Button(main.canvasUI, "BuyButton", null).gameObject.AddComponent<BuyButtonActivator>();
             Button(main.canvasUI, "RedeemLicenseButton", () => On<EvleNor.MainMenu>().openSubMenu("RedeemLicenseMenu"));
             if (main is SydaNex.MainMenu pharmacyMain)
