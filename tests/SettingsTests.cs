@@ -234,6 +234,18 @@ namespace Tests
         }
 
         [Fact]
+        public void TheHospitalGamesProfileSavesTheDefaultRole()
+        {
+            Start("hospital");
+            LoggedIn();
+            Open<PlayerProfileSettingsMenu>("playerProfileSettingsButton");
+            Do("type \"Main Menu/PlayerProfileSettingsMenu/playerNameInput\" Ada");
+            Do("click \"Main Menu/PlayerProfileSettingsMenu/saveButton\"");
+            WaitFor(() => Account().preferences.GetValueOrDefault("playerName") == "Ada", "the saved profile");
+            Assert.Equal(PlayerProfileSettingsMenu.playerDefaultRole.ToString(), Account().preferences["playerDefaultRole"]); // the base menu saves the role
+        }
+
+        [Fact]
         public void SettingsComeBackAfterLoggingOutAndInOnAnotherDevice()
         {
             LoggedIn();
