@@ -152,6 +152,9 @@ namespace Tests
             Do("click \"Main Menu/AudioSettingsMenu/backButton\"");
             WaitFor(() => Menu<EvleNor.MainMenu>().isOpen, "the main menu");
             Assert.Contains(Globals.audioSourceRoundRobin.GetComponentsInChildren<AudioSource>(true), a => a.volume == 0.3f); // the menu's closing sound
+            var narrator = Globals.sceneManager.narrator;
+            narrator.PlayVoice(AudioClip.Create("line", 4410, 1, 44100, false), "Hello", 0.1f); // a line spoken with no voice mixer
+            Assert.Equal(0.4f, narrator.voiceSource.volume);
             WaitFor(() => Account().preferences.GetValueOrDefault("VoiceVolume") == "0.4", "the saved volumes");
             Assert.Equal(("0.5", "0.3", "0.2"), (Account().preferences["AudioVolume"], Account().preferences["SfxVolume"], Account().preferences["MusicVolume"]));
         }
