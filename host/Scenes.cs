@@ -79,7 +79,6 @@ namespace Host
             Resources.provider = Placeholder;
             SceneManager.LoadScene(0);
             EngineLoop.Step();
-            if (EngineLoop.RunUntil(() => LoadGameSystem.isLoaded, 1)) WireLibrary();
         }
 
         // The loading scene holds the loader of the game system: a prefab with the managers, the menus
@@ -146,7 +145,6 @@ namespace Host
         // the buttons of the purchase and licence-key menus.
         static void Library(GameObject menu, bool pharmacy)
         {
-            clicks.Clear();
             var load = menu.GetComponent<LoadScenarioMenu>();
             var list = (PopulateScenarioList)Child(load.canvasUI, "ScenarioList").AddComponent(pharmacy ? typeof(SydaNex.PharmacyPopulateScenarioList) : typeof(PopulateScenarioList));
             load.populator = list;
@@ -166,19 +164,26 @@ namespace Host
 
             var main = menu.GetComponent<EvleNor.MainMenu>();
             main.canvasUI.AddComponent<MenuActivator>();
-            Button(main.canvasUI, "LoadScenarioButton", () => On<EvleNor.MainMenu>().openSubMenu("LoadScenarioMenu"));
-            Button(main.canvasUI, "BuyButton", null).gameObject.AddComponent<BuyButtonActivator>();
-            Button(main.canvasUI, "RedeemLicenseButton", () => On<EvleNor.MainMenu>().openSubMenu("RedeemLicenseMenu"));
+            var wiring = menu.transform.parent.gameObject.AddComponent<PersistentCalls>();
+            UnityEngine.UI.Button Button(Menu menu, string name, Component target, string method, string argument = null)
+            {
+                var button = Child(menu.canvasUI, name).AddComponent<UnityEngine.UI.Button>();
+                if (method != null) wiring.Add(button.gameObject, target, method, argument);
+                return button;
+            }
+            Button(main, "LoadScenarioButton", main, "openSubMenu", "LoadScenarioMenu");
+            Button(main, "BuyButton", null, null).gameObject.AddComponent<BuyButtonActivator>();
+            Button(main, "RedeemLicenseButton", main, "openSubMenu", "RedeemLicenseMenu");
             if (main is SydaNex.MainMenu pharmacyMain)
             {
-                pharmacyMain.EditScenarioButton = Button(main.canvasUI, "EditScenarioButton", () => On<SydaNex.MainMenu>().OpenEditScenarioMenu());
-                Button(main.canvasUI, "CreateScenarioButton", () => On<SydaNex.MainMenu>().CreateNewScenario()).gameObject.AddComponent<EditScenarioButtonActivator>();
+                pharmacyMain.EditScenarioButton = Button(main, "EditScenarioButton", main, "OpenEditScenarioMenu");
+                Button(main, "CreateScenarioButton", main, "CreateNewScenario").gameObject.AddComponent<EditScenarioButtonActivator>();
             }
-            var buy = menu.GetComponent<PleaseBuyMenu>().canvasUI;
-            Button(buy, "buyNowButton", () => On<PleaseBuyMenu>().BuyNow());
-            Button(buy, "buyForOrganisationButton", () => On<PleaseBuyMenu>().BuyViaWebsite(true));
-            Button(buy, "emailUsButton", () => On<PleaseBuyMenu>().EmailUs());
-            Button(buy, "closeButton", () => On<PleaseBuyMenu>().close());
+            var buy = menu.GetComponent<PleaseBuyMenu>();
+            Button(buy, "buyNowButton", buy, "BuyNow");
+            Button(buy, "buyForOrganisationButton", buy, "BuyViaWebsite", "True");
+            Button(buy, "emailUsButton", buy, "EmailUs");
+            Button(buy, "closeButton", buy, "close", "True");
             // The store's products: the list's last three children are its error text, loading text and item template.
             var store = menu.GetComponent<BuyMenu>();
             store.populator = Child(store.canvasUI, "ProductList").AddComponent<BuyPopulator>();
@@ -187,7 +192,8 @@ namespace Host
             if (menu.GetComponent<RedeemLicenseMenu>() is RedeemLicenseMenu redeem)
             {
                 redeem.input = Child(redeem.canvasUI, "keyInput").AddComponent<UnityEngine.UI.InputField>();
-                Button(redeem.canvasUI, "submitButton", () => On<RedeemLicenseMenu>().Submit());
+                wiring.Add(redeem.input.gameObject, redeem, "SetKey");
+                Button(redeem, "submitButton", redeem, "Submit");
             }
         }
 
@@ -204,24 +210,6 @@ namespace Host
                 else if (!path.EndsWith("Rating")) t.gameObject.AddComponent<UnityEngine.UI.Text>();
             }
             return prefab;
-        }
-
-        // The listeners a scene wires in its editor are added to the game system's copy once it is loaded
-        // (listeners added in code are not copied); each finds its menu when clicked.
-        static readonly List<(string path, UnityEngine.Events.UnityAction onClick)> clicks = new List<(string, UnityEngine.Events.UnityAction)>();
-        static T On<T>() where T : Component => Globals.MenuGameObject.GetComponent<T>();
-
-        static UnityEngine.UI.Button Button(GameObject canvas, string name, UnityEngine.Events.UnityAction onClick)
-        {
-            if (onClick != null) clicks.Add((canvas.name + "/" + name, onClick));
-            return Child(canvas, name).AddComponent<UnityEngine.UI.Button>();
-        }
-
-        static void WireLibrary()
-        {
-            foreach (var (path, onClick) in clicks) Globals.MenuGameObject.transform.Find(path).GetComponent<UnityEngine.UI.Button>().onClick.AddListener(onClick);
-            clicks.Clear();
-            if (On<RedeemLicenseMenu>() is RedeemLicenseMenu redeem) redeem.input.onValueChanged.AddListener(redeem.SetKey);
         }
 
         // A TextAsset the pharmacy game ships, from its plain file beside 001's code.

@@ -161,7 +161,6 @@ namespace Server
                     rated.ratings[user.id] = rating;
                     return Message("Rating saved", 200);
                 case "add_score":
-                    if (store.WithVersion(simvId) == null) return Message("Unknown scenario version", 400);
                     scores.Add(new Dictionary<string, string>(new[] { "simulationID", "simv_id", "scenario_score", "time_taken" }.ToDictionary(k => k, k => F(k) ?? ""))
                         { ["user"] = user.id, ["created_dt"] = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss") });
                     return Json(new { simc_simv_id = simvId, simc_created_dt = scores[^1]["created_dt"], simc_score = int.TryParse(F("scenario_score"), out var s) ? s : 0, simc_usr_id = int.Parse(user.id), simc_id = scores.Count });
