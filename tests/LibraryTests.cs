@@ -139,9 +139,10 @@ namespace Tests
             WaitFor(() => ScenarioManager.allScenarios.Any(s => s.scenarioName == "Stale Copy" && s.version == 1f), "version 1");
             Scenario.StartLoadingScenario(ScenarioManager.allScenarios.Single(s => s.scenarioName == "Stale Copy"));
             WaitFor(() => File.Exists(ScenarioXml("Stale Copy_en_au")), "version 1 on disk");
-            Stored(4, "Stale Copy", "2.00");
+            Stored(4, "Stale Copy", "2");
             Do("call \"Main Menu\" LoadScenarioMenu.Refresh");
             WaitFor(() => ScenarioManager.allScenarios.Any(s => s.scenarioName == "Stale Copy" && s.version == 2f), "version 2 listed");
+            Assert.Equal(2, server.store.scenarios.Single(s => s.simulationId == 4).versions.Count);
             Scenario.StartLoadingScenario(ScenarioManager.allScenarios.Single(s => s.scenarioName == "Stale Copy"));
             WaitFor(() => File.ReadAllText(ScenarioXml("Stale Copy_en_au")).Contains("<version>2.00</version>"), "version 2 on disk");
         }
@@ -192,6 +193,8 @@ namespace Tests
             WaitFor(() => Menu<EvleNor.MainMenu>().isOpen, "the main menu");
             Assert.Null(GameObject.Find("Main Menu/MainMenu/BuyButton"));
             Assert.NotNull(GameObject.Find("Main Menu/MainMenu/CreateScenarioButton"));
+            WaitFor(() => ScenarioManager.allScenarios.Count == 3, "the pharmacy scenarios");
+            Assert.All(ScenarioManager.allScenarios, s => Assert.True(s.canPlay && !s.canEdit));
             actions.Settle(1f);
             Assert.False(Menu<PleaseBuyMenu>().isOpen);
         }
