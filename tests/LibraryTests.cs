@@ -261,12 +261,11 @@ namespace Tests
         {
             Registered("secret1").preferences.TryRemove("FirstTimeSetupCompleted", out _);
             LogIn("secret1", false);
-            WaitFor(() => Menu<RegionSettingsMenu>().isOpen, "first-time setup: region");
-            Do("click \"Main Menu/PharmacyRegionSettingsMenu/saveButton\"");
-            WaitFor(() => Menu<ControlSettingsMenu>().isOpen, "first-time setup: controls");
-            Do("click \"Main Menu/ControlSettingsMenu/saveButton\"");
-            WaitFor(() => Menu<PlayerProfileSettingsMenu>().isOpen, "first-time setup: profile");
-            Do("click \"Main Menu/PlayerProfileSettingsMenu/saveButton\"");
+            foreach (var settings in new[] { "PharmacyRegionSettingsMenu", "ControlSettingsMenu", "PlayerProfileSettingsMenu" })
+            {
+                WaitFor(() => GameObject.Find($"Main Menu/{settings}/saveButton") != null, "first-time setup: " + settings);
+                Do($"click \"Main Menu/{settings}/saveButton\"");
+            }
             WaitFor(() => ConfirmDialogBox.instance.isOpen, "the tutorial question");
             Do("click \"Main Menu/ConfirmDialogBox/okButton\"");
             Assert.Equal("ConfirmBox/Hospital or Community Tutorial Message", ConfirmDialogBox.instance.messageText.text);
