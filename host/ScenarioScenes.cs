@@ -54,12 +54,11 @@ namespace Host
             new Row(All, "Sink", null, new Vector3(3, 1, 10), typeof(InteractiveSink)),
             new Row(All, "Pen", null, new Vector3(5, 1, 7), typeof(TakeableObject)),
             new Row("Pharmacy Clinic", "Phone", null, new Vector3(4, 1, 7), typeof(InteractivePhone)),
-            new Row("Hospital Clinic", "Bed", null, new Vector3(20, 0, 15), typeof(InteractiveBed)),
             new Row("Hospital Clinic", "Vitals Monitor", null, new Vector3(21, 1, 15), typeof(InteractiveVitalsMonitor)),
-            new Row("Hospital Clinic", "Bed/GEO_HospitalBlanket", null, new Vector3(20, 0, 15), typeof(SkinnedMeshRenderer)),
-            // The hospital game's props: a bed's pillow, and a street light that turns on in the dark.
-            new Row("Hospital", "Bed/Pillow", null, new Vector3(20, 1, 14), typeof(Animator), typeof(HospitalSim.PillowController))
-                { setup = pillow => { pillow.GetComponent<HospitalSim.PillowController>().pillowDepressed = 0.5f; pillow.GetComponentInParent<InteractiveBed>().pillowAnimator = pillow.GetComponent<Animator>(); } },
+            new Row("Hospital Clinic", "Bed 1/GEO_HospitalBlanket", null, new Vector3(20, 0, 16), typeof(SkinnedMeshRenderer)),
+            // The hospital game's props: a pillow on a bed, and a street light that turns on in the dark.
+            new Row("Hospital", "Bed 1/Pillow", null, new Vector3(20, 1, 15), typeof(Animator), typeof(HospitalSim.PillowController))
+                { setup = pillow => pillow.GetComponent<HospitalSim.PillowController>().pillowDepressed = 0.5f },
             new Row("Hospital City", "Street Light", null, new Vector3(30, 0, 40), typeof(Animator), typeof(HospitalSim.StreetLightController)),
         })
         // The pharmacy: shelves with their robot waypoints, the dispensing computer and robot; a bed with its charts.
@@ -82,20 +81,26 @@ namespace Host
 
         // The NPC avatars the shipped scenarios name, and the player avatars the profile offers.
         public static readonly string[] NPCAvatars = { "middle_aged_man", "middle_aged_anglo_woman", "young_woman", "old_man", "police_officer" };
-        public static readonly string[] PlayerAvatars = { "Female Pharmacist", "Male Pharmacist" };
+        public static readonly string[] PlayerAvatars = { "Player Male", "Player Female" };
         static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
 
         // Builds the named scenario scene.
         public static void Build(string scene)
         {
+            var objects = new Dictionary<Row, GameObject>();
             foreach (var row in Rows.Where(r => r.scenes.Split(' ').Contains(scene)))
             {
-                var path = row.name.Split('/');
-                var go = new GameObject(path[^1]);
-                if (path.Length > 1) go.transform.SetParent(GameObject.Find(path[0]).transform, false);
+                var go = objects[row] = new GameObject(row.name.Split('/')[^1]);
                 if (row.tag != null) go.tag = row.tag;
                 go.transform.position = row.position;
+            }
+            foreach (var (row, go) in objects.Where(o => o.Key.name.Contains('/')))
+                go.transform.SetParent(objects.Values.First(p => p.name == row.name.Split('/')[0]).transform, true);
+            // Children's components first: a parent's Awake finds its parts.
+            foreach (var (row, go) in objects.OrderByDescending(o => o.Key.name.Count(c => c == '/')))
                 foreach (var t in row.components) go.AddComponent(t);
+            foreach (var (row, go) in objects)
+            {
                 row.setup?.Invoke(go);
                 if (go.GetComponent<InteractiveObject>() is InteractiveObject io)
                 {
@@ -117,6 +122,7 @@ namespace Host
             spawnManager.GetComponent<SimSceneManager>().narrator = Scenes.Child(spawnManager.gameObject, "Narrator").AddComponent<Conversationalist>();
             spawnManager.availableNPCs = NPCAvatars.Select(n => Avatar(n, typeof(Animator), typeof(AudioSource))).ToArray();
             spawnManager.playerPrefabs = PlayerAvatars.Select(n => Avatar(n, typeof(Animator), typeof(PlayerNetworked), typeof(PlayerWalker))).ToArray();
+            foreach (var player in spawnManager.playerPrefabs) player.GetComponent<PlayerNetworked>().profilePic = new Texture2D(1, 1, TextureFormat.RGB24, false);
             spawnManager.addressableLabels = NPCAvatars;
             spawnManager.addressableNPCAssetRefs = NPCAvatars.Select(n => new AssetReferenceGameObject(n)).ToArray();
             Addressables.catalog = key => prefabs.TryGetValue(key as string ?? "", out var p) ? p : null;

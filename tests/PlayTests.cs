@@ -35,7 +35,7 @@ namespace Tests
             Play();
             Assert.Equal("Pharmacy", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Assert.Equal("Counter Spawn Point", Patient.spawnPoint + " Spawn Point");
-            Assert.Equal("Female Pharmacist(Clone)", Globals.playerManager.avatar.name);
+            Assert.Equal("Player Male(Clone)", Globals.playerManager.avatar.name);
             Assert.NotNull(EvleNor.Scenario.scenarioTimeManager);
 
             Patient.gameObject.transform.position = new Vector3(40, 0, 40);
@@ -110,7 +110,7 @@ namespace Tests
             EvleNor.Scenario.StartLoadingScenario(ScenarioManager.allScenarios.Single(s => s.scenarioName == "Ward Admission"));
             WaitFor(() => EvleNor.Scenario.usedEvents.ContainsKey("scenario.loaded"), "the scenario loaded");
             if (Menu<ErrorMenu>().isOpen) Do("click \"Main Menu/ErrorMenu/okButton\"");
-            Assert.Equal(0.5f, GameObject.Find("Bed/Pillow").GetComponent<Animator>().GetFloat("depressed"));
+            Assert.Equal(0.5f, GameObject.Find("Bed 1/Pillow").GetComponent<Animator>().GetFloat("depressed"));
 
             Do("click Sink");
             Do("click \"Context Menu\" \"Functions/wash hands\"");
