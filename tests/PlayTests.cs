@@ -101,6 +101,27 @@ namespace Tests
         }
 
         [Fact]
+        public void HighScoresOfAScenarioAndItsVersion()
+        {
+            var account = LoggedIn();
+            lock (server.accounts)
+                server.scores.Add(new System.Collections.Generic.Dictionary<string, string> { ["simulationID"] = "1", ["simv_id"] = "1", ["scenario_score"] = "7", ["time_taken"] = "60", ["user"] = account.id, ["created_dt"] = "2026-01-01 10:00:00" });
+            WaitFor(() => ScenarioManager.allScenarios.Any(s => s.scenarioName == "Tutorial Scenario"), "the manifest");
+            Do("call \"Main Menu\" MainMenu.openSubMenu HighScoresMenu");
+            Do("call \"Main Menu\" HighScoresMenu.ReportChosenScenario " + ScenarioManager.allScenarios.FindIndex(s => s.scenarioName == "Tutorial Scenario"));
+            Do("call \"Main Menu\" HighScoresMenu.RefreshScores");
+            var board = Actions.Show();
+            Assert.Contains("/Player: " + name, board);
+            Assert.Contains("/Score: 7", board);
+            Assert.Contains("dropdown Main Menu/HighScoresMenu/versionsDropdown = 1.00", board);
+
+            Do("call \"Main Menu\" HighScoresMenu.ReportVersion 0");
+            Do("call \"Main Menu\" HighScoresMenu.RefreshScores");
+            Assert.Contains("/Score: 7", Actions.Show());
+            Assert.True(Called("get_scores"));
+        }
+
+        [Fact]
         public void TheHospitalGameChecksThePatientsVitalsUntilTheTimeLimitEndsItsScenario()
         {
             Start("hospital");
