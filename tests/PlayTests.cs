@@ -174,5 +174,41 @@ namespace Tests
             WaitFor(() => Globals.scenario.scenarioManifestItem.scenarioName == "Hospital Tutorial Scenario" && EvleNor.Scenario.usedEvents.ContainsKey("scenario.loaded"), "the linked hospital tutorial");
             Assert.Equal("Hospital", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         }
+
+        // Talks a scenario's patient through its first option and the one that ends it; the score card follows.
+        void TalkToTheEnd(string dialog, string first, string last)
+        {
+            if (Menu<ErrorMenu>().isOpen) Do("click \"Main Menu/ErrorMenu/okButton\""); // the learning objectives
+            if (Menu<EvleNor.MainMenu>().isOpen) Do("key Escape"); // back to the scenario
+            Do("click \"" + Patient.gameObject.name + "\"");
+            Do($"click \"Main Menu/{dialog}\" \"{first}\"");
+            Do($"click \"Main Menu/{dialog}\" \"{last}\"");
+            WaitFor(() => Menu<ScoreCardMenu>().isOpen, "the score card");
+        }
+
+        [Fact]
+        public void AnExamCodePlaysTheExamsScenariosInTurnThenItsSummary()
+        {
+            System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", data);
+            LoggedIn();
+            WaitFor(() => ScenarioManager.downloadedManifest, "the manifest");
+            RunLinkReader("pharmsim://?examAccessCode=PHARM-EXAM-1");
+            WaitFor(() => ConfirmDialogBox.instance.isOpen, "the exam's introduction");
+            Do("click \"Main Menu/ConfirmDialogBox/okButton\"");
+            WaitFor(() => EvleNor.Scenario.examMode && Globals.scenario.scenarioManifestItem.scenarioName == "Tutorial Scenario" && EvleNor.Scenario.usedEvents.ContainsKey("scenario.loaded"), "the exam's first scenario");
+            TalkToTheEnd("PharmacyDialogMenu", "Hello, how can I help you today?", "Thank you, goodbye.");
+            Assert.DoesNotContain("TryAgainButton", Actions.Show());
+
+            Do("call \"Main Menu\" PharmacyScoreCardMenu.ContinueToNext");
+            WaitFor(() => Globals.scenario.scenarioManifestItem.scenarioName == "Hospital Tutorial Scenario" && EvleNor.Scenario.usedEvents.ContainsKey("scenario.loaded"), "the exam's second scenario");
+            TalkToTheEnd("PharmacyDialogMenu", "Hello, I am the ward pharmacist. Which medicines do you take at home?", "Thank you, I will check it with your doctor.");
+            Do("click \"Main Menu/PharmacyScoreCardMenu/ExamSummaryButton\"");
+            Assert.True(Menu<ExamSummaryMenu>().isOpen);
+            var summary = Menu<ExamSummaryMenu>().summaryText.text;
+            Assert.Contains("Tutorial Scenario\t4 / 10", summary);
+            Assert.Contains("Hospital Tutorial Scenario\t5 / 10", summary);
+            Assert.Contains("\t9 / 20", summary);
+            Assert.False(EvleNor.Scenario.examMode);
+        }
     }
 }

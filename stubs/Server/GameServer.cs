@@ -114,7 +114,7 @@ namespace Server
                         return Message("This licence could not be validated", 403);
                 }
                 // The content: scenarios (GameServer.Library.cs), authoring (GameServer.Authoring.cs), products (GameServer.Products.cs).
-                var answer = Library(context, method, F, user) ?? Authoring(context, method, F, user) ?? Products(context, method, F, user);
+                var answer = Library(context, method, F, user) ?? Authoring(context, method, F, user) ?? Products(context, method, F, user) ?? Exams(context, method, F, user);
                 if (answer != null) return answer;
                 if (user == null) return Message("Not logged in", 403);
                 switch (method)

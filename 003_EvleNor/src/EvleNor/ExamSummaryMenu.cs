@@ -15,6 +15,10 @@ namespace EvleNor
         public override void open(bool playSound = true)
         {
             ExamManager exam = Globals.examManager;
+            // From the last scenario's score card the exam takes its last step: that scenario's
+            // score is recorded and exam mode ends.
+            if (Scenario.examMode && !exam.ExamInProgress())
+                exam.ContinueExam();
             StringBuilder summary = new StringBuilder();
 
             // Scores are recorded per finished scenario, so a scenario cut short by the time
