@@ -35,7 +35,7 @@ namespace Tests
             Play();
             Assert.Equal("Pharmacy", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Assert.Equal("Counter Spawn Point", Patient.spawnPoint + " Spawn Point");
-            Assert.Equal("Female Pharmacist(Clone)", Globals.playerManager.avatar.name);
+            Assert.Equal("Player Male(Clone)", Globals.playerManager.avatar.name);
             Assert.NotNull(EvleNor.Scenario.scenarioTimeManager);
 
             Patient.gameObject.transform.position = new Vector3(40, 0, 40);
@@ -101,6 +101,27 @@ namespace Tests
         }
 
         [Fact]
+        public void HighScoresOfAScenarioAndItsVersion()
+        {
+            var account = LoggedIn();
+            lock (server.accounts)
+                server.scores.Add(new System.Collections.Generic.Dictionary<string, string> { ["simulationID"] = "1", ["simv_id"] = "1", ["scenario_score"] = "7", ["time_taken"] = "60", ["user"] = account.id, ["created_dt"] = "2026-01-01 10:00:00" });
+            WaitFor(() => ScenarioManager.allScenarios.Any(s => s.scenarioName == "Tutorial Scenario"), "the manifest");
+            Do("call \"Main Menu\" MainMenu.openSubMenu HighScoresMenu");
+            Do("call \"Main Menu\" HighScoresMenu.ReportChosenScenario " + ScenarioManager.allScenarios.FindIndex(s => s.scenarioName == "Tutorial Scenario"));
+            Do("call \"Main Menu\" HighScoresMenu.RefreshScores");
+            var board = Actions.Show();
+            Assert.Contains("/Player: " + name, board);
+            Assert.Contains("/Score: 7", board);
+            Assert.Contains("dropdown Main Menu/HighScoresMenu/versionsDropdown = 1.00", board);
+
+            Do("call \"Main Menu\" HighScoresMenu.ReportVersion 0");
+            Do("call \"Main Menu\" HighScoresMenu.RefreshScores");
+            Assert.Contains("/Score: 7", Actions.Show());
+            Assert.True(Called("get_scores"));
+        }
+
+        [Fact]
         public void TheHospitalGameChecksThePatientsVitalsUntilTheTimeLimitEndsItsScenario()
         {
             Start("hospital");
@@ -110,7 +131,7 @@ namespace Tests
             EvleNor.Scenario.StartLoadingScenario(ScenarioManager.allScenarios.Single(s => s.scenarioName == "Ward Admission"));
             WaitFor(() => EvleNor.Scenario.usedEvents.ContainsKey("scenario.loaded"), "the scenario loaded");
             if (Menu<ErrorMenu>().isOpen) Do("click \"Main Menu/ErrorMenu/okButton\"");
-            Assert.Equal(0.5f, GameObject.Find("Bed/Pillow").GetComponent<Animator>().GetFloat("depressed"));
+            Assert.Equal(0.5f, GameObject.Find("Bed 1/Pillow").GetComponent<Animator>().GetFloat("depressed"));
 
             Do("click Sink");
             Do("click \"Context Menu\" \"Functions/wash hands\"");
@@ -152,6 +173,42 @@ namespace Tests
             RunLinkReader("pharmsim://?scenarioID=2");
             WaitFor(() => Globals.scenario.scenarioManifestItem.scenarioName == "Hospital Tutorial Scenario" && EvleNor.Scenario.usedEvents.ContainsKey("scenario.loaded"), "the linked hospital tutorial");
             Assert.Equal("Hospital", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        }
+
+        // Talks a scenario's patient through its first option and the one that ends it; the score card follows.
+        void TalkToTheEnd(string dialog, string first, string last)
+        {
+            if (Menu<ErrorMenu>().isOpen) Do("click \"Main Menu/ErrorMenu/okButton\""); // the learning objectives
+            if (Menu<EvleNor.MainMenu>().isOpen) Do("key Escape"); // back to the scenario
+            Do("click \"" + Patient.gameObject.name + "\"");
+            Do($"click \"Main Menu/{dialog}\" \"{first}\"");
+            Do($"click \"Main Menu/{dialog}\" \"{last}\"");
+            WaitFor(() => Menu<ScoreCardMenu>().isOpen, "the score card");
+        }
+
+        [Fact]
+        public void AnExamCodePlaysTheExamsScenariosInTurnThenItsSummary()
+        {
+            System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", data);
+            LoggedIn();
+            WaitFor(() => ScenarioManager.downloadedManifest, "the manifest");
+            RunLinkReader("pharmsim://?examAccessCode=PHARM-EXAM-1");
+            WaitFor(() => ConfirmDialogBox.instance.isOpen, "the exam's introduction");
+            Do("click \"Main Menu/ConfirmDialogBox/okButton\"");
+            WaitFor(() => EvleNor.Scenario.examMode && Globals.scenario.scenarioManifestItem.scenarioName == "Tutorial Scenario" && EvleNor.Scenario.usedEvents.ContainsKey("scenario.loaded"), "the exam's first scenario");
+            TalkToTheEnd("PharmacyDialogMenu", "Hello, how can I help you today?", "Thank you, goodbye.");
+            Assert.DoesNotContain("TryAgainButton", Actions.Show());
+
+            Do("call \"Main Menu\" PharmacyScoreCardMenu.ContinueToNext");
+            WaitFor(() => Globals.scenario.scenarioManifestItem.scenarioName == "Hospital Tutorial Scenario" && EvleNor.Scenario.usedEvents.ContainsKey("scenario.loaded"), "the exam's second scenario");
+            TalkToTheEnd("PharmacyDialogMenu", "Hello, I am the ward pharmacist. Which medicines do you take at home?", "Thank you, I will check it with your doctor.");
+            Do("click \"Main Menu/PharmacyScoreCardMenu/ExamSummaryButton\"");
+            Assert.True(Menu<ExamSummaryMenu>().isOpen);
+            var summary = Menu<ExamSummaryMenu>().summaryText.text;
+            Assert.Contains("Tutorial Scenario\t4 / 10", summary);
+            Assert.Contains("Hospital Tutorial Scenario\t5 / 10", summary);
+            Assert.Contains("\t9 / 20", summary);
+            Assert.False(EvleNor.Scenario.examMode);
         }
     }
 }
