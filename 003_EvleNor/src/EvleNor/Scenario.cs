@@ -89,12 +89,13 @@ namespace EvleNor
 
 			Debug.Log("Scenario::LoadScenario:: Loading from " + xmlFilename);
 			xmlDoc = new XmlHelper();
+			// Set before the file is read, so a download that a missing file starts stamps this file.
+			filename = xmlFilename;
 
 			try
 			{
 				xmlDoc.Load(xmlFilename);
 
-				filename = xmlFilename;
 				LoadMetadata(directory, xmlFilename, true);
 				int idVal;
 				// When parsing fails, TryParse leaves idVal at 0, so simv_id_loaded becomes 0 for
