@@ -1,0 +1,157 @@
+using System.IO;
+using System.Linq;
+using EvleNor;
+using Host;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    // The play jobs, driven as a user drives the pharmacy game: load a scenario, talk, interact, end
+    // and score, high scores, exams, deep links.
+    public class PlayTests : GameTest
+    {
+        const string Options = "Main Menu/PharmacyDialogMenu/Scroll View/Viewport/Options";
+
+        // Logs in and loads the server's free tutorial, as its item in the scenario list does; the
+        // learning objectives show first.
+        void Play(bool gamerControls = true)
+        {
+            Registered("secret1").preferences["gamerControls"] = gamerControls ? "1" : "0";
+            LogIn("secret1", false);
+            WaitFor(() => ScenarioManager.allScenarios.Any(s => s.scenarioName == "Tutorial Scenario"), "the manifest");
+            EvleNor.Scenario.SetEditMode(false);
+            EvleNor.Scenario.StartLoadingScenario(ScenarioManager.allScenarios.Single(s => s.scenarioName == "Tutorial Scenario"));
+            WaitFor(() => EvleNor.Scenario.usedEvents.ContainsKey("scenario.loaded"), "the scenario loaded");
+            Assert.Contains("Greet the customer, ask about the symptoms", Actions.Show());
+            Do("click \"Main Menu/ErrorMenu/okButton\"");
+        }
+
+        static Conversationalist Patient => Conversationalist.allConversationalists["patient1"];
+
+        [Fact]
+        public void LoadAndPlayAScenarioThenReloadItsScene()
+        {
+            Play();
+            Assert.Equal("Pharmacy", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.Equal("Counter Spawn Point", Patient.spawnPoint + " Spawn Point");
+            Assert.Equal("Female Pharmacist(Clone)", Globals.playerManager.avatar.name);
+            Assert.NotNull(EvleNor.Scenario.scenarioTimeManager);
+
+            Patient.gameObject.transform.position = new Vector3(40, 0, 40);
+            var patient = Patient.gameObject;
+            EvleNor.Scenario.StartLoadingScenario(Globals.scenario.scenarioManifestItem);
+            WaitFor(() => Conversationalist.allConversationalists.ContainsKey("patient1") && Patient.gameObject != patient, "the patient again");
+            Assert.Equal(new Vector3(5, 0, 8), Patient.transform.position);
+        }
+
+        [Fact]
+        public void TalkToThePatientThroughTheDialogMenu()
+        {
+            Play();
+            Do("click \"" + Patient.gameObject.name + "\"");
+            Assert.True(Menu<DialogMenu>().isOpen);
+            var screen = Actions.Show();
+            Assert.Contains("Tab Greeting", screen);
+            Assert.Contains("Hello, how can I help you today?", screen);
+            Assert.DoesNotContain("Do you have any other symptoms?", screen);
+
+            Do("click \"" + Options + "/Dialog Option greet\"");
+            Assert.Equal("Hi. I have had a headache since this morning.", Patient.npcText.textRenderer.text);
+            Assert.Equal(4, Globals.scenario.runningScoreTotal);
+            Assert.Contains("Tab Questions", Actions.Show());
+            Do("click \"Main Menu/PharmacyDialogMenu/TabGroupLayout/Tab Questions\"");
+            Assert.Contains("Do you have any other symptoms?", Actions.Show());
+        }
+
+        [Fact]
+        public void InteractWithAnObjectThroughTheContextMenu()
+        {
+            Play(gamerControls: false);
+            Do("click Pen");
+            Assert.True(Globals.contextMenu.isOpen);
+            var menu = Actions.Show();
+            foreach (var action in new[] { "examine", "take", "use", "look at" }) Assert.Contains(": Functions/" + action, menu);
+
+            Do("click \"Context Menu\" Functions/take");
+            Assert.True(EvleNor.Scenario.usedEvents.ContainsKey("player.pen.take"));
+            Assert.Equal(1, Globals.scenario.runningScoreTotal);
+            Assert.Contains(Globals.playerManager.inventory, o => o.objectName == "Pen");
+        }
+
+        [Fact]
+        public void EndTheScenarioSeeTheScoreCardAndPlayTheFollowUp()
+        {
+            Play();
+            Do("click \"" + Patient.gameObject.name + "\"");
+            Do("click \"Main Menu/PharmacyDialogMenu\" \"Hello, how can I help you today?\"");
+            Do("click \"Main Menu/PharmacyDialogMenu\" \"Thank you, goodbye.\"");
+            WaitFor(() => Menu<ScoreCardMenu>().isOpen, "the score card");
+            var card = Actions.Show();
+            Assert.Contains("Points: 4 / 10", card);
+            Assert.Contains("Feedback: Greeted the customer", card);
+            WaitFor(() => Account().preferences.TryGetValue("scenariosCompleted", out var n) && n == "1", "scenariosCompleted counted");
+            lock (server.accounts) Assert.Contains(server.scores, s => s["user"] == Account().id && s["scenario_score"] == "4");
+
+            Assert.Contains("button Main Menu/PharmacyScoreCardMenu/PlayNextButton", card);
+
+            Do("call \"Main Menu\" PharmacyScoreCardMenu.ContinueToNext");
+            WaitFor(() => Globals.scenario.scenarioManifestItem.scenarioName == "Hospital Tutorial Scenario" && EvleNor.Scenario.usedEvents.ContainsKey("scenario.loaded"), "the follow-up scenario");
+            Assert.Equal("Hospital", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void TheHospitalGameChecksThePatientsVitalsUntilTheTimeLimitEndsItsScenario()
+        {
+            Start("hospital");
+            Registered("secret1").preferences["gamerControls"] = "0";
+            LogIn("secret1", false);
+            WaitFor(() => ScenarioManager.allScenarios.Any(s => s.scenarioName == "Ward Admission"), "the hospital manifest");
+            EvleNor.Scenario.StartLoadingScenario(ScenarioManager.allScenarios.Single(s => s.scenarioName == "Ward Admission"));
+            WaitFor(() => EvleNor.Scenario.usedEvents.ContainsKey("scenario.loaded"), "the scenario loaded");
+            if (Menu<ErrorMenu>().isOpen) Do("click \"Main Menu/ErrorMenu/okButton\"");
+            Assert.Equal(0.5f, GameObject.Find("Bed/Pillow").GetComponent<Animator>().GetFloat("depressed"));
+
+            Do("click Sink");
+            Do("click \"Context Menu\" \"Functions/wash hands\"");
+            Assert.Equal(0, Globals.playerManager.GetHandGerms());
+            Do("click \"Vitals Monitor\"");
+            Do("click \"Context Menu\" \"Functions/check temperature\"");
+            Do("click \"" + Patient.gameObject.name + "\"");
+            Assert.Equal("Temperature: 38.2", Globals.gameText.text);
+            Assert.Equal(5, Globals.scenario.runningScoreTotal);
+
+            for (var minutes = 0; minutes < 11 && !Globals.scenario.scenarioEnded; minutes++) EngineLoop.Step(60);
+            WaitFor(() => Menu<ScoreCardMenu>().isOpen, "the score card at the time limit");
+            Do("call \"Main Menu\" ScoreCardMenu.TryAgain");
+            WaitFor(() => !Globals.scenario.scenarioEnded && EvleNor.Scenario.usedEvents.ContainsKey("scenario.loaded"), "the scenario again");
+            Assert.Equal(0, Globals.scenario.runningScoreTotal);
+        }
+
+        // LinkReader as a user runs it: it writes the link where the running game looks for it.
+        void RunLinkReader(string link)
+        {
+            var start = new System.Diagnostics.ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
+            start.ArgumentList.Add(Path.Combine(System.AppContext.BaseDirectory, "LinkReader.dll"));
+            start.ArgumentList.Add(link);
+            start.Environment["XDG_CONFIG_HOME"] = data;
+            using var process = System.Diagnostics.Process.Start(start);
+            process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
+        }
+
+        [Fact]
+        public void ALinkLoadsItsScenarioAlsoWhenItComesBeforeTheManifest()
+        {
+            System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", data);
+            RunLinkReader("pharmsim://?scenarioID=1");
+            Registered("secret1");
+            LogIn("secret1", false);
+            WaitFor(() => Globals.scenario.scenarioManifestItem.scenarioName == "Tutorial Scenario" && EvleNor.Scenario.usedEvents.ContainsKey("scenario.loaded"), "the linked tutorial");
+
+            RunLinkReader("pharmsim://?scenarioID=2");
+            WaitFor(() => Globals.scenario.scenarioManifestItem.scenarioName == "Hospital Tutorial Scenario" && EvleNor.Scenario.usedEvents.ContainsKey("scenario.loaded"), "the linked hospital tutorial");
+            Assert.Equal("Hospital", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        }
+    }
+}
