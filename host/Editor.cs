@@ -47,21 +47,21 @@ namespace Host
         public static void Build(GameObject system, GameObject menu, bool pharmacy)
         {
             root = system;
-            if (pharmacy) Forms["editNPCPrefab"] = typeof(SydaNex.PharmacyMainNPCForm);
+            Forms["editNPCPrefab"] = pharmacy ? typeof(SydaNex.PharmacyMainNPCForm) : typeof(MainNPCForm);
             var edit = menu.GetComponent<EditScenarioMenu>();
-            Fill(Tab(edit.canvasUI, "Scenario Metadata").AddComponent<GeneralContentForm>());
-            var actors = Tab(edit.canvasUI, "Actors");
-            var npcs = Tab(actors, "NPCs");
+            Fill(Scenes.Child(edit.canvasUI, "Scenario Metadata").AddComponent<GeneralContentForm>());
+            var actors = Scenes.Child(edit.canvasUI, "Actors");
+            var npcs = Scenes.Child(actors, "NPCs");
             var shown = npcs.AddComponent<Dropdown>();
             edit.npcsDropdown = npcs.AddComponent<NPCsDropdown>();
             edit.npcsDropdown.dropdown = shown;
             names = edit.npcsDropdown;
-            var npc = Tab(actors, "NPC");
-            Tab(npc, "SubmitButton").AddComponent<Button>();
+            var npc = Scenes.Child(actors, "NPC");
+            Scenes.Child(npc, "SubmitButton").AddComponent<Button>();
             var populator = (EditNPCPopulator)npc.AddComponent(pharmacy ? typeof(SydaNex.PharmacyEditNPCPopulator) : typeof(EditNPCPopulator));
             // Its buttons stand beside the forms it rebuilds.
             foreach (var f in Serialized(populator.GetType()))
-                if (f.FieldType == typeof(Button)) f.SetValue(populator, Tab(actors, f.Name).AddComponent<Button>());
+                if (f.FieldType == typeof(Button)) f.SetValue(populator, Scenes.Child(actors, f.Name).AddComponent<Button>());
             edit.npcsDropdown.editNPCPopulator = populator;
             Fill(populator);
             Fill(edit.npcsDropdown);
@@ -78,19 +78,12 @@ namespace Host
             }
         }
 
-        static GameObject Tab(GameObject parent, string name)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            return go;
-        }
-
         // A populator on its own object, whose last child is its add button.
         static T Populator<T>(GameObject parent, string name = "populator") where T : MenuPopulator
         {
-            var go = Tab(parent, name);
+            var go = Scenes.Child(parent, name);
             var populator = go.AddComponent<T>();
-            Tab(go, "AddButton").AddComponent<Button>();
+            Scenes.Child(go, "AddButton").AddComponent<Button>();
             Fill(populator);
             return populator;
         }
@@ -116,13 +109,13 @@ namespace Host
                     f.SetValue(c, typeof(Editor).GetMethod(nameof(Populator), BindingFlags.Static | BindingFlags.NonPublic)?.MakeGenericMethod(f.FieldType).Invoke(null, new object[] { c.gameObject, f.Name }));
                 else if (f.FieldType == typeof(Dropdown) && Options.TryGetValue(f.Name, out var options))
                 {
-                    var dropdown = Tab(c.gameObject, f.Name).AddComponent<Dropdown>();
+                    var dropdown = Scenes.Child(c.gameObject, f.Name).AddComponent<Dropdown>();
                     dropdown.AddOptions(new List<string>(options));
                     f.SetValue(c, dropdown);
                 }
                 else if (f.FieldType == typeof(Dropdown) && f.Name == "regionDropdown")
                 {
-                    var region = Tab(c.gameObject, f.Name);
+                    var region = Scenes.Child(c.gameObject, f.Name);
                     f.SetValue(c, region.AddComponent<Dropdown>());
                     region.AddComponent<RegionDropdown>();
                 }
@@ -148,8 +141,8 @@ namespace Host
                 prefab.AddComponent<Button>();
                 if (Items[name].Length == 0) prefab.AddComponent<Text>();
                 foreach (var child in Items[name])
-                    if (child.EndsWith("Button")) Tab(prefab, child).AddComponent<Button>();
-                    else Tab(prefab, child).AddComponent<Text>();
+                    if (child.EndsWith("Button")) Scenes.Child(prefab, child).AddComponent<Button>();
+                    else Scenes.Child(prefab, child).AddComponent<Text>();
             }
             root = outer;
             return prefab;
