@@ -219,7 +219,7 @@ namespace Tests
             const string P = "\"Main Menu/PlayerProfileSettingsMenu/";
             var screen = Actions.Show();
             Assert.Contains("field Main Menu/PlayerProfileSettingsMenu/playerNameInput = \"Player\"", screen);
-            Assert.Contains("dropdown Main Menu/PlayerProfileSettingsMenu/avatarDropdown = Female Pharmacist [0: Female Pharmacist, 1: Male Pharmacist]", screen);
+            Assert.Contains("dropdown Main Menu/PlayerProfileSettingsMenu/avatarDropdown = Player Male [0: Player Male, 1: Player Female]", screen);
             Assert.Equal(Role.FromStringToIndex("Pharmacist"), PlayerProfileSettingsMenu.playerDefaultRole);
             Do("type " + P + "playerNameInput\" Ada");
             Do("pick " + P + "avatarDropdown\" 1");
