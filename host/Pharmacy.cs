@@ -25,7 +25,7 @@ namespace Host
             ["EditDispensingHistoryPopulator.editDispensingHistoryPrefab"] = typeof(DispensingHistoryForm),
             ["EditDispensingHistoryPopulator.dispensingHistoryPatientDetailsForm"] = typeof(DispensingPatientDetailsForm),
             ["EditAllergiesPopulator.itemPrefab"] = typeof(EditAllergiesForm), ["EditChartedMedicinesPopulator.itemPrefab"] = typeof(EditChartedMedicationForm),
-            ["EditHomeMedicinesPopulator.itemPrefab"] = typeof(EditChartedMedicationForm), ["EditLabResultsPopulator.resultPrefab"] = typeof(EditLabResultForm),
+            ["EditHomeMedicinesPopulator.itemPrefab"] = typeof(EditStringEncapsulatorForm), ["EditLabResultsPopulator.resultPrefab"] = typeof(EditLabResultForm),
             ["EditNotesPopulator.notePrefab"] = typeof(EditPatientNoteForm), ["EditObservationsPopulator.prefab"] = typeof(EditObservationForm),
             ["EditStringEncapsulatedHistoryPopulator.itemPrefab"] = typeof(EditStringEncapsulatorForm),
             ["EditImageAttachmentsPopulator.itemPrefab"] = typeof(PatientImageForm), ["DoseTablePopulator.doseTableLinePrefab"] = typeof(DoseTableLineForm),
@@ -112,6 +112,7 @@ namespace Host
                 box.defaultBehaviour = ""; // a click offers its actions: take, give to, administer
                 Scenes.FillReferences(robot.boxPrefab, box, 0);
             }
+            foreach (var chart in Object.FindObjectsOfType<InteractivePatientChart>()) chart.defaultBehaviour = "review chart";
             foreach (var bed in Object.FindObjectsOfType<InteractiveHospitalBed>())
             {
                 bed.interactivePatientChart = GameObject.Find(bed.name + " Patient Chart")?.GetComponent<InteractivePatientChart>();
@@ -158,6 +159,8 @@ namespace Host
                 {
                     var part = (MonoBehaviour)Scenes.Child(parent, f.Name).AddComponent(ft);
                     f.SetValue(c, part);
+                    // An editable list's populator keeps its add button as its last child.
+                    if (ft.GetMethods().Any(m => m.Name.StartsWith("AddNew"))) Scenes.Child(part.gameObject, "AddButton").AddComponent<Button>();
                     Fill(root, part, depth + 1);
                 }
             }

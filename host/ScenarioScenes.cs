@@ -61,11 +61,12 @@ namespace Host
                 { setup = pillow => pillow.GetComponent<HospitalSim.PillowController>().pillowDepressed = 0.5f },
             new Row("Hospital City", "Street Light", null, new Vector3(30, 0, 40), typeof(Animator), typeof(HospitalSim.StreetLightController)),
         })
-        // The pharmacy: shelves with their robot waypoints, the dispensing computer and robot; a bed with its charts.
+        // The pharmacy: shelves (also a clinic's and a ward's) with their robot waypoints, the dispensing computer and
+        // robot, a pre-placed box; a bed with its charts.
         .Concat(Enumerable.Range(0, 6).SelectMany(n => new[]
         {
-            new Row("Pharmacy", "Shelf_" + n, null, new Vector3(2 * n, 0, 14), typeof(InteractiveInventory)),
-            new Row("Pharmacy", "Shelf " + n + " Waypoint", null, new Vector3(2 * n, 0, 13)),
+            new Row("Pharmacy Clinic Hospital", "Shelf_" + n, null, new Vector3(2 * n, 0, 14), typeof(InteractiveInventory)),
+            new Row("Pharmacy Clinic Hospital", "Shelf " + n + " Waypoint", null, new Vector3(2 * n, 0, 13)),
         }))
         .Concat(new[]
         {

@@ -314,5 +314,24 @@ namespace Tests
             Patient.EvaluateProvidedProducts();
             Assert.Contains(Globals.scenario.scoreEvents.Values, e => e.score.score == 3 && e.score.rationale == "Two tablets by mouth");
         }
+    
+        [Fact]
+        public void TheBedsChartShowsItsPatientsAdmissionMedicinesAndAllergies()
+        {
+            LoggedIn();
+            WaitFor(() => ScenarioManager.allScenarios.Any(s => s.scenarioName == "Hospital Tutorial Scenario"), "the hospital tutorial");
+            EvleNor.Scenario.StartLoadingScenario(ScenarioManager.allScenarios.Single(s => s.scenarioName == "Hospital Tutorial Scenario"));
+            WaitFor(() => Conversationalist.allConversationalists.TryGetValue("patient1", out var p) && p is HospitalPatientNPC h && h.ready, "the hospital patient");
+            var patient = (HospitalPatientNPC)Conversationalist.allConversationalists["patient1"];
+            WaitFor(() => GameObject.Find("Bed 1 Patient Chart").GetComponent<InteractivePatientChart>().npc == patient, "the bed's chart linked to its patient");
+            if (Menu<ErrorMenu>().isOpen) Do("click \"Main Menu/ErrorMenu/okButton\"");
+            Do("click \"Bed 1 Patient Chart\"");
+            Assert.True(Menu<PatientChartMenu>().isOpen);
+            var chart = Actions.Show();
+            Assert.Contains("patientNameText: Brown, Jo", chart);
+            Assert.Contains("historyOfPresentIllnessText: Admitted with a chest infection", chart);
+            Assert.Contains("\"Penicillin (rash).\"", chart);
+            Assert.Contains("\"Amlodipine 5 mg one daily.\"", chart);
+        }
     }
 }
