@@ -37,6 +37,7 @@ namespace Host
             ["ProductSearchResultsPopulator.ATCResultPrefab"] = new[] { "Label", "VerticalLayout/InfoButtonContents/Text", "InfoButton" },
             ["ProductSearchResultsPopulator.searchResultColumnPrefab"] = new string[0],
             ["DispensingHistoryPopulator.headingPrefab"] = new string[0],
+            ["ProductSearchResultsPopulator.addNewProductButton"] = new[] { "Text" },
             ["DispensingHistoryPopulator.dispensingHistoryItemPrefab"] = new[] { "Date", "Product", "Instructions", "Quantity", "RptDsp", "By" },
         };
         // Named children a part reads by path.
@@ -62,6 +63,9 @@ namespace Host
         public static void Build(GameObject system, GameObject menu)
         {
             prefabs.Clear();
+            // The editor's "add new product" button among the search results, a Resource.
+            var resources = Resources.provider;
+            Resources.provider = (path, type) => path == "Add New Product Button" ? Prefab("ProductSearchResultsPopulator.addNewProductButton") : resources(path, type);
             var database = menu.AddComponent<EditProductDatabaseMenu>();
             database.canvasUI = Scenes.Child(menu, nameof(EditProductDatabaseMenu));
             database.canvasUI.SetActive(false);
@@ -134,7 +138,8 @@ namespace Host
             var parent = c is Menu menu && menu.canvasUI != null ? menu.canvasUI : c.gameObject;
             if (Children.TryGetValue(c.GetType(), out var children))
                 foreach (var path in children) Path(c.gameObject, path).AddComponent<Text>();
-            foreach (var f in Serialized(c.GetType()))
+            // The platform's own menu fields (an editor menu's actor list) are the platform's, found when the scene fills them.
+            foreach (var f in Serialized(c.GetType()).Where(f => !f.DeclaringType.IsAssignableFrom(typeof(EditScenarioMenu))))
             {
                 if (f.GetValue(c) as Object != null) continue;
                 var key = c.GetType().Name + "." + f.Name;
@@ -160,7 +165,7 @@ namespace Host
                     var part = (MonoBehaviour)Scenes.Child(parent, f.Name).AddComponent(ft);
                     f.SetValue(c, part);
                     // An editable list's populator keeps its add button as its last child.
-                    if (ft.GetMethods().Any(m => m.Name.StartsWith("AddNew"))) Scenes.Child(part.gameObject, "AddButton").AddComponent<Button>();
+                    if (ft.GetMethods().Any(m => m.Name.StartsWith("AddNew") || m.Name.StartsWith("CreateNew"))) Scenes.Child(part.gameObject, "AddButton").AddComponent<Button>();
                     Fill(root, part, depth + 1);
                 }
             }
@@ -181,7 +186,11 @@ namespace Host
             var prefab = prefabs[key] = new GameObject(key.Split('.')[1]);
             EngineLoop.MarkAsPrefab(prefab);
             prefab.AddComponent<RectTransform>();
-            if (Forms.TryGetValue(key, out var form)) Fill(prefab, (MonoBehaviour)prefab.AddComponent(form), 1);
+            if (Forms.TryGetValue(key, out var form))
+            {
+                Fill(prefab, (MonoBehaviour)prefab.AddComponent(form), 1);
+                if (form == typeof(ProductProvisionForm)) Scenes.FillReferences(prefab, prefab.AddComponent<Accordion>(), 0);
+            }
             else
             {
                 if (Items[key].Length > 0) prefab.AddComponent<Button>();

@@ -333,5 +333,66 @@ namespace Tests
             Assert.Contains("\"Penicillin (rash).\"", chart);
             Assert.Contains("\"Amlodipine 5 mg one daily.\"", chart);
         }
+    
+        [Fact]
+        public void ThePatientsPharmacyDataIsEditedWrittenIntoTheScenarioAndReadBack()
+        {
+            Registered("secret1").SetPaidForTest();
+            LogIn("secret1", false);
+            WaitFor(() => Menu<EvleNor.MainMenu>().isOpen, "the main menu");
+            Do("call \"Main Menu\" MainMenu.CreateNewScenario");
+            Do("call \"Main Menu\" NewScenarioMenu.SetScenarioName Refill");
+            Do("call \"Main Menu\" NewScenarioMenu.Save");
+            WaitFor(() => ConfirmDialogBox.instance.isOpen, "the offer of an actor");
+            Do("click \"Main Menu/ConfirmDialogBox/cancelButton\"");
+            Do("call \"Main Menu\" EditScenarioMenu.open true");
+            Do("call \"Main Menu/EditScenarioMenu/Actors/NPCs\" NPCsDropdown.CreateNewActor patient1");
+            if (Menu<ErrorMenu>().isOpen) Do("click \"Main Menu/ErrorMenu/okButton\"");
+            WaitFor(() => Conversationalist.allConversationalists.TryGetValue("patient1", out var c) && c is PharmacyPatientNPC && Menu<EditScenarioMenu>().isOpen && PharmacyGlobals.productDatabase.ready, "the actor in the editor");
+
+            const string history = "Main Menu/EditDispensingHistoryMenu/populator";
+            Do("click \"Main Menu/EditScenarioMenu/Actors/editDispensingHistoryButton\"");
+            Do("type \"" + history + "/dispensingHistoryPatientDetailsForm(Clone)/firstName\" Sam");
+            Do("type \"" + history + "/dispensingHistoryPatientDetailsForm(Clone)/lastName\" Taylor");
+            Do("call \"" + history + "\" EditDispensingHistoryPopulator.AddNewDispensingHistoryItem");
+            Do("type \"" + history + "/editDispensingHistoryPrefab(Clone)/drugNameInput\" \"Paracetamol 500 mg tablets\"");
+            Do("type \"" + history + "/editDispensingHistoryPrefab(Clone)/repeatsInput\" 2");
+            Do("key Escape");
+
+            const string prescription = "Main Menu/EditPrescriptionsMenu/populator";
+            Do("click \"Main Menu/EditScenarioMenu/Actors/editPrescriptionsButton\"");
+            Do("call \"" + prescription + "\" PrescriptionsPopulator.CreateNewPrescription");
+            Do("type \"" + prescription + "/prescriptionFormPrefab(Clone)/productSearchForm/searchInput\" paracetamol");
+            Do("click \"" + prescription + "/prescriptionFormPrefab(Clone)/productSearchForm/resultsPopulator/searchResultColumnPrefab(Clone)/Product Search Result 485\"");
+            Do("type \"" + prescription + "/prescriptionFormPrefab(Clone)/usageDirectionsInput\" \"2 qid prn\"");
+            Do("key Escape");
+
+            const string provision = "Main Menu/EditProductProvisionMenu/populator";
+            Do("click \"Main Menu/EditScenarioMenu/Actors/editProductProvisionButton\"");
+            Do("call \"" + provision + "\" ProductProvisionPopulator.AddNewProductProvision");
+            Do("type \"" + provision + "/productProvisionFormPrefab(Clone)/productSearchForm/searchInput\" paracetamol");
+            Do("click \"" + provision + "/productProvisionFormPrefab(Clone)/productSearchForm/resultsPopulator/searchResultColumnPrefab(Clone)/Product Search Result 485\"");
+            Do("type \"" + provision + "/productProvisionFormPrefab(Clone)/scoreInput\" 5");
+            Do("type \"" + provision + "/productProvisionFormPrefab(Clone)/rationaleInput\" \"Supplied paracetamol\"");
+            Do("key Escape");
+
+            Do("call \"Main Menu\" EditScenarioMenu.TrySave");
+            var saved = System.IO.File.ReadAllText(System.IO.Path.Combine(ScenarioManager.localScenarioFolder, "Refill_en_au", "scenario.xml"));
+            Assert.Contains("<given_names>Sam</given_names>", saved);
+            Assert.Contains("<drug_name>Paracetamol 500 mg tablets</drug_name>", saved);
+            Assert.Contains("<product_id>485</product_id>", saved);
+            Assert.Contains("<provided_product id=\"485\" type=\"0\"", saved);
+
+            if (Menu<ErrorMenu>().isOpen) Do("click \"Main Menu/ErrorMenu/okButton\"");
+            Do("call \"Main Menu\" EditScenarioMenu.Preview");
+            WaitFor(() => Conversationalist.allConversationalists.TryGetValue("patient1", out var c) && c is PharmacyPatientNPC p && p.ready && p.prescriptions.Count == 1, "the patient read back");
+            var patient = Patient;
+            Assert.Equal("Taylor", patient.lastName);
+            Assert.Equal(2, patient.dispensingHistory.Single().repeats);
+            Assert.Equal("2 qid prn", patient.prescriptions.Single().directions);
+            var rule = (ProductProvision)patient.productProvisionRules.Cast<System.Collections.DictionaryEntry>().Single().Value;
+            Assert.Equal("485", rule.id);
+            Assert.Equal(5, rule.provisionScore.score);
+        }
     }
 }
