@@ -81,7 +81,7 @@ namespace Host
 
         // The NPC avatars the shipped scenarios name, and the player avatars the profile offers.
         public static readonly string[] NPCAvatars = { "middle_aged_man", "middle_aged_anglo_woman", "young_woman", "old_man", "police_officer" };
-        public static readonly string[] PlayerAvatars = { "Player Male", "Player Female" };
+        public static readonly string[] PlayerAvatars = { "Female Pharmacist", "Male Pharmacist" };
         static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
 
         // Builds the named scenario scene.

@@ -35,7 +35,7 @@ namespace Tests
             Play();
             Assert.Equal("Pharmacy", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Assert.Equal("Counter Spawn Point", Patient.spawnPoint + " Spawn Point");
-            Assert.Equal("Player Male(Clone)", Globals.playerManager.avatar.name);
+            Assert.Equal("Female Pharmacist(Clone)", Globals.playerManager.avatar.name);
             Assert.NotNull(EvleNor.Scenario.scenarioTimeManager);
 
             Patient.gameObject.transform.position = new Vector3(40, 0, 40);
