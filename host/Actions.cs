@@ -97,9 +97,13 @@ namespace Host
         public static string Show()
         {
             var screen = new StringBuilder();
+            // What the people in the scene say, in their speech bubbles.
+            foreach (var bubble in UnityEngine.Object.FindObjectsOfType<SpeechBubbleController>().Where(b => b.isOpen && b.npc != null))
+                screen.AppendLine("[says] " + bubble.npc.objectName + ": " + bubble.textRenderer.text);
             foreach (var menu in UnityEngine.Object.FindObjectsOfType<Menu>().Where(m => m.isOpen))
             {
                 screen.AppendLine("[" + menu.GetType().Name + "]");
+                if (menu is TextController shown) screen.AppendLine("  text " + shown.name + ": " + shown.text); // the game's messages
                 if (menu.canvasUI == null || !menu.canvasUI.activeInHierarchy || menu.canvasUI.GetComponent<Canvas>()?.enabled == false) continue;
                 if (menu is ChatHUD chat) foreach (var entry in chat.chatEntries) screen.AppendLine("  chat " + entry);
                 foreach (var c in menu.canvasUI.GetComponentsInChildren<Component>())
