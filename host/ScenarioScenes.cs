@@ -182,6 +182,16 @@ namespace Host
             scores.learningObjectivesButtonGO = UI(card, "LearningObjectivesButton", typeof(Button));
             scores.referencesButtonGO = UI(card, "ReferencesButton", typeof(Button));
 
+            // The inventory: one button an item carried (its name and icon), a message beside them.
+            var inventory = system.GetComponentInChildren<InventoryMenu>(true);
+            UI(inventory.populator.inventoryButtonPrefab, "", typeof(Button));
+            UI(inventory.populator.inventoryButtonPrefab, "ButtonText", typeof(Text));
+            UI(inventory.populator.inventoryButtonPrefab, "Icon", typeof(RawImage));
+            inventory.populator.errorMessage = UI(inventory.canvasUI, "ErrorMessage", typeof(Text)).GetComponent<Text>();
+
+            // The image menu's picture, laid out to the image.
+            UI(system.GetComponentInChildren<ImageMenu>(true).uiImage.gameObject, "", typeof(RectTransform), typeof(LayoutElement));
+
             // The high scores: the scenario and version choices above the board of scores.
             var highScores = system.GetComponentInChildren<HighScoresMenu>(true);
             foreach (var name in new[] { "Player", "Version", "Region", "Score" }) UI(highScores.scoreBoardPopulator.scoreItemPrefab, name, typeof(Text));

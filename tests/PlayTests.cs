@@ -65,7 +65,7 @@ namespace Tests
         }
 
         [Fact]
-        public void InteractWithAnObjectThroughTheContextMenu()
+        public void InteractWithAnObjectThenFindItInTheInventoryAndLookAtIt()
         {
             Play(gamerControls: false);
             Do("click Pen");
@@ -77,6 +77,16 @@ namespace Tests
             Assert.True(EvleNor.Scenario.usedEvents.ContainsKey("player.pen.take"));
             Assert.Equal(1, Globals.scenario.runningScoreTotal);
             Assert.Contains(Globals.playerManager.inventory, o => o.objectName == "Pen");
+
+            Do("call \"Main Menu\" InventoryMenu.open true");
+            Do("call \"Main Menu\" InventoryMenu.Filter cup");
+            Assert.DoesNotContain("inventoryButtonPrefab(Clone)", Actions.Show());
+            Do("call \"Main Menu\" InventoryMenu.Filter pen");
+            Do("click \"Main Menu/InventoryMenu/populator/inventoryButtonPrefab(Clone)\"");
+            Assert.True(Globals.contextMenu.isOpen);
+            Do("click \"Context Menu\" \"Functions/look at\"");
+            Assert.True(Menu<ImageMenu>().isOpen);
+            Assert.Same(GameObject.Find("Pen").GetComponent<TakeableObject>().visualInspectionImage, Menu<ImageMenu>().uiImage.texture);
         }
 
         [Fact]
