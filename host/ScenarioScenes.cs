@@ -44,6 +44,7 @@ namespace Host
             new Row(All, "Player Parent", null, Vector3.zero),
             new Row(All, "AttachToPlayerHead", null, Vector3.zero),
             new Row(All, "NavMenu Camera", null, new Vector3(10, 20, 10), typeof(Camera)),
+            new Row(All, "Floor", "Floor", new Vector3(10, 0, 10)) { setup = floor => floor.layer = 14 },
         }
         .Concat(new[] { "default", "Spectator", "None", "Pharmacist", "Doctor", "Nurse", "Patient", "MedRep" }.SelectMany((role, i) => Place(All, role, 2 + i, 2)))
         .Concat(Place(All, "Counter", 5, 8)).Concat(Place(All, "Waiting Room", 12, 8))
@@ -220,7 +221,9 @@ namespace Host
         public static void Tap(GameObject target)
         {
             Physics.pointer = target.GetComponent<Collider>() ?? target.AddComponent<BoxCollider>();
-            ControlSchemeHandler.isTapping = true;
+            ControlSchemeHandler.isTapping = true; // for one frame, as a tap lasts
+            EngineLoop.Step(1 / 30f);
+            ControlSchemeHandler.isTapping = false;
         }
 
         static GameObject Avatar(string name, params Type[] components)

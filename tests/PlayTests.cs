@@ -90,6 +90,21 @@ namespace Tests
         }
 
         [Fact]
+        public void ClickTheFloorToWalkAlsoFromTheNavigationMenu()
+        {
+            Play(gamerControls: false);
+            var player = Globals.playerManager.avatar.transform;
+            Do("click Floor");
+            WaitFor(() => Vector3.Distance(player.position, new Vector3(10, 0, 10)) < 1, "the player at the clicked point");
+
+            player.position = new Vector3(7, 0, 7);
+            Do("call \"Main Menu\" WaypointNavigationMenu.open true");
+            Assert.True(GameObject.Find("NavMenu Camera").GetComponent<Camera>().enabled);
+            Do("click Floor");
+            WaitFor(() => Vector3.Distance(player.position, new Vector3(10, 0, 10)) < 1, "the player at the clicked point again");
+        }
+
+        [Fact]
         public void EndTheScenarioSeeTheScoreCardAndPlayTheFollowUp()
         {
             Play();
