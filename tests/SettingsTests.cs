@@ -16,7 +16,7 @@ namespace Tests
     {
         const string Main = "\"Main Menu/MainMenu/";
         static readonly Type[] Settings = { typeof(RegionSettingsMenu), typeof(GraphicsSettingsMenu), typeof(GraphicsQualitySettingsMenu), typeof(AudioSettingsMenu),
-            typeof(AccessibilitySettingsMenu), typeof(ControlSettingsMenu), typeof(VirtualRealitySettingsMenu), typeof(PlayerProfileSettingsMenu) };
+            typeof(AccessibilitySettingsMenu), typeof(ControlSettingsMenu), typeof(VirtualRealitySettingsMenu), typeof(PlayerProfileSettingsMenu), typeof(DisableableMouseLook) };
         readonly List<(FieldInfo, object)> statics;
         readonly float volume = AudioListener.volume;
 
@@ -191,6 +191,7 @@ namespace Tests
         {
             var account = Registered("secret1");
             account.preferences["OculusVR"] = "1";
+            account.preferences["gamerControls"] = "1";
             LogIn("secret1", false);
             WaitFor(() => Menu<EvleNor.MainMenu>().isOpen, "the main menu");
             Assert.True(VirtualRealitySettingsMenu.oculusVR);
@@ -290,7 +291,7 @@ namespace Tests
             Assert.False(Menu<FeedbackFormMenu>().isOpen);
             var report = Directory.GetDirectories(Path.Combine(Application.persistentDataPath, "Feedback")).Single();
             var text = File.ReadAllText(Path.Combine(report, "report.txt"));
-            foreach (var line in new[] { "Username: " + name, "Email: " + name + "@example.com", "Gamer Controls: True", "Build number: " + BuildInfo.buildNumber })
+            foreach (var line in new[] { "Username: " + name, "Email: " + name + "@example.com", "Gamer Controls: " + ControlSettingsMenu.gamerControls, "Build number: " + BuildInfo.buildNumber })
                 Assert.Contains(line, text);
             AssertBlankPng(Path.Combine(report, "screenshot.png"), Screen.width, Screen.height);
 
