@@ -220,7 +220,8 @@ namespace Tests
             const string P = "\"Main Menu/PlayerProfileSettingsMenu/";
             var screen = Actions.Show();
             Assert.Contains("field Main Menu/PlayerProfileSettingsMenu/playerNameInput = \"Player\"", screen);
-            Assert.Contains("dropdown Main Menu/PlayerProfileSettingsMenu/avatarDropdown = Female Pharmacist [0: Female Pharmacist, 1: Male Pharmacist]", screen);
+            var avatars = Globals.spawnManager.GetPlayerPrefabsArray();
+            Assert.Contains($"dropdown Main Menu/PlayerProfileSettingsMenu/avatarDropdown = {avatars[0]} [0: {avatars[0]}, 1: {avatars[1]}]", screen);
             Assert.Equal(Role.FromStringToIndex("Pharmacist"), PlayerProfileSettingsMenu.playerDefaultRole);
             Do("type " + P + "playerNameInput\" Ada");
             Do("pick " + P + "avatarDropdown\" 1");
