@@ -3,6 +3,7 @@
 // their populators instantiate, with the project's real forms. No art.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using EvleNor;
 using UnityEngine;
@@ -37,8 +38,9 @@ namespace Host
             ["npcClassDropdown"] = new[] { "normal", "pharmacy-patient", "hospital-patient", "telephone-prescriber" },
             ["gestureDropdown"] = new[] { "no gesture" },
             ["facialDropdown"] = new[] { "no animation" },
-            ["playerRoleDropdown"] = new[] { "Pharmacist", "Doctor", "Nurse" },
-            ["difficultyDropdown"] = new[] { "Beginner", "Intermediate", "Advanced" },
+            ["playerRoleDropdown"] = Role.GetRoles().Where(r => r != nameof(Role.roles.All)).ToArray(),
+            ["difficultyDropdown"] = DifficultyLevel.GetDifficultyLevels(),
+            ["sceneDropdown"] = NewScenarioMenu.sceneNames,
         };
 
         static GameObject root;
@@ -69,6 +71,30 @@ namespace Host
             menu.GetComponent<DialogOptionsMenu>().populator = Populator<DialogOptionsPopulator>(menu.GetComponent<DialogOptionsMenu>().canvasUI);
             menu.GetComponent<EditResponsesMenu>().populator = Populator<ResponsesPopulator>(menu.GetComponent<EditResponsesMenu>().canvasUI);
             menu.GetComponent<EventLogMenu>().populator = Populator<EventLogPopulator>(menu.GetComponent<EventLogMenu>().canvasUI);
+            // The controls the scene wires to the scenario's setters and to the new scenario menu's.
+            var wiring = system.AddComponent<PersistentCalls>();
+            var scenario = system.GetComponentInChildren<Scenario>(true);
+            var general = edit.canvasUI.GetComponentInChildren<GeneralContentForm>(true);
+            wiring.Add(general.playerRoleDropdown.gameObject, scenario, "SetRole");
+            wiring.Add(general.difficultyDropdown.gameObject, scenario, "SetDifficulty");
+            wiring.Add(general.maxScore.gameObject, scenario, "SetMaxScore");
+            wiring.Add(general.musicDropdown.gameObject, scenario, "SetStartingMusic");
+            wiring.Add(general.sceneDropdown.gameObject, scenario, "SetScene");
+            wiring.Add(general.spawnPointDropdown.gameObject, scenario, "SetPlayerSpawn");
+            var create = menu.GetComponent<NewScenarioMenu>();
+            wiring.Add(Scenes.Child(create.canvasUI, "nameInput").AddComponent<InputField>().gameObject, create, "SetScenarioName");
+            var language = Scenes.Child(create.canvasUI, "languageDropdown");
+            language.AddComponent<Dropdown>();
+            language.AddComponent<LanguageDropdown>();
+            wiring.Add(language, create, "SetLanguage");
+            var region = Scenes.Child(create.canvasUI, "regionDropdown");
+            region.AddComponent<Dropdown>();
+            region.AddComponent<RegionDropdown>();
+            wiring.Add(region, create, "SetRegion");
+            var scene = Scenes.Child(create.canvasUI, "sceneDropdown").AddComponent<Dropdown>();
+            scene.AddOptions(NewScenarioMenu.sceneNames.ToList());
+            wiring.Add(scene.gameObject, create, "SetScene");
+            wiring.Add(Scenes.Child(create.canvasUI, "saveButton").AddComponent<Button>().gameObject, create, "Save");
             if (menu.GetComponent<LoadForEditScenarioMenu>() is LoadForEditScenarioMenu load)
             {
                 Items["serverScenarioItemButtonPrefab"] = Items["localScenarioItemButtonPrefab"];

@@ -48,10 +48,10 @@ namespace Tests
 
         void NewScenario(string scenario, int scene)
         {
-            Do("call \"Main Menu\" MainMenu.CreateNewScenario");
-            Do($"call \"Main Menu\" NewScenarioMenu.SetScenarioName \"{scenario}\"");
-            Do($"call \"Main Menu\" NewScenarioMenu.SetScene {scene}");
-            Do("call \"Main Menu\" NewScenarioMenu.Save");
+            if (!Menu<NewScenarioMenu>().isOpen) Do("call \"Main Menu\" MainMenu.CreateNewScenario");
+            Do($"type \"Main Menu/NewScenarioMenu/nameInput\" \"{scenario}\"");
+            Do($"pick \"Main Menu/NewScenarioMenu/sceneDropdown\" {scene}");
+            Do("click \"Main Menu/NewScenarioMenu/saveButton\"");
         }
 
         // A new scenario loaded in its scene, open in the editor with the actor patient1.
@@ -100,13 +100,15 @@ namespace Tests
             Assert.Equal("Refill", Meta(Local("Refill_en_au"), "name"));
             Assert.Equal("Clinic", Meta(Local("Refill_en_au"), "scene"));
             Assert.Equal(name, Meta(Local("Refill_en_au"), "authors"));
-            WaitFor(() => SceneManager.GetActiveScene().name == "Clinic" && Scenario.editMode, "the scenario loaded for editing");
+            WaitFor(() => SceneManager.GetActiveScene().name == "Clinic" && Scenario.editMode && ConfirmDialogBox.instance.isOpen, "the scenario loaded for editing");
+            Do("click \"Main Menu/ConfirmDialogBox/cancelButton\"");
 
+            Do("call \"Main Menu\" MainMenu.open true");
             NewScenario("Refill", 0);
             Assert.StartsWith("ErrorMessage/You already have local edits", Error());
             Assert.Equal("Clinic", Meta(Local("Refill_en_au"), "scene"));
 
-            Do("call \"Main Menu\" MainMenu.open true");
+            Do("call \"Main Menu\" NewScenarioMenu.openLastMenu");
             Do("call \"Main Menu\" MainMenu.OpenEditScenarioMenu");
             Assert.Equal("ConfirmBox/Paid only", ConfirmDialogBox.instance.titleText.text);
             Assert.False(Menu<LoadForEditScenarioMenu>().isOpen);
@@ -166,6 +168,7 @@ namespace Tests
             Do("type \"Main Menu/EditScenarioMenu/Scenario Metadata/scenarioDesc\" \"A cough that will not go.\"");
             Do("type \"Main Menu/EditScenarioMenu/Scenario Metadata/authorsAttr\" \"Ada Lovelace\"");
             Do("type \"Main Menu/EditScenarioMenu/Actors/NPC/editNPCPrefab(Clone)/npcNameField\" \"Mr Smith\"");
+            Do("pick \"Main Menu/EditScenarioMenu/Scenario Metadata/difficultyDropdown\" 3");
             DialogOptionWithAResponse();
             Do($"click \"{Responses}/viewEventLogButton\"");
             Assert.True(Menu<EventLogMenu>().isOpen);
@@ -178,6 +181,7 @@ namespace Tests
             Assert.Equal("Something for my cough, please.", option.responses.Single().speeches.Single().speechLines.Single().text);
             Assert.Equal("A cough that will not go.", Globals.scenario.scenarioManifestItem.desc);
             Assert.Equal("Ada Lovelace", Globals.scenario.scenarioManifestItem.authors);
+            Assert.Equal(3, Globals.scenario.scenarioManifestItem.difficulty);
         }
 
         [Fact]
