@@ -134,6 +134,10 @@ namespace Tests
             Assert.Equal(1, PlayerPrefs.GetInt("hasAsked"));
             Do("click \"Main Menu/ConfirmDialogBox/okButton\"");
             WaitFor(() => Menu<GraphicsSettingsMenu>().isOpen, "the graphics menu");
+            Do("click \"Main Menu/GraphicsSettingsMenu/backButton\"");
+            foreach (var frame in new[] { 6f, 6f }) EngineLoop.Step(frame);
+            actions.Settle(0.5f);
+            Assert.False(ConfirmDialogBox.instance.isOpen); // asked once only
         }
 
         [Fact]
@@ -148,6 +152,9 @@ namespace Tests
             Do("click \"Main Menu/AudioSettingsMenu/backButton\"");
             WaitFor(() => Menu<EvleNor.MainMenu>().isOpen, "the main menu");
             Assert.Contains(Globals.audioSourceRoundRobin.GetComponentsInChildren<AudioSource>(true), a => a.volume == 0.3f); // the menu's closing sound
+            var narrator = Globals.sceneManager.narrator;
+            narrator.PlayVoice(AudioClip.Create("line", 4410, 1, 44100, false), "Hello", 0.1f); // a line spoken with no voice mixer
+            Assert.Equal(0.4f, narrator.voiceSource.volume);
             WaitFor(() => Account().preferences.GetValueOrDefault("VoiceVolume") == "0.4", "the saved volumes");
             Assert.Equal(("0.5", "0.3", "0.2"), (Account().preferences["AudioVolume"], Account().preferences["SfxVolume"], Account().preferences["MusicVolume"]));
         }
@@ -212,7 +219,7 @@ namespace Tests
             const string P = "\"Main Menu/PlayerProfileSettingsMenu/";
             var screen = Actions.Show();
             Assert.Contains("field Main Menu/PlayerProfileSettingsMenu/playerNameInput = \"Player\"", screen);
-            Assert.Contains("dropdown Main Menu/PlayerProfileSettingsMenu/avatarDropdown = Female Pharmacist [0: Female Pharmacist, 1: Male Pharmacist]", screen);
+            Assert.Contains("dropdown Main Menu/PlayerProfileSettingsMenu/avatarDropdown = Player Male [0: Player Male, 1: Player Female]", screen);
             Assert.Equal(Role.FromStringToIndex("Pharmacist"), PlayerProfileSettingsMenu.playerDefaultRole);
             Do("type " + P + "playerNameInput\" Ada");
             Do("pick " + P + "avatarDropdown\" 1");
@@ -227,6 +234,18 @@ namespace Tests
             Do("click " + P + "saveButton\"");
             WaitFor(() => Account().preferences.GetValueOrDefault("playerAvatar") == "1", "the saved profile");
             Assert.Equal("Ada", Account().preferences["playerName"]);
+        }
+
+        [Fact]
+        public void TheHospitalGamesProfileSavesTheDefaultRole()
+        {
+            Start("hospital");
+            LoggedIn();
+            Open<PlayerProfileSettingsMenu>("playerProfileSettingsButton");
+            Do("type \"Main Menu/PlayerProfileSettingsMenu/playerNameInput\" Ada");
+            Do("click \"Main Menu/PlayerProfileSettingsMenu/saveButton\"");
+            WaitFor(() => Account().preferences.GetValueOrDefault("playerName") == "Ada", "the saved profile");
+            Assert.Equal(PlayerProfileSettingsMenu.playerDefaultRole.ToString(), Account().preferences["playerDefaultRole"]); // the base menu saves the role
         }
 
         [Fact]
