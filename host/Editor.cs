@@ -3,6 +3,7 @@
 // their populators instantiate, with the project's real forms. No art.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using EvleNor;
 using UnityEngine;
@@ -37,8 +38,9 @@ namespace Host
             ["npcClassDropdown"] = new[] { "normal", "pharmacy-patient", "hospital-patient", "telephone-prescriber" },
             ["gestureDropdown"] = new[] { "no gesture" },
             ["facialDropdown"] = new[] { "no animation" },
-            ["playerRoleDropdown"] = new[] { "Pharmacist", "Doctor", "Nurse" },
-            ["difficultyDropdown"] = new[] { "Beginner", "Intermediate", "Advanced" },
+            ["playerRoleDropdown"] = Role.GetRoles().Where(r => r != nameof(Role.roles.All)).ToArray(),
+            ["difficultyDropdown"] = DifficultyLevel.GetDifficultyLevels(),
+            ["sceneDropdown"] = NewScenarioMenu.sceneNames,
         };
 
         static GameObject root;
@@ -47,21 +49,21 @@ namespace Host
         public static void Build(GameObject system, GameObject menu, bool pharmacy)
         {
             root = system;
-            if (pharmacy) Forms["editNPCPrefab"] = typeof(SydaNex.PharmacyMainNPCForm);
+            Forms["editNPCPrefab"] = pharmacy ? typeof(SydaNex.PharmacyMainNPCForm) : typeof(MainNPCForm);
             var edit = menu.GetComponent<EditScenarioMenu>();
-            Fill(Tab(edit.canvasUI, "Scenario Metadata").AddComponent<GeneralContentForm>());
-            var actors = Tab(edit.canvasUI, "Actors");
-            var npcs = Tab(actors, "NPCs");
+            Fill(Scenes.Child(edit.canvasUI, "Scenario Metadata").AddComponent<GeneralContentForm>());
+            var actors = Scenes.Child(edit.canvasUI, "Actors");
+            var npcs = Scenes.Child(actors, "NPCs");
             var shown = npcs.AddComponent<Dropdown>();
             edit.npcsDropdown = npcs.AddComponent<NPCsDropdown>();
             edit.npcsDropdown.dropdown = shown;
             names = edit.npcsDropdown;
-            var npc = Tab(actors, "NPC");
-            Tab(npc, "SubmitButton").AddComponent<Button>();
+            var npc = Scenes.Child(actors, "NPC");
+            Scenes.Child(npc, "SubmitButton").AddComponent<Button>();
             var populator = (EditNPCPopulator)npc.AddComponent(pharmacy ? typeof(SydaNex.PharmacyEditNPCPopulator) : typeof(EditNPCPopulator));
             // Its buttons stand beside the forms it rebuilds.
             foreach (var f in Serialized(populator.GetType()))
-                if (f.FieldType == typeof(Button)) f.SetValue(populator, Tab(actors, f.Name).AddComponent<Button>());
+                if (f.FieldType == typeof(Button)) f.SetValue(populator, Scenes.Child(actors, f.Name).AddComponent<Button>());
             edit.npcsDropdown.editNPCPopulator = populator;
             Fill(populator);
             Fill(edit.npcsDropdown);
@@ -69,6 +71,30 @@ namespace Host
             menu.GetComponent<DialogOptionsMenu>().populator = Populator<DialogOptionsPopulator>(menu.GetComponent<DialogOptionsMenu>().canvasUI);
             menu.GetComponent<EditResponsesMenu>().populator = Populator<ResponsesPopulator>(menu.GetComponent<EditResponsesMenu>().canvasUI);
             menu.GetComponent<EventLogMenu>().populator = Populator<EventLogPopulator>(menu.GetComponent<EventLogMenu>().canvasUI);
+            // The controls the scene wires to the scenario's setters and to the new scenario menu's.
+            var wiring = system.AddComponent<PersistentCalls>();
+            var scenario = system.GetComponentInChildren<Scenario>(true);
+            var general = edit.canvasUI.GetComponentInChildren<GeneralContentForm>(true);
+            wiring.Add(general.playerRoleDropdown.gameObject, scenario, "SetRole");
+            wiring.Add(general.difficultyDropdown.gameObject, scenario, "SetDifficulty");
+            wiring.Add(general.maxScore.gameObject, scenario, "SetMaxScore");
+            wiring.Add(general.musicDropdown.gameObject, scenario, "SetStartingMusic");
+            wiring.Add(general.sceneDropdown.gameObject, scenario, "SetScene");
+            wiring.Add(general.spawnPointDropdown.gameObject, scenario, "SetPlayerSpawn");
+            var create = menu.GetComponent<NewScenarioMenu>();
+            wiring.Add(Scenes.Child(create.canvasUI, "nameInput").AddComponent<InputField>().gameObject, create, "SetScenarioName");
+            var language = Scenes.Child(create.canvasUI, "languageDropdown");
+            language.AddComponent<Dropdown>();
+            language.AddComponent<LanguageDropdown>();
+            wiring.Add(language, create, "SetLanguage");
+            var region = Scenes.Child(create.canvasUI, "regionDropdown");
+            region.AddComponent<Dropdown>();
+            region.AddComponent<RegionDropdown>();
+            wiring.Add(region, create, "SetRegion");
+            var scene = Scenes.Child(create.canvasUI, "sceneDropdown").AddComponent<Dropdown>();
+            scene.AddOptions(NewScenarioMenu.sceneNames.ToList());
+            wiring.Add(scene.gameObject, create, "SetScene");
+            wiring.Add(Scenes.Child(create.canvasUI, "saveButton").AddComponent<Button>().gameObject, create, "Save");
             if (menu.GetComponent<LoadForEditScenarioMenu>() is LoadForEditScenarioMenu load)
             {
                 Items["serverScenarioItemButtonPrefab"] = Items["localScenarioItemButtonPrefab"];
@@ -78,19 +104,12 @@ namespace Host
             }
         }
 
-        static GameObject Tab(GameObject parent, string name)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            return go;
-        }
-
         // A populator on its own object, whose last child is its add button.
         static T Populator<T>(GameObject parent, string name = "populator") where T : MenuPopulator
         {
-            var go = Tab(parent, name);
+            var go = Scenes.Child(parent, name);
             var populator = go.AddComponent<T>();
-            Tab(go, "AddButton").AddComponent<Button>();
+            Scenes.Child(go, "AddButton").AddComponent<Button>();
             Fill(populator);
             return populator;
         }
@@ -116,13 +135,13 @@ namespace Host
                     f.SetValue(c, typeof(Editor).GetMethod(nameof(Populator), BindingFlags.Static | BindingFlags.NonPublic)?.MakeGenericMethod(f.FieldType).Invoke(null, new object[] { c.gameObject, f.Name }));
                 else if (f.FieldType == typeof(Dropdown) && Options.TryGetValue(f.Name, out var options))
                 {
-                    var dropdown = Tab(c.gameObject, f.Name).AddComponent<Dropdown>();
+                    var dropdown = Scenes.Child(c.gameObject, f.Name).AddComponent<Dropdown>();
                     dropdown.AddOptions(new List<string>(options));
                     f.SetValue(c, dropdown);
                 }
                 else if (f.FieldType == typeof(Dropdown) && f.Name == "regionDropdown")
                 {
-                    var region = Tab(c.gameObject, f.Name);
+                    var region = Scenes.Child(c.gameObject, f.Name);
                     f.SetValue(c, region.AddComponent<Dropdown>());
                     region.AddComponent<RegionDropdown>();
                 }
@@ -148,8 +167,8 @@ namespace Host
                 prefab.AddComponent<Button>();
                 if (Items[name].Length == 0) prefab.AddComponent<Text>();
                 foreach (var child in Items[name])
-                    if (child.EndsWith("Button")) Tab(prefab, child).AddComponent<Button>();
-                    else Tab(prefab, child).AddComponent<Text>();
+                    if (child.EndsWith("Button")) Scenes.Child(prefab, child).AddComponent<Button>();
+                    else Scenes.Child(prefab, child).AddComponent<Text>();
             }
             root = outer;
             return prefab;
