@@ -81,6 +81,8 @@ namespace Host
             wiring.Add(general.musicDropdown.gameObject, scenario, "SetStartingMusic");
             wiring.Add(general.sceneDropdown.gameObject, scenario, "SetScene");
             wiring.Add(general.spawnPointDropdown.gameObject, scenario, "SetPlayerSpawn");
+            foreach (var (button, method) in new[] { ("saveButton", "TrySave"), ("previewButton", "Preview"), ("uploadButton", "Upload"), ("shareButton", "CreateShareLink"), ("moderateButton", "MarkAsModerated") })
+                wiring.Add(Scenes.Child(edit.canvasUI, button).AddComponent<Button>().gameObject, edit, method);
             var create = menu.GetComponent<NewScenarioMenu>();
             wiring.Add(Scenes.Child(create.canvasUI, "nameInput").AddComponent<InputField>().gameObject, create, "SetScenarioName");
             var language = Scenes.Child(create.canvasUI, "languageDropdown");

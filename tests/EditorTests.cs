@@ -82,7 +82,7 @@ namespace Tests
 
         void Upload()
         {
-            Do("call \"Main Menu\" EditScenarioMenu.Upload");
+            Do("click \"Main Menu/EditScenarioMenu/uploadButton\"");
             WaitFor(() => Menu<ErrorMenu>().isOpen, "the upload's answer");
             Assert.Equal("Editor/Scenario uploaded", Error());
         }
