@@ -63,6 +63,22 @@ namespace Host
             comments.instructionsLabelForm = label;
             foreach (var comment in new[] { "May cause drowsiness[L1]", "No alcohol[L2]", "With food[IAF]", "When required[PRN]" })
                 Scenes.Child(comments.gameObject, comment).AddComponent<Toggle>();
+            // The editor's sub-menus hold no list of actors of their own.
+            foreach (var sub in menu.GetComponents<EditScenarioMenu>().Where(m => m.GetType() != typeof(EditScenarioMenu)))
+            {
+                if (sub.npcsDropdown != null) Object.DestroyImmediate(sub.npcsDropdown.gameObject);
+                sub.npcsDropdown = null;
+            }
+            // The actor's pharmacy lists and the chart editor's lists: each keeps its add button as its last child
+            // (the observations' entry row first) through a rebuild; the chart editor's lists edit.
+            var chart = menu.GetComponent<EditPatientChartMenu>().form.GetComponentsInChildren<MenuPopulator>();
+            foreach (var list in chart.Concat(new MenuPopulator[] { menu.GetComponent<EditDispensingHistoryMenu>().populator,
+                         menu.GetComponent<EditPrescriptionsMenu>().populator, menu.GetComponent<EditProductProvisionMenu>().populator }))
+            {
+                Scenes.Child(list.gameObject, "AddButton").AddComponent<Button>();
+                list.GetType().GetField("canEdit")?.SetValue(list, true);
+                list.GetType().GetField("saveAmount")?.SetValue(list, 1);
+            }
         }
 
         // The values a pharmacy scene's objects hold (set in a scene, before the rest is filled).
@@ -142,7 +158,11 @@ namespace Host
             var prefab = prefabs[key] = new GameObject(key.Split('.')[1]);
             EngineLoop.MarkAsPrefab(prefab);
             prefab.AddComponent<RectTransform>();
-            if (Forms.TryGetValue(key, out var form)) Fill(prefab, (MonoBehaviour)prefab.AddComponent(form), 1);
+            if (Forms.TryGetValue(key, out var form))
+            {
+                Fill(prefab, (MonoBehaviour)prefab.AddComponent(form), 1);
+                if (form == typeof(ProductProvisionForm)) Fill(prefab, prefab.AddComponent<Accordion>(), 1); // a new rule opens
+            }
             else
             {
                 if (Items[key].Length > 0) prefab.AddComponent<Button>();

@@ -229,6 +229,7 @@ namespace Host
                 Child(prefab, "Text").AddComponent<TextFx.TextFxTextMeshProUGUI>();
                 prefab.AddComponent<SpeechBubbleController>();
             }
+            if (path == "Add New Product Button") prefab.AddComponent<UnityEngine.UI.Button>();
             return prefab;
         }
 

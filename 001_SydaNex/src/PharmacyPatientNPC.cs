@@ -179,6 +179,17 @@ namespace SydaNex
             StartCoroutine(LoadPharmacyPatientData(current));
         }
 
+        private void BlankAttachments()
+        {
+            for (int i = 1; i <= attachments.Length; i++)
+            {
+                Attachment a = ScriptableObject.CreateInstance<Attachment>();
+                a.type = (Attachment.Types)i;
+                a.isAttached = false;
+                attachments[i-1] = a;
+            }
+        }
+
         /// <summary>
         /// Runs as a coroutine so it can poll until the product database is ready. It gives up
         /// after about 15 s, or 150 polls of 0.1 s, shows an error, and then carries on loading
@@ -187,13 +198,7 @@ namespace SydaNex
         private IEnumerator LoadPharmacyPatientData(XmlNode current)
         {
             // Start by initialising attachments to blanks.
-            for (int i = 1; i <= attachments.Length; i++)
-            {
-                Attachment a = ScriptableObject.CreateInstance<Attachment>();
-                a.type = (Attachment.Types)i;
-                a.isAttached = false;
-                attachments[i-1] = a;
-            }
+            BlankAttachments();
             // Now create actual attachments.
             if (current != null)
             {
@@ -525,6 +530,8 @@ namespace SydaNex
             notes = "";
             givenNames = "";
             lastName = "";
+            // An actor made in the editor is loaded from no file, so its attachments start blank here.
+            BlankAttachments();
         }
 
         public override void ReceiveDrug(InteractiveObject io)

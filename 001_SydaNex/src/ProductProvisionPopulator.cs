@@ -18,7 +18,7 @@ public class ProductProvisionPopulator : MenuPopulator
     public void Populate(Conversationalist c)
     {
         conversationalist = c as PharmacyPatientNPC;
-        ClearTransform();
+        ClearTransform(null, 1);
         var submitBtnTransform = transform.GetChild(transform.childCount - 1);
         // Only PharmacyPatientNPC holds product rules. Any other actor gets an error asking the
         // user to save and reload.

@@ -1,0 +1,146 @@
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using EvleNor;
+using Host;
+using Server;
+using SydaNex;
+using Xunit;
+
+namespace Tests
+{
+    // The pharmacy editor's jobs: an actor's pharmacy data and a hospital patient's chart, filled in
+    // the editor's menus, written into the scenario's XML and read back.
+    public class PharmacyEditorTests : GameTest
+    {
+        const string Actors = "Main Menu/EditScenarioMenu/Actors";
+        const string History = "Main Menu/EditDispensingHistoryMenu/populator";
+        const string Scripts = "Main Menu/EditPrescriptionsMenu/populator";
+        const string Rules = "Main Menu/EditProductProvisionMenu/populator";
+        const string Rule = Rules + "/productProvisionFormPrefab(Clone)";
+        const string Vitals = "Main Menu/EditStartingVitalsMenu/form";
+
+        static string Saved => File.ReadAllText(Path.Combine(ScenarioManager.localScenarioFolder, "Refill_en_au", "scenario.xml"));
+
+        // The actor's saved data: its node without the destinations (an empty npcid is read back as its actor's).
+        static string Patient(string xml)
+        {
+            var npc = XDocument.Parse(xml).Descendants("NPC").Single(n => (string)n.Attribute("id") == "patient1");
+            npc.Elements("destination").Remove();
+            return npc.ToString();
+        }
+
+        // A paid account (the editor is for paid accounts) editing a new scenario with the actor patient1 of the given class.
+        void Authoring(int npcClass)
+        {
+            var account = Registered("secret1");
+            account.SetPaidForTest();
+            LogIn("secret1", false);
+            WaitFor(() => Menu<EvleNor.MainMenu>().isOpen, "the main menu");
+            Do("call \"Main Menu\" MainMenu.CreateNewScenario");
+            Do("call \"Main Menu\" NewScenarioMenu.SetScenarioName Refill");
+            Do("call \"Main Menu\" NewScenarioMenu.Save");
+            WaitFor(() => ConfirmDialogBox.instance.isOpen, "the offer of an actor");
+            Do("click \"Main Menu/ConfirmDialogBox/cancelButton\"");
+            Do("call \"Main Menu\" EditScenarioMenu.open true");
+            Do($"call \"{Actors}/NPCs\" NPCsDropdown.CreateNewActor patient1");
+            Do("click \"Main Menu/ErrorMenu/okButton\""); // Officer Bob stands on the scene's default spawn point
+            WaitFor(() => Conversationalist.allConversationalists.ContainsKey("patient1") && Menu<EditScenarioMenu>().isOpen, "the actor");
+            Do($"pick \"{Actors}/NPC/editNPCPrefab(Clone)/npcClassDropdown\" {npcClass}");
+        }
+
+        // Saved, then loaded again in its scene (the editor's preview), the editor open on the actor.
+        void SaveAndReload()
+        {
+            Do("call \"Main Menu\" EditScenarioMenu.TrySave");
+            Do("click \"Main Menu/ErrorMenu/okButton\"");
+            Do("call \"Main Menu\" EditScenarioMenu.Preview");
+            WaitFor(() => Globals.scenario.ready && Conversationalist.allConversationalists.TryGetValue("patient1", out var c) && c.ready, "the scenario loaded again");
+            actions.Settle(1);
+            if (Menu<ErrorMenu>().isOpen) Do("click \"Main Menu/ErrorMenu/okButton\"");
+            Do("call \"Main Menu\" EditScenarioMenu.open true");
+            Do($"pick \"{Actors}/NPCs\" 1");
+        }
+
+        // A sub-menu opened with the actor's button, its actions done, then back to the editor.
+        void Edit(string button, string menu, params string[] lines)
+        {
+            Do($"click \"{Actors}/{button}\"");
+            foreach (var line in lines) Do(line);
+            Do($"call \"Main Menu\" {menu}.openLastMenu");
+        }
+
+        [Fact]
+        public void APharmacyPatientsHistoryPrescriptionProvisionRuleAndVitalsAreSavedAndReadBack()
+        {
+            Authoring(1);
+            Edit("editDispensingHistoryButton", "EditDispensingHistoryMenu",
+                $"type \"{History}/dispensingHistoryPatientDetailsForm(Clone)/firstName\" John",
+                $"type \"{History}/dispensingHistoryPatientDetailsForm(Clone)/lastName\" Smith",
+                $"call \"{History}\" EditDispensingHistoryPopulator.AddNewDispensingHistoryItem",
+                $"type \"{History}/editDispensingHistoryPrefab(Clone)/drugNameInput\" \"Salbutamol 100 microgram inhaler\"",
+                $"type \"{History}/editDispensingHistoryPrefab(Clone)/daysSinceDispensedInput\" 14",
+                $"type \"{History}/editDispensingHistoryPrefab(Clone)/repeatsInput\" 5",
+                $"type \"{History}/editDispensingHistoryPrefab(Clone)/pharmacistInitialsInput\" AB");
+            Edit("editPrescriptionsButton", "EditPrescriptionsMenu",
+                $"call \"{Scripts}\" PrescriptionsPopulator.CreateNewPrescription",
+                $"type \"{Scripts}/prescriptionFormPrefab(Clone)/productSearchForm/searchInput\" \"salbu inhaler\"",
+                $"click \"{Scripts}/prescriptionFormPrefab(Clone)/productSearchForm/resultsPopulator/searchResultColumnPrefab(Clone)/Product Search Result 491\"",
+                $"type \"{Scripts}/prescriptionFormPrefab(Clone)/repeatsInput\" 4",
+                $"type \"{Scripts}/prescriptionFormPrefab(Clone)/patientNameInput\" \"John Smith\"");
+            Edit("editProductProvisionButton", "EditProductProvisionMenu",
+                $"call \"{Rules}\" ProductProvisionPopulator.AddNewProductProvision",
+                $"type \"{Rule}/productSearchForm/searchInput\" \"salbu inhaler\"",
+                $"click \"{Rule}/productSearchForm/resultsPopulator/searchResultColumnPrefab(Clone)/Product Search Result 491\"",
+                $"type \"{Rule}/scoreInput\" 10",
+                $"type \"{Rule}/rationaleInput\" \"The reliever\"",
+                $"click \"{Rule}/addDirectionsButton\"",
+                $"pick \"{Rule}/directionsPopulator/directionsFormPrefab(Clone)/instructionsLabelForm/doseDropdown\" 5",
+                $"pick \"{Rule}/directionsPopulator/directionsFormPrefab(Clone)/instructionsLabelForm/freqDropdown\" 7",
+                $"type \"{Rule}/directionsPopulator/directionsFormPrefab(Clone)/scoreInput\" 5",
+                $"click \"{Rule}/addDoseAdminButton\"",
+                $"type \"{Rule}/doseAdministrationPopulator/formPrefab(Clone)/minDoseInput\" 1",
+                $"type \"{Rule}/doseAdministrationPopulator/formPrefab(Clone)/maxDoseInput\" 2",
+                $"type \"{Rule}/doseAdministrationPopulator/formPrefab(Clone)/scoreInput\" 3");
+            Edit("editStartingVitalsButton", "EditStartingVitalsMenu",
+                $"type \"{Vitals}/heartRateInput\" 96",
+                $"toggle \"{Vitals}/pulseOximeterToggle\" on");
+
+            SaveAndReload();
+            var saved = Saved;
+            var npc = XDocument.Parse(saved).Descendants("NPC").Single(n => (string)n.Attribute("id") == "patient1");
+            Assert.Equal("John", (string)npc.Element("given_names"));
+            Assert.Equal("Salbutamol 100 microgram inhaler 14 5 AB", string.Join(" ", new[] { "drug_name", "days_since_dispensed", "repeats", "pharmacist_initials" }.Select(e => (string)npc.Element("dispensing_history").Element(e))));
+            Assert.Equal("491 4 John Smith au", string.Join(" ", new[] { "product_id", "repeats", "patient_name" }.Select(e => (string)npc.Element("prescription").Element(e))) + " " + (string)npc.Element("prescription").Attribute("class"));
+            var rule = npc.Element("action").Element("products").Element("provided_product");
+            Assert.Equal("491 0 10 The reliever", $"{rule.Attribute("id").Value} {rule.Attribute("type").Value} {rule.Element("score").Attribute("modifier").Value} {rule.Element("score").Value}");
+            Assert.Equal("2//prn//0//False//1//d 5", rule.Element("instructions").Element("text").Value + " " + rule.Element("instructions").Element("score").Attribute("modifier").Value);
+            Assert.Equal("1.0000 2.0000 3", $"{rule.Element("doseAdministration").Attribute("minDose").Value} {rule.Element("doseAdministration").Attribute("maxDose").Value} {rule.Element("doseAdministration").Element("score").Attribute("modifier").Value}");
+            Assert.Equal("96.0", (string)npc.Element("startVitals").Attribute("heartRate"));
+            Assert.Equal("True", (string)npc.Elements("attachment").Single(a => (string)a.Attribute("type") == "1").Attribute("isAttached"));
+
+            // Read back, the menus show the same.
+            Do($"click \"{Actors}/editDispensingHistoryButton\"");
+            Assert.Contains($"field {History}/editDispensingHistoryPrefab(Clone)/drugNameInput = \"Salbutamol 100 microgram inhaler\"", Actions.Show());
+            Do("call \"Main Menu\" EditDispensingHistoryMenu.openLastMenu");
+            Do($"click \"{Actors}/editPrescriptionsButton\"");
+            Assert.Contains($"text {Scripts}/prescriptionFormPrefab(Clone)/headingId: PrescriptionID: [1] Product: [Salbutamol 100 microgram inhaler [200]]", Actions.Show());
+            Do("call \"Main Menu\" EditPrescriptionsMenu.openLastMenu");
+            Do($"click \"{Actors}/editProductProvisionButton\"");
+            var rules = Actions.Show();
+            Assert.Contains($"text {Rule}/headingId: Product: [491 - Salbutamol 100 microgram inhaler] Dependencies: [] Score: [10]", rules);
+            Assert.Contains("directionsFormPrefab(Clone)/headingText: Instructions/Verb/Inhale Instructions/Abbreviations/TWO Instructions/Noun/plural/Inhaler Instructions/Abbreviations/when required [Score 5]", rules);
+            Assert.Contains("doseAdministrationPopulator/formPrefab(Clone)/headingText: minDose:1. maxDose:2. Route:0", rules);
+            Do("call \"Main Menu\" EditProductProvisionMenu.openLastMenu");
+            Do($"click \"{Actors}/editStartingVitalsButton\"");
+            var vitals = Actions.Show();
+            Assert.Contains($"field {Vitals}/heartRateInput = \"96.0\"", vitals);
+            Assert.Contains($"toggle {Vitals}/pulseOximeterToggle on", vitals);
+            Do("call \"Main Menu\" EditStartingVitalsMenu.openLastMenu");
+
+            // What is read back is written the same.
+            Do("call \"Main Menu\" EditScenarioMenu.TrySave");
+            Assert.Equal(Patient(saved), Patient(Saved));
+        }
+    }
+}
