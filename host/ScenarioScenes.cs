@@ -44,6 +44,7 @@ namespace Host
             new Row(All, "Player Parent", null, Vector3.zero),
             new Row(All, "AttachToPlayerHead", null, Vector3.zero),
             new Row(All, "NavMenu Camera", null, new Vector3(10, 20, 10), typeof(Camera)),
+            new Row(All, "Floor", "Floor", new Vector3(10, 0, 10)) { setup = floor => floor.layer = 14 },
         }
         .Concat(new[] { "default", "Spectator", "None", "Pharmacist", "Doctor", "Nurse", "Patient", "MedRep" }.SelectMany((role, i) => Place(All, role, 2 + i, 2)))
         .Concat(Place(All, "Counter", 5, 8)).Concat(Place(All, "Waiting Room", 12, 8))
@@ -83,7 +84,7 @@ namespace Host
 
         // The NPC avatars the shipped scenarios name, and the player avatars the profile offers.
         public static readonly string[] NPCAvatars = { "middle_aged_man", "middle_aged_anglo_woman", "young_woman", "old_man", "police_officer" };
-        public static readonly string[] PlayerAvatars = { "Player Male", "Player Female" };
+        public static readonly string[] PlayerAvatars = { "Female Pharmacist", "Male Pharmacist" };
         static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
 
         // Builds the named scenario scene.
@@ -184,6 +185,16 @@ namespace Host
             scores.learningObjectivesButtonGO = UI(card, "LearningObjectivesButton", typeof(Button));
             scores.referencesButtonGO = UI(card, "ReferencesButton", typeof(Button));
 
+            // The inventory: one button an item carried (its name and icon), a message beside them.
+            var inventory = system.GetComponentInChildren<InventoryMenu>(true);
+            UI(inventory.populator.inventoryButtonPrefab, "", typeof(Button));
+            UI(inventory.populator.inventoryButtonPrefab, "ButtonText", typeof(Text));
+            UI(inventory.populator.inventoryButtonPrefab, "Icon", typeof(RawImage));
+            inventory.populator.errorMessage = UI(inventory.canvasUI, "ErrorMessage", typeof(Text)).GetComponent<Text>();
+
+            // The image menu's picture, laid out to the image.
+            UI(system.GetComponentInChildren<ImageMenu>(true).uiImage.gameObject, "", typeof(RectTransform), typeof(LayoutElement));
+
             // The high scores: the scenario and version choices above the board of scores.
             var highScores = system.GetComponentInChildren<HighScoresMenu>(true);
             foreach (var name in new[] { "Player", "Version", "Region", "Score" }) UI(highScores.scoreBoardPopulator.scoreItemPrefab, name, typeof(Text));
@@ -212,7 +223,9 @@ namespace Host
         public static void Tap(GameObject target)
         {
             Physics.pointer = target.GetComponent<Collider>() ?? target.AddComponent<BoxCollider>();
-            ControlSchemeHandler.isTapping = true;
+            ControlSchemeHandler.isTapping = true; // for one frame, as a tap lasts
+            EngineLoop.Step(1 / 30f);
+            ControlSchemeHandler.isTapping = false;
         }
 
         static GameObject Avatar(string name, params Type[] components)
