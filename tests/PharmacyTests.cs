@@ -82,6 +82,13 @@ namespace Tests
             Assert.Equal("paracetamol", ATCCode.allATCCodes["N02BE01"]);
             Assert.True(ATCCode.generics.ContainsKey("R03AC02"));
             Assert.Equal("Instructions/Abbreviations/TWICE a day", LatinAbbrev.ReplaceAbbreviation("bd"));
+
+            // A newer drug forms version on the server downloads the forms again.
+            WaitFor(() => DrugForms.version > 0, "the drug forms' version");
+            var newer = DrugForms.version + 1;
+            lock (server.accounts) server.drugForms.Root.SetAttributeValue("version", newer);
+            PharmacyGlobals.pharmacyWebserverManager.GetDrugFormsVersion();
+            WaitFor(() => DrugForms.version == newer, "the newer drug forms");
         }
 
         [Fact]
