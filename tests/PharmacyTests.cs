@@ -29,6 +29,8 @@ namespace Tests
     <dialog>
       <option id='script'><class>Greeting</class><text>May I see your prescription?</text><dependencies></dependencies><roles><pharmacist/></roles>
         <response id='script1'><speech npcid='patient1'><line><text>Here it is.</text></line></speech><image imageName='prescription.1' delay='0'/></response></option>
+      <option id='script2'><class>Greeting</class><text>And the other one?</text><dependencies></dependencies><roles><pharmacist/></roles>
+        <response id='script2a'><image imageName='prescription.2' delay='0'/></response></option>
       <option id='bye'><class>Greeting</class><text>Goodbye.</text><dependencies></dependencies><roles><pharmacist/></roles>
         <response id='bye1'><event>end_scenario</event></response></option>
     </dialog>
@@ -41,6 +43,8 @@ namespace Tests
     <prescription id='1' class='au'><prescriber>Dr Jane Doe</prescriber><prescriber_no>123456</prescriber_no><address1>1 Main St</address1><address2>Springfield</address2>
       <patient_medicare>2950 12345 1</patient_medicare><patient_name>Pat Smith</patient_name><days_since_script_issued>2</days_since_script_issued>
       <product_id>491</product_id><directions>2 puffs qid</directions><quantity>1</quantity><repeats>2</repeats><prescription_type>1</prescription_type></prescription>
+    <prescription id='2' class='us'><prescriber>Dr John Roe</prescriber><patient_name>Pat Smith</patient_name><days_since_script_issued>5</days_since_script_issued>
+      <product_id>493</product_id><directions>1 daily</directions><quantity>1</quantity><repeats>5</repeats></prescription>
     <dispensing_history><days_since_dispensed>30</days_since_dispensed><drug_name>Salbutamol 100 microgram inhaler</drug_name><quantity>1</quantity>
       <repeats>2</repeats><dispensed>1</dispensed><instructions>2 puffs qid</instructions><pharmacist_initials>JD</pharmacist_initials></dispensing_history>
   </NPC></NPCs></scenario>";
@@ -56,7 +60,7 @@ namespace Tests
             System.IO.File.WriteAllText(dir + "/scenario.xml", DispensingScenario);
             EvleNor.Scenario.SetEditMode(false);
             EvleNor.Scenario.StartLoadingScenario(Globals.scenarioManager.FindLocalScenarios().Single());
-            WaitFor(() => Conversationalist.allConversationalists.ContainsKey("patient1") && Patient.ready && Patient.prescriptions.Count == 1, "the patient's data");
+            WaitFor(() => Conversationalist.allConversationalists.ContainsKey("patient1") && Patient.ready && Patient.prescriptions.Count == 2, "the patient's data");
             if (Menu<ErrorMenu>().isOpen) Do("click \"Main Menu/ErrorMenu/okButton\"");
         }
 
@@ -339,6 +343,26 @@ namespace Tests
             Assert.Contains("historyOfPresentIllnessText: Admitted with a chest infection", chart);
             Assert.Contains("\"Penicillin (rash).\"", chart);
             Assert.Contains("\"Amlodipine 5 mg one daily.\"", chart);
+        }
+    
+        [Fact]
+        public void PrescriptionsShowByTheirRegionAndStepThroughTheUnlockedOnes()
+        {
+            Dispensing();
+            Do("click \"" + Patient.gameObject.name + "\"");
+            Do("click \"Main Menu/PharmacyDialogMenu\" \"And the other one?\"");
+            var us = Actions.Show();
+            Assert.Contains("us/ProductName: Omeprazole 20 mg capsules [30]", us);
+            Assert.DoesNotContain("PBS: X", us);
+            Do("click \"Main Menu/PrescriptionMenu/NextButton\"");
+            Assert.Contains("us/ProductName: Omeprazole 20 mg capsules [30]", Actions.Show()); // the only one unlocked
+            Do("key Escape");
+            Do("click \"Main Menu/PharmacyDialogMenu\" \"May I see your prescription?\"");
+            Assert.Contains("au/PBS: X", Actions.Show());
+            Do("click \"Main Menu/PrescriptionMenu/PrevButton\"");
+            Assert.Contains("au/ProductName: Omeprazole 20 mg capsules [30]", Actions.Show());
+            Do("click \"Main Menu/PrescriptionMenu/PrevButton\"");
+            Assert.Contains("au/ProductName: Salbutamol 100 microgram inhaler [200]", Actions.Show());
         }
     }
 }
