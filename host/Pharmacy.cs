@@ -114,8 +114,6 @@ namespace Host
         // The values a pharmacy scene's objects hold (set in a scene, before the rest is filled).
         public static void SetUp()
         {
-            foreach (var o in Object.FindObjectsOfType<InteractiveObject>().Where(o => o.objectName == ""))
-                o.objectName = o.displayName = o.name.Replace('_', ' ');
             foreach (var computer in Object.FindObjectsOfType<InteractiveDispensingComputer>())
             {
                 computer.RobotWaypointName = "Robot Dispensary Waypoint";
