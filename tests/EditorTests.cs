@@ -169,6 +169,8 @@ namespace Tests
             Do("type \"Main Menu/EditScenarioMenu/Scenario Metadata/authorsAttr\" \"Ada Lovelace\"");
             Do("type \"Main Menu/EditScenarioMenu/Actors/NPC/editNPCPrefab(Clone)/npcNameField\" \"Mr Smith\"");
             Do("pick \"Main Menu/EditScenarioMenu/Scenario Metadata/difficultyDropdown\" 3");
+            const string Place = "Main Menu/EditScenarioMenu/Actors/NPC/editNPCPrefab(Clone)/npcSpawnPointDropdown";
+            Do($"pick \"{Place}\" {GameObject.Find(Place).GetComponent<UnityEngine.UI.Dropdown>().options.FindIndex(o => o.text == "Counter")}");
             DialogOptionWithAResponse();
             Do($"click \"{Responses}/viewEventLogButton\"");
             Assert.True(Menu<EventLogMenu>().isOpen);
@@ -182,6 +184,7 @@ namespace Tests
             Assert.Equal("A cough that will not go.", Globals.scenario.scenarioManifestItem.desc);
             Assert.Equal("Ada Lovelace", Globals.scenario.scenarioManifestItem.authors);
             Assert.Equal(3, Globals.scenario.scenarioManifestItem.difficulty);
+            Assert.Equal("Counter", patient.spawnPoint);
         }
 
         [Fact]
