@@ -185,6 +185,13 @@ namespace Tests
             Assert.Equal("Ada Lovelace", Globals.scenario.scenarioManifestItem.authors);
             Assert.Equal(3, Globals.scenario.scenarioManifestItem.difficulty);
             Assert.Equal("Counter", patient.spawnPoint);
+
+            // Another class is another component on the renamed actor, and the editor is redrawn for it.
+            Do("call \"Main Menu\" EventLogMenu.openLastMenu");
+            Do("call \"Main Menu\" EditResponsesMenu.openLastMenu");
+            Do("call \"Main Menu\" DialogOptionsMenu.openLastMenu");
+            Do("pick \"Main Menu/EditScenarioMenu/Actors/NPC/editNPCPrefab(Clone)/npcClassDropdown\" 2");
+            WaitFor(() => Conversationalist.allConversationalists["patient1"] is SydaNex.HospitalPatientNPC h && h.objectName == "Mr Smith" && h.allDialogOptions.Count == 1, "the actor as a hospital patient");
         }
 
         [Fact]

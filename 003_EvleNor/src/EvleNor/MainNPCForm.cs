@@ -163,7 +163,7 @@ namespace EvleNor
                     npc.Unload();
                     npc.objectName = s;
                     npc.name = s;
-                    npc.Index();
+                    npc.StartCoroutine(npc.Index());
                     // Add throws if the ID is already present; this relies on Unload having
                     // removed the entry.
                     Conversationalist.allConversationalists.Add( npc.npcID, npc );
