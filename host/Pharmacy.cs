@@ -25,7 +25,7 @@ namespace Host
             ["EditDispensingHistoryPopulator.editDispensingHistoryPrefab"] = typeof(DispensingHistoryForm),
             ["EditDispensingHistoryPopulator.dispensingHistoryPatientDetailsForm"] = typeof(DispensingPatientDetailsForm),
             ["EditAllergiesPopulator.itemPrefab"] = typeof(EditAllergiesForm), ["EditChartedMedicinesPopulator.itemPrefab"] = typeof(EditChartedMedicationForm),
-            ["EditHomeMedicinesPopulator.itemPrefab"] = typeof(EditChartedMedicationForm), ["EditLabResultsPopulator.resultPrefab"] = typeof(EditLabResultForm),
+            ["EditHomeMedicinesPopulator.itemPrefab"] = typeof(EditStringEncapsulatorForm), ["EditLabResultsPopulator.resultPrefab"] = typeof(EditLabResultForm),
             ["EditNotesPopulator.notePrefab"] = typeof(EditPatientNoteForm), ["EditObservationsPopulator.prefab"] = typeof(EditObservationForm),
             ["EditStringEncapsulatedHistoryPopulator.itemPrefab"] = typeof(EditStringEncapsulatorForm),
             ["EditImageAttachmentsPopulator.itemPrefab"] = typeof(PatientImageForm), ["DoseTablePopulator.doseTableLinePrefab"] = typeof(DoseTableLineForm),
@@ -89,6 +89,22 @@ namespace Host
             comments.instructionsLabelForm = label;
             foreach (var comment in new[] { "May cause drowsiness[L1]", "No alcohol[L2]", "With food[IAF]", "When required[PRN]" })
                 Scenes.Child(comments.gameObject, comment).AddComponent<Toggle>();
+            // The editor's sub-menus hold no list of actors of their own.
+            foreach (var sub in menu.GetComponents<EditScenarioMenu>().Where(m => m.GetType() != typeof(EditScenarioMenu)))
+            {
+                if (sub.npcsDropdown != null) Object.DestroyImmediate(sub.npcsDropdown.gameObject);
+                sub.npcsDropdown = null;
+            }
+            // The actor's pharmacy lists and the chart editor's lists: each keeps its add button as its last child
+            // (the observations' entry row first) through a rebuild; the chart editor's lists edit.
+            var chart = menu.GetComponent<EditPatientChartMenu>().form.GetComponentsInChildren<MenuPopulator>();
+            foreach (var list in chart.Concat(new MenuPopulator[] { menu.GetComponent<EditDispensingHistoryMenu>().populator,
+                         menu.GetComponent<EditPrescriptionsMenu>().populator, menu.GetComponent<EditProductProvisionMenu>().populator }))
+            {
+                Scenes.Child(list.gameObject, "AddButton").AddComponent<Button>();
+                list.GetType().GetField("canEdit")?.SetValue(list, true);
+                list.GetType().GetField("saveAmount")?.SetValue(list, 1);
+            }
         }
 
         // The values a pharmacy scene's objects hold (set in a scene, before the rest is filled).
@@ -112,6 +128,7 @@ namespace Host
                 box.defaultBehaviour = ""; // a click offers its actions: take, give to, administer
                 Scenes.FillReferences(robot.boxPrefab, box, 0);
             }
+            foreach (var chart in Object.FindObjectsOfType<InteractivePatientChart>()) chart.defaultBehaviour = "review chart";
             foreach (var bed in Object.FindObjectsOfType<InteractiveHospitalBed>())
             {
                 bed.interactivePatientChart = GameObject.Find(bed.name + " Patient Chart")?.GetComponent<InteractivePatientChart>();
@@ -158,6 +175,8 @@ namespace Host
                 {
                     var part = (MonoBehaviour)Scenes.Child(parent, f.Name).AddComponent(ft);
                     f.SetValue(c, part);
+                    // An editable list's populator keeps its add button as its last child.
+                    if (ft.GetMethods().Any(m => m.Name.StartsWith("AddNew"))) Scenes.Child(part.gameObject, "AddButton").AddComponent<Button>();
                     Fill(root, part, depth + 1);
                 }
             }
@@ -178,7 +197,11 @@ namespace Host
             var prefab = prefabs[key] = new GameObject(key.Split('.')[1]);
             EngineLoop.MarkAsPrefab(prefab);
             prefab.AddComponent<RectTransform>();
-            if (Forms.TryGetValue(key, out var form)) Fill(prefab, (MonoBehaviour)prefab.AddComponent(form), 1);
+            if (Forms.TryGetValue(key, out var form))
+            {
+                Fill(prefab, (MonoBehaviour)prefab.AddComponent(form), 1);
+                if (form == typeof(ProductProvisionForm)) Fill(prefab, prefab.AddComponent<Accordion>(), 1); // a new rule opens
+            }
             else
             {
                 if (Items[key].Length > 0) prefab.AddComponent<Button>();

@@ -44,6 +44,7 @@ namespace Host
             new Row(All, "Player Parent", null, Vector3.zero),
             new Row(All, "AttachToPlayerHead", null, Vector3.zero),
             new Row(All, "NavMenu Camera", null, new Vector3(10, 20, 10), typeof(Camera)),
+            new Row(All, "Floor", "Floor", new Vector3(10, 0, 10)) { setup = floor => floor.layer = 14 },
         }
         .Concat(new[] { "default", "Spectator", "None", "Pharmacist", "Doctor", "Nurse", "Patient", "MedRep" }.SelectMany((role, i) => Place(All, role, 2 + i, 2)))
         .Concat(Place(All, "Counter", 5, 8)).Concat(Place(All, "Waiting Room", 12, 8))
@@ -61,11 +62,12 @@ namespace Host
                 { setup = pillow => pillow.GetComponent<HospitalSim.PillowController>().pillowDepressed = 0.5f },
             new Row("Hospital City", "Street Light", null, new Vector3(30, 0, 40), typeof(Animator), typeof(HospitalSim.StreetLightController)),
         })
-        // The pharmacy: shelves with their robot waypoints, the dispensing computer and robot; a bed with its charts.
+        // The pharmacy: shelves (also a clinic's and a ward's) with their robot waypoints, the dispensing computer and
+        // robot, a pre-placed box; a bed with its charts.
         .Concat(Enumerable.Range(0, 6).SelectMany(n => new[]
         {
-            new Row("Pharmacy", "Shelf_" + n, null, new Vector3(2 * n, 0, 14), typeof(InteractiveInventory)),
-            new Row("Pharmacy", "Shelf " + n + " Waypoint", null, new Vector3(2 * n, 0, 13)),
+            new Row("Pharmacy Clinic Hospital", "Shelf_" + n, null, new Vector3(2 * n, 0, 14), typeof(InteractiveInventory)),
+            new Row("Pharmacy Clinic Hospital", "Shelf " + n + " Waypoint", null, new Vector3(2 * n, 0, 13)),
         }))
         .Concat(new[]
         {
@@ -183,6 +185,16 @@ namespace Host
             scores.learningObjectivesButtonGO = UI(card, "LearningObjectivesButton", typeof(Button));
             scores.referencesButtonGO = UI(card, "ReferencesButton", typeof(Button));
 
+            // The inventory: one button an item carried (its name and icon), a message beside them.
+            var inventory = system.GetComponentInChildren<InventoryMenu>(true);
+            UI(inventory.populator.inventoryButtonPrefab, "", typeof(Button));
+            UI(inventory.populator.inventoryButtonPrefab, "ButtonText", typeof(Text));
+            UI(inventory.populator.inventoryButtonPrefab, "Icon", typeof(RawImage));
+            inventory.populator.errorMessage = UI(inventory.canvasUI, "ErrorMessage", typeof(Text)).GetComponent<Text>();
+
+            // The image menu's picture, laid out to the image.
+            UI(system.GetComponentInChildren<ImageMenu>(true).uiImage.gameObject, "", typeof(RectTransform), typeof(LayoutElement));
+
             // The high scores: the scenario and version choices above the board of scores.
             var highScores = system.GetComponentInChildren<HighScoresMenu>(true);
             foreach (var name in new[] { "Player", "Version", "Region", "Score" }) UI(highScores.scoreBoardPopulator.scoreItemPrefab, name, typeof(Text));
@@ -211,7 +223,9 @@ namespace Host
         public static void Tap(GameObject target)
         {
             Physics.pointer = target.GetComponent<Collider>() ?? target.AddComponent<BoxCollider>();
-            ControlSchemeHandler.isTapping = true;
+            ControlSchemeHandler.isTapping = true; // for one frame, as a tap lasts
+            EngineLoop.Step(1 / 30f);
+            ControlSchemeHandler.isTapping = false;
         }
 
         static GameObject Avatar(string name, params Type[] components)
