@@ -55,6 +55,9 @@ namespace Host
             new Row(All, "Sink", null, new Vector3(3, 1, 10), typeof(InteractiveSink)),
             new Row(All, "Pen", null, new Vector3(5, 1, 7), typeof(TakeableObject)),
             new Row("Pharmacy Clinic", "Phone", null, new Vector3(4, 1, 7), typeof(InteractivePhone)),
+            // Tutorial messages beside objects, shown while tutorial mode is on.
+            new Row(All, "Sink/Tutorial Message", null, new Vector3(3, 2, 10), typeof(Text), typeof(TutorialMessage)) { setup = m => m.GetComponent<Text>().text = "Tutorial/Wash your hands here" },
+            new Row(All, "Pen/Tutorial Message", null, new Vector3(5, 2, 7), typeof(Text), typeof(TutorialMessage)) { setup = m => m.GetComponent<Text>().text = "Tutorial/Take the pen to make notes" },
             new Row("Hospital Clinic", "Vitals Monitor", null, new Vector3(21, 1, 15), typeof(InteractiveVitalsMonitor)),
             new Row("Hospital Clinic", "Bed 1/GEO_HospitalBlanket", null, new Vector3(20, 0, 16), typeof(SkinnedMeshRenderer)),
             // The hospital game's props: a pillow on a bed, and a street light that turns on in the dark.

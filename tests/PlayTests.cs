@@ -105,6 +105,22 @@ namespace Tests
         }
 
         [Fact]
+        public void TutorialMessagesShowWhileTutorialModeIsOn()
+        {
+            Play(gamerControls: false);
+            Assert.Contains("[tutorial] Tutorial/Wash your hands here", Actions.Show());
+            Do("click Sink");
+            Assert.DoesNotContain("Wash your hands", Actions.Show());
+            Assert.Contains("[tutorial] Tutorial/Take the pen to make notes", Actions.Show());
+
+            Do("call \"Main Menu\" AccessibilitySettingsMenu.TutorialOff");
+            Assert.DoesNotContain("[tutorial]", Actions.Show());
+            Assert.Equal("0", Account().preferences["tutorialMode"]);
+            Do("call \"Main Menu\" AccessibilitySettingsMenu.TutorialOn");
+            Assert.Contains("[tutorial] Tutorial/Wash your hands here", Actions.Show());
+        }
+
+        [Fact]
         public void EndTheScenarioSeeTheScoreCardAndPlayTheFollowUp()
         {
             Play();
