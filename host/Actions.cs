@@ -100,7 +100,7 @@ namespace Host
             // What the people in the scene say, in their speech bubbles.
             foreach (var bubble in UnityEngine.Object.FindObjectsOfType<SpeechBubbleController>().Where(b => b.isOpen && b.npc != null))
                 screen.AppendLine("[says] " + bubble.npc.objectName + ": " + bubble.textRenderer.text);
-            foreach (var tip in UnityEngine.Object.FindObjectsOfType<TutorialMessage>()) screen.AppendLine("[tutorial] " + tip.GetComponent<Text>()?.text);
+            foreach (var tip in UnityEngine.Object.FindObjectsOfType<TutorialMessage>().Select(t => t.GetComponent<Text>()).Where(t => t != null)) screen.AppendLine("[tutorial] " + tip.text);
             foreach (var menu in UnityEngine.Object.FindObjectsOfType<Menu>().Where(m => m.isOpen))
             {
                 screen.AppendLine("[" + menu.GetType().Name + "]");
