@@ -135,6 +135,8 @@ namespace Tests
             lock (server.accounts) Assert.Contains(server.scores, s => s["user"] == Account().id && s["scenario_score"] == "4");
 
             Assert.Contains("button Main Menu/PharmacyScoreCardMenu/PlayNextButton", card);
+            Do("call \"Main Menu\" PharmacyScoreCardMenu.SaveRating 5");
+            WaitFor(() => { lock (server.accounts) return server.store.WithVersion(1).ratings.TryGetValue(Account().id, out var r) && r == 5; }, "the rating saved");
 
             Do("call \"Main Menu\" PharmacyScoreCardMenu.ContinueToNext");
             WaitFor(() => Globals.scenario.scenarioManifestItem.scenarioName == "Hospital Tutorial Scenario" && EvleNor.Scenario.usedEvents.ContainsKey("scenario.loaded"), "the follow-up scenario");
