@@ -37,6 +37,7 @@ namespace Host
             ["ProductSearchResultsPopulator.ATCResultPrefab"] = new[] { "Label", "VerticalLayout/InfoButtonContents/Text", "InfoButton" },
             ["ProductSearchResultsPopulator.searchResultColumnPrefab"] = new string[0],
             ["DispensingHistoryPopulator.headingPrefab"] = new string[0],
+            ["ProductSearchResultsPopulator.addNewProductButton"] = new[] { "Text" },
             ["DispensingHistoryPopulator.dispensingHistoryItemPrefab"] = new[] { "Date", "Product", "Instructions", "Quantity", "RptDsp", "By" },
         };
         // Named children a part reads by path.
@@ -62,6 +63,9 @@ namespace Host
         public static void Build(GameObject system, GameObject menu)
         {
             prefabs.Clear();
+            // The editor's "add new product" button among the search results, a Resource.
+            var resources = Resources.provider;
+            Resources.provider = (path, type) => path == "Add New Product Button" ? Prefab("ProductSearchResultsPopulator.addNewProductButton") : resources(path, type);
             var database = menu.AddComponent<EditProductDatabaseMenu>();
             database.canvasUI = Scenes.Child(menu, nameof(EditProductDatabaseMenu));
             database.canvasUI.SetActive(false);
@@ -101,7 +105,7 @@ namespace Host
             foreach (var list in chart.Concat(new MenuPopulator[] { menu.GetComponent<EditDispensingHistoryMenu>().populator,
                          menu.GetComponent<EditPrescriptionsMenu>().populator, menu.GetComponent<EditProductProvisionMenu>().populator }))
             {
-                Scenes.Child(list.gameObject, "AddButton").AddComponent<Button>();
+                if (list.transform.Find("AddButton") == null) Scenes.Child(list.gameObject, "AddButton").AddComponent<Button>();
                 list.GetType().GetField("canEdit")?.SetValue(list, true);
                 list.GetType().GetField("saveAmount")?.SetValue(list, 1);
             }
@@ -150,7 +154,8 @@ namespace Host
             var parent = c is Menu menu && menu.canvasUI != null ? menu.canvasUI : c.gameObject;
             if (Children.TryGetValue(c.GetType(), out var children))
                 foreach (var path in children) Path(c.gameObject, path).AddComponent<Text>();
-            foreach (var f in Serialized(c.GetType()))
+            // The platform's own menu fields (an editor menu's actor list) are the platform's, found when the scene fills them.
+            foreach (var f in Serialized(c.GetType()).Where(f => !f.DeclaringType.IsAssignableFrom(typeof(EditScenarioMenu))))
             {
                 if (f.GetValue(c) as Object != null) continue;
                 var key = c.GetType().Name + "." + f.Name;
@@ -176,7 +181,7 @@ namespace Host
                     var part = (MonoBehaviour)Scenes.Child(parent, f.Name).AddComponent(ft);
                     f.SetValue(c, part);
                     // An editable list's populator keeps its add button as its last child.
-                    if (ft.GetMethods().Any(m => m.Name.StartsWith("AddNew"))) Scenes.Child(part.gameObject, "AddButton").AddComponent<Button>();
+                    if (ft.GetMethods().Any(m => m.Name.StartsWith("AddNew") || m.Name.StartsWith("CreateNew"))) Scenes.Child(part.gameObject, "AddButton").AddComponent<Button>();
                     Fill(root, part, depth + 1);
                 }
             }
