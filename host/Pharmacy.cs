@@ -25,7 +25,7 @@ namespace Host
             ["EditDispensingHistoryPopulator.editDispensingHistoryPrefab"] = typeof(DispensingHistoryForm),
             ["EditDispensingHistoryPopulator.dispensingHistoryPatientDetailsForm"] = typeof(DispensingPatientDetailsForm),
             ["EditAllergiesPopulator.itemPrefab"] = typeof(EditAllergiesForm), ["EditChartedMedicinesPopulator.itemPrefab"] = typeof(EditChartedMedicationForm),
-            ["EditHomeMedicinesPopulator.itemPrefab"] = typeof(EditChartedMedicationForm), ["EditLabResultsPopulator.resultPrefab"] = typeof(EditLabResultForm),
+            ["EditHomeMedicinesPopulator.itemPrefab"] = typeof(EditStringEncapsulatorForm), ["EditLabResultsPopulator.resultPrefab"] = typeof(EditLabResultForm),
             ["EditNotesPopulator.notePrefab"] = typeof(EditPatientNoteForm), ["EditObservationsPopulator.prefab"] = typeof(EditObservationForm),
             ["EditStringEncapsulatedHistoryPopulator.itemPrefab"] = typeof(EditStringEncapsulatorForm),
             ["EditImageAttachmentsPopulator.itemPrefab"] = typeof(PatientImageForm), ["DoseTablePopulator.doseTableLinePrefab"] = typeof(DoseTableLineForm),
@@ -95,13 +95,10 @@ namespace Host
                 if (sub.npcsDropdown != null) Object.DestroyImmediate(sub.npcsDropdown.gameObject);
                 sub.npcsDropdown = null;
             }
-            // The actor's pharmacy lists and the chart editor's lists: each keeps its add button as its last child
-            // (the observations' entry row first) through a rebuild; the chart editor's lists edit.
-            var chart = menu.GetComponent<EditPatientChartMenu>().form.GetComponentsInChildren<MenuPopulator>();
-            foreach (var list in chart.Concat(new MenuPopulator[] { menu.GetComponent<EditDispensingHistoryMenu>().populator,
-                         menu.GetComponent<EditPrescriptionsMenu>().populator, menu.GetComponent<EditProductProvisionMenu>().populator }))
+            // The prescriptions keep their add button last through a rebuild; the chart editor's lists edit.
+            Scenes.Child(menu.GetComponent<EditPrescriptionsMenu>().populator.gameObject, "AddButton").AddComponent<Button>();
+            foreach (var list in menu.GetComponent<EditPatientChartMenu>().form.GetComponentsInChildren<MenuPopulator>(true))
             {
-                Scenes.Child(list.gameObject, "AddButton").AddComponent<Button>();
                 list.GetType().GetField("canEdit")?.SetValue(list, true);
                 list.GetType().GetField("saveAmount")?.SetValue(list, 1);
             }
@@ -174,6 +171,8 @@ namespace Host
                 {
                     var part = (MonoBehaviour)Scenes.Child(parent, f.Name).AddComponent(ft);
                     f.SetValue(c, part);
+                    // An editable list's populator keeps its add button as its last child.
+                    if (ft.GetMethods().Any(m => m.Name.StartsWith("AddNew"))) Scenes.Child(part.gameObject, "AddButton").AddComponent<Button>();
                     Fill(root, part, depth + 1);
                 }
             }
@@ -187,6 +186,8 @@ namespace Host
             return parent;
         }
 
+        static InputField[] Cells(GameObject row, int count) => Enumerable.Range(0, count).Select(i => Scenes.Child(row, "Cell " + i).AddComponent<InputField>()).ToArray();
+
         // A prefab (outside the scene) with its form, or with the named children an item shows.
         static GameObject Prefab(string key)
         {
@@ -198,6 +199,14 @@ namespace Host
             {
                 Fill(prefab, (MonoBehaviour)prefab.AddComponent(form), 1);
                 if (form == typeof(ProductProvisionForm)) Fill(prefab, prefab.AddComponent<Accordion>(), 1); // a new rule opens
+                // The dose table: its first row, kept through a rebuild, a date field a day; a line a field a column.
+                if (prefab.GetComponentInChildren<DoseTablePopulator>(true) is DoseTablePopulator table)
+                    table.dateFields = Cells(Scenes.Child(table.gameObject, "Dates"), AU_PBS_Regular_ChartedMedication.ADMIN_TAB_COLS - 1);
+                // An observation's fields take the colour of their risk.
+                if (form == typeof(EditObservationForm))
+                    foreach (var field in prefab.GetComponentsInChildren<InputField>(true)) field.image = field.gameObject.AddComponent<Image>();
+                if (prefab.GetComponent<DoseTableLineForm>() is DoseTableLineForm line)
+                    line.daysInputFields = Cells(prefab, AU_PBS_Regular_ChartedMedication.ADMIN_TAB_COLS);
             }
             else
             {

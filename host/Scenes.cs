@@ -129,7 +129,7 @@ namespace Host
             camera.AddComponent<HighlightingSystem.HighlightingRenderer>();
             Child(system, "Top Banner").AddComponent<Animator>();
             Child(system, "mobile-control-icons").AddComponent<Animator>();
-            Child(system, "EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+            Child(system, "EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>().gameObject.AddComponent<TabBehaviour>();
             Child(system, "DeepLinkController").AddComponent<DeepLinkController>();
             Editor.Build(system, menu, pharmacy);
             foreach (var c in system.GetComponentsInChildren<MonoBehaviour>(true)) FillReferences(system, c, 0);

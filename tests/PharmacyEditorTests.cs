@@ -31,7 +31,7 @@ namespace Tests
         }
 
         // A paid account (the editor is for paid accounts) editing a new scenario with the actor patient1 of the given class.
-        void Authoring(int npcClass)
+        void Authoring(int npcClass, int scene = 0)
         {
             var account = Registered("secret1");
             account.SetPaidForTest();
@@ -39,6 +39,7 @@ namespace Tests
             WaitFor(() => Menu<EvleNor.MainMenu>().isOpen, "the main menu");
             Do("call \"Main Menu\" MainMenu.CreateNewScenario");
             Do("call \"Main Menu\" NewScenarioMenu.SetScenarioName Refill");
+            Do($"call \"Main Menu\" NewScenarioMenu.SetScene {scene}");
             Do("call \"Main Menu\" NewScenarioMenu.Save");
             WaitFor(() => ConfirmDialogBox.instance.isOpen, "the offer of an actor");
             Do("click \"Main Menu/ConfirmDialogBox/cancelButton\"");
@@ -139,6 +140,62 @@ namespace Tests
             Do("call \"Main Menu\" EditStartingVitalsMenu.openLastMenu");
 
             // What is read back is written the same.
+            Do("call \"Main Menu\" EditScenarioMenu.TrySave");
+            Assert.Equal(Patient(saved), Patient(Saved));
+        }
+
+        const string Chart = "Main Menu/EditPatientChartMenu/form";
+
+        // Each list of the chart: its populator, the method that adds an entry, and a field of the entry filled with a value.
+        static readonly (string list, string add, string field, string value)[] Entries =
+        {
+            ("allergiesPopulator", "EditAllergiesPopulator.AddNew", "input", "Penicillin"),
+            ("chartedMedicinesPopulator", "EditChartedMedicinesPopulator.AddNew", "medicineInput", "Amoxicillin 500 mg capsules"),
+            ("homeMedicinesPopulator", "EditHomeMedicinesPopulator.AddNew", "medicineInput", "Salbutamol inhaler"),
+            ("labResultsPopulator", "EditLabResultsPopulator.AddNew", "resultNameInput", "Haemoglobin"),
+            ("editNotesPopulator", "EditNotesPopulator.AddNew", "noteInput", "Admitted with a cough"),
+            ("editObservationsPopulator", "EditObservationsPopulator.AddNew", "heartRate", "96"),
+            ("medicalHistoryPopulator", "EditStringEncapsulatedHistoryPopulator.AddNewMedicalHistory", "medicineInput", "Asthma"),
+            ("socialHistoryPopulator", "EditStringEncapsulatedHistoryPopulator.AddNewSocialHistory", "medicineInput", "Non-smoker"),
+            ("imageAttachmentsPopulator", "EditImageAttachmentsPopulator.AddNew", "imageNameInputfield", "chest-xray.png"),
+        };
+
+        [Fact]
+        public void AHospitalPatientsChartIsSavedAndReadBack()
+        {
+            Authoring(2, 2); // in the hospital
+            // The image attached: a picture the author has placed in the scenario's images (the file browser's copy).
+            Directory.CreateDirectory(Path.Combine(Globals.scenario.fullDirectory, "Images"));
+            File.WriteAllBytes(Path.Combine(Globals.scenario.fullDirectory, "Images", "chest-xray.png"), new byte[] { 137, 80, 78, 71 });
+            Do($"pick \"{Actors}/NPC/editNPCPrefab(Clone)/npcBedAssigned\" 1");
+            Do($"click \"{Actors}/editPatientChartButton\"");
+            foreach (var (list, add, field, value) in Entries)
+            {
+                Do($"call \"{Chart}/{list}\" {add}");
+                Do($"type \"{Chart}/{list}/{(list == "labResultsPopulator" ? "resultPrefab" : list == "editNotesPopulator" ? "notePrefab" : list == "editObservationsPopulator" ? "prefab" : "itemPrefab")}(Clone)/{field}\" \"{value}\"");
+            }
+            Do("call \"Main Menu\" EditPatientChartMenu.openLastMenu");
+
+            SaveAndReload();
+            var npc = XDocument.Parse(Saved).Descendants("NPC").Single(n => (string)n.Attribute("id") == "patient1");
+            Assert.Equal("Bed 1", (string)npc.Element("bedAssigned"));
+            Assert.Equal(new[] { "Penicillin", "Salbutamol inhaler", "Asthma", "Non-smoker" },
+                new[] { "allergies", "homeMedicines", "medicalHistory", "socialHistory" }.Select(list => (string)npc.Element(list).Elements().Single().Element("value")));
+            Assert.Equal("Amoxicillin 500 mg capsules", (string)npc.Element("chartedMedications").Element("chartedMedication").Element("medication"));
+            Assert.Equal("au_pbs_regular", (string)npc.Element("chartedMedications").Element("chartedMedication").Attribute("class"));
+            Assert.Equal("Haemoglobin", (string)npc.Element("laboratoryResults").Element("labResult").Attribute("test"));
+            Assert.Equal("Admitted with a cough", (string)npc.Element("patientNotes").Element("patientNote").Attribute("note"));
+            Assert.Equal("96.000", (string)npc.Element("chartedObservations").Element("observation").Element("heartRate").Element("value"));
+            Assert.Equal("chest-xray.png", (string)npc.Element("imageAttachments").Element("imageAttachment").Element("image").Attribute("imageName"));
+
+            // Read back, the chart editor shows the same; what is read back is written the same.
+            Do($"click \"{Actors}/editPatientChartButton\"");
+            var chart = Actions.Show();
+            foreach (var (list, _, field, value) in Entries)
+                Assert.Matches($"field {Chart}/{list}/[a-zA-Z]+\\(Clone\\)/{field} = \"{value}", chart);
+            Do("call \"Main Menu\" EditPatientChartMenu.openLastMenu");
+            SaveAndReload();
+            var saved = Saved;
             Do("call \"Main Menu\" EditScenarioMenu.TrySave");
             Assert.Equal(Patient(saved), Patient(Saved));
         }
