@@ -51,6 +51,7 @@ namespace Host
             ["routeAdminDropdown"] = Routes, ["routeDropdown"] = Routes,
             ["classDropdown"] = new[] { "plain_text", "regular_charted_medication", "au_pbs_regular" },
             ["panelSelect"] = new[] { "Individual", "Full blood count", "U and Es", "LFTs", "Lipid profile", "Iron studies" },
+            ["imageLicenseTypeDropdown"] = Enum.GetNames(typeof(ImageResponse.License)), // in the licences' order
         };
         static readonly string[] PrescriptionFields = { "DoctorName", "DoctorAddress1", "DoctorAddress2", "DoctorPhone", "PrescriberNo", "PatientMedicare", "PatientName",
             "PatientAddress1", "PatientAddress2", "Date", "PBS", "RPBS", "ProductName", "GenericAllowed", "UsageInstructions", "Repeats", "Quantity", "DoctorSignature", "DoctorName2", "DoctorQualification" };
