@@ -126,6 +126,7 @@ namespace Host
                 box.defaultBehaviour = ""; // a click offers its actions: take, give to, administer
                 Scenes.FillReferences(robot.boxPrefab, box, 0);
             }
+            foreach (var chart in Object.FindObjectsOfType<InteractivePatientChart>()) chart.defaultBehaviour = "review chart";
             foreach (var bed in Object.FindObjectsOfType<InteractiveHospitalBed>())
             {
                 bed.interactivePatientChart = GameObject.Find(bed.name + " Patient Chart")?.GetComponent<InteractivePatientChart>();
