@@ -146,18 +146,18 @@ namespace Tests
 
         const string Chart = "Main Menu/EditPatientChartMenu/form";
 
-        // Each list of the chart: its populator, the method that adds an entry, and a field of the entry filled with a value.
+        // Each list of the chart: its populator, the method that adds an entry, and a field of the entry (under its prefab) filled with a value.
         static readonly (string list, string add, string field, string value)[] Entries =
         {
-            ("allergiesPopulator", "EditAllergiesPopulator.AddNew", "input", "Penicillin"),
-            ("chartedMedicinesPopulator", "EditChartedMedicinesPopulator.AddNew", "medicineInput", "Amoxicillin 500 mg capsules"),
-            ("homeMedicinesPopulator", "EditHomeMedicinesPopulator.AddNew", "medicineInput", "Salbutamol inhaler"),
-            ("labResultsPopulator", "EditLabResultsPopulator.AddNew", "resultNameInput", "Haemoglobin"),
-            ("editNotesPopulator", "EditNotesPopulator.AddNew", "noteInput", "Admitted with a cough"),
-            ("editObservationsPopulator", "EditObservationsPopulator.AddNew", "heartRate", "96"),
-            ("medicalHistoryPopulator", "EditStringEncapsulatedHistoryPopulator.AddNewMedicalHistory", "medicineInput", "Asthma"),
-            ("socialHistoryPopulator", "EditStringEncapsulatedHistoryPopulator.AddNewSocialHistory", "medicineInput", "Non-smoker"),
-            ("imageAttachmentsPopulator", "EditImageAttachmentsPopulator.AddNew", "imageNameInputfield", "chest-xray.png"),
+            ("allergiesPopulator", "EditAllergiesPopulator.AddNew", "itemPrefab(Clone)/input", "Penicillin"),
+            ("chartedMedicinesPopulator", "EditChartedMedicinesPopulator.AddNew", "itemPrefab(Clone)/medicineInput", "Amoxicillin 500 mg capsules"),
+            ("homeMedicinesPopulator", "EditHomeMedicinesPopulator.AddNew", "itemPrefab(Clone)/medicineInput", "Salbutamol inhaler"),
+            ("labResultsPopulator", "EditLabResultsPopulator.AddNew", "resultPrefab(Clone)/resultNameInput", "Haemoglobin"),
+            ("editNotesPopulator", "EditNotesPopulator.AddNew", "notePrefab(Clone)/noteInput", "Admitted with a cough"),
+            ("editObservationsPopulator", "EditObservationsPopulator.AddNew", "prefab(Clone)/heartRate", "96"),
+            ("medicalHistoryPopulator", "EditStringEncapsulatedHistoryPopulator.AddNewMedicalHistory", "itemPrefab(Clone)/medicineInput", "Asthma"),
+            ("socialHistoryPopulator", "EditStringEncapsulatedHistoryPopulator.AddNewSocialHistory", "itemPrefab(Clone)/medicineInput", "Non-smoker"),
+            ("imageAttachmentsPopulator", "EditImageAttachmentsPopulator.AddNew", "itemPrefab(Clone)/imageNameInputfield", "chest-xray.png"),
         };
 
         [Fact]
@@ -172,7 +172,7 @@ namespace Tests
             foreach (var (list, add, field, value) in Entries)
             {
                 Do($"call \"{Chart}/{list}\" {add}");
-                Do($"type \"{Chart}/{list}/{(list == "labResultsPopulator" ? "resultPrefab" : list == "editNotesPopulator" ? "notePrefab" : list == "editObservationsPopulator" ? "prefab" : "itemPrefab")}(Clone)/{field}\" \"{value}\"");
+                Do($"type \"{Chart}/{list}/{field}\" \"{value}\"");
             }
             Do("call \"Main Menu\" EditPatientChartMenu.openLastMenu");
 
@@ -192,7 +192,7 @@ namespace Tests
             Do($"click \"{Actors}/editPatientChartButton\"");
             var chart = Actions.Show();
             foreach (var (list, _, field, value) in Entries)
-                Assert.Matches($"field {Chart}/{list}/[a-zA-Z]+\\(Clone\\)/{field} = \"{value}", chart);
+                Assert.Contains($"field {Chart}/{list}/{field} = \"{value}\"", chart);
             Do("call \"Main Menu\" EditPatientChartMenu.openLastMenu");
             SaveAndReload();
             var saved = Saved;
