@@ -204,11 +204,11 @@ namespace Host
                 // The dose table: its first row, kept through a rebuild, a date field a day; a line a field a column.
                 if (prefab.GetComponentInChildren<DoseTablePopulator>(true) is DoseTablePopulator table)
                     table.dateFields = Cells(Scenes.Child(table.gameObject, "Dates"), AU_PBS_Regular_ChartedMedication.ADMIN_TAB_COLS - 1);
+                if (prefab.GetComponent<DoseTableLineForm>() is DoseTableLineForm line)
+                    line.daysInputFields = Cells(prefab, AU_PBS_Regular_ChartedMedication.ADMIN_TAB_COLS);
                 // An observation's fields take the colour of their risk.
                 if (form == typeof(EditObservationForm))
                     foreach (var field in prefab.GetComponentsInChildren<InputField>(true)) field.image = field.gameObject.AddComponent<Image>();
-                if (prefab.GetComponent<DoseTableLineForm>() is DoseTableLineForm line)
-                    line.daysInputFields = Cells(prefab, AU_PBS_Regular_ChartedMedication.ADMIN_TAB_COLS);
             }
             else
             {
