@@ -62,6 +62,9 @@ namespace Tests
             Assert.Contains("Tab Questions", Actions.Show());
             Do("click \"Main Menu/PharmacyDialogMenu/TabGroupLayout/Tab Questions\"");
             Assert.Contains("Do you have any other symptoms?", Actions.Show());
+            Do("click \"" + Options + "/Dialog Option symptoms\"");
+            WaitFor(() => Menu<ImageMenu>().isOpen, "the response's image");
+            Assert.Equal((64, "EvleNor"), (Menu<ImageMenu>().uiImage.texture.width, Menu<ImageMenu>().CC_AuthorName.text));
         }
 
         [Fact]
