@@ -52,6 +52,7 @@ namespace Host
             ["routeAdminDropdown"] = Routes, ["routeDropdown"] = Routes,
             ["classDropdown"] = new[] { "plain_text", "regular_charted_medication", "au_pbs_regular" },
             ["panelSelect"] = new[] { "Individual", "Full blood count", "U and Es", "LFTs", "Lipid profile", "Iron studies" },
+            ["imageLicenseTypeDropdown"] = Enum.GetNames(typeof(ImageResponse.License)), // in the licences' order
         };
         static readonly string[] PrescriptionFields = { "DoctorName", "DoctorAddress1", "DoctorAddress2", "DoctorPhone", "PrescriberNo", "PatientMedicare", "PatientName",
             "PatientAddress1", "PatientAddress2", "Date", "PBS", "RPBS", "ProductName", "GenericAllowed", "UsageInstructions", "Repeats", "Quantity", "DoctorSignature", "DoctorName2", "DoctorQualification" };
@@ -99,13 +100,10 @@ namespace Host
                 if (sub.npcsDropdown != null) Object.DestroyImmediate(sub.npcsDropdown.gameObject);
                 sub.npcsDropdown = null;
             }
-            // The actor's pharmacy lists and the chart editor's lists: each keeps its add button as its last child
-            // (the observations' entry row first) through a rebuild; the chart editor's lists edit.
-            var chart = menu.GetComponent<EditPatientChartMenu>().form.GetComponentsInChildren<MenuPopulator>();
-            foreach (var list in chart.Concat(new MenuPopulator[] { menu.GetComponent<EditDispensingHistoryMenu>().populator,
-                         menu.GetComponent<EditPrescriptionsMenu>().populator, menu.GetComponent<EditProductProvisionMenu>().populator }))
+            // The prescriptions keep their add button last through a rebuild; the chart editor's lists edit.
+            Scenes.Child(menu.GetComponent<EditPrescriptionsMenu>().populator.gameObject, "AddButton").AddComponent<Button>();
+            foreach (var list in menu.GetComponent<EditPatientChartMenu>().form.GetComponentsInChildren<MenuPopulator>(true))
             {
-                if (list.transform.Find("AddButton") == null) Scenes.Child(list.gameObject, "AddButton").AddComponent<Button>();
                 list.GetType().GetField("canEdit")?.SetValue(list, true);
                 list.GetType().GetField("saveAmount")?.SetValue(list, 1);
             }
@@ -193,6 +191,8 @@ namespace Host
             return parent;
         }
 
+        static InputField[] Cells(GameObject row, int count) => Enumerable.Range(0, count).Select(i => Scenes.Child(row, "Cell " + i).AddComponent<InputField>()).ToArray();
+
         // A prefab (outside the scene) with its form, or with the named children an item shows.
         static GameObject Prefab(string key)
         {
@@ -204,6 +204,14 @@ namespace Host
             {
                 Fill(prefab, (MonoBehaviour)prefab.AddComponent(form), 1);
                 if (form == typeof(ProductProvisionForm)) Fill(prefab, prefab.AddComponent<Accordion>(), 1); // a new rule opens
+                // The dose table: its first row, kept through a rebuild, a date field a day; a line a field a column.
+                if (prefab.GetComponentInChildren<DoseTablePopulator>(true) is DoseTablePopulator table)
+                    table.dateFields = Cells(Scenes.Child(table.gameObject, "Dates"), AU_PBS_Regular_ChartedMedication.ADMIN_TAB_COLS - 1);
+                if (prefab.GetComponent<DoseTableLineForm>() is DoseTableLineForm line)
+                    line.daysInputFields = Cells(prefab, AU_PBS_Regular_ChartedMedication.ADMIN_TAB_COLS);
+                // An observation's fields take the colour of their risk.
+                if (form == typeof(EditObservationForm))
+                    foreach (var field in prefab.GetComponentsInChildren<InputField>(true)) field.image = field.gameObject.AddComponent<Image>();
             }
             else
             {

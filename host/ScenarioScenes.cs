@@ -17,7 +17,8 @@ namespace Host
     {
         public const string All = "Pharmacy Clinic Hospital City";
 
-        // One row an object: the scenes that hold it, its name, its tag, where it stands and its components.
+        // One row an object: the scenes that hold it, its name ("<parent>/<name>" under another row's
+        // object), its tag, where it stands, its components and the values a scene sets on them.
         public class Row
         {
             public string scenes, name, tag;
@@ -46,7 +47,7 @@ namespace Host
             new Row(All, "NavMenu Camera", null, new Vector3(10, 20, 10), typeof(Camera)),
             new Row(All, "Floor", "Floor", new Vector3(10, 0, 10)) { setup = floor => floor.layer = 14 },
         }
-        .Concat(new[] { "default", "Spectator", "None", "Pharmacist", "Doctor", "Nurse", "Patient", "MedRep" }.SelectMany((role, i) => Place(All, role, 2 + i, 2)))
+        .Concat(new[] { "default", "Spectator", "Pharmacist", "Doctor", "Nurse", "Patient", "MedRep" }.SelectMany((role, i) => Place(All, role, 2 + i, 2)))
         .Concat(Place(All, "Counter", 5, 8)).Concat(Place(All, "Waiting Room", 12, 8))
         .Concat(Place("Hospital Clinic", "Bed 1", 20, 15)).Concat(Place("City", "Street", 30, 30))
         .Concat(new[]
@@ -55,6 +56,9 @@ namespace Host
             new Row(All, "Sink", null, new Vector3(3, 1, 10), typeof(InteractiveSink)),
             new Row(All, "Pen", null, new Vector3(5, 1, 7), typeof(TakeableObject)),
             new Row("Pharmacy Clinic", "Phone", null, new Vector3(4, 1, 7), typeof(InteractivePhone)),
+            // Tutorial messages beside objects, shown while tutorial mode is on.
+            new Row(All, "Sink/Tutorial Message", null, new Vector3(3, 2, 10), typeof(Text), typeof(TutorialMessage)) { setup = m => m.GetComponent<Text>().text = "Tutorial/Wash your hands here" },
+            new Row(All, "Pen/Tutorial Message", null, new Vector3(5, 2, 7), typeof(Text), typeof(TutorialMessage)) { setup = m => m.GetComponent<Text>().text = "Tutorial/Take the pen to make notes" },
             new Row("Hospital Clinic", "Vitals Monitor", null, new Vector3(21, 1, 15), typeof(InteractiveVitalsMonitor)),
             new Row("Hospital Clinic", "Bed 1/GEO_HospitalBlanket", null, new Vector3(20, 0, 16), typeof(SkinnedMeshRenderer)),
             // The hospital game's props: a pillow on a bed, and a street light that turns on in the dark.

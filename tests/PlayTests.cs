@@ -62,6 +62,9 @@ namespace Tests
             Assert.Contains("Tab Questions", Actions.Show());
             Do("click \"Main Menu/PharmacyDialogMenu/TabGroupLayout/Tab Questions\"");
             Assert.Contains("Do you have any other symptoms?", Actions.Show());
+            Do("click \"" + Options + "/Dialog Option symptoms\"");
+            WaitFor(() => Menu<ImageMenu>().isOpen, "the response's image");
+            Assert.Equal((64, "EvleNor"), (Menu<ImageMenu>().uiImage.texture.width, Menu<ImageMenu>().CC_AuthorName.text));
         }
 
         [Fact]
@@ -105,6 +108,22 @@ namespace Tests
         }
 
         [Fact]
+        public void TutorialMessagesShowWhileTutorialModeIsOn()
+        {
+            Play(gamerControls: false);
+            Assert.Contains("[tutorial] Tutorial/Wash your hands here", Actions.Show());
+            Do("click Sink");
+            Assert.DoesNotContain("Wash your hands", Actions.Show());
+            Assert.Contains("[tutorial] Tutorial/Take the pen to make notes", Actions.Show());
+
+            Do("call \"Main Menu\" AccessibilitySettingsMenu.TutorialOff");
+            Assert.DoesNotContain("[tutorial]", Actions.Show());
+            Assert.Equal("0", Account().preferences["tutorialMode"]);
+            Do("call \"Main Menu\" AccessibilitySettingsMenu.TutorialOn");
+            Assert.Contains("[tutorial] Tutorial/Wash your hands here", Actions.Show());
+        }
+
+        [Fact]
         public void EndTheScenarioSeeTheScoreCardAndPlayTheFollowUp()
         {
             Play();
@@ -119,6 +138,8 @@ namespace Tests
             lock (server.accounts) Assert.Contains(server.scores, s => s["user"] == Account().id && s["scenario_score"] == "4");
 
             Assert.Contains("button Main Menu/PharmacyScoreCardMenu/PlayNextButton", card);
+            Do("call \"Main Menu\" PharmacyScoreCardMenu.SaveRating 5");
+            WaitFor(() => { lock (server.accounts) return server.store.WithVersion(1).ratings.TryGetValue(Account().id, out var r) && r == 5; }, "the rating saved");
 
             Do("call \"Main Menu\" PharmacyScoreCardMenu.ContinueToNext");
             WaitFor(() => Globals.scenario.scenarioManifestItem.scenarioName == "Hospital Tutorial Scenario" && EvleNor.Scenario.usedEvents.ContainsKey("scenario.loaded"), "the follow-up scenario");
