@@ -47,7 +47,7 @@ namespace Host
             new Row(All, "NavMenu Camera", null, new Vector3(10, 20, 10), typeof(Camera)),
             new Row(All, "Floor", "Floor", new Vector3(10, 0, 10)) { setup = floor => floor.layer = 14 },
         }
-        .Concat(new[] { "default", "Spectator", "Pharmacist", "Doctor", "Nurse", "Patient", "MedRep" }.SelectMany((role, i) => Place(All, role, 2 + i, 2)))
+        .Concat(new[] { "default", "Spectator", "Pharmacist", "Doctor", "Nurse", "Patient", "MedRep", "default.police" }.SelectMany((role, i) => Place(All, role, 2 + i, 2)))
         .Concat(Place(All, "Counter", 5, 8)).Concat(Place(All, "Waiting Room", 12, 8))
         .Concat(Place("Hospital Clinic", "Bed 1", 20, 15)).Concat(Place("City", "Street", 30, 30))
         .Concat(new[]

@@ -62,7 +62,6 @@ namespace Tests
             Do("click \"Main Menu/ConfirmDialogBox/cancelButton\"");
             Do("call \"Main Menu\" EditScenarioMenu.open true");
             Do("call \"Main Menu/EditScenarioMenu/Actors/NPCs\" NPCsDropdown.CreateNewActor patient1");
-            Error(); // the scene's default spawn point holds one actor; Officer Bob stands on it
             WaitFor(() => Conversationalist.allConversationalists.TryGetValue("patient1", out var c) && c is SydaNex.PharmacyPatientNPC && Menu<EditScenarioMenu>().isOpen, "the actor in the editor");
             actions.Settle(0.5f);
         }

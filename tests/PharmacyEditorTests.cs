@@ -45,7 +45,6 @@ namespace Tests
             Do("click \"Main Menu/ConfirmDialogBox/cancelButton\"");
             Do("call \"Main Menu\" EditScenarioMenu.open true");
             Do($"call \"{Actors}/NPCs\" NPCsDropdown.CreateNewActor patient1");
-            Do("click \"Main Menu/ErrorMenu/okButton\""); // Officer Bob stands on the scene's default spawn point
             WaitFor(() => Conversationalist.allConversationalists.ContainsKey("patient1") && Menu<EditScenarioMenu>().isOpen, "the actor");
             Do($"pick \"{Actors}/NPC/editNPCPrefab(Clone)/npcClassDropdown\" {npcClass}");
         }
