@@ -13,15 +13,16 @@ namespace Tests
     {
         const string Options = "Main Menu/PharmacyDialogMenu/Scroll View/Viewport/Options";
 
-        // Logs in and loads the server's free tutorial, as its item in the scenario list does; the
-        // learning objectives show first.
+        // Logs in and loads the server's free tutorial from the scenario list; the learning
+        // objectives show first.
         void Play(bool gamerControls = true)
         {
             Registered("secret1").preferences["gamerControls"] = gamerControls ? "1" : "0";
             LogIn("secret1", false);
             WaitFor(() => ScenarioManager.allScenarios.Any(s => s.scenarioName == "Tutorial Scenario"), "the manifest");
-            EvleNor.Scenario.SetEditMode(false);
-            EvleNor.Scenario.StartLoadingScenario(ScenarioManager.allScenarios.Single(s => s.scenarioName == "Tutorial Scenario"));
+            Do("click \"Main Menu/MainMenu/LoadScenarioButton\"");
+            Do("call \"Main Menu\" LoadScenarioMenu.SetSearchTerm community");
+            Do("click \"Main Menu/LoadScenarioMenu/ScenarioList/ScenarioItem(Clone)/HeaderLine/LoadScenarioButton\"");
             WaitFor(() => EvleNor.Scenario.usedEvents.ContainsKey("scenario.loaded"), "the scenario loaded");
             Assert.Contains("Greet the customer, ask about the symptoms", Actions.Show());
             Do("click \"Main Menu/ErrorMenu/okButton\"");
@@ -38,11 +39,13 @@ namespace Tests
             Assert.Equal("Female Pharmacist(Clone)", Globals.playerManager.avatar.name);
             Assert.NotNull(EvleNor.Scenario.scenarioTimeManager);
 
-            Patient.gameObject.transform.position = new Vector3(40, 0, 40);
+            var pen = GameObject.Find("Pen");
+            pen.transform.position = new Vector3(40, 0, 40);
             var patient = Patient.gameObject;
             EvleNor.Scenario.StartLoadingScenario(Globals.scenario.scenarioManifestItem);
             WaitFor(() => Conversationalist.allConversationalists.ContainsKey("patient1") && Patient.gameObject != patient, "the patient again");
-            Assert.Equal(new Vector3(5, 0, 8), Patient.transform.position);
+            Assert.Same(pen, GameObject.Find("Pen"));
+            Assert.Equal(new Vector3(5, 1, 7), pen.transform.position);
         }
 
         [Fact]
@@ -140,6 +143,7 @@ namespace Tests
             Assert.Contains("button Main Menu/PharmacyScoreCardMenu/PlayNextButton", card);
             Do("call \"Main Menu\" PharmacyScoreCardMenu.SaveRating 5");
             WaitFor(() => { lock (server.accounts) return server.store.WithVersion(1).ratings.TryGetValue(Account().id, out var r) && r == 5; }, "the rating saved");
+            lock (server.accounts) server.store.WithVersion(1).ratings.Remove(Account().id); // the shared server's library as the other tests see it
 
             Do("call \"Main Menu\" PharmacyScoreCardMenu.ContinueToNext");
             WaitFor(() => Globals.scenario.scenarioManifestItem.scenarioName == "Hospital Tutorial Scenario" && EvleNor.Scenario.usedEvents.ContainsKey("scenario.loaded"), "the follow-up scenario");
