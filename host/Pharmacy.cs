@@ -37,6 +37,7 @@ namespace Host
             ["ProductSearchResultsPopulator.ATCResultPrefab"] = new[] { "Label", "VerticalLayout/InfoButtonContents/Text", "InfoButton" },
             ["ProductSearchResultsPopulator.searchResultColumnPrefab"] = new string[0],
             ["DispensingHistoryPopulator.headingPrefab"] = new string[0],
+            ["ProductSearchResultsPopulator.addNewProductButton"] = new[] { "Text" },
             ["DispensingHistoryPopulator.dispensingHistoryItemPrefab"] = new[] { "Date", "Product", "Instructions", "Quantity", "RptDsp", "By" },
         };
         // Named children a part reads by path.
@@ -51,6 +52,7 @@ namespace Host
             ["routeAdminDropdown"] = Routes, ["routeDropdown"] = Routes,
             ["classDropdown"] = new[] { "plain_text", "regular_charted_medication", "au_pbs_regular" },
             ["panelSelect"] = new[] { "Individual", "Full blood count", "U and Es", "LFTs", "Lipid profile", "Iron studies" },
+            ["imageLicenseTypeDropdown"] = Enum.GetNames(typeof(ImageResponse.License)), // in the licences' order
         };
         static readonly string[] PrescriptionFields = { "DoctorName", "DoctorAddress1", "DoctorAddress2", "DoctorPhone", "PrescriberNo", "PatientMedicare", "PatientName",
             "PatientAddress1", "PatientAddress2", "Date", "PBS", "RPBS", "ProductName", "GenericAllowed", "UsageInstructions", "Repeats", "Quantity", "DoctorSignature", "DoctorName2", "DoctorQualification" };
@@ -62,6 +64,9 @@ namespace Host
         public static void Build(GameObject system, GameObject menu)
         {
             prefabs.Clear();
+            // The editor's "add new product" button among the search results, a Resource.
+            var resources = Resources.provider;
+            Resources.provider = (path, type) => path == "Add New Product Button" ? Prefab("ProductSearchResultsPopulator.addNewProductButton") : resources(path, type);
             var database = menu.AddComponent<EditProductDatabaseMenu>();
             database.canvasUI = Scenes.Child(menu, nameof(EditProductDatabaseMenu));
             database.canvasUI.SetActive(false);
@@ -95,13 +100,10 @@ namespace Host
                 if (sub.npcsDropdown != null) Object.DestroyImmediate(sub.npcsDropdown.gameObject);
                 sub.npcsDropdown = null;
             }
-            // The actor's pharmacy lists and the chart editor's lists: each keeps its add button as its last child
-            // (the observations' entry row first) through a rebuild; the chart editor's lists edit.
-            var chart = menu.GetComponent<EditPatientChartMenu>().form.GetComponentsInChildren<MenuPopulator>();
-            foreach (var list in chart.Concat(new MenuPopulator[] { menu.GetComponent<EditDispensingHistoryMenu>().populator,
-                         menu.GetComponent<EditPrescriptionsMenu>().populator, menu.GetComponent<EditProductProvisionMenu>().populator }))
+            // The prescriptions keep their add button last through a rebuild; the chart editor's lists edit.
+            Scenes.Child(menu.GetComponent<EditPrescriptionsMenu>().populator.gameObject, "AddButton").AddComponent<Button>();
+            foreach (var list in menu.GetComponent<EditPatientChartMenu>().form.GetComponentsInChildren<MenuPopulator>(true))
             {
-                Scenes.Child(list.gameObject, "AddButton").AddComponent<Button>();
                 list.GetType().GetField("canEdit")?.SetValue(list, true);
                 list.GetType().GetField("saveAmount")?.SetValue(list, 1);
             }
@@ -110,8 +112,6 @@ namespace Host
         // The values a pharmacy scene's objects hold (set in a scene, before the rest is filled).
         public static void SetUp()
         {
-            foreach (var o in Object.FindObjectsOfType<InteractiveObject>().Where(o => o.objectName == ""))
-                o.objectName = o.displayName = o.name.Replace('_', ' ');
             foreach (var computer in Object.FindObjectsOfType<InteractiveDispensingComputer>())
             {
                 computer.RobotWaypointName = "Robot Dispensary Waypoint";
@@ -150,7 +150,8 @@ namespace Host
             var parent = c is Menu menu && menu.canvasUI != null ? menu.canvasUI : c.gameObject;
             if (Children.TryGetValue(c.GetType(), out var children))
                 foreach (var path in children) Path(c.gameObject, path).AddComponent<Text>();
-            foreach (var f in Serialized(c.GetType()))
+            // The platform's own menu fields (an editor menu's actor list) are the platform's, found when the scene fills them.
+            foreach (var f in Serialized(c.GetType()).Where(f => !f.DeclaringType.IsAssignableFrom(typeof(EditScenarioMenu))))
             {
                 if (f.GetValue(c) as Object != null) continue;
                 var key = c.GetType().Name + "." + f.Name;
@@ -176,7 +177,7 @@ namespace Host
                     var part = (MonoBehaviour)Scenes.Child(parent, f.Name).AddComponent(ft);
                     f.SetValue(c, part);
                     // An editable list's populator keeps its add button as its last child.
-                    if (ft.GetMethods().Any(m => m.Name.StartsWith("AddNew"))) Scenes.Child(part.gameObject, "AddButton").AddComponent<Button>();
+                    if (ft.GetMethods().Any(m => m.Name.StartsWith("AddNew") || m.Name.StartsWith("CreateNew"))) Scenes.Child(part.gameObject, "AddButton").AddComponent<Button>();
                     Fill(root, part, depth + 1);
                 }
             }
@@ -190,6 +191,8 @@ namespace Host
             return parent;
         }
 
+        static InputField[] Cells(GameObject row, int count) => Enumerable.Range(0, count).Select(i => Scenes.Child(row, "Cell " + i).AddComponent<InputField>()).ToArray();
+
         // A prefab (outside the scene) with its form, or with the named children an item shows.
         static GameObject Prefab(string key)
         {
@@ -201,6 +204,14 @@ namespace Host
             {
                 Fill(prefab, (MonoBehaviour)prefab.AddComponent(form), 1);
                 if (form == typeof(ProductProvisionForm)) Fill(prefab, prefab.AddComponent<Accordion>(), 1); // a new rule opens
+                // The dose table: its first row, kept through a rebuild, a date field a day; a line a field a column.
+                if (prefab.GetComponentInChildren<DoseTablePopulator>(true) is DoseTablePopulator table)
+                    table.dateFields = Cells(Scenes.Child(table.gameObject, "Dates"), AU_PBS_Regular_ChartedMedication.ADMIN_TAB_COLS - 1);
+                if (prefab.GetComponent<DoseTableLineForm>() is DoseTableLineForm line)
+                    line.daysInputFields = Cells(prefab, AU_PBS_Regular_ChartedMedication.ADMIN_TAB_COLS);
+                // An observation's fields take the colour of their risk.
+                if (form == typeof(EditObservationForm))
+                    foreach (var field in prefab.GetComponentsInChildren<InputField>(true)) field.image = field.gameObject.AddComponent<Image>();
             }
             else
             {
