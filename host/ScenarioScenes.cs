@@ -128,7 +128,7 @@ namespace Host
             var spawnManager = system.GetComponentInChildren<SpawnManager>(true);
             spawnManager.GetComponent<SimSceneManager>().narrator = Scenes.Child(spawnManager.gameObject, "Narrator").AddComponent<Conversationalist>();
             spawnManager.availableNPCs = NPCAvatars.Select(n => Avatar(n, typeof(Animator), typeof(AudioSource))).ToArray();
-            spawnManager.playerPrefabs = PlayerAvatars.Select(n => Avatar(n, typeof(Animator), typeof(PlayerNetworked), typeof(PlayerWalker))).ToArray();
+            spawnManager.playerPrefabs = PlayerAvatars.Select(n => Avatar(n, typeof(Animator), typeof(PlayerNetworked), typeof(PlayerWalker), typeof(WeaponsSystem))).ToArray();
             foreach (var player in spawnManager.playerPrefabs) player.GetComponent<PlayerNetworked>().profilePic = new Texture2D(1, 1, TextureFormat.RGB24, false);
             spawnManager.addressableLabels = NPCAvatars;
             spawnManager.addressableNPCAssetRefs = NPCAvatars.Select(n => new AssetReferenceGameObject(n)).ToArray();

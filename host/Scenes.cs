@@ -97,6 +97,7 @@ namespace Host
             if (pharmacy) managers.GetComponent<SydaNex.DrugForms>().unitCSV = GameData("units.txt");
             if (pharmacy) managers.GetComponent<SydaNex.ATCCode>().ATCCodeCSV = GameData("ATCCodes.csv");
             managers.GetComponent<WebserverManager>().simulationID = pharmacy ? 1 : 2;
+            managers.GetComponent<PlayerManager>().spawnWithThermometer = !pharmacy; // the hospital's player carries one
 
             var menu = Child(system, "Main Menu");
             var sideBar = Child(system, "Edit Mode Side Bar");
@@ -230,6 +231,12 @@ namespace Host
                 prefab.AddComponent<SpeechBubbleController>();
             }
             if (path == "Add New Product Button") prefab.AddComponent<UnityEngine.UI.Button>();
+            if (path == "Thermometer")
+            {
+                var thermometer = prefab.AddComponent<TakeableThermometer>();
+                FillReferences(prefab, thermometer, 0);
+                thermometer.objectName = thermometer.displayName = path;
+            }
             return prefab;
         }
 

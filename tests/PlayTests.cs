@@ -191,6 +191,11 @@ namespace Tests
             Do("click \"" + Patient.gameObject.name + "\"");
             Assert.Equal("Temperature: 38.2", Globals.gameText.text);
             Assert.Equal(5, Globals.scenario.runningScoreTotal);
+            // The hospital's player carries a thermometer: used from the inventory, then on the patient.
+            Do("call \"Main Menu\" InventoryMenu.open true");
+            Do("click \"Main Menu/InventoryMenu/populator/inventoryButtonPrefab(Clone)\"");
+            Do("click \"" + Patient.gameObject.name + "\"");
+            Assert.True(EvleNor.Scenario.usedEvents.ContainsKey("player.temperature.patient1"));
 
             for (var minutes = 0; minutes < 11 && !Globals.scenario.scenarioEnded; minutes++) EngineLoop.Step(60);
             WaitFor(() => Menu<ScoreCardMenu>().isOpen, "the score card at the time limit");
