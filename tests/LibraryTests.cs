@@ -150,6 +150,7 @@ namespace Tests
         [Fact]
         public void AScenarioTheAccountMayNotPlayIsRefusedAndAnotherSimulationIsUnknown()
         {
+            ScenarioManager.allScenarios.Clear(); // static: the last test's list is another account's
             LoggedIn();
             WaitFor(() => ScenarioManager.allScenarios.Count == 3, "the pharmacy scenarios");
             Scenario.StartLoadingScenario(ScenarioManager.allScenarios.Single(s => s.scenarioName == "Cough and Cold"));

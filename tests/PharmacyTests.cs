@@ -115,8 +115,9 @@ namespace Tests
             WaitFor(() => ProductDatabaseManager.allDatabases["au-database"] == 99, "the new manifest");
             PharmacyGlobals.productDatabaseManager.Initialize("us");
             PharmacyGlobals.productDatabaseManager.Initialize("au");
-            WaitFor(() => Called("products/database/au") && PharmacyGlobals.productDatabase.ready, "the au products downloaded again");
-            Assert.Contains("version=\"99\"", System.IO.File.ReadAllText(PharmacyGlobals.productDatabase.fullFilename));
+            // ready may still come from the us products' load, so the wait is for the file the download writes.
+            WaitFor(() => Called("products/database/au") && PharmacyGlobals.productDatabase.ready
+                && System.IO.File.ReadAllText(PharmacyGlobals.productDatabase.fullFilename).Contains("version=\"99\""), "the au products downloaded again");
         }
 
         [Fact]
@@ -168,10 +169,13 @@ namespace Tests
         [Fact]
         public void AProductIsSuggestedAppliedByTheServerAndDeletedWithAReason()
         {
+            ProductDatabaseManager.allDatabases.Clear(); // static: the last test's manifest is not this login's
             LoggedIn();
-            Do("call \"Main Menu\" EditProductDatabaseMenu.open true");
             WaitFor(() => ProductDatabaseManager.allDatabases.ContainsKey("au-database"), "the manifest");
             var version = ProductDatabaseManager.allDatabases["au-database"];
+            Do("call \"Main Menu\" EditProductDatabaseMenu.open true");
+            // Loading the downloaded database empties it, so a product added before then is lost.
+            WaitFor(() => System.IO.File.Exists(PharmacyGlobals.productDatabase.fullFilename), "the products downloaded");
             Do("call \"Main Menu\" EditProductDatabaseMenu.AddNewProduct");
             Do("type " + Product + "nameInput\" \"Naproxen 250 mg tablets\"");
             Do("type " + Product + "packSizeInput\" 50");
