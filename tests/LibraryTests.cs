@@ -109,6 +109,7 @@ namespace Tests
         {
             for (var i = 1; i <= 21; i++) Stored(3, "Paged " + i).ratings["tests"] = i == 1 ? 5 : 2;
             LoggedIn();
+            WaitFor(() => ScenarioManager.downloadedManifest, "the login's manifest"); // the menu then reuses it: one fetch, the refresh's
             Globals.webserverManager.simulationID = 3;
             Do("call \"Main Menu\" MainMenu.openSubMenu LoadScenarioMenu");
             Do("call \"Main Menu\" LoadScenarioMenu.Refresh");
