@@ -62,7 +62,7 @@ namespace Host
             Scenes.Child(npc, "SubmitButton").AddComponent<Button>();
             var populator = (EditNPCPopulator)npc.AddComponent(pharmacy ? typeof(SydaNex.PharmacyEditNPCPopulator) : typeof(EditNPCPopulator));
             // Its buttons stand beside the forms it rebuilds.
-            foreach (var f in Serialized(populator.GetType()))
+            foreach (var f in Scenes.Serialized(populator.GetType()))
                 if (f.FieldType == typeof(Button)) f.SetValue(populator, Scenes.Child(actors, f.Name).AddComponent<Button>());
             edit.npcsDropdown.editNPCPopulator = populator;
             Fill(populator);
@@ -116,17 +116,10 @@ namespace Host
             return populator;
         }
 
-        static IEnumerable<FieldInfo> Serialized(Type type)
-        {
-            for (; type != typeof(MonoBehaviour); type = type.BaseType)
-                foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized && !f.IsInitOnly) yield return f;
-        }
-
         // A behaviour's prefabs, populators and fixed options; the rest as the scene fills it.
         static void Fill(MonoBehaviour c)
         {
-            foreach (var f in Serialized(c.GetType()))
+            foreach (var f in Scenes.Serialized(c.GetType()))
             {
                 if (f.GetValue(c) as UnityEngine.Object != null) continue;
                 // A form's list of actors is the editor's own (its populator sets it again).

@@ -136,13 +136,6 @@ namespace Host
             }
         }
 
-        static IEnumerable<FieldInfo> Serialized(Type type)
-        {
-            for (; type != typeof(MonoBehaviour); type = type.BaseType)
-                foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized && !f.IsInitOnly) yield return f;
-        }
-
         // A part's own forms and populators (a menu is found, not made), its prefabs and fixed options;
         // the rest as the scene fills it.
         static void Fill(GameObject root, MonoBehaviour c, int depth)
@@ -151,7 +144,7 @@ namespace Host
             if (Children.TryGetValue(c.GetType(), out var children))
                 foreach (var path in children) Path(c.gameObject, path).AddComponent<Text>();
             // The platform's own menu fields (an editor menu's actor list) are the platform's, found when the scene fills them.
-            foreach (var f in Serialized(c.GetType()).Where(f => !f.DeclaringType.IsAssignableFrom(typeof(EditScenarioMenu))))
+            foreach (var f in Scenes.Serialized(c.GetType()).Where(f => !f.DeclaringType.IsAssignableFrom(typeof(EditScenarioMenu))))
             {
                 if (f.GetValue(c) as Object != null) continue;
                 var key = c.GetType().Name + "." + f.Name;

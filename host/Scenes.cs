@@ -247,53 +247,59 @@ namespace Host
             return go;
         }
 
+        // A behaviour's fields that the engine serializes (public or [SerializeField]), its own and its bases'.
+        public static IEnumerable<FieldInfo> Serialized(Type type)
+        {
+            for (; type != typeof(MonoBehaviour); type = type.BaseType)
+                foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized && !f.IsInitOnly) yield return f;
+        }
+
         // Unset serialized references get a fresh object of the field's type named after the field;
         // a reference to one of the project's own behaviours points at the one in the scene, if there is one.
         public static void FillReferences(GameObject root, MonoBehaviour c, int depth)
         {
             var parent = c is Menu m && m.canvasUI != null ? m.canvasUI : c.gameObject;
-            for (var type = c.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
-                foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            foreach (var f in Serialized(c.GetType()))
+            {
+                var ft = f.FieldType;
+                if (!typeof(Object).IsAssignableFrom(ft))
                 {
-                    var ft = f.FieldType;
-                    if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsNotSerialized || f.IsInitOnly) continue;
-                    if (!typeof(Object).IsAssignableFrom(ft))
-                    {
-                        // The engine serializes no null: an empty array, list or string, a new serializable object.
-                        if (f.GetValue(c) != null) continue;
-                        if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
-                        else if (ft == typeof(string)) f.SetValue(c, "");
-                        else if ((ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) || (ft.IsSerializable && ft.IsClass && !typeof(Delegate).IsAssignableFrom(ft)))
-                            f.SetValue(c, ft.GetConstructor(Type.EmptyTypes)?.Invoke(null));
-                        continue;
-                    }
-                    if (ft.IsAbstract || f.GetValue(c) as Object != null) continue;
-                    Object value = null;
-                    if (ft.Assembly == typeof(Globals).Assembly)
-                    {
-                        // The one in the scene; none where several could be meant (a menu's lastMenu), for a
-                        // world object (an NPC, a product, a robot) that a scenario places, or for a menu the scene
-                        // does not hold (a scenario scene's object finds the game system's at run time).
-                        var found = root.GetComponentsInChildren<Component>(true).Where(ft.IsInstanceOfType).Take(2).ToArray();
-                        if (found.Length > 1 || typeof(InteractiveObject).IsAssignableFrom(ft) || typeof(Walker).IsAssignableFrom(ft) || (found.Length == 0 && typeof(Menu).IsAssignableFrom(ft))) continue;
-                        value = found.FirstOrDefault();
-                    }
-                    if (value == null && ft == typeof(GameObject) && f.Name.EndsWith("Prefab")) EngineLoop.MarkAsPrefab((GameObject)(value = new GameObject(f.Name)));
-                    else if (value == null && ft == typeof(GameObject)) value = Child(parent, f.Name);
-                    else if (value == null && ft == typeof(Transform)) value = Child(parent, f.Name).transform;
-                    else if (value == null && typeof(Component).IsAssignableFrom(ft))
-                    {
-                        var component = Child(parent, f.Name).AddComponent(ft);
-                        if (component is MonoBehaviour b && depth < 2) FillReferences(root, b, depth + 1);
-                        value = component;
-                    }
-                    else if (value == null && ft.GetConstructor(Type.EmptyTypes) != null)
-                    {
-                        value = (Object)Activator.CreateInstance(ft);
-                        value.name = f.Name;
-                    }
-                    f.SetValue(c, value);
+                    // The engine serializes no null: an empty array, list or string, a new serializable object.
+                    if (f.GetValue(c) != null) continue;
+                    if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft == typeof(string)) f.SetValue(c, "");
+                    else if ((ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) || (ft.IsSerializable && ft.IsClass && !typeof(Delegate).IsAssignableFrom(ft)))
+                        f.SetValue(c, ft.GetConstructor(Type.EmptyTypes)?.Invoke(null));
+                    continue;
                 }
+                if (ft.IsAbstract || f.GetValue(c) as Object != null) continue;
+                Object value = null;
+                if (ft.Assembly == typeof(Globals).Assembly)
+                {
+                    // The one in the scene; none where several could be meant (a menu's lastMenu), for a
+                    // world object (an NPC, a product, a robot) that a scenario places, or for a menu the scene
+                    // does not hold (a scenario scene's object finds the game system's at run time).
+                    var found = root.GetComponentsInChildren<Component>(true).Where(ft.IsInstanceOfType).Take(2).ToArray();
+                    if (found.Length > 1 || typeof(InteractiveObject).IsAssignableFrom(ft) || typeof(Walker).IsAssignableFrom(ft) || (found.Length == 0 && typeof(Menu).IsAssignableFrom(ft))) continue;
+                    value = found.FirstOrDefault();
+                }
+                if (value == null && ft == typeof(GameObject) && f.Name.EndsWith("Prefab")) EngineLoop.MarkAsPrefab((GameObject)(value = new GameObject(f.Name)));
+                else if (value == null && ft == typeof(GameObject)) value = Child(parent, f.Name);
+                else if (value == null && ft == typeof(Transform)) value = Child(parent, f.Name).transform;
+                else if (value == null && typeof(Component).IsAssignableFrom(ft))
+                {
+                    var component = Child(parent, f.Name).AddComponent(ft);
+                    if (component is MonoBehaviour b && depth < 2) FillReferences(root, b, depth + 1);
+                    value = component;
+                }
+                else if (value == null && ft.GetConstructor(Type.EmptyTypes) != null)
+                {
+                    value = (Object)Activator.CreateInstance(ft);
+                    value.name = f.Name;
+                }
+                f.SetValue(c, value);
+            }
         }
     }
 }
