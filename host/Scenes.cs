@@ -74,6 +74,7 @@ namespace Host
             ScenarioManager.scenarioFolder = null;
             ScenarioManager.downloadedManifest = false;
             ScenarioManager.allScenarios.Clear();
+            SydaNex.ProductDatabaseManager.allDatabases.Clear();
             SceneManager.sceneNames = new List<string> { game == "pharmacy" ? "Pharmacy Loading Scene" : "Hospital Loading Scene", "Pharmacy", "Clinic", "Hospital", "City" };
             SceneManager.sceneBuilder = Build;
             Resources.provider = Placeholder;

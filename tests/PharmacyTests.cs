@@ -169,7 +169,6 @@ namespace Tests
         [Fact]
         public void AProductIsSuggestedAppliedByTheServerAndDeletedWithAReason()
         {
-            ProductDatabaseManager.allDatabases.Clear(); // static: the last test's manifest is not this login's
             LoggedIn();
             WaitFor(() => ProductDatabaseManager.allDatabases.ContainsKey("au-database"), "the manifest");
             var version = ProductDatabaseManager.allDatabases["au-database"];
