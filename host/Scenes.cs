@@ -221,6 +221,8 @@ namespace Host
         static Object Placeholder(string path, Type type)
         {
             if (type == typeof(AudioClip)) return AudioClip.Create(path, 0, 1, 44100, false);
+            if (path == "I2Languages") // the language source the platform ships beside its code
+                return new TextAsset(System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "003_EvleNor", "data", "I2Languages.tsv"))) { name = path };
             if (type != typeof(GameObject) && type != typeof(Object))
                 return type.GetConstructor(Type.EmptyTypes) != null ? (Object)Activator.CreateInstance(type) : null;
             var prefab = new GameObject(path);

@@ -301,8 +301,8 @@ namespace Tests
             Account().confirmedEmail = false;
             LogIn("secret1", false);
             WaitFor(() => SimMainMenuSingleton.instance.EmailConfirmationMenu.isOpen, "email confirmation");
-            // The instructions' translation holds the link (no language source here: the term stands in).
-            GameObject.Find("Main Menu/EmailConfirmationMenu/instructionsText").GetComponent<TMPro.TMP_Text>().text = "Trouble? <link=\"bug_report\">Report a problem</link>";
+            // The instructions' text, from the game's language source, names the address and holds the link.
+            Assert.Matches("We have sent an email to " + name + "@example.com\\..*<link=\"bug_report\">", GameObject.Find("Main Menu/EmailConfirmationMenu/instructionsText").GetComponent<TMPro.TMP_Text>().text);
             Do("click \"Main Menu/EmailConfirmationMenu\" elsewhere");
             Assert.False(Menu<FeedbackFormMenu>().isOpen);
             Do("click \"Main Menu/EmailConfirmationMenu\" bug_report");
