@@ -42,6 +42,7 @@ namespace Server
         public static async Task Main(string[] args)
         {
             var server = new GameServer();
+            if (args.Length > 1) server.currentBuild = int.Parse(args[1]); // a newer build than the game's announces an update
             var url = server.Start(args.Length > 0 ? int.Parse(args[0]) : 0);
             Console.WriteLine("Stand-in game server on " + url);
             await server.app.WaitForShutdownAsync();
