@@ -231,7 +231,9 @@ namespace Tests
             const string item = "Main Menu/BuyMenu/ProductList/BuyItem(Clone)";
             Assert.Contains(item + "/Title: 1_month_sydanex_license", Actions.Show());
             Do($"click \"{item}/BuyButton\"");
+            Assert.Equal("Sorry, your purchase failed. The payment was declined.", ErrorShown());
             Assert.False(Called("license_redemption"));
+            Do("click \"Main Menu/ErrorMenu/okButton\"");
 
             StandardPurchasingModule.SetPurchaseForTest("1_month_sydanex_license", "{\"Store\":\"GooglePlay\",\"TransactionID\":\"t1\",\"Payload\":\"{}\"}");
             Do($"click \"{item}/BuyButton\"");

@@ -1,5 +1,5 @@
 // Stand-in for the engine's in-app purchasing module (UnityEngine.Purchasing, Unity IAP).
-// No store here: products carry no receipt and a purchase fails as unavailable, unless a test has set one.
+// No store here: products carry no receipt and an unpaid purchase's payment is declined, unless a test has set one.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -169,7 +169,7 @@ namespace UnityEngine.Purchasing
 				lock (StandardPurchasingModule.testPurchases)
 					if (product != null && StandardPurchasingModule.testPurchases.Remove(productId, out receipt)) product.receipt = receipt;
 				if (product == null) listener.OnPurchaseFailed(null, PurchaseFailureReason.ProductUnavailable);
-				else if (receipt == null) listener.OnPurchaseFailed(product, PurchaseFailureReason.PurchasingUnavailable);
+				else if (receipt == null) listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
 				else listener.ProcessPurchase(new PurchaseEventArgs(product));
 			}
 
