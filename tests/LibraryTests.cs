@@ -93,14 +93,14 @@ namespace Tests
         }
 
         [Fact]
-        public void TheHospitalGameListsItsOwnScenario()
+        public void TheHospitalGameListsItsOwnScenarios()
         {
             Start("hospital");
             Registered("secret1");
             LogIn("secret1", false);
             WaitFor(() => Menu<EvleNor.MainMenu>().isOpen, "the hospital main menu");
             Do("click \"Main Menu/MainMenu/LoadScenarioButton\"");
-            WaitFor(() => Listed().SequenceEqual(new[] { "Ward Admission" }), "the hospital scenario");
+            WaitFor(() => Listed().OrderBy(n => n).SequenceEqual(new[] { "Hospital Tutorial Scenario", "Tutorial Scenario", "Ward Admission" }), "the hospital scenarios");
             Assert.Contains(Library + "/ScenarioItem(Clone)/HeaderLine/ScenarioName: Ward Admission", Actions.Show());
         }
 
