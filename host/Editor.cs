@@ -42,6 +42,11 @@ namespace Host
             ["difficultyDropdown"] = DifficultyLevel.GetDifficultyLevels(),
             ["sceneDropdown"] = NewScenarioMenu.sceneNames,
         };
+        // The ranges a form's sliders take, by the field's name: the max score in whole points, a destination's speed, delay (s) and ranges.
+        static readonly Dictionary<string, (float min, float max)> Ranges = new Dictionary<string, (float, float)>
+        {
+            ["maxScore"] = (0, 100), ["speedSlider"] = (0, 5), ["delaySlider"] = (0, 60), ["nearbyRangeSlider"] = (0, 10), ["targetRangeSlider"] = (0, 10),
+        };
 
         static GameObject root;
         static NPCsDropdown names;
@@ -134,11 +139,18 @@ namespace Host
                     dropdown.AddOptions(new List<string>(options));
                     f.SetValue(c, dropdown);
                 }
-                else if (f.FieldType == typeof(Dropdown) && f.Name == "regionDropdown")
+                else if (f.FieldType == typeof(Slider) && Ranges.TryGetValue(f.Name, out var range))
                 {
+                    var slider = Scenes.Child(c.gameObject, f.Name).AddComponent<Slider>();
+                    (slider.maxValue, slider.minValue, slider.wholeNumbers) = (range.max, range.min, f.Name == "maxScore");
+                    f.SetValue(c, slider);
+                }
+                else if (f.FieldType == typeof(Dropdown) && (f.Name == "regionDropdown" || f.Name == "languageDropdown"))
+                {
+                    // The scenario's region, and its language (the metadata tab's, the only one filled here).
                     var region = Scenes.Child(c.gameObject, f.Name);
                     f.SetValue(c, region.AddComponent<Dropdown>());
-                    region.AddComponent<RegionDropdown>();
+                    region.AddComponent(f.Name == "regionDropdown" ? typeof(RegionDropdown) : typeof(ScenarioLanguageDropdown));
                 }
             }
             Scenes.FillReferences(root, c, 0);

@@ -215,6 +215,20 @@ namespace Tests
             Assert.Equal(saved, File.ReadAllText(Local("Refill_en_au")));
         }
 
+        [Fact]
+        public void TheMaxScoreIsSavedAndKeptWhenOpenedAndSavedAgain()
+        {
+            Paid();
+            Authoring("Refill");
+            Do("type \"Main Menu/EditScenarioMenu/Scenario Metadata/maxScore\" 25");
+            Do("call \"Main Menu\" EditScenarioMenu.TrySave");
+            Preview();
+            Do("call \"Main Menu\" EditScenarioMenu.open true");
+            actions.Settle(0.5f);
+            Do("call \"Main Menu\" EditScenarioMenu.TrySave");
+            Assert.Equal("25", Meta(Local("Refill_en_au"), "max_score"));
+        }
+
         void Preview()
         {
             Error();

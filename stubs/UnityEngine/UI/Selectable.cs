@@ -132,10 +132,11 @@ namespace UnityEngine.UI
 		public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, true); } }
 		public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, true); } }
 		public virtual float value { get => m_Value; set => Set(value, true); }
+		public bool wholeNumbers { get; set; }
 
 		protected virtual void Set(float input, bool sendCallback)
 		{
-			float newValue = Mathf.Clamp(input, minValue, maxValue);
+			float newValue = Mathf.Clamp(wholeNumbers ? Mathf.Round(input) : input, minValue, maxValue);
 			if (m_Value == newValue) return;
 			m_Value = newValue;
 			if (sendCallback) onValueChanged.Invoke(newValue);
