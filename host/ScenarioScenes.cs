@@ -83,7 +83,10 @@ namespace Host
             new Row("Hospital Clinic", "Bed 1", null, new Vector3(20, 0, 16), typeof(SydaNex.InteractiveHospitalBed)),
             new Row("Hospital Clinic", "Bed 1 Patient Chart", null, new Vector3(20, 1, 17), typeof(SydaNex.InteractivePatientChart)),
             new Row("Hospital Clinic", "Nurses Station Patient Chart", null, new Vector3(25, 1, 10), typeof(SydaNex.InteractivePatientChart)),
+            // The devices a patient wears, found by their tags (Attachment.Attach), on a trolley they go back to.
+            new Row(All, "Device Trolley", null, new Vector3(21, 1, 14)),
         })
+        .Concat(new[] { "PulseOximeter", "BloodPressureCuff", "OxygenMask", "Ventilator", "IVCannula", "ECGProbe1" }.Select(d => new Row(All, "Device Trolley/" + d, d, new Vector3(21, 1, 14))))
         .ToList();
 
         // The NPC avatars the shipped scenarios name, and the player avatars the profile offers.
@@ -128,6 +131,10 @@ namespace Host
             var spawnManager = system.GetComponentInChildren<SpawnManager>(true);
             spawnManager.GetComponent<SimSceneManager>().narrator = Scenes.Child(spawnManager.gameObject, "Narrator").AddComponent<Conversationalist>();
             spawnManager.availableNPCs = NPCAvatars.Select(n => Avatar(n, typeof(Animator), typeof(AudioSource))).ToArray();
+            // The rig's bones that are a patient's mount points (PharmacyPatientNPC.Awake finds them by path).
+            foreach (var npc in spawnManager.availableNPCs)
+                foreach (var bone in new[] { "LeftShoulder/mixamorig:LeftArm/mixamorig:LeftForeArm/mixamorig:LeftHand/mixamorig:LeftHandRing1", "RightShoulder/mixamorig:RightArm/mixamorig:RightForeArm", "Neck/mixamorig:Head/MouthMountPoint" })
+                    UI(npc, "mixamorig:Hips/mixamorig:Spine/mixamorig:Spine1/mixamorig:Spine2/mixamorig:" + bone);
             spawnManager.playerPrefabs = PlayerAvatars.Select(n => Avatar(n, typeof(Animator), typeof(PlayerNetworked), typeof(PlayerWalker), typeof(WeaponsSystem))).ToArray();
             foreach (var player in spawnManager.playerPrefabs) player.GetComponent<PlayerNetworked>().profilePic = new Texture2D(1, 1, TextureFormat.RGB24, false);
             spawnManager.addressableLabels = NPCAvatars;

@@ -143,6 +143,26 @@ namespace Tests
             Assert.Equal(Patient(saved), Patient(Saved));
         }
 
+        [Fact]
+        public void APatientWearsTheDevicesItsStartingVitalsNameInTheEditorAndWhenTheScenarioLoads()
+        {
+            Authoring(1);
+            Edit("editStartingVitalsButton", "EditStartingVitalsMenu",
+                $"toggle \"{Vitals}/pulseOximeterToggle\" on",
+                $"toggle \"{Vitals}/bloodPressureCuffToggle\" on");
+            Worn();
+            SaveAndReload();
+            Worn();
+        }
+
+        // patient1 wears the pulse oximeter and the blood-pressure cuff, each on its mount point.
+        static void Worn()
+        {
+            var patient = (PharmacyPatientNPC)Conversationalist.allConversationalists["patient1"];
+            Assert.Same(patient.pulseOximeterMountPoint, UnityEngine.GameObject.FindGameObjectWithTag("PulseOximeter").transform.parent);
+            Assert.Same(patient.bpCuffMountPoint, UnityEngine.GameObject.FindGameObjectWithTag("BloodPressureCuff").transform.parent);
+        }
+
         const string Chart = "Main Menu/EditPatientChartMenu/form";
 
         // Each list of the chart: its populator, the method that adds an entry, and a field of the entry (under its prefab) filled with a value.
