@@ -44,7 +44,7 @@ namespace Host
             new Row(All, "Ceiling Light", null, new Vector3(10, 3, 10), typeof(Light)),
             new Row(All, "Player Parent", null, Vector3.zero),
             new Row(All, "AttachToPlayerHead", null, Vector3.zero),
-            new Row(All, "NavMenu Camera", null, new Vector3(10, 20, 10), typeof(Camera)),
+            new Row(All, "NavMenu Camera", "MainCamera", new Vector3(10, 20, 10), typeof(Camera)) { setup = c => c.GetComponent<Camera>().enabled = false },
             new Row(All, "Floor", "Floor", new Vector3(10, 0, 10)) { setup = floor => floor.layer = 14 },
         }
         .Concat(new[] { "default", "Spectator", "Pharmacist", "Doctor", "Nurse", "Patient", "MedRep", "default.police" }.SelectMany((role, i) => Place(All, role, 2 + i, 2)))

@@ -103,11 +103,11 @@ namespace Tests
             Do("click Floor");
             WaitFor(() => Vector3.Distance(player.position, new Vector3(10, 0, 10)) < 1, "the player at the clicked point");
 
-            player.position = new Vector3(7, 0, 7);
+            GameObject.Find("Floor").transform.position = new Vector3(14, 0, 6); // another point of the floor: the earlier target is not it
             Do("call \"Main Menu\" WaypointNavigationMenu.open true");
             Assert.True(GameObject.Find("NavMenu Camera").GetComponent<Camera>().enabled);
             Do("click Floor");
-            WaitFor(() => Vector3.Distance(player.position, new Vector3(10, 0, 10)) < 1, "the player at the clicked point again");
+            WaitFor(() => Vector3.Distance(player.position, new Vector3(14, 0, 6)) < 1, "the player at the clicked point again");
         }
 
         [Fact]
