@@ -117,7 +117,9 @@ namespace Host
             var tools = Scenes.Child(system, "Capture Tools");
             tools.AddComponent<TakeScreenshot>();
             tools.AddComponent<CaptureUtil>();
-            Scenes.Child(tools, "Promo Camera").AddComponent<Camera>().enabled = false;
+            var promo = Scenes.Child(tools, "Promo Camera");
+            promo.tag = "MainCamera"; // Camera.main while it is on
+            promo.AddComponent<Camera>().enabled = false;
             var multi = tools.AddComponent<TakeMultiScreenshot>();
             multi.folder = Application.persistentDataPath;
             multi.screenshotKey = KeyCode.F12;

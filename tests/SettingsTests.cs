@@ -332,15 +332,14 @@ namespace Tests
             Do("key F10");
             Assert.True(GameObject.Find("Capture Tools/Promo Camera").GetComponent<Camera>().enabled);
             Assert.False(main.enabled);
-            Do("key F10");
-            Assert.True(main.enabled);
-
-            Do("key F12");
+            Do("key F12"); // through the promo camera
             foreach (var (w, h) in new[] { (1280, 720), (1920, 1080) })
             {
                 var file = Path.Combine(Application.persistentDataPath, $"screenshot_1_{w}x{h}.ppm");
                 WaitFor(() => File.Exists(file) && new FileInfo(file).Length == $"P6\n{w} {h}\n255\n".Length + w * h * 3, file);
             }
+            Do("key F10");
+            Assert.True(main.enabled);
         }
 
         [Fact]
