@@ -1,7 +1,7 @@
 // The settings and support part of the game system, as its scene holds it: each settings menu's
 // controls (dropdowns, toggles, sliders, fields and buttons wired to the menu's methods, showing the
 // menu's values through the project's grabbers), the main menu's buttons to the settings, the bug
-// button, the links and labels, the optional ChatHUD and the screenshot tools.
+// button, the high scores' dropdowns, the links and labels, the optional ChatHUD and the screenshot tools.
 using System.Linq;
 using EvleNor;
 using GalvaVik;
@@ -91,6 +91,9 @@ namespace Host
             foreach (var settings in new EvleNor.Menu[] { graphics, audio, accessibility, quality, menu.GetComponent<VirtualRealitySettingsMenu>(), resolution })
                 Wire(Control<Button>(settings.canvasUI, "backButton"), settings, "openLastMenu");
             Wire(Control<Button>(menu.GetComponent<NewVersionMenu>().canvasUI, "getNewVersionButton"), menu.GetComponent<NewVersionMenu>(), "GetNewVersion");
+            var highScores = menu.GetComponent<HighScoresMenu>();
+            Wire(highScores.canvasUI.transform.Find("ScenariosDropdown"), highScores, "ReportChosenScenario");
+            Wire(highScores.versionsDropdown, highScores, "ReportVersion");
 
             var feedback = menu.GetComponent<FeedbackFormMenu>();
             Scenes.Child(feedback.feedbackForm.gameObject, "Player Info").AddComponent<EvleNorPlayerInfoCollector>();

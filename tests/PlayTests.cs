@@ -153,22 +153,28 @@ namespace Tests
         [Fact]
         public void HighScoresOfAScenarioAndItsVersion()
         {
+            // A simulation of the test's own: a second scenario with scores of two versions.
+            LibraryTests.Stored(5, "Unscored");
+            var versions = new[] { LibraryTests.Stored(5, "Scored").Latest, LibraryTests.Stored(5, "Scored", "2.00").Latest };
+            Globals.webserverManager.simulationID = 5;
             var account = LoggedIn();
             lock (server.accounts)
-                server.scores.Add(new System.Collections.Generic.Dictionary<string, string> { ["simulationID"] = "1", ["simv_id"] = "1", ["scenario_score"] = "7", ["time_taken"] = "60", ["user"] = account.id, ["created_dt"] = "2026-01-01 10:00:00" });
-            WaitFor(() => ScenarioManager.allScenarios.Any(s => s.scenarioName == "Tutorial Scenario"), "the manifest");
+                foreach (var (version, points) in new[] { (versions[0], "7"), (versions[1], "5") })
+                    server.scores.Add(new System.Collections.Generic.Dictionary<string, string> { ["simulationID"] = "5", ["simv_id"] = version.simvId.ToString(), ["scenario_score"] = points, ["time_taken"] = "60", ["user"] = account.id, ["created_dt"] = "2026-01-01 10:00:00" });
+            WaitFor(() => ScenarioManager.allScenarios.Count == 2, "the manifest");
             Do("call \"Main Menu\" MainMenu.openSubMenu HighScoresMenu");
-            Do("call \"Main Menu\" HighScoresMenu.ReportChosenScenario " + ScenarioManager.allScenarios.FindIndex(s => s.scenarioName == "Tutorial Scenario"));
+            Do("pick \"Main Menu/HighScoresMenu/ScenariosDropdown\" " + ScenarioManager.allScenarios.FindIndex(s => s.scenarioName == "Scored"));
             Do("call \"Main Menu\" HighScoresMenu.RefreshScores");
             var board = Actions.Show();
             Assert.Contains("/Player: " + name, board);
             Assert.Contains("/Score: 7", board);
-            Assert.Contains("dropdown Main Menu/HighScoresMenu/versionsDropdown = 1.00", board);
+            Assert.Contains("dropdown Main Menu/HighScoresMenu/versionsDropdown = 1.00 [0: 1.00, 1: 2.00]", board);
 
-            Do("call \"Main Menu\" HighScoresMenu.ReportVersion 0");
+            Do("pick \"Main Menu/HighScoresMenu/versionsDropdown\" 1");
             Do("call \"Main Menu\" HighScoresMenu.RefreshScores");
-            Assert.Contains("/Score: 7", Actions.Show());
-            Assert.True(Called("get_scores"));
+            board = Actions.Show();
+            Assert.Contains("/Score: 5", board);
+            Assert.DoesNotContain("/Score: 7", board);
         }
 
         [Fact]
