@@ -76,7 +76,7 @@ namespace Host
             ScenarioManager.allScenarios.Clear();
             SydaNex.ProductDatabaseManager.allDatabases.Clear();
             SceneManager.sceneNames = new List<string> { game == "pharmacy" ? "Pharmacy Loading Scene" : "Hospital Loading Scene", "Pharmacy", "Clinic", "Hospital", "City" };
-            SceneManager.sceneBuilder = Build;
+            SceneManager.sceneBuilder = scene => { Build(scene); Unnulled(scene); };
             Resources.provider = Placeholder;
             SceneManager.LoadScene(0);
             EngineLoop.Step();
@@ -256,6 +256,24 @@ namespace Host
                     if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized && !f.IsInitOnly) yield return f;
         }
 
+        // The engine serializes no null: an empty array, list or string, a new serializable object.
+        static void Unnull(MonoBehaviour c, FieldInfo f)
+        {
+            var ft = f.FieldType;
+            if (f.GetValue(c) != null || typeof(Object).IsAssignableFrom(ft)) return;
+            if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+            else if (ft == typeof(string)) f.SetValue(c, "");
+            else if ((ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) || (ft.IsSerializable && ft.IsClass && !typeof(Delegate).IsAssignableFrom(ft)))
+                f.SetValue(c, ft.GetConstructor(Type.EmptyTypes)?.Invoke(null));
+        }
+
+        // Each behaviour of a scene host built (its prefabs too, inactive ones too), as the engine loads it.
+        static void Unnulled(string scene)
+        {
+            foreach (var c in Object.FindObjectsOfType<MonoBehaviour>(true).Where(c => c.gameObject.scene.name == scene))
+                foreach (var f in Serialized(c.GetType())) Unnull(c, f);
+        }
+
         // Unset serialized references get a fresh object of the field's type named after the field;
         // a reference to one of the project's own behaviours points at the one in the scene, if there is one.
         public static void FillReferences(GameObject root, MonoBehaviour c, int depth)
@@ -264,16 +282,8 @@ namespace Host
             foreach (var f in Serialized(c.GetType()))
             {
                 var ft = f.FieldType;
-                if (!typeof(Object).IsAssignableFrom(ft))
-                {
-                    // The engine serializes no null: an empty array, list or string, a new serializable object.
-                    if (f.GetValue(c) != null) continue;
-                    if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
-                    else if (ft == typeof(string)) f.SetValue(c, "");
-                    else if ((ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) || (ft.IsSerializable && ft.IsClass && !typeof(Delegate).IsAssignableFrom(ft)))
-                        f.SetValue(c, ft.GetConstructor(Type.EmptyTypes)?.Invoke(null));
-                    continue;
-                }
+                Unnull(c, f);
+                if (!typeof(Object).IsAssignableFrom(ft)) continue;
                 if (ft.IsAbstract || f.GetValue(c) as Object != null) continue;
                 Object value = null;
                 if (ft.Assembly == typeof(Globals).Assembly)

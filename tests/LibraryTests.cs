@@ -21,9 +21,9 @@ namespace Tests
         static List<string> Listed() => Menu<EvleNor.LoadScenarioMenu>().filteredScenarios.Select(s => s.scenarioName).ToList();
 
         // A scenario the tests add for a simulation of their own (no other test sees it).
-        internal static StoredScenario Stored(int simulation, string name, string version = "1.00")
+        internal static StoredScenario Stored(int simulation, string name, string version = "1.00", string npcs = "")
         {
-            var xml = $"<scenario><meta><region>au</region><language>en</language><authors>Tests</authors><name>{name}</name><description>For tests</description><scene>Pharmacy</scene><version>{version}</version><max_score>1</max_score></meta><NPCs /></scenario>";
+            var xml = $"<scenario><meta><region>au</region><language>en</language><authors>Tests</authors><name>{name}</name><description>For tests</description><scene>Pharmacy</scene><version>{version}</version><max_score>1</max_score></meta><NPCs>{npcs}</NPCs></scenario>";
             lock (server.accounts)
             {
                 var files = new Dictionary<string, byte[]> { ["scenario.xml"] = Encoding.UTF8.GetBytes(xml) };

@@ -111,6 +111,29 @@ namespace Tests
         }
 
         [Fact]
+        public void CallATelephoneNPCFromThePhone()
+        {
+            LibraryTests.Stored(6, "Phone Call", npcs: "<NPC id=\"caller1\" name=\"Dr Lee\" class=\"telephone\" avatar=\"telephone\"><examine>A doctor on the phone.</examine><spawn atLoad=\"True\">telephone</spawn><dialog>"
+                + "<option id=\"hello\"><class>Greeting</class><text>Pharmacy, how can I help?</text><dependencies></dependencies><roles><pharmacist /></roles>"
+                + "<response id=\"hello1\"><speech npcid=\"caller1\"><line><text>It is Dr Lee, about a prescription.</text></line></speech></response></option></dialog></NPC>");
+            Globals.webserverManager.simulationID = 6;
+            Registered("secret1").preferences["gamerControls"] = "0";
+            LogIn("secret1", false);
+            WaitFor(() => ScenarioManager.allScenarios.Count == 1, "the manifest");
+            EvleNor.Scenario.StartLoadingScenario(ScenarioManager.allScenarios[0]);
+            WaitFor(() => EvleNor.Scenario.usedEvents.ContainsKey("scenario.loaded"), "the scenario loaded");
+            Do("click Phone");
+            var log = new StringWriter();
+            var console = System.Console.Out;
+            System.Console.SetOut(log);
+            try { Do("click \"Context Menu\" \"Functions/call Dr Lee\""); Do("wait 0.5"); }
+            finally { System.Console.SetOut(console); }
+            Assert.DoesNotContain("Exception", log.ToString()); // the dialog's tabs are selected as built
+            Assert.True(Menu<DialogMenu>().isOpen);
+            Assert.Contains("Pharmacy, how can I help?", Actions.Show());
+        }
+
+        [Fact]
         public void TutorialMessagesShowWhileTutorialModeIsOn()
         {
             Play(gamerControls: false);
