@@ -103,11 +103,34 @@ namespace Tests
             Do("click Floor");
             WaitFor(() => Vector3.Distance(player.position, new Vector3(10, 0, 10)) < 1, "the player at the clicked point");
 
-            player.position = new Vector3(7, 0, 7);
+            GameObject.Find("Floor").transform.position = new Vector3(14, 0, 6); // another point of the floor: the earlier target is not it
             Do("call \"Main Menu\" WaypointNavigationMenu.open true");
             Assert.True(GameObject.Find("NavMenu Camera").GetComponent<Camera>().enabled);
             Do("click Floor");
-            WaitFor(() => Vector3.Distance(player.position, new Vector3(10, 0, 10)) < 1, "the player at the clicked point again");
+            WaitFor(() => Vector3.Distance(player.position, new Vector3(14, 0, 6)) < 1, "the player at the clicked point again");
+        }
+
+        [Fact]
+        public void CallATelephoneNPCFromThePhone()
+        {
+            LibraryTests.Stored(6, "Phone Call", npcs: "<NPC id=\"caller1\" name=\"Dr Lee\" class=\"telephone\" avatar=\"telephone\"><examine>A doctor on the phone.</examine><spawn atLoad=\"True\">telephone</spawn><dialog>"
+                + "<option id=\"hello\"><class>Greeting</class><text>Pharmacy, how can I help?</text><dependencies></dependencies><roles><pharmacist /></roles>"
+                + "<response id=\"hello1\"><speech npcid=\"caller1\"><line><text>It is Dr Lee, about a prescription.</text></line></speech></response></option></dialog></NPC>");
+            Globals.webserverManager.simulationID = 6;
+            Registered("secret1").preferences["gamerControls"] = "0";
+            LogIn("secret1", false);
+            WaitFor(() => ScenarioManager.allScenarios.Count == 1, "the manifest");
+            EvleNor.Scenario.StartLoadingScenario(ScenarioManager.allScenarios[0]);
+            WaitFor(() => EvleNor.Scenario.usedEvents.ContainsKey("scenario.loaded"), "the scenario loaded");
+            Do("click Phone");
+            var log = new StringWriter();
+            var console = System.Console.Out;
+            System.Console.SetOut(log);
+            try { Do("click \"Context Menu\" \"Functions/call Dr Lee\""); Do("wait 0.5"); }
+            finally { System.Console.SetOut(console); }
+            Assert.DoesNotContain("Exception", log.ToString()); // the dialog's tabs are selected as built
+            Assert.True(Menu<DialogMenu>().isOpen);
+            Assert.Contains("Pharmacy, how can I help?", Actions.Show());
         }
 
         [Fact]
@@ -153,22 +176,28 @@ namespace Tests
         [Fact]
         public void HighScoresOfAScenarioAndItsVersion()
         {
+            // A simulation of the test's own: a second scenario with scores of two versions.
+            LibraryTests.Stored(5, "Unscored");
+            var versions = new[] { LibraryTests.Stored(5, "Scored").Latest, LibraryTests.Stored(5, "Scored", "2.00").Latest };
+            Globals.webserverManager.simulationID = 5;
             var account = LoggedIn();
             lock (server.accounts)
-                server.scores.Add(new System.Collections.Generic.Dictionary<string, string> { ["simulationID"] = "1", ["simv_id"] = "1", ["scenario_score"] = "7", ["time_taken"] = "60", ["user"] = account.id, ["created_dt"] = "2026-01-01 10:00:00" });
-            WaitFor(() => ScenarioManager.allScenarios.Any(s => s.scenarioName == "Tutorial Scenario"), "the manifest");
+                foreach (var (version, points) in new[] { (versions[0], "7"), (versions[1], "5") })
+                    server.scores.Add(new System.Collections.Generic.Dictionary<string, string> { ["simulationID"] = "5", ["simv_id"] = version.simvId.ToString(), ["scenario_score"] = points, ["time_taken"] = "60", ["user"] = account.id, ["created_dt"] = "2026-01-01 10:00:00" });
+            WaitFor(() => ScenarioManager.allScenarios.Count == 2, "the manifest");
             Do("call \"Main Menu\" MainMenu.openSubMenu HighScoresMenu");
-            Do("call \"Main Menu\" HighScoresMenu.ReportChosenScenario " + ScenarioManager.allScenarios.FindIndex(s => s.scenarioName == "Tutorial Scenario"));
+            Do("pick \"Main Menu/HighScoresMenu/ScenariosDropdown\" " + ScenarioManager.allScenarios.FindIndex(s => s.scenarioName == "Scored"));
             Do("call \"Main Menu\" HighScoresMenu.RefreshScores");
             var board = Actions.Show();
             Assert.Contains("/Player: " + name, board);
             Assert.Contains("/Score: 7", board);
-            Assert.Contains("dropdown Main Menu/HighScoresMenu/versionsDropdown = 1.00", board);
+            Assert.Contains("dropdown Main Menu/HighScoresMenu/versionsDropdown = 1.00 [0: 1.00, 1: 2.00]", board);
 
-            Do("call \"Main Menu\" HighScoresMenu.ReportVersion 0");
+            Do("pick \"Main Menu/HighScoresMenu/versionsDropdown\" 1");
             Do("call \"Main Menu\" HighScoresMenu.RefreshScores");
-            Assert.Contains("/Score: 7", Actions.Show());
-            Assert.True(Called("get_scores"));
+            board = Actions.Show();
+            Assert.Contains("/Score: 5", board);
+            Assert.DoesNotContain("/Score: 7", board);
         }
 
         [Fact]
