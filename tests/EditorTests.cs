@@ -215,6 +215,22 @@ namespace Tests
             Assert.Equal(saved, File.ReadAllText(Local("Refill_en_au")));
         }
 
+        [Fact]
+        public void AnErrorBoxOverTheEditorLeavesItOpenForItsSubMenusAndPreview()
+        {
+            LoggedIn();
+            Authoring("Refill");
+            Do("type \"Main Menu/EditScenarioMenu/Scenario Metadata/timeLimitInput\" abc");
+            Assert.StartsWith("ErrorMessage/Must enter a decimal value", Error());
+            Do("click \"Main Menu/EditScenarioMenu/Actors/editDialogOptionsButton\"");
+            Assert.True(Menu<DialogOptionsMenu>().isOpen);
+
+            Do("call \"Main Menu\" DialogOptionsMenu.openLastMenu");
+            Do("type \"Main Menu/EditScenarioMenu/Scenario Metadata/timeLimitInput\" abc");
+            Preview();
+            Assert.False(Menu<EditScenarioMenu>().isOpen);
+        }
+
         void Preview()
         {
             Error();

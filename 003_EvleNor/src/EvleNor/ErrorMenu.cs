@@ -5,13 +5,28 @@ namespace EvleNor
 {
     /// <summary>
     /// Message box behind Menu.DisplayErrorMessage: a heading, the message and an OK button, whose
-    /// listener DisplayErrorMessage sets (back to the last menu, or just close).
+    /// listener DisplayErrorMessage sets (back to the last menu, or just close). A box opened on top
+    /// of an open menu leaves that menu current when it closes.
     /// </summary>
     public class ErrorMenu : Menu
     {
         public Text headingText;
         public Text messageText;
         public Button okButton;
+        Menu beneath;
+
+        public override void open(bool playSound = true)
+        {
+            if (!isOpen) beneath = currentlyOpen;
+            base.open(playSound);
+        }
+
+        public override void close(bool playSound = true, bool immediately = false)
+        {
+            base.close(playSound, immediately);
+            if (beneath != null && beneath.isOpen) SetCurrentlyOpen(beneath);
+            beneath = null;
+        }
 
         public void SetMessage(string message, string heading)
         {
