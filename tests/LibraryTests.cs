@@ -202,6 +202,31 @@ namespace Tests
         }
 
         [Fact]
+        public void ALocalScenarioPlaysFromTheLibraryAndClonesFromTheEditorList()
+        {
+            Registered("secret1").SetPaidForTest();
+            LogIn("secret1", false);
+            WaitFor(() => Menu<EvleNor.MainMenu>().isOpen, "the main menu");
+            var local = Path.Combine(ScenarioManager.localScenarioFolder, "Mine_en_au");
+            Directory.CreateDirectory(local);
+            File.WriteAllText(Path.Combine(local, "scenario.xml"), File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data/scenarios/Tutorial Scenario_en_au/scenario.xml")).Replace("<name>Tutorial Scenario</name>", "<name>Mine</name>"));
+            OpenLibrary();
+            Do("call \"Main Menu\" LoadScenarioMenu.SetSource 2");
+            Do("call \"Main Menu\" LoadScenarioMenu.SetModeration 4");
+            Do("call \"Main Menu\" LoadScenarioMenu.Refresh");
+            WaitFor(() => Listed().SequenceEqual(new[] { "Mine" }), "the local scenario");
+            Do($"click \"{Library}/ScenarioItem(Clone)/HeaderLine/LoadScenarioButton\"");
+            WaitFor(() => Globals.scenario.ready && Globals.scenario.scenarioManifestItem.scenarioName == "Mine", "the local scenario loaded");
+
+            Do("call \"Main Menu\" MainMenu.open true");
+            Do("call \"Main Menu\" MainMenu.OpenEditScenarioMenu");
+            Do("click \"Main Menu/LoadForEditScenarioMenu/populator/localScenarioItemButtonPrefab(Clone)/CloneButton\"");
+            Do("type \"Main Menu/NewScenarioMenu/nameInput\" \"My Copy\"");
+            Do("click \"Main Menu/NewScenarioMenu/saveButton\"");
+            WaitFor(() => File.Exists(Path.Combine(ScenarioManager.localScenarioFolder, "My Copy_en_au", "scenario.xml")), "the copy");
+        }
+
+        [Fact]
         public void TheFreeTrialNagOpensFromThreeCompletedScenariosAndTheEditorIsPaidOnly()
         {
             foreach (var (completed, nag) in new[] { ("2", false), ("3", true) })

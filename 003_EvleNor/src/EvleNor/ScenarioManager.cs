@@ -194,9 +194,10 @@ namespace EvleNor
 				Scenario scen = this.GetScenarioMetadataFromDirectory(dir);
 
                 if (scen.scenarioManifestItem.scenarioName != null) { // if the scenario's parsed name is not empty, it means it exists in its folder
-					// Local items are always editable, and CheckVersion never compares them
+					// Local items are always playable and editable, and CheckVersion never compares them
 					// against the server.
 					scen.scenarioManifestItem.local = true;
+					scen.scenarioManifestItem.canPlay = true;
 					scen.scenarioManifestItem.canEdit = true;
 				    combinedLocalScenarios.Add(scen.scenarioManifestItem);
 				}
