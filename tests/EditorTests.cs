@@ -335,7 +335,7 @@ namespace Tests
         }
 
         [Fact]
-        public void MarkAVersionModeratedWithAReason()
+        public void MarkAVersionModeratedWithAReasonThenOpenedFromTheListUnmarkIt()
         {
             Paid();
             Authoring("Refill");
@@ -355,6 +355,17 @@ namespace Tests
             Do("call \"Main Menu\" LoadForEditScenarioMenu.SetModeration 1"); // the current version moderated
             var library = Menu<LoadForEditScenarioMenu>();
             Assert.Contains(library.filteredScenarios, s => s.scenarioName == "Refill");
+
+            Do("call \"Main Menu\" LoadForEditScenarioMenu.SetSearchTerm refill");
+            Do("click \"Main Menu/LoadForEditScenarioMenu/populator/serverScenarioItemButtonPrefab(Clone)/EditButton\"");
+            Do("click \"Main Menu/ConfirmDialogBox/cancelButton\""); // the server's version over the local copy
+            WaitFor(() => Globals.scenario.ready && !Globals.scenario.scenarioManifestItem.local, "the moderated scenario opened");
+            Do("call \"Main Menu\" EditScenarioMenu.MarkAsModerated");
+            Assert.Equal("ConfirmBox/Set Scenario Unmoderated", ConfirmDialogBox.instance.messageText.text);
+            Do("click \"Main Menu/ConfirmDialogBox/okButton\"");
+            Do("type \"Main Menu/InputDialogBox/inputField\" \"Needs another look\"");
+            Do("click \"Main Menu/InputDialogBox/okButton\"");
+            WaitFor(() => !Stored("Refill").Latest.moderated, "the version unmoderated");
         }
     }
 }

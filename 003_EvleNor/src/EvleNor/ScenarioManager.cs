@@ -460,8 +460,7 @@ namespace EvleNor
 			canPlay					= i.canPlay;
 			canEdit					= i.canEdit;
 			local					= i.local;
-            // This compares this object's own latest_moderated_simv_id with the copied
-            // latest_simv_id, and it is the only place that uses the value.
+			latest_moderated_simv_id	= i.latest_moderated_simv_id;
             isModerated				= (latest_simv_id == latest_moderated_simv_id);
 			difficulty = i.difficulty;
 			sims_id					= i.sims_id;
