@@ -264,6 +264,24 @@ namespace Tests
         }
 
         [Fact]
+        public void GenerateAllDialogAudioMakesTheUnchangedLinesAgain()
+        {
+            LoggedIn();
+            Authoring("Refill");
+            DialogOptionWithAResponse();
+            Do($"click \"{Line}/downloadAudioButton\"");
+            Do("call \"Main Menu\" EditScenarioMenu.TrySave");
+            Preview();
+            Do("call \"Main Menu\" EditScenarioMenu.open true");
+            Do("click \"Main Menu/EditScenarioMenu/Scenario Metadata/generateAllDialogAudioButton\"");
+            var clip = ((DialogOption)Conversationalist.allConversationalists["patient1"].allDialogOptions[0]).responses[0].speeches[0].speechLines[0].clip;
+            Assert.True(File.Exists(Path.Combine(Globals.scenario.fullDirectory, "Audio", clip)));
+            Do("call \"Main Menu\" EditScenarioMenu.TrySave");
+            Preview();
+            Assert.Null(Error());
+        }
+
+        [Fact]
         public void UploadANewScenarioThenAVersionOfIt()
         {
             Paid();

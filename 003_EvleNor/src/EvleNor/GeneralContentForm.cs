@@ -291,8 +291,8 @@ namespace EvleNor {
         }
 
         /// <summary>
-        /// Deletes the whole Audio folder first, so audio for every line is lost even for lines
-        /// that are later skipped.
+        /// Deletes the whole Audio folder first, then makes every line's audio again (unchanged
+        /// lines too); a line whose actor has no voice set is left without audio.
         /// </summary>
         protected void GenerateAllDialogAudio() {
             // Clear directory
@@ -307,7 +307,7 @@ namespace EvleNor {
                 if (spl.speech.GetNPC().gcVoice.ssmlGender == global::FrostweepGames.Plugins.GoogleCloud.TextToSpeech.Enumerators.SsmlVoiceGender.SSML_VOICE_GENDER_UNSPECIFIED) {
                     Debug.Log("GeneralContentForm::GenerateAllDialogAudio::No google voice set for " + spl.speech.GetNPC().npcID + ", skipping.");
                 } else {
-                    spl.GenerateAudio();
+                    spl.GenerateAudio(true);
                 }
             }
         }
