@@ -264,6 +264,21 @@ namespace Tests
         }
 
         [Fact]
+        public void ANewSpeechLineIsVoicedByTheActorsButtonAndByAllLines()
+        {
+            LoggedIn();
+            Authoring("Refill");
+            DialogOptionWithAResponse();
+            var line = ((DialogOption)Conversationalist.allConversationalists["patient1"].allDialogOptions[0]).responses[0].speeches[0].speechLines[0];
+            Do("call \"Main Menu\" EditResponsesMenu.openLastMenu");
+            Do("call \"Main Menu\" DialogOptionsMenu.openLastMenu");
+            Do("click \"Main Menu/EditScenarioMenu/Actors/generateDialogResponseButton\"");
+            Assert.True(File.Exists(Path.Combine(Globals.scenario.fullDirectory, "Audio", line.clip)));
+            Do("click \"Main Menu/EditScenarioMenu/Scenario Metadata/generateAllDialogAudioButton\"");
+            Assert.True(File.Exists(Path.Combine(Globals.scenario.fullDirectory, "Audio", line.clip)));
+        }
+
+        [Fact]
         public void GenerateAllDialogAudioMakesTheUnchangedLinesAgain()
         {
             LoggedIn();

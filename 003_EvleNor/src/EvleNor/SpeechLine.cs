@@ -17,7 +17,7 @@ namespace EvleNor
 	public class SpeechLine : ScriptableObject, ICloneable
 	{
 		/// <summary>
-		/// Every loaded line is added here and never removed. DeleteClip checks this list for other
+		/// Every loaded or added line is added here and never removed. DeleteClip checks this list for other
 		/// lines sharing the same clip.
 		/// </summary>
 		public static List<SpeechLine> allSpeechLines = new List<SpeechLine>();

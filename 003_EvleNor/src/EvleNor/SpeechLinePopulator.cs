@@ -34,6 +34,7 @@ namespace EvleNor
             form.animations = speech.GetNPC().gameObject.AddComponent<AnimationOverrider>();
             form.speech = speech;
             speech.speechLines.Add(form);
+            SpeechLine.allSpeechLines.Add(form);
             Populate(speech);
         }
     }
