@@ -213,6 +213,15 @@ namespace Tests
         }
 
         [Fact]
+        public void TheAccountsSimpleControlsShowTheBasicControlsAfterALoginOnAFreshDevice()
+        {
+            Registered("secret1").preferences["gamerControls"] = "0";
+            LogIn("secret1", false);
+            WaitFor(() => Menu<EvleNor.MainMenu>().isOpen, "the main menu");
+            Assert.Contains("[BasicControlSchemeMenu]", Actions.Show());
+        }
+
+        [Fact]
         public void PlayerProfileNameAvatarAndManageAccountOnTheWebsite()
         {
             LoggedIn();

@@ -48,6 +48,10 @@ namespace EvleNor
             }
 
             ApplyToPlayer();
+            // The simple-controls HUD follows the loaded values, as after Save.
+            BasicControlSchemeMenu basicControls = FindObjectOfType<BasicControlSchemeMenu>();
+            if (basicControls != null)
+                basicControls.LoadPreferences();
         }
 
         public override void open(bool playSound = true)
