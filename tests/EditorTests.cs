@@ -229,6 +229,22 @@ namespace Tests
             Assert.Equal("25", Meta(Local("Refill_en_au"), "max_score"));
         }
 
+        [Fact]
+        public void AnErrorBoxOverTheEditorLeavesItOpenForItsSubMenusAndPreview()
+        {
+            LoggedIn();
+            Authoring("Refill");
+            Do("type \"Main Menu/EditScenarioMenu/Scenario Metadata/timeLimitInput\" abc");
+            Assert.StartsWith("ErrorMessage/Must enter a decimal value", Error());
+            Do("click \"Main Menu/EditScenarioMenu/Actors/editDialogOptionsButton\"");
+            Assert.True(Menu<DialogOptionsMenu>().isOpen);
+
+            Do("call \"Main Menu\" DialogOptionsMenu.openLastMenu");
+            Do("type \"Main Menu/EditScenarioMenu/Scenario Metadata/timeLimitInput\" abc");
+            Preview();
+            Assert.False(Menu<EditScenarioMenu>().isOpen);
+        }
+
         void Preview()
         {
             Error();
@@ -259,6 +275,39 @@ namespace Tests
             Assert.Equal("en-AU-Wavenet-A", Conversationalist.allConversationalists["patient1"].gcVoice.name);
             Do("click \"Main Menu/EditScenarioMenu/Actors/generateDialogResponseButton\"");
             Assert.True(File.Exists(audio));
+        }
+
+        [Fact]
+        public void ANewSpeechLineIsVoicedByTheActorsButtonAndByAllLines()
+        {
+            LoggedIn();
+            Authoring("Refill");
+            DialogOptionWithAResponse();
+            var line = ((DialogOption)Conversationalist.allConversationalists["patient1"].allDialogOptions[0]).responses[0].speeches[0].speechLines[0];
+            Do("call \"Main Menu\" EditResponsesMenu.openLastMenu");
+            Do("call \"Main Menu\" DialogOptionsMenu.openLastMenu");
+            Do("click \"Main Menu/EditScenarioMenu/Actors/generateDialogResponseButton\"");
+            Assert.True(File.Exists(Path.Combine(Globals.scenario.fullDirectory, "Audio", line.clip)));
+            Do("click \"Main Menu/EditScenarioMenu/Scenario Metadata/generateAllDialogAudioButton\"");
+            Assert.True(File.Exists(Path.Combine(Globals.scenario.fullDirectory, "Audio", line.clip)));
+        }
+
+        [Fact]
+        public void GenerateAllDialogAudioMakesTheUnchangedLinesAgain()
+        {
+            LoggedIn();
+            Authoring("Refill");
+            DialogOptionWithAResponse();
+            Do($"click \"{Line}/downloadAudioButton\"");
+            Do("call \"Main Menu\" EditScenarioMenu.TrySave");
+            Preview();
+            Do("call \"Main Menu\" EditScenarioMenu.open true");
+            Do("click \"Main Menu/EditScenarioMenu/Scenario Metadata/generateAllDialogAudioButton\"");
+            var clip = ((DialogOption)Conversationalist.allConversationalists["patient1"].allDialogOptions[0]).responses[0].speeches[0].speechLines[0].clip;
+            Assert.True(File.Exists(Path.Combine(Globals.scenario.fullDirectory, "Audio", clip)));
+            Do("call \"Main Menu\" EditScenarioMenu.TrySave");
+            Preview();
+            Assert.Null(Error());
         }
 
         [Fact]
@@ -333,7 +382,7 @@ namespace Tests
         }
 
         [Fact]
-        public void MarkAVersionModeratedWithAReason()
+        public void MarkAVersionModeratedWithAReasonThenOpenedFromTheListUnmarkIt()
         {
             Paid();
             Authoring("Refill");
@@ -353,6 +402,17 @@ namespace Tests
             Do("call \"Main Menu\" LoadForEditScenarioMenu.SetModeration 1"); // the current version moderated
             var library = Menu<LoadForEditScenarioMenu>();
             Assert.Contains(library.filteredScenarios, s => s.scenarioName == "Refill");
+
+            Do("call \"Main Menu\" LoadForEditScenarioMenu.SetSearchTerm refill");
+            Do("click \"Main Menu/LoadForEditScenarioMenu/populator/serverScenarioItemButtonPrefab(Clone)/EditButton\"");
+            Do("click \"Main Menu/ConfirmDialogBox/cancelButton\""); // the server's version over the local copy
+            WaitFor(() => Globals.scenario.ready && !Globals.scenario.scenarioManifestItem.local, "the moderated scenario opened");
+            Do("call \"Main Menu\" EditScenarioMenu.MarkAsModerated");
+            Assert.Equal("ConfirmBox/Set Scenario Unmoderated", ConfirmDialogBox.instance.messageText.text);
+            Do("click \"Main Menu/ConfirmDialogBox/okButton\"");
+            Do("type \"Main Menu/InputDialogBox/inputField\" \"Needs another look\"");
+            Do("click \"Main Menu/InputDialogBox/okButton\"");
+            WaitFor(() => !Stored("Refill").Latest.moderated, "the version unmoderated");
         }
     }
 }

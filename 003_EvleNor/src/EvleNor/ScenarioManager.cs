@@ -194,9 +194,10 @@ namespace EvleNor
 				Scenario scen = this.GetScenarioMetadataFromDirectory(dir);
 
                 if (scen.scenarioManifestItem.scenarioName != null) { // if the scenario's parsed name is not empty, it means it exists in its folder
-					// Local items are always editable, and CheckVersion never compares them
+					// Local items are always playable and editable, and CheckVersion never compares them
 					// against the server.
 					scen.scenarioManifestItem.local = true;
+					scen.scenarioManifestItem.canPlay = true;
 					scen.scenarioManifestItem.canEdit = true;
 				    combinedLocalScenarios.Add(scen.scenarioManifestItem);
 				}
@@ -459,8 +460,7 @@ namespace EvleNor
 			canPlay					= i.canPlay;
 			canEdit					= i.canEdit;
 			local					= i.local;
-            // This compares this object's own latest_moderated_simv_id with the copied
-            // latest_simv_id, and it is the only place that uses the value.
+			latest_moderated_simv_id	= i.latest_moderated_simv_id;
             isModerated				= (latest_simv_id == latest_moderated_simv_id);
 			difficulty = i.difficulty;
 			sims_id					= i.sims_id;
