@@ -55,7 +55,9 @@ namespace Host
             // The objects a player interacts with (objectName: the object's name).
             new Row(All, "Sink", null, new Vector3(3, 1, 10), typeof(InteractiveSink)),
             new Row(All, "Pen", null, new Vector3(5, 1, 7), typeof(TakeableObject)),
-            new Row("Pharmacy Clinic", "Phone", null, new Vector3(4, 1, 7), typeof(InteractivePhone)),
+            // The phone's NPC holder holds the speech bubble its called NPCs speak through.
+            new Row("Pharmacy Clinic", "Phone", null, new Vector3(4, 1, 7), typeof(InteractivePhone)) { setup = phone =>
+                Object.Instantiate(Resources.Load<GameObject>("Speech Bubble"), (phone.GetComponent<InteractivePhone>().npcHolder = Scenes.Child(phone, "npcHolder")).transform) },
             // Tutorial messages beside objects, shown while tutorial mode is on.
             new Row(All, "Sink/Tutorial Message", null, new Vector3(3, 2, 10), typeof(Text), typeof(TutorialMessage)) { setup = m => m.GetComponent<Text>().text = "Tutorial/Wash your hands here" },
             new Row(All, "Pen/Tutorial Message", null, new Vector3(5, 2, 7), typeof(Text), typeof(TutorialMessage)) { setup = m => m.GetComponent<Text>().text = "Tutorial/Take the pen to make notes" },
