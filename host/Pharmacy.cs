@@ -122,6 +122,7 @@ namespace Host
             foreach (var robot in Object.FindObjectsOfType<DispensingRobot>())
             {
                 robot.sp = Scenes.Child(robot.gameObject, "Robot Hand").AddComponent<SpawnPoint>();
+                robot.sp.itemLimit = -1; // a box a fetch: the boxes fetched before stay
                 robot.boxPrefab = new GameObject("Product Box");
                 EngineLoop.MarkAsPrefab(robot.boxPrefab);
                 var box = robot.boxPrefab.AddComponent<PhysicalTakeableProduct>();

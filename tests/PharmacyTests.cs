@@ -155,6 +155,21 @@ namespace Tests
         }
 
         [Fact]
+        public void EachFetchMakesANewBoxAndTheBoxesFetchedBeforeStay()
+        {
+            Pharmacy();
+            for (var fetch = 0; fetch < 2; fetch++)
+            {
+                Object.FindObjectOfType<InteractiveDispensingComputer>().use();
+                Do("type " + Computer + "productSearchForm/searchInput\" salbu");
+                Do("click " + Computer + "productSearchForm/resultsPopulator/searchResultColumnPrefab(Clone)/Product Search Result 491\"");
+                Do("click " + Computer + "fetchAndLabelButton\"");
+                Do("wait 30");
+            }
+            Assert.Equal(2, Object.FindObjectsOfType<PhysicalTakeableProduct>().Count(b => b.name == "Salbutamol 100 microgram inhaler [200]"));
+        }
+
+        [Fact]
         public void TheRobotWithoutItsDispensaryWaypointSwitchesOff()
         {
             Pharmacy();
