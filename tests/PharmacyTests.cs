@@ -145,13 +145,19 @@ namespace Tests
             Do("call \"Main Menu\" DispensingComputerMenu.FetchProduct");
             Assert.False(Menu<DispensingComputerMenu>().isOpen);
             var robot = Object.FindObjectOfType<DispensingRobot>();
+            // Its route: to the shelf, where the box is made in its hand; to the dispensary, where it drops it; back to its dock.
+            float From(string waypoint) => Vector3.Distance(robot.transform.position, GameObject.Find(waypoint).transform.position);
+            WaitFor(() => GameObject.Find("Salbutamol 100 microgram inhaler [200]") != null, "the box in the robot's hand");
+            Assert.True(From("Shelf 3 Waypoint") < 1.5f);
             WaitFor(() => GameObject.Find("Salbutamol 100 microgram inhaler [200]") is GameObject b && b.GetComponent<Rigidbody>() != null, "the box dropped off");
+            Assert.True(From("Robot Dispensary Waypoint") < 1.5f);
             var box = GameObject.Find("Salbutamol 100 microgram inhaler [200]").GetComponent<PhysicalTakeableProduct>();
             Assert.True(Vector3.Distance(GameObject.Find("Dispensing Computer/Box Drop Off").transform.position, box.transform.position) < 0.01f);
             Assert.Equal(label, box.instructions);
             Assert.Equal("2//bd//7//False//1//d//L2", box.instructionsLabel.ToCodedText());
             Assert.Equal("Menus/Dispensing Computer/No patient selected", box.patientName);
             WaitFor(() => !robot.GetComponent<Animator>().GetBool("Powered"), "the robot docked");
+            Assert.True(From("Robot Dock Waypoint") < 1.5f);
         }
 
         [Fact]

@@ -190,10 +190,9 @@ namespace SydaNex
                     }
                     animator.SetBool("Holding", true);
 
-                    // The new target is set just before Go runs 1 second later, so the robot
-                    // leaves towards the dispensary.
+                    // After a pause the robot leaves towards the dispensary (GoToWaypoint sets the
+                    // target and goes: SetTarget stops the coroutines, so a separate Go would not run).
                     StartCoroutine(DelayedActions.String(0.95f, this.GoToWaypoint, robotDispensaryWaypoint));         // Force return to Robot Dispensary Waypoint on a timeout
-                    StartCoroutine(DelayedActions.Void(1f, this.Go));
 
                     status = 2;
                 }
@@ -234,10 +233,8 @@ namespace SydaNex
                         inpc.npcText.SetSpeech(this.orderDeliveredSpeech);
                     }
 
-                    // Same timing as the shelf stage: target set at 0.95 seconds, movement at 1
-                    // second.
+                    // Same as the shelf stage: after a pause, back to the dock.
                     StartCoroutine(DelayedActions.String(0.95f, this.GoToWaypoint, "Robot Dock Waypoint"));         // Force return to Robot Dock Waypoint on a timeout
-                    StartCoroutine(DelayedActions.Void(1f, this.Go));
 
                     // Back to 0, so the next arrival is treated as docking.
                     status = 0;
@@ -290,6 +287,7 @@ namespace SydaNex
             if (go != null)
             {
                 this.SetTarget(go.transform);
+                this.Go();
             }
             else
             {
