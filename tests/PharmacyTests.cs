@@ -384,9 +384,13 @@ namespace Tests
             Do("click \"Main Menu/PharmacyDialogMenu\" \"May I see your prescription?\"");
             Assert.Contains("au/PBS: X", Actions.Show());
             Do("click \"Main Menu/PrescriptionMenu/PrevButton\"");
-            Assert.Contains("au/ProductName: Omeprazole 20 mg capsules [30]", Actions.Show());
+            us = Actions.Show();
+            Assert.Contains("us/ProductName: Omeprazole 20 mg capsules [30]", us);
+            Assert.DoesNotContain("PBS: X", us);
             Do("click \"Main Menu/PrescriptionMenu/PrevButton\"");
-            Assert.Contains("au/ProductName: Salbutamol 100 microgram inhaler [200]", Actions.Show());
+            var au = Actions.Show();
+            Assert.Contains("au/ProductName: Salbutamol 100 microgram inhaler [200]", au);
+            Assert.Contains("au/PBS: X", au);
         }
     }
 }

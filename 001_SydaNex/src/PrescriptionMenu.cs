@@ -90,6 +90,8 @@ namespace SydaNex
         {
             // Use the current index to fetch the prescription
             Prescription temp = PharmacyScenario.allPrescriptions[currentIndex];
+            // In its own region's form, as the first open shows it.
+            UpdateRegionData(temp.prescription_class);
 
             // downcast the populator to a PopulatePrescription and use that level
             // downcast form to populate with the prescription object
