@@ -145,13 +145,34 @@ namespace Tests
             Do("call \"Main Menu\" DispensingComputerMenu.FetchProduct");
             Assert.False(Menu<DispensingComputerMenu>().isOpen);
             var robot = Object.FindObjectOfType<DispensingRobot>();
+            // Its route: to the shelf, where the box is made in its hand; to the dispensary, where it drops it; back to its dock.
+            float From(string waypoint) => Vector3.Distance(robot.transform.position, GameObject.Find(waypoint).transform.position);
+            WaitFor(() => GameObject.Find("Salbutamol 100 microgram inhaler [200]") != null, "the box in the robot's hand");
+            Assert.True(From("Shelf 3 Waypoint") < 1.5f);
             WaitFor(() => GameObject.Find("Salbutamol 100 microgram inhaler [200]") is GameObject b && b.GetComponent<Rigidbody>() != null, "the box dropped off");
+            Assert.True(From("Robot Dispensary Waypoint") < 1.5f);
             var box = GameObject.Find("Salbutamol 100 microgram inhaler [200]").GetComponent<PhysicalTakeableProduct>();
             Assert.True(Vector3.Distance(GameObject.Find("Dispensing Computer/Box Drop Off").transform.position, box.transform.position) < 0.01f);
             Assert.Equal(label, box.instructions);
             Assert.Equal("2//bd//7//False//1//d//L2", box.instructionsLabel.ToCodedText());
             Assert.Equal("Menus/Dispensing Computer/No patient selected", box.patientName);
             WaitFor(() => !robot.GetComponent<Animator>().GetBool("Powered"), "the robot docked");
+            Assert.True(From("Robot Dock Waypoint") < 1.5f);
+        }
+
+        [Fact]
+        public void EachFetchMakesANewBoxAndTheBoxesFetchedBeforeStay()
+        {
+            Pharmacy();
+            for (var fetch = 0; fetch < 2; fetch++)
+            {
+                Object.FindObjectOfType<InteractiveDispensingComputer>().use();
+                Do("type " + Computer + "productSearchForm/searchInput\" salbu");
+                Do("click " + Computer + "productSearchForm/resultsPopulator/searchResultColumnPrefab(Clone)/Product Search Result 491\"");
+                Do("click " + Computer + "fetchAndLabelButton\"");
+                Do("wait 30");
+            }
+            Assert.Equal(2, Object.FindObjectsOfType<PhysicalTakeableProduct>().Count(b => b.name == "Salbutamol 100 microgram inhaler [200]"));
         }
 
         [Fact]
@@ -363,9 +384,13 @@ namespace Tests
             Do("click \"Main Menu/PharmacyDialogMenu\" \"May I see your prescription?\"");
             Assert.Contains("au/PBS: X", Actions.Show());
             Do("click \"Main Menu/PrescriptionMenu/PrevButton\"");
-            Assert.Contains("au/ProductName: Omeprazole 20 mg capsules [30]", Actions.Show());
+            us = Actions.Show();
+            Assert.Contains("us/ProductName: Omeprazole 20 mg capsules [30]", us);
+            Assert.DoesNotContain("PBS: X", us);
             Do("click \"Main Menu/PrescriptionMenu/PrevButton\"");
-            Assert.Contains("au/ProductName: Salbutamol 100 microgram inhaler [200]", Actions.Show());
+            var au = Actions.Show();
+            Assert.Contains("au/ProductName: Salbutamol 100 microgram inhaler [200]", au);
+            Assert.Contains("au/PBS: X", au);
         }
     }
 }
