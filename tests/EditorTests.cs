@@ -114,6 +114,28 @@ namespace Tests
         }
 
         [Fact]
+        public void DecliningTheActorOfferAfterAGuestLoginLeavesNoMenuOpen()
+        {
+            Do("click \"Main Menu/WebLoginMenu/guestLoginButton\"");
+            Do("click \"Main Menu/ConfirmDialogBox/okButton\"");
+            WaitFor(() => SimMainMenuSingleton.instance.EulaMenu.isOpen, "the EULA");
+            Do("click \"Main Menu/EulaMenu/acceptButton\"");
+            WaitFor(() => Menu<RegionSettingsMenu>().isOpen, "first-time setup");
+            Do("click \"Main Menu/PharmacyRegionSettingsMenu/saveButton\"");
+            Do("click \"Main Menu/ControlSettingsMenu/saveButton\"");
+            Do("click \"Main Menu/PlayerProfileSettingsMenu/saveButton\"");
+            Do("click \"Main Menu/ConfirmDialogBox/cancelButton\"");
+            WaitFor(() => Menu<EvleNor.MainMenu>().isOpen, "the main menu");
+
+            NewScenario("Refill", 0);
+            WaitFor(() => Scenario.editMode && ConfirmDialogBox.instance.isOpen, "the offer of an actor");
+            Do("click \"Main Menu/ConfirmDialogBox/cancelButton\"");
+            actions.Settle(0.5f);
+            Assert.False(SimMainMenuSingleton.instance.LoginMenu.isOpen);
+            Assert.Null(EvleNor.Menu.currentlyOpen);
+        }
+
+        [Fact]
         public void CloneAServerScenarioUnderANewName()
         {
             Paid();

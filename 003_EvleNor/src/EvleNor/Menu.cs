@@ -786,6 +786,7 @@ namespace EvleNor
 			}
 			else
 			{
+				ConfirmDialogBox.instance.lastMenu = null;
 				ConfirmDialogBox.instance.open();
 			}
 
