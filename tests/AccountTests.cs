@@ -109,6 +109,16 @@ namespace Tests
         }
 
         [Fact]
+        public void DecliningGuestAccessOpensTheFreeTrialRegistration()
+        {
+            Do("click \"Main Menu/WebLoginMenu/guestLoginButton\"");
+            WaitFor(() => ConfirmDialogBox.instance.isOpen, "the guest confirmation");
+            Do("click \"Main Menu/ConfirmDialogBox/cancelButton\"");
+            WaitFor(() => Menu<RegisterAccountMenu>().isOpen, "the registration form");
+            Assert.False(SimMainMenuSingleton.instance.LoginMenu.isOpen);
+        }
+
+        [Fact]
         public void ForgotPasswordSendsAResetEmail()
         {
             Registered("secret1");

@@ -128,7 +128,7 @@ namespace EvleNor
 
         public void RegisterFreeTrial()
         {
-            openSubMenu("RegisterAccountMenu");
+            openSubMenu(Globals.MenuGameObject.GetComponent<RegisterAccountMenu>());
         }
     }
 }
