@@ -129,7 +129,9 @@ namespace Host
         public static void GameSystem(GameObject system)
         {
             var spawnManager = system.GetComponentInChildren<SpawnManager>(true);
-            spawnManager.GetComponent<SimSceneManager>().narrator = Scenes.Child(spawnManager.gameObject, "Narrator").AddComponent<Conversationalist>();
+            var narrator = spawnManager.GetComponent<SimSceneManager>().narrator = Scenes.Child(spawnManager.gameObject, "NARRATOR").AddComponent<Conversationalist>();
+            narrator.objectName = "NARRATOR";
+            narrator.npcID = "narrator";
             spawnManager.availableNPCs = NPCAvatars.Select(n => Avatar(n, typeof(Animator), typeof(AudioSource))).ToArray();
             // The rig's bones that are a patient's mount points (PharmacyPatientNPC.Awake finds them by path).
             foreach (var npc in spawnManager.availableNPCs)
