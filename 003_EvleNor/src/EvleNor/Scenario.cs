@@ -662,6 +662,8 @@ namespace EvleNor
 						conversationalist.classType = classType;
 						conversationalist.avatar = avatar;
 						conversationalist.spawnPoint = spawnPoint;
+						conversationalist.objectName = name;
+						conversationalist.Awake(); // as PharmacyScenario.SpawnNPC: the set-up (head, walker, speech bubble) needs the npcID
 					}
 				}
 			}
