@@ -50,7 +50,8 @@ namespace UnityEngine
 
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 		public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
-		public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type || c.GetType().FullName == type);
+		// As GetComponent(Type): a component whose class or a base class has the name.
+		public Component GetComponent(string type) => components.FirstOrDefault(c => { for (var t = c.GetType(); t != null; t = t.BaseType) if (t.Name == type || t.FullName == type) return true; return false; });
 		public T[] GetComponents<T>() => components.Where(c => c is T).Cast<T>().ToArray();
 
 		public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
