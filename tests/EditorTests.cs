@@ -25,6 +25,8 @@ namespace Tests
 
         static string Local(string folder) => Path.Combine(ScenarioManager.localScenarioFolder, folder, "scenario.xml");
         static string Meta(string file, string name) { var xml = new XmlDocument(); xml.Load(file); return xml.SelectSingleNode("/scenario/meta/" + name)?.InnerText; }
+        // The speech line DialogOptionWithAResponse adds.
+        static SpeechLine FirstLine() => ((DialogOption)Conversationalist.allConversationalists["patient1"].allDialogOptions[0]).responses[0].speeches[0].speechLines[0];
         static StoredScenario Stored(string scenario) { lock (server.accounts) return server.store.scenarios.Last(s => s.Latest.Meta("name") == scenario); }
 
         // The message shown, closed with its OK button.
@@ -282,7 +284,7 @@ namespace Tests
             Authoring("Refill");
             DialogOptionWithAResponse();
             Do($"click \"{Line}/downloadAudioButton\"");
-            var clip = ((DialogOption)Conversationalist.allConversationalists["patient1"].allDialogOptions[0]).responses[0].speeches[0].speechLines[0].clip;
+            var clip = FirstLine().clip;
             Assert.StartsWith("patient1_", clip);
             var audio = Path.Combine(Globals.scenario.fullDirectory, "Audio", clip);
             Assert.True(new FileInfo(audio).Length > 0);
@@ -305,7 +307,7 @@ namespace Tests
             LoggedIn();
             Authoring("Refill");
             DialogOptionWithAResponse();
-            var line = ((DialogOption)Conversationalist.allConversationalists["patient1"].allDialogOptions[0]).responses[0].speeches[0].speechLines[0];
+            var line = FirstLine();
             Do("call \"Main Menu\" EditResponsesMenu.openLastMenu");
             Do("call \"Main Menu\" DialogOptionsMenu.openLastMenu");
             Do("click \"Main Menu/EditScenarioMenu/Actors/generateDialogResponseButton\"");
@@ -325,7 +327,7 @@ namespace Tests
             Preview();
             Do("call \"Main Menu\" EditScenarioMenu.open true");
             Do("click \"Main Menu/EditScenarioMenu/Scenario Metadata/generateAllDialogAudioButton\"");
-            var clip = ((DialogOption)Conversationalist.allConversationalists["patient1"].allDialogOptions[0]).responses[0].speeches[0].speechLines[0].clip;
+            var clip = FirstLine().clip;
             Assert.True(File.Exists(Path.Combine(Globals.scenario.fullDirectory, "Audio", clip)));
             Do("call \"Main Menu\" EditScenarioMenu.TrySave");
             Preview();
