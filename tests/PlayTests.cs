@@ -158,7 +158,7 @@ namespace Tests
             Do("click \"Main Menu/PharmacyDialogMenu\" \"Thank you, goodbye.\"");
             WaitFor(() => Menu<ScoreCardMenu>().isOpen, "the score card");
             var card = Actions.Show();
-            Assert.Contains("Points: 4 / 10", card);
+            Assert.Contains("Points: 4 / 20", card);
             Assert.Contains("Feedback: Greeted the customer", card);
             WaitFor(() => Account().preferences.TryGetValue("scenariosCompleted", out var n) && n == "1", "scenariosCompleted counted");
             lock (server.accounts) Assert.Contains(server.scores, s => s["user"] == Account().id && s["scenario_score"] == "4");
@@ -289,9 +289,9 @@ namespace Tests
             Do("click \"Main Menu/PharmacyScoreCardMenu/ExamSummaryButton\"");
             Assert.True(Menu<ExamSummaryMenu>().isOpen);
             var summary = Menu<ExamSummaryMenu>().summaryText.text;
-            Assert.Contains("Tutorial Scenario\t4 / 10", summary);
+            Assert.Contains("Tutorial Scenario\t4 / 20", summary);
             Assert.Contains("Hospital Tutorial Scenario\t5 / 10", summary);
-            Assert.Contains("\t9 / 20", summary);
+            Assert.Contains("\t9 / 30", summary);
             Assert.False(EvleNor.Scenario.examMode);
         }
     }
