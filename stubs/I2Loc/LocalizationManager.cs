@@ -42,7 +42,7 @@ namespace I2.Loc
 			return applyParameters ? Regex.Replace(text, @"\{\[(\w+)\]\}", m => ParamManagers.Select(p => p.GetParameterValue(m.Groups[1].Value)).FirstOrDefault(v => v != null) ?? m.Value) : text;
 		}
 
-		public static bool TermExists(string Term) => false;
+		public static bool TermExists(string Term) => Texts(Term) != null;
 
 		public static List<string> GetAllLanguages(bool SkipDisabled = true) => new List<string>(languages);
 
