@@ -121,19 +121,19 @@ namespace SydaNex {
 
                 string returnMe = "";
                 //Only adds it if there's something in all ATC Codes.
-                if (one != "")
+                if (one != "" && allATCCodes.ContainsKey(one))
                 {
                     returnMe += one + ":" + allATCCodes[one] + "\n";
                 }
-                if (three != "")
+                if (three != "" && allATCCodes.ContainsKey(three))
                 {
                     returnMe += three + ":" + allATCCodes[three] + "\n";
                 }
-                if (four != "")
+                if (four != "" && allATCCodes.ContainsKey(four))
                 {
                     returnMe += four + ":" + allATCCodes[four] + "\n";
                 }
-                if (five != "")
+                if (five != "" && allATCCodes.ContainsKey(five))
                 {
                     returnMe += five + ":" + allATCCodes[five] + "\n";
                 }
