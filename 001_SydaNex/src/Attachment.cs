@@ -167,7 +167,7 @@ namespace SydaNex
             }
             else
             {
-                if (alreadyAttached)
+                if (!isAttached && alreadyAttached)
                 {
                     // Detach also clears isAttached.
                     Detach();
