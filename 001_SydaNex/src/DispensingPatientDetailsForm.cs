@@ -16,11 +16,15 @@ namespace SydaNex
         public InputField notes;
 
         /// <summary>
-        /// Each call adds listeners without removing the old ones, so reuse the field objects only
-        /// with the same NPC.
+        /// Each call removes the old listeners before adding new ones, so the field objects can be
+        /// reused with a different NPC.
         /// </summary>
         public void SetupForm(PharmacyPatientNPC npc)
         {
+            firstName.onValueChanged.RemoveAllListeners();
+            lastName.onValueChanged.RemoveAllListeners();
+            notes.onValueChanged.RemoveAllListeners();
+
             firstName.text = npc.givenNames;
             lastName.text = npc.lastName;
             notes.text = npc.notes;
