@@ -27,6 +27,7 @@ namespace SydaNex
             // date fields, so dateFields needs at least that many entries.
             for (int i = 0; i < AU_PBS_Regular_ChartedMedication.ADMIN_TAB_COLS - 1; i++)
             {
+                dateFields[i].onValueChanged.RemoveAllListeners();
                 dateFields[i].interactable = canEdit;
                 if (canEdit)
                 {
