@@ -48,16 +48,16 @@ namespace SydaNex
             //NOTE: This was added so inputs can still be read but not written to
             if (!canEdit)
             {
-                dateInput.placeholder.enabled = false;
-                timeInput.placeholder.enabled = false;
-                respiratoryRate.placeholder.enabled = false;
-                O2Sat.placeholder.enabled = false;
-                O2Flow.placeholder.enabled = false;
-                BPSystolic.placeholder.enabled = false;
-                BPDiastolic.placeholder.enabled = false;
-                heartRate.placeholder.enabled = false;
-                temperature.placeholder.enabled = false;
-                consciousness.placeholder.enabled = false;
+                if (dateInput.placeholder != null) dateInput.placeholder.enabled = false;
+                if (timeInput.placeholder != null) timeInput.placeholder.enabled = false;
+                if (respiratoryRate.placeholder != null) respiratoryRate.placeholder.enabled = false;
+                if (O2Sat.placeholder != null) O2Sat.placeholder.enabled = false;
+                if (O2Flow.placeholder != null) O2Flow.placeholder.enabled = false;
+                if (BPSystolic.placeholder != null) BPSystolic.placeholder.enabled = false;
+                if (BPDiastolic.placeholder != null) BPDiastolic.placeholder.enabled = false;
+                if (heartRate.placeholder != null) heartRate.placeholder.enabled = false;
+                if (temperature.placeholder != null) temperature.placeholder.enabled = false;
+                if (consciousness.placeholder != null) consciousness.placeholder.enabled = false;
 
                 dateInput.placeholder = null;
                 timeInput.placeholder = null;
@@ -97,10 +97,12 @@ namespace SydaNex
             });
 
 
-            // In read-only mode a hidden reading is not written, and its field keeps whatever text
-            // and tint it had before.
+            // In read-only mode a hidden reading is not written, and its field is cleared and
+            // untinted.
             if (canEdit || obs.respiratoryRate.IsVisible())
                 SetRespiratoryRate(obs.respiratoryRate.f);
+            else
+                ClearField(respiratoryRate);
 
             respiratoryRate.onValueChanged.AddListener((string s) =>
             {
@@ -116,6 +118,8 @@ namespace SydaNex
 
             if (canEdit || obs.O2Sat.IsVisible())
                 SetO2Sat(obs.O2Sat.f);
+            else
+                ClearField(O2Sat);
 
             O2Sat.onValueChanged.AddListener((string s) =>
             {
@@ -129,6 +133,8 @@ namespace SydaNex
 
             if (canEdit || obs.O2Flow.IsVisible())
                 SetO2Flow(obs.O2Flow.f);
+            else
+                ClearField(O2Flow);
 
             O2Flow.onValueChanged.AddListener((string s) =>
             {
@@ -142,6 +148,8 @@ namespace SydaNex
 
             if (canEdit || obs.bloodPressure.IsVisible())
                 SetBPSystolic(obs.bloodPressure.systolic);
+            else
+                ClearField(BPSystolic);
 
             BPSystolic.onValueChanged.AddListener((string s) =>
             {
@@ -156,6 +164,8 @@ namespace SydaNex
             // Only the systolic value is colour-banded. The diastolic field is never tinted.
             if (canEdit || obs.bloodPressure.IsVisible())
                 BPDiastolic.text = obs.bloodPressure.diastolic.ToString();
+            else
+                BPDiastolic.text = string.Empty;
 
             BPDiastolic.onValueChanged.AddListener((string s) =>
             {
@@ -168,6 +178,8 @@ namespace SydaNex
 
             if (canEdit || obs.heartRate.IsVisible())
                 SetHeartRate(obs.heartRate.f);
+            else
+                ClearField(heartRate);
 
             heartRate.onValueChanged.AddListener((string s) =>
             {
@@ -181,6 +193,8 @@ namespace SydaNex
 
             if (canEdit || obs.temperature.IsVisible())
                 SetTemperature(obs.temperature.f);
+            else
+                ClearField(temperature);
 
             temperature.onValueChanged.AddListener((string s) =>
             {
@@ -194,6 +208,8 @@ namespace SydaNex
 
             if (canEdit || obs.consciousness.IsVisible())
                 SetConsciousness(obs.consciousness.i);
+            else
+                ClearField(consciousness);
 
             consciousness.onValueChanged.AddListener((string s) =>
             {
@@ -350,6 +366,11 @@ namespace SydaNex
         protected void SetFieldColor(InputField field, Color c)
         {
             field.image.color = c;
+        }
+        private void ClearField(InputField field)
+        {
+            field.text = string.Empty;
+            SetFieldColor(field, normalColor);
         }
         /// <summary>
         /// The global tab handler is turned off while this form is active, so it does not compete
