@@ -41,12 +41,13 @@ namespace SydaNex
         }
 
         /// <summary>
-        /// The delete and submit listeners are added without removing earlier ones, so a reused
-        /// form sends one request for each SetupForm call.
+        /// Earlier delete and submit listeners are removed before new ones are added, so a reused
+        /// form sends one request per click.
         /// </summary>
         public void SetupForm(TakeableProduct tp)
         {
             current = tp;
+            deleteButton.onClick.RemoveAllListeners();
             deleteButton.onClick.AddListener(() =>
             {
                 // A delete request needs a reason that is not empty; a submit is sent with
@@ -60,6 +61,7 @@ namespace SydaNex
                     Menu.DisplayErrorMessage(LocalizationManager.GetTranslation("ErrorMessage/You must enter a reason"), "Error", false);
                 }
             });
+            submitButton.onClick.RemoveAllListeners();
             submitButton.onClick.AddListener(() =>
             {
                 // New products are sent as add requests and existing ones as updates.
@@ -117,13 +119,13 @@ namespace SydaNex
             formDropdown = DrugForms.CreateDrugFormsDropdown(formDropdown);
 
             formDropdown.onValueChanged.RemoveAllListeners();
+
+            // If tp.form is not among the options, FindIndex returns -1.
+            formDropdown.value = formDropdown.options.FindIndex(x => x.text == tp.form);
             formDropdown.onValueChanged.AddListener((i) =>
             {
                 current.form = formDropdown.options[i].text;
             });
-
-            // If tp.form is not among the options, FindIndex returns -1.
-            formDropdown.value = formDropdown.options.FindIndex(x => x.text == tp.form);
             formDropdown.RefreshShownValue();
 
             shelfDropdown.ClearOptions();
