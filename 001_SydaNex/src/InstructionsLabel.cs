@@ -285,6 +285,6 @@ public class InstructionsLabel : ScriptableObject
 			label2 += LatinAbbrev.ReplaceAbbreviation(otherLabel);
 		}
 
-		return (dose == y.dose && freq == y.freq && duration == y.duration && label == label2);
+		return (dose == y.dose && freq == y.freq && duration == y.duration && thenToggle == y.thenToggle && label == label2);
 	}
 }
