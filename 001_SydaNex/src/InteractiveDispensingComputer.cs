@@ -94,13 +94,14 @@ namespace SydaNex
         }
 
         /// <summary>
-        /// A non-hospital patient is passed through as null, which SetHospitalPatient cannot take.
+        /// A non-hospital patient is not passed on, as SetHospitalPatient cannot take null.
         /// </summary>
         public void SetPatientChart(Conversationalist c)
         {
-            if (patientChart != null)
+            HospitalPatientNPC hospitalPatient = c as HospitalPatientNPC;
+            if (patientChart != null && hospitalPatient != null)
             {
-                patientChart.SetHospitalPatient(c as HospitalPatientNPC);
+                patientChart.SetHospitalPatient(hospitalPatient);
             }
         }
 
