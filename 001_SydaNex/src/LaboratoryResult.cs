@@ -116,13 +116,13 @@ namespace SydaNex
                 string top = subs[1];
                 float fbottom;
                 // An unparseable bound is left as before, the open default on a first load.
-                if (float.TryParse(bottom, out fbottom))
+                if (float.TryParse(bottom, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out fbottom))
                 {
                     bottomNormalRange = fbottom;
                 }
 
                 float ftop;
-                if (float.TryParse(top, out ftop))
+                if (float.TryParse(top, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out ftop))
                 {
                     topNormalRange = ftop;
                 }
