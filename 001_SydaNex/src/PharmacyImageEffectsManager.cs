@@ -121,23 +121,25 @@ namespace SydaNex
         /// </summary>
         protected IEnumerator AddTemporaryAuraDistortion(float duration, float intensity)
         {
-            distortionComponent = mainCameraGameObject.AddComponent<CameraFilterPack_Vision_AuraDistortion>();
+            var distortionInstance = mainCameraGameObject.AddComponent<CameraFilterPack_Vision_AuraDistortion>();
+            distortionComponent = distortionInstance;
             distortionInterpolater = new FloatInterpolaterer(Time.time, easeTime, 0f, intensity);
             yield return new WaitForSeconds(duration + easeTime);
             distortionInterpolater = new FloatInterpolaterer(Time.time, easeTime, intensity, 0f);  // go from full intensity to zero (like a fade)
             yield return new WaitForSeconds(easeTime);
-            Destroy(distortionComponent);
+            Destroy(distortionInstance);
 
         }
 
         protected IEnumerator AddTemporaryBlur(float duration, float intensity)
         {
-            blurComponent = mainCameraGameObject.AddComponent<CameraFilterPack_Blur_Focus>();
+            var blurInstance = mainCameraGameObject.AddComponent<CameraFilterPack_Blur_Focus>();
+            blurComponent = blurInstance;
             blurInterpolater = new FloatInterpolaterer(Time.time, easeTime, 0f, intensity);
             yield return new WaitForSeconds(duration + easeTime);
             blurInterpolater = new FloatInterpolaterer(Time.time, easeTime, intensity, 0f);  // go from full intensity to zero (like a fade)
             yield return new WaitForSeconds(easeTime);
-            Destroy(blurComponent);
+            Destroy(blurInstance);
 
         }
 
@@ -147,36 +149,39 @@ namespace SydaNex
         /// </summary>
         protected IEnumerator AddTemporaryBlood(float duration, float intensity)
         {
-            bloodComponent = mainCameraGameObject.AddComponent<CameraFilterPack_Vision_Blood_Fast>();
+            var bloodInstance = mainCameraGameObject.AddComponent<CameraFilterPack_Vision_Blood_Fast>();
+            bloodComponent = bloodInstance;
             // Starts at 1 for both ramps, so that 1 is the resting value before the fade-in and
             // after the fade-out.
             bloodInterpolater = new FloatInterpolaterer(Time.time, easeTime, 1f, intensity);
             yield return new WaitForSeconds(duration + easeTime);
             bloodInterpolater = new FloatInterpolaterer(Time.time, easeTime, intensity, 1f);
             yield return new WaitForSeconds(easeTime);
-            Destroy(bloodComponent);
+            Destroy(bloodInstance);
 
         }
 
         protected IEnumerator AddTemporaryEyes1(float duration, float intensity)
         {
-            eyes1Component = mainCameraGameObject.AddComponent<CameraFilterPack_EyesVision_1>();
+            var eyes1Instance = mainCameraGameObject.AddComponent<CameraFilterPack_EyesVision_1>();
+            eyes1Component = eyes1Instance;
             eyes1Interpolater = new FloatInterpolaterer(Time.time, easeTime, 0f, intensity);
             yield return new WaitForSeconds(duration + easeTime);
             eyes1Interpolater = new FloatInterpolaterer(Time.time, easeTime, intensity, 0f);  // go from full intensity to zero (like a fade)
             yield return new WaitForSeconds(easeTime);
-            Destroy(eyes1Component);
+            Destroy(eyes1Instance);
 
         }
 
         protected IEnumerator AddTemporaryBloom(float duration, float intensity)
         {
-            bloomComponent = mainCameraGameObject.AddComponent<CameraFilterPack_Blur_Bloom>();
+            var bloomInstance = mainCameraGameObject.AddComponent<CameraFilterPack_Blur_Bloom>();
+            bloomComponent = bloomInstance;
             bloomInterpolater = new FloatInterpolaterer(Time.time, easeTime, 0f, intensity);
             yield return new WaitForSeconds(duration + easeTime);
             bloomInterpolater = new FloatInterpolaterer(Time.time, easeTime, intensity, 0f);
             yield return new WaitForSeconds(easeTime);
-            Destroy(bloomComponent);
+            Destroy(bloomInstance);
         }
 
         /// <summary>
