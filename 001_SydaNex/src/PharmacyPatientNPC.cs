@@ -235,6 +235,7 @@ namespace SydaNex
                     if (productsNode == null)
                     {
                         Debug.Log("PharmacyPatientNPC::RpcNetworkLoadNPCData::Couldn't find a products node.");
+                        productsNode = current.OwnerDocument.CreateElement("products");
                     }
 
                     // First do a check for products provided by the Product Provision Event ruleset: provided_product
@@ -286,9 +287,16 @@ namespace SydaNex
                         string id = XmlHelper.CheckAndSetString(sp, "@id");
                         ProductProvision pp = ScriptableObject.CreateInstance<ProductProvision>();
                         pp.LoadFromXml(sp);
-                        // There is no try here, so a duplicate atc_product id throws out of the
-                        // coroutine, and the rest of loading, including setting ready, never runs.
-                        productProvisionRules.Add(id, pp);
+                        try
+                        {
+                            // A duplicate id is logged and the later rule is dropped.
+                            productProvisionRules.Add(id, pp);
+                        }
+                        catch (ArgumentException e)
+                        {
+                            Debug.Log("PharmacyPatientNPC::NetworkLoadNPCData::Failed loading atc_product provision event: " + id + ", " + pp.name);
+                            Debug.LogException(e);
+                        }
                     }
                 }
 
