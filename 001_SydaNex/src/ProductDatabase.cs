@@ -69,9 +69,8 @@ namespace SydaNex
                 //Let's check for version. If it is earlier than the current version number, then let's see if we can download the more up to date one.
                 float databaseVersion = XmlHelper.CheckAndSetFloat(rootNode, "@version");
                 // When the server list has no entry for this database, the version stays at
-                // infinity. Then every finite local version counts as outdated and a download is
-                // started.
-                float webserverVersion = Mathf.Infinity;
+                // negative infinity. Then the local copy counts as current and is loaded.
+                float webserverVersion = Mathf.NegativeInfinity;
 
                 if (ProductDatabaseManager.allDatabases.ContainsKey(whichdatabase))
                 {
