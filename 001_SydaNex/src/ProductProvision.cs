@@ -118,6 +118,7 @@ namespace SydaNex
                 strength = XmlHelper.CheckAndSetFloat(n, "@strength", false);
                 // Cleared before reading so loading twice does not add the directions again.
                 instructions.Clear();
+                doseAdministration.Clear();
 
 
                 provisionScore = ScriptableObject.CreateInstance<Score>();
