@@ -194,8 +194,8 @@ public class ProductProvisionForm : MonoBehaviour, IProductDatabasePopulator, ID
         if (j > -1)
         {
             currentNPC.productProvisionRules.RemoveAt(i);
-            // The rule goes back in keyed by its id, not by the hash code it was added with.
-            currentNPC.productProvisionRules.Insert(j, current.id, current);
+            // The rule goes back in keyed by the same hash code it was added with.
+            currentNPC.productProvisionRules.Insert(j, current.GetHashCode(), current);
             transform.SetSiblingIndex(j);
         }
     }
