@@ -401,6 +401,7 @@ namespace SydaNex
         {
             if (isAdministering)
             {
+                isAdministering = false;
                 PharmacyPatientNPC pp = target as PharmacyPatientNPC;
                 // Anything that is not an administrable patient drops the carried product and
                 // shows a refusal.
@@ -420,8 +421,8 @@ namespace SydaNex
                     // hand hygiene setting.
                     Globals.playerManager.AddHandGerms(1.0f, Globals.scenario.scenarioManifestItem.enforceHandHygiene, "ScoreCard/Administered medicine");
                 }
-                // The product stops being carried, but isAdministering stays true for later UseOn
-                // calls.
+                // The product stops being carried, and isAdministering was cleared above so later
+                // UseOn calls use the default behaviour.
                 Globals.contextMenu.carrying = null; // stop carrying whatever it is we are carrying
                 return "";
             }
