@@ -95,6 +95,11 @@ namespace ZenneDor.Flora
     public static class FloraGlobals
     {
         private static FloraGlobalData s_Settings = new FloraGlobalData();
+
+        static FloraGlobals()
+        {
+            s_Settings.onChangeCheck += ChangeCheck;
+        }
         private static List<CoreCommonFloraData> s_DetailData = new List<CoreCommonFloraData>();
 
         public static Action onRefreshDetailTerrainTile;
