@@ -60,7 +60,7 @@ namespace EvleNor
             }
 
             //read number of scenarios completed from remote data
-            if (Globals.sessionManager.HasPreference("scenariosCompleted"))
+            if (Globals.sessionManager != null && Globals.sessionManager.HasPreference("scenariosCompleted"))
             {
                 numScenariosCompleted = int.Parse(Globals.sessionManager.GetPreference("scenariosCompleted"));
             }
@@ -72,7 +72,7 @@ namespace EvleNor
             }
 
             //if the player has no completed scenarios, force on tutorial mode.
-            if (numScenariosCompleted == 0 && !string.IsNullOrEmpty(Globals.sessionManager.username))
+            if (numScenariosCompleted == 0 && Globals.sessionManager != null && !string.IsNullOrEmpty(Globals.sessionManager.username))
             {
                 AccessibilitySettingsMenu.tutorialMode = 1;
             }
