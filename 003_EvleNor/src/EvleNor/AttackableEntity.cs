@@ -87,7 +87,6 @@ namespace EvleNor
                 Globals.scenario.NotifyEvents(npc.id + ".fled");
                 if (!Scenario.interactResponses.ContainsKey(npc.id + ".fled"))
                 {
-                    Globals.scenario.AddScoreEvent(-3, LocalizationManager.GetTranslation("ScoreCard/Fighting is not the answer"), LocalizationManager.GetTranslation("ScoreCard/Attacked") + " " + npc.objectName, false);
                     npc.SetMood(0, 0, 0.1f);
                     npc.SetDestination(new WalkerDestination().SetParameters(npc.id, "outside.left", 2f, 1f, false, false, "", 0.9f, 0.9f, false, true, "", 0f, 0f, 0f));
                 }
