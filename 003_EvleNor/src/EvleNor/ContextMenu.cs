@@ -219,7 +219,10 @@ namespace EvleNor
 			Globals.gameText.SetText(infoText);
 
 			// Notify the player interacted with the object with the given function
-			Globals.scenario.NotifyEvents("player." + lookingAt.objectName + "." + pair.Key);
+			if(lookingAt != null)
+			{
+				Globals.scenario.NotifyEvents("player." + lookingAt.objectName + "." + pair.Key);
+			}
 		}
 		
 		protected IEnumerator CantCast(float t = 0.01f)
