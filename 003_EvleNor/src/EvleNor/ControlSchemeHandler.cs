@@ -119,7 +119,7 @@ namespace EvleNor
     private void Listen()
     {
       //Listen for input and get started checking for gesture type.
-      if (Input.GetButton ("Interact") || Input.touchCount > 0 || penIsPressed())
+      if (Input.GetButton ("Interact") || Input.touchCount > 0 || penIsPressed() || windowsTouchscreenTouched())
       {
         // Later sources overwrite earlier ones, so the start position comes from the last active
         // source in the order mouse, touch, pen, touchscreen.
