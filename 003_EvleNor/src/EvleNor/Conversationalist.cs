@@ -365,6 +365,7 @@ namespace EvleNor
                     Debug.Log("Conversationalist::BaseNetworkLoadNPCData:: Scenario is not available locally. Waiting...");
                     // Wait till its loaded
                     StartCoroutine(ReattemptLoad());
+                    return;
                 }
             }
             catch (FileNotFoundException)
@@ -379,8 +380,8 @@ namespace EvleNor
 
             // Selects the one entry whose id attribute equals npcID under the given path; e.g. a
             // path "//NPC" with id "nurse" gives "//NPC[@id='nurse']". If the scenario load above
-            // threw or was deferred, the helper holds no document and this finds nothing, so the
-            // else branch below runs.
+            // threw, the helper holds no document and this finds nothing, so the else branch below
+            // runs; a deferred load returns above and leaves the character not ready.
             string structureItemXpath = xPath + "[@id='" + npcID + "']";
             XmlNode structureItem = conversationalistDesc.SelectSingleNode(structureItemXpath);
             if (structureItem != null)
