@@ -41,8 +41,13 @@ namespace EvleNor {
                 sortedPoints = DefinedWaypoint.allWaypoints.OrderBy(x => Vector3.Distance(PlayerManager.mainCamera.transform.position, x.transform.position)).ToList();
             }
 
-            // Don't ever pick the first point - it is often too close
-            int selectedIndex = UnityEngine.Random.Range(1, Mathf.Min(DefinedWaypoint.allWaypoints.Count, NEAREST_X));
+            if (sortedPoints.Count == 0) {
+                return null;
+            }
+
+            // Don't pick the first point unless it is the only one - it is often too close
+            int firstIndex = sortedPoints.Count > 1 ? 1 : 0;
+            int selectedIndex = UnityEngine.Random.Range(firstIndex, Mathf.Min(sortedPoints.Count, NEAREST_X));
             // The upper bound is exclusive, so with 20 or more waypoints indices 1 to 19 are
             // picked from the nearest ones.
             DefinedWaypoint selectedPoint = sortedPoints[selectedIndex];
@@ -55,7 +60,7 @@ namespace EvleNor {
                 // Without a center no distance check is made, and minDistance and maxDistance are
                 // ignored.
                 while( (d < minDistance || d > maxDistance) && attempts < MAX_ATTEMPTS) {
-                    selectedIndex = UnityEngine.Random.Range(1, Mathf.Min(DefinedWaypoint.allWaypoints.Count, NEAREST_X));
+                    selectedIndex = UnityEngine.Random.Range(firstIndex, Mathf.Min(sortedPoints.Count, NEAREST_X));
                     selectedPoint = sortedPoints[selectedIndex];
 
                     d = Vector3.Distance(selectedPoint.transform.position, center.position);
