@@ -199,6 +199,9 @@ namespace EvleNor
             XmlNode dclass = xmlOut.CreateSimpleNode("class", this.dialogClass);
             dialogOption.AppendChild(dclass);
 
+            XmlNode dpriority = xmlOut.CreateSimpleNode("priority", this.priority.ToString());
+            dialogOption.AppendChild(dpriority);
+
             XmlNode roles = xmlOut.CreateElement("roles");
             
             if(FlagsHelper.IsSet(availableRoles, Role.roles.Pharmacist))
