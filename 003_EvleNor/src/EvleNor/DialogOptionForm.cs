@@ -63,7 +63,12 @@ namespace EvleNor
             {
                 // Only the NPC's own dictionary entry is removed; the option stays in
                 // DialogOption.allDialogOptions.
-                npc.allDialogOptions.Remove(d.id);
+                for (int i = 0; i < npc.allDialogOptions.Count; i++) {
+                    if (npc.allDialogOptions[i] == d) {
+                        npc.allDialogOptions.RemoveAt(i);
+                        break;
+                    }
+                }
                 Destroy(gameObject);
             });
 
