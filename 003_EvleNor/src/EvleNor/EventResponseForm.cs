@@ -43,10 +43,9 @@ namespace EvleNor  {
             currentEventResponseID = eventResponseID;
 
             deleteButton.onClick.AddListener(delegate {
-                // The removal uses the key captured at setup, not currentEventResponseID. After a
-                // rename, this call removes nothing from the dictionary, but the row is still
-                // destroyed.
-                Scenario.interactResponses.Remove(eventResponseID);
+                // The removal uses currentEventResponseID, so a renamed entry is removed under
+                // its current key before the row is destroyed.
+                Scenario.interactResponses.Remove(currentEventResponseID);
                 Destroy(gameObject);
             });
 
@@ -116,7 +115,11 @@ namespace EvleNor  {
             // Registered before this assignment so that the initial selection also fills
             // objectCommand. A stored object name missing from the list is appended so the saved
             // value still shows.
-            objectName.value = objectName.options.FindIndex(x => x.text == eventResponse.objectName);
+            int objectIndex = objectName.options.FindIndex(x => x.text == eventResponse.objectName);
+            if (objectIndex == objectName.value) {
+                objectName.onValueChanged.Invoke(objectIndex);
+            }
+            objectName.value = objectIndex;
             if (objectName.value ==  -1) {
                 objectName.options.Add(new Dropdown.OptionData(eventResponse.objectName));
                 objectName.value = objectName.options.FindIndex(x => x.text == eventResponse.objectName);
@@ -179,7 +182,7 @@ namespace EvleNor  {
                 Debug.Log("size: " + Scenario.interactResponses.Count);
                 while (iterator.MoveNext()) {
                     if (first) {
-                        if (iterator.Current.Key == eventResponseID) {
+                        if (iterator.Current.Key == currentEventResponseID) {
                             Debug.Log("can't move top option up any further");
                             return;
                         } else {
@@ -187,8 +190,8 @@ namespace EvleNor  {
                             previous = iterator.Current;
                         }
                     } else {
-                        if (iterator.Current.Key == eventResponseID) {
-                            update.Add(eventResponseID, eventResponse);
+                        if (iterator.Current.Key == currentEventResponseID) {
+                            update.Add(currentEventResponseID, eventResponse);
                             // Skips the predecessor, which is still held in previous, so it is
                             // written right after the moved entry. That swaps the two entries.
                             iterator.MoveNext();
@@ -214,15 +217,15 @@ namespace EvleNor  {
                 Debug.Log("looking for " + eventResponseID);
                 Debug.Log("size: " + Scenario.interactResponses.Count);
                 while (iterator.MoveNext()) {
-                    if (iterator.Current.Key == eventResponseID) {
+                    if (iterator.Current.Key == currentEventResponseID) {
                         // Swaps the entry with its successor. When it is already last, the method
                         // returns before assigning, so the dictionary is left unchanged.
                         if (iterator.MoveNext()) {
                             update.Add(iterator.Current.Key, iterator.Current.Value);
-                            update.Add(eventResponseID, eventResponse);
+                            update.Add(currentEventResponseID, eventResponse);
                             transform.SetSiblingIndex(transform.GetSiblingIndex() + 1);
                         } else {
-                            update.Add(eventResponseID, eventResponse);
+                            update.Add(currentEventResponseID, eventResponse);
                             Debug.Log("can't move the last item any later");
                             return;
                         }
