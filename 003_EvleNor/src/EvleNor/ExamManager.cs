@@ -16,8 +16,13 @@ namespace EvleNor {
         public List<int> maxScores = new List<int>();
         public float totalTimeTaken;
         public float examStartTime;
+        private Coroutine timeLimitTimer;
 
         public void CommenceExam(ExamDetails examDetails) {
+            if (timeLimitTimer != null) {
+                StopCoroutine(timeLimitTimer);
+                timeLimitTimer = null;
+            }
             currentScenarioIndex = 0;
             scenarioNames.Clear();
             scoresAchieved.Clear();
@@ -89,7 +94,7 @@ namespace EvleNor {
             // The clock starts only after the first scenario has begun loading, so time spent
             // waiting for the manifest is not counted.
             examStartTime = Time.time;
-            StartCoroutine(ExamTimeLimitTimer());
+            timeLimitTimer = StartCoroutine(ExamTimeLimitTimer());
         }
 
         protected IEnumerator ExamTimeLimitTimer() {
@@ -97,8 +102,10 @@ namespace EvleNor {
             yield return new WaitForSeconds(1);
             // time_limit is in seconds and is checked once a second, so the exam can run up to
             // about a second over the limit.
-            while (Time.time-examStartTime <= examDetails.time_limit)
+            while (Scenario.examMode && Time.time-examStartTime <= examDetails.time_limit)
                 yield return new WaitForSeconds(1);
+            if (!Scenario.examMode)
+                yield break;
             // Force end to exam - and inform user
             for (int i = currentScenarioIndex; i <= examDetails.scenario_list.Length + 1; i++)
                 ContinueExam();
