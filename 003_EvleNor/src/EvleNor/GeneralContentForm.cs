@@ -96,8 +96,8 @@ namespace EvleNor {
             } else {
                 narratorVoiceDropdown.value = 0;
             }
-            // This listener is not removed first, unlike the ones below. Each time the form is
-            // enabled, another copy is added.
+            // Earlier listeners are removed first, so only one copy is bound at a time.
+            narratorVoiceDropdown.onValueChanged.RemoveAllListeners();
             narratorVoiceDropdown.onValueChanged.AddListener(delegate (int i) {
                 Voice old = narrator.gcVoice;
                 narrator.gcVoice = MainNPCForm._voices.ToList().Find(x => x.name.Contains(narratorVoiceDropdown.options[i].text));
