@@ -121,7 +121,7 @@ namespace EvleNor.Helpers
             // The brackets make a character class, so "(", ")", "!" and "|" are rejected along
             // with the listed characters.
             string rgx = @"^([^(?!/|\\|:|\*|\?|""|<|>|\|)]+)$";
-            bool match = (new Regex(rgx)).Match(s).Value == s;
+            bool match = s != "" && (new Regex(rgx)).Match(s).Value == s;
             return match;
         }
     }
