@@ -32,7 +32,7 @@ namespace EvleNor {
     public ScoreBoardPopulator scoreBoardPopulator;
     public Dropdown versionsDropdown;
 
-    protected bool checkVersions;
+    protected bool checkVersions = true;
 
 
     /// <summary>
