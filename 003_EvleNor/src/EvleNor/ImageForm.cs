@@ -150,9 +150,8 @@ namespace EvleNor
 
 		private void CopyAndSetImage( string path )
 		{
-			// Only '/' is treated as a separator, so a path using '\' keeps its whole text as the
-			// file name.
-			int pos = path.LastIndexOf( '/' );
+			// Both '/' and '\' are treated as separators when taking the file name.
+			int pos = path.LastIndexOfAny( new[] { '/', '\\' } );
 			string filename = path.Substring( pos + 1 );
 
 			string newDir = Globals.scenario.fullDirectory + "/Images/";
