@@ -31,7 +31,7 @@ namespace EvleNor {
             // "player" is a reserved id for the player avatar rather than a conversationalist key.
             if (npcid == "player")
                 g = Globals.playerManager.avatar;
-            else if (Conversationalist.allConversationalists.ContainsKey(npcid)) {
+            else if (npcid != null && Conversationalist.allConversationalists.ContainsKey(npcid)) {
                 g = Conversationalist.allConversationalists[npcid].gameObject;
             }
 
@@ -153,7 +153,7 @@ namespace EvleNor {
         public object Clone() {
             InteractEvent newInteractEvent = ScriptableObject.CreateInstance<InteractEvent>();
             newInteractEvent.delay = this.delay;
-            newInteractEvent.npcid = this.npcid.Clone() as string;
+            newInteractEvent.npcid = this.npcid;
             newInteractEvent.target = this.target.Clone() as string;
             newInteractEvent.interactCommand = this.interactCommand.Clone() as string;
             newInteractEvent.objectName = this.objectName.Clone() as string;
