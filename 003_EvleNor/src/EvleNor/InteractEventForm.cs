@@ -80,9 +80,13 @@ namespace EvleNor
 				}
 			);
 
-			// This assignment can fire the listener above, which is what fills the command
-			// dropdown for the saved object; it must therefore come after the listener is added.
+			// This assignment, or the direct call when the value stays the same, fires the listener
+			// above, which is what fills the command dropdown for the saved object; it must therefore
+			// come after the listener is added.
+			int previousObjectIndex = this.objectNameDropdown.value;
 			this.objectNameDropdown.value = this.objectNameDropdown.options.FindIndex( x => x.text == e.objectName );
+			if ( ( this.objectNameDropdown.value == previousObjectIndex ) && ( this.objectNameDropdown.options.Count > 0 ) )
+				this.objectNameDropdown.onValueChanged.Invoke( this.objectNameDropdown.value );
 
 			this.objectCommandDropdown.onValueChanged.AddListener(
 				( i ) =>
