@@ -130,7 +130,7 @@ namespace EvleNor
             SetBlanketRenderer();
 
 
-            if (this.avatarAnimator != null)
+            if (this.avatarAnimator != null && this.avatarSitter != null)
             {
                 if (avatarSitter.isLaying())
                 {
@@ -158,6 +158,8 @@ namespace EvleNor
         /// </summary>
         public void SetBlanketRenderer()
         {
+            if (blanketRenderer == null)
+                return;
 
 
 
