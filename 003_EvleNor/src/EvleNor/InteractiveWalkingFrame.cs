@@ -36,7 +36,10 @@ namespace EvleNor
         {
             // Detaches from the walker first, so the base reset's start position is applied in the
             // original parent's space.
-            transform.SetParent(originalParentNode);
+            if (occupied)
+            {
+                transform.SetParent(originalParentNode);
+            }
             base.ResetState();
         }
 
