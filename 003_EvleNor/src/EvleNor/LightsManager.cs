@@ -146,6 +146,10 @@ namespace EvleNor
             {
                 l.enabled = false;
             }
+            foreach (Light l in areaLights)
+            {
+                l.enabled = false;
+            }
 
             int lightcount = 0;
             int aLightcount = 0;
