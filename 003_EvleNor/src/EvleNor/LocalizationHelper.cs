@@ -31,11 +31,14 @@ namespace EvleNor
         private static LocalizationParamsManager localizationParamManager;
         public static string GetParameterizedTranslation(string term, params KeyValuePair<string, string>[] parameters)
         {
-            // The manager is registered only when I2 has no param managers. If another manager is
-            // already registered, localizationParamManager stays null.
-            if (I2.Loc.LocalizationManager.ParamManagers.Count == 0)
+            // The manager is created on the first call and registered with I2 whenever I2's list
+            // does not hold it, alongside any managers that are already registered.
+            if (localizationParamManager == null)
             {
                 localizationParamManager = new LocalizationParamsManager();
+            }
+            if (!I2.Loc.LocalizationManager.ParamManagers.Contains(localizationParamManager))
+            {
                 I2.Loc.LocalizationManager.ParamManagers.Add(localizationParamManager);
             }
 
