@@ -392,11 +392,11 @@ namespace EvleNor
 
 				npcVoiceDropdown.ClearOptions();
 				npcVoiceDropdown.AddOptions( options );
-                // The listeners are removed before restoring the selection so that sample playback
-                // and the change marking do not fire; the same event object is assigned back
+                // An empty event is swapped in before restoring the selection so that sample playback
+                // and the change marking do not fire; the original event object is assigned back
                 // afterwards.
                 Dropdown.DropdownEvent tempOnValueChanged = npcVoiceDropdown.onValueChanged;
-                npcVoiceDropdown.onValueChanged.RemoveAllListeners();  // This is key to stop onValueChange events from triggering on initialization
+                npcVoiceDropdown.onValueChanged = new Dropdown.DropdownEvent();  // This is key to stop onValueChange events from triggering on initialization
 
                 if ( currentlySelectedOption != "" )
                 {
