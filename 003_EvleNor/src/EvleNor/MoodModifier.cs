@@ -103,7 +103,8 @@ namespace EvleNor
             // three decimals, so 0.5 is written as "0.500".
             xmlOut.AddAttribute(node, "anger", angerModifier.ToString("f3", CultureInfo.InvariantCulture));
             xmlOut.AddAttribute(node, "happiness", happinessModifier.ToString("f3", CultureInfo.InvariantCulture));
-            // The override flag is not written, so a saved modifier reloads as cumulative.
+            // The override flag is written so a saved modifier reloads with the same behaviour.
+            xmlOut.AddAttribute(node, "override", overrideValues ? "true" : "false");
             return node;
         }
 
