@@ -501,6 +501,9 @@ namespace EvleNor
             vitals.heartRate = this.heartRate;
             vitals.coughIsWet = this.coughIsWet;
             vitals.SpO2 = this.SpO2;
+            vitals.BPsystolic = this.BPsystolic;
+            vitals.BPdiastolic = this.BPdiastolic;
+            vitals.respiratoryRate = this.respiratoryRate;
 
 		    return vitals;
 		}
