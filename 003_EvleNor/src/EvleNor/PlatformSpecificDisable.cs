@@ -15,7 +15,12 @@ namespace EvleNor
 	    /// Deactivating in Awake stops this object's Update from running at all.
 	    /// </summary>
 	    void Awake () {
-	        if (disableOnWindows)
+	        RuntimePlatform p = Application.platform;
+	        if ((disableOnWindows && (p == RuntimePlatform.WindowsPlayer || p == RuntimePlatform.WindowsEditor))
+	            || (disableOnMacOS && (p == RuntimePlatform.OSXPlayer || p == RuntimePlatform.OSXEditor))
+	            || (disableOnWebGL && p == RuntimePlatform.WebGLPlayer)
+	            || (disableOnAndroid && p == RuntimePlatform.Android)
+	            || (disableOniOS && p == RuntimePlatform.IPhonePlayer))
 	        {
                 gameObject.SetActive(false);
 	        }

@@ -1,4 +1,4 @@
-// Stand-in for the engine's UnityEngine.Application, PlayerPrefs, JsonUtility and Resources (Unity): data under SIM_DATA_DIR, prefs in a JSON file.
+// Stand-in for the engine's UnityEngine.Application (a player on Linux), PlayerPrefs, JsonUtility and Resources (Unity): data under SIM_DATA_DIR, prefs in a JSON file.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -28,6 +28,7 @@ namespace UnityEngine
 		public static string streamingAssetsPath => Folder("data/StreamingAssets");
 		public static bool isPlaying => true;
 		public static bool isEditor => false;
+		public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
 		public static string version => "1.0";
 		public static string identifier => "com.simulation.player";
 
@@ -41,6 +42,8 @@ namespace UnityEngine
 			SceneManagement.SceneManager.Fire(quitting);
 		}
 	}
+
+	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, WebGLPlayer }
 
 	public static class PlayerPrefs
 	{
