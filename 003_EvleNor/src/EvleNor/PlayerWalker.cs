@@ -144,6 +144,7 @@ namespace EvleNor {
 							customWalkerDestination.destZ = pos.z;
 							customWaypointMode = false;
 							Menu.currentlyOpen.openLastMenu();
+							return;
 						}
 					}
 
@@ -205,7 +206,7 @@ namespace EvleNor {
 				walkTo(hit.point);
 			}
 
-			return hit.point;
+			return Vector3.zero;
 		}
 
 		private void doRayWorldPoint(Ray ray)
