@@ -35,7 +35,10 @@ namespace EvleNor
             {
                 foreach (Helpers.AnimationOverrider ao in arrivalAnimations)
                 {
-                    ao.enabled = false;
+                    if (ao != null)
+                    {
+                        ao.enabled = false;
+                    }
                 }
             }
         }
