@@ -17,7 +17,7 @@ namespace EvleNor
         {
             base.Awake();
 
-            if (currentRegion == null)
+            if (string.IsNullOrEmpty(currentRegion))
             {
                 currentRegion = RegionSettingsMenu.region;
             }
