@@ -188,7 +188,7 @@ namespace EvleNor
         public static bool RequiresTranslation()
         {
             // if this is the preview scenario, make sure we use the setting that was set in preferences.
-            if (autoTranslate && !Scenario.editMode)
+            if (autoTranslate && !Scenario.editMode && Globals.scenario != null)
             {
                 // Outside edit mode with auto-translate on, the scenario language is replaced by
                 // the chosen one before the comparison below.
