@@ -52,8 +52,8 @@ namespace EvleNor
                 return false;
             }
 
-            // This pattern has no anchors and allows zero matches, so it succeeds on any input.
-            r = new Regex(@"([-a-zA-Z0-9_])*");
+            // This pattern is anchored at both ends, so the whole input must consist of allowed characters.
+            r = new Regex(@"\A[-a-zA-Z0-9_]+\z");
             if (!r.Match(uName).Success)
             {
                 SetFeedback("Your username can only have alphanumeric characters and dashes.");
