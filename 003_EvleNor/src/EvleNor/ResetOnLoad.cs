@@ -22,6 +22,11 @@ namespace EvleNor
             SceneManager.sceneLoaded += SceneLoaded;
         }
 
+        void OnDisable()
+        {
+            SceneManager.sceneLoaded -= SceneLoaded;
+        }
+
         private void SceneLoaded(Scene s, LoadSceneMode m)
         {
             Reset();
