@@ -124,11 +124,10 @@ namespace EvleNor{
 
       if (this.destinations != null && this.destinations.Count > 0) {
         foreach (WalkerDestination destination in this.destinations) {
-          // A "nowhere" destination returns from Fire entirely, so music, interactions, fades,
-          // close_dialog, scoring and FireSpecific are all skipped, and used stays false. Later
-          // destinations in the list are also skipped.
+          // A "nowhere" destination sends no walk instruction; the rest of Fire and later
+          // destinations in the list still run.
           if (destination.destination.ToLower().Equals("nowhere")) {
-            return;
+            continue;
           }
           else {
             if (destination.npcid.ToLower().Equals("player")) {
