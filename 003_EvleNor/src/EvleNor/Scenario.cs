@@ -77,7 +77,9 @@ namespace EvleNor
             Globals.sessionManager.LogAction("loading scenario", JsonUtility.ToJson(scenarioManifestItem));
 			// Unloading comes first so that responses, NPCs and score events from the previous
 			// scenario are stopped and cleared before the new XML is read.
+			int previousDownloadAttempts = downloadAttempts;
 			UnloadScenario();
+			downloadAttempts = previousDownloadAttempts;
 			if (downloadAttempts > 3)
 			{
 				return;
@@ -917,6 +919,9 @@ namespace EvleNor
 			{
 				loadScenarioTask = null;
 				scenarioManifestItem = oldScenario;
+				UpdateDirectory();
+				filename = xmlFilename;
+				versionSelected = oldScenario.version;
 				Globals.scenario.upToDate = false;
 				StartCoroutine(DownloadScenario());
 				while (!Globals.scenario.upToDate)
@@ -1158,6 +1163,18 @@ namespace EvleNor
 			metaNode.AppendChild(savedXmlDoc.CreateSimpleNode("dispensing_robot_enabled", scenarioManifestItem.dispensingRobotEnabled.ToString()));
 			metaNode.AppendChild(savedXmlDoc.CreateSimpleNode("busyness", scenarioManifestItem.busyness.ToString()));
 			metaNode.AppendChild(savedXmlDoc.CreateSimpleNode("narrator_voice", scenarioManifestItem.narratorVoice));
+			metaNode.AppendChild(savedXmlDoc.CreateSimpleNode("block_robot", blockRobot.ToString()));
+			if (!string.IsNullOrEmpty(animFlagToOverride))
+			{
+				XmlNode playerNode = savedXmlDoc.CreateElement("player");
+				XmlNode animationNode = savedXmlDoc.CreateElement("animation");
+				XmlNode overrideNode = savedXmlDoc.CreateElement("boolean_override");
+				savedXmlDoc.AddAttribute(overrideNode, "state", animFlagToOverride);
+				savedXmlDoc.AddAttribute(overrideNode, "value", animFlagValue.ToString());
+				animationNode.AppendChild(overrideNode);
+				playerNode.AppendChild(animationNode);
+				metaNode.AppendChild(playerNode);
+			}
 
 			//Roles
 			XmlNode rolesNode = savedXmlDoc.CreateElement("roles");
@@ -1431,6 +1448,7 @@ namespace EvleNor
 			ScoreCardMenu.hasPlayedMusic = false;
 			Menu.closeAllMenus();
 			Globals.scenario.requiresTranslation = false;
+			downloadAttempts = 0;
 
 			if (loadScenarioTask != null) // cancel loading the previous scenario
 			{
