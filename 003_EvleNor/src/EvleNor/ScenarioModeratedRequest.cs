@@ -42,16 +42,17 @@ namespace EvleNor
                     // On success the local flag is flipped rather than set from isModerated, so it
                     // stays correct only while the request matches the current state.
                     if(Globals.scenario != null && Globals.scenario.scenarioManifestItem != null)
+                    {
                         Globals.scenario.scenarioManifestItem.isModerated = !Globals.scenario.scenarioManifestItem.isModerated;
-                    // This check runs even when the guard above found no scenario or manifest
-                    // item.
-                    if (Globals.scenario.scenarioManifestItem.isModerated)
-                    {
-                        Menu.DisplayErrorMessage("Scenario marked as moderated.");
-                    }
-                    else
-                    {
-                        Menu.DisplayErrorMessage("Scenario marked as NOT moderated.");
+                        // This check runs only when a scenario and manifest item are loaded.
+                        if (Globals.scenario.scenarioManifestItem.isModerated)
+                        {
+                            Menu.DisplayErrorMessage("Scenario marked as moderated.");
+                        }
+                        else
+                        {
+                            Menu.DisplayErrorMessage("Scenario marked as NOT moderated.");
+                        }
                     }
                     break;
                 
