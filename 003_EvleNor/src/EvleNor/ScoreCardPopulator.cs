@@ -42,8 +42,8 @@ namespace EvleNor
 		
 		protected void Awake()
 		{
-			// Score rows are parented directly to this object, so every child of it is treated as
-			// a score row and destroyed on each refresh.
+			// Score rows are parented directly to this object, so every child of it other than the
+			// summary panel is treated as a score row and destroyed on each refresh.
 			scoreItemsTransform = transform;
 			if(summaryTransform == null)
 				summaryTransform = transform.Find("SummaryPanel");
@@ -150,7 +150,9 @@ namespace EvleNor
 			{
 				// Children are removed from the last index down so that removing one never shifts
 				// the indices still to be visited.
-				Destroy(scoreItemsTransform.GetChild(i).gameObject);
+				Transform child = scoreItemsTransform.GetChild(i);
+				if(summaryTransform == null || !summaryTransform.IsChildOf(child))
+					Destroy(child.gameObject);
 			}
 			
 			// Create the score card elements based on the players' score events:

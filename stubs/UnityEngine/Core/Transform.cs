@@ -40,6 +40,7 @@ namespace UnityEngine
 		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];
 		public IEnumerator GetEnumerator() { for (int i = 0; i < children.Count; i++) yield return children[i]; }
+		public bool IsChildOf(Transform other) { for (Transform t = this; t != null; t = t.m_parent) if (t == other) return true; return false; }
 		public int GetSiblingIndex() => m_parent == null ? 0 : m_parent.children.IndexOf(this);
 		public void SetSiblingIndex(int index)
 		{
