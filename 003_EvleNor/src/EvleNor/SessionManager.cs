@@ -305,8 +305,11 @@ namespace EvleNor
             // and the quit must be requested again.
             if (!string.IsNullOrEmpty(username) && logStore.sessionLogs != null && logStore.sessionLogs.Count > 0)
             {
-                sessionLog.FinaliseLog();
-                logStore.sessionLogs.Add(sessionLog);
+                if (sessionLog.started && !sessionLog.completed)
+                {
+                    sessionLog.FinaliseLog();
+                    logStore.sessionLogs.Add(sessionLog);
+                }
 
                 // Prevent quit until session has been submitted
                 StartCoroutine(SubmitOutstandingLogs());
