@@ -90,8 +90,8 @@ namespace EvleNor
 
             LightsManager.instance.OnSceneReady();
 
-            // Dictionary Add throws if "narrator" is already registered.
-            Conversationalist.allConversationalists.Add("narrator", instance.narrator);
+            // Indexer assignment replaces "narrator" if it is already registered.
+            Conversationalist.allConversationalists["narrator"] = instance.narrator;
             instance.narrator.ready = true;
 
             Globals.scenario.npcs = Globals.scenario.LoadNPCs("/scenario/NPCs/NPC");
@@ -104,7 +104,8 @@ namespace EvleNor
             // Pedestrian count restarts for each scene readiness.
             PedestrianSpawner.SPAWNED_PEDESTRIANS = 0;
 
-            Globals.playerManager.role = (Role.roles) Role.IndexToEnum(PlayerProfileSettingsMenu.playerDefaultRole);
+            if (Globals.playerManager != null)
+                Globals.playerManager.role = (Role.roles) Role.IndexToEnum(PlayerProfileSettingsMenu.playerDefaultRole);
 
             foreach (var staffSpawner in FindObjectsOfType<StaffSpawner>())
             {
