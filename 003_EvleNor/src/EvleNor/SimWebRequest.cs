@@ -95,11 +95,12 @@ namespace EvleNor
             //Web requests returning error codes have _request.isNetworkError == true, but are handled by
             // the switch (http codes defined in Globals)
             var responseCode = request.responseCode;
-            // A 404 bypasses HandleResponse, so subclasses never see it and CompleteRequest is not
-            // called for it.
+            // A 404 bypasses HandleResponse, so subclasses never see it; CompleteRequest is
+            // called for it directly.
             if (responseCode == 404)
             {
                 status = -1;
+                CompleteRequest(request);
                 Debug.Log("Server did not respond! Check the url. [" + request.url + "]");
                 Menu.DisplayErrorMessage("There was a webserver error - file not found:\n" + request.error);
             }
