@@ -277,16 +277,18 @@ namespace EvleNor
 
         public virtual void LieDown(Transform target = null, Transform intermediateTarget = null, InteractiveChair obj = null)
         {
-            //Set the new object
-            occupyingObject = obj;
-
             //If the avatar is already occupying an object
             if (occupyingObject != null)
             {
                 //Forcibly stand up
                 standUp();
+            }
 
-                //Set the object occupied again
+            //Set the new object
+            occupyingObject = obj;
+            if (occupyingObject != null)
+            {
+                //Set the object occupied
                 occupyingObject.avatar = gameObject;
             }
 
@@ -379,7 +381,7 @@ namespace EvleNor
             }
 
             //Free up the object
-            if (occupyingObject != null)
+            if (occupyingObject != null && occupyingObject.avatar == gameObject)
             {
                 occupyingObject.avatar = null;
             }
