@@ -66,7 +66,7 @@ namespace EvleNor
                     // Toggles visibility: an active NPC is hidden and an inactive one is shown,
                     // with isSpawned following the new state.
                     conversationalist.gameObject.SetActive(!conversationalist.isActiveAndEnabled);
-                    conversationalist.isSpawned = !conversationalist.isActiveAndEnabled;
+                    conversationalist.isSpawned = conversationalist.isActiveAndEnabled;
 
                     Debug.Log("SpawnEvent::Spawn::Changed visibility of " + npcid + " to " + conversationalist.isActiveAndEnabled);
                 }
