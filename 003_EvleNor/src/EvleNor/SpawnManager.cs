@@ -104,18 +104,20 @@ namespace EvleNor
 		    downloadingAvatarCount += 1;
 
 		    var handle = Addressables.LoadAssetAsync<GameObject>(ar);
+		    bool slotReleased = false;
 
 		    while (handle.Status == AsyncOperationStatus.None)
         	{
         	    loadAvatarTask.SetProgress( handle.PercentComplete );
 
-        	    // On an exception the counter is decremented here and again after the loop, so it
-        	    // can go below zero.
+        	    // On an exception the counter is decremented here, and the decrement after the
+        	    // loop is skipped.
         	    if( handle.OperationException != null ){
         	        Debug.LogError("Encountered an OperationException while downloading " + key + ".");
         	        Debug.LogError( handle.OperationException.Message );
 					ProgressBarHUD.CompleteTask(loadAvatarTask);
 					downloadingAvatarCount -= 1;
+					slotReleased = true;
         	        break;
         	    }
 
@@ -134,7 +136,8 @@ namespace EvleNor
         	}
 
 			ProgressBarHUD.CompleteTask(loadAvatarTask);
-			downloadingAvatarCount -= 1;
+			if (!slotReleased)
+				downloadingAvatarCount -= 1;
 
             if (handle.Status == AsyncOperationStatus.Failed)
             {
