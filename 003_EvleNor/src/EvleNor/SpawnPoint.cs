@@ -122,10 +122,10 @@ namespace EvleNor {
                 // Keep trying up to 20 times to spawn randomly, in a circle around our startLocation
                 while (!foundSpawnPoint && tries < 20) {
                     
-                    // The offsets add up across tries, so the search wanders away step by step.
+                    // Each try picks a new offset from the start location.
                     // Each try moves up to 1.5 on both x and z.
-                    checkSpot.x += UnityEngine.Random.Range(-SPAWN_RANGE, SPAWN_RANGE);
-                    checkSpot.z += UnityEngine.Random.Range(-SPAWN_RANGE, SPAWN_RANGE);
+                    checkSpot.x = startLocation.position.x + UnityEngine.Random.Range(-SPAWN_RANGE, SPAWN_RANGE);
+                    checkSpot.z = startLocation.position.z + UnityEngine.Random.Range(-SPAWN_RANGE, SPAWN_RANGE);
 
                     // Make sure we're on the navmesh
                     if (NavMesh.SamplePosition(checkSpot, out hit, 1f, NavMesh.AllAreas)) {
@@ -269,10 +269,12 @@ namespace EvleNor {
 
         public void UnloadPlayer() {
             if (spawningPrefab != null && spawningPrefab.GetComponent<PlayerNetworked>() != null) {
-                foreach (GameObject g in spawnedObjects) {
+                for (int i = spawnedObjects.Count - 1; i >= 0; i--) {
+                    GameObject g = spawnedObjects[i];
                     if (g.GetComponent<PlayerNetworked>() != null) {
-                        // Destroyed objects stay in spawnedObjects, so they still count toward
-                        // itemLimit.
+                        // Destroyed objects are removed from spawnedObjects, so they no longer
+                        // count toward itemLimit.
+                        spawnedObjects.RemoveAt(i);
                         GameObject.Destroy(g);
                     }
                 }
