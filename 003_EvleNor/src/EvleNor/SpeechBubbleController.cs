@@ -104,6 +104,7 @@ namespace EvleNor
 					{
 						currentLine++;
 						SetLine(lines[currentLine]);
+						if (!isOpen) return;
 					}
 					else
 					{
@@ -168,6 +169,7 @@ namespace EvleNor
 			// Clears the interaction flags set by SetInteracting, so the next open neither shrinks
 			// nor moves the bubble unless they are set again.
 			moveToFit = false;
+			isMoving = false;
 			RenderBubbleImages(false);
 			textRenderer.enabled = false;
 			transform.localPosition = originalPosition;
@@ -193,11 +195,11 @@ namespace EvleNor
 				{
 					if (line.voice != null)
 					{
-						predictedTalkTime += line.voice.length + AccessibilitySettingsMenu.readSpeed * (additionalTimePer100Chars * ((float)line.text.Length / 100.0f));
+						predictedTalkTime += line.voice.length + AccessibilitySettingsMenu.readSpeed * (additionalTimePer100Chars * ((float)(line.text != null ? line.text.Length : 0) / 100.0f));
 					}
 					else
 					{
-						predictedTalkTime += AccessibilitySettingsMenu.readSpeed * ((timeToDisplay) + additionalTimePer100Chars * ((float)line.text.Length / 100.0f));
+						predictedTalkTime += AccessibilitySettingsMenu.readSpeed * ((timeToDisplay) + additionalTimePer100Chars * ((float)(line.text != null ? line.text.Length : 0) / 100.0f));
 					}
 				}
 			}
@@ -474,9 +476,9 @@ namespace EvleNor
 			if (line.duration > 0.0f)
 				return line.duration;
 			if (line.voice != null)
-				return line.voice.length + AccessibilitySettingsMenu.readSpeed * (additionalTimePer100Chars * ((float)line.text.Length / 100.0f));
+				return line.voice.length + AccessibilitySettingsMenu.readSpeed * (additionalTimePer100Chars * ((float)(line.text != null ? line.text.Length : 0) / 100.0f));
 			else
-				return AccessibilitySettingsMenu.readSpeed * ((timeToDisplay) + additionalTimePer100Chars * ((float)line.text.Length / 100.0f));
+				return AccessibilitySettingsMenu.readSpeed * ((timeToDisplay) + additionalTimePer100Chars * ((float)(line.text != null ? line.text.Length : 0) / 100.0f));
 			
 		}
 	}
