@@ -146,7 +146,7 @@ namespace EvleNor
 		public object Clone()
 		{
 			SpeechLine newSpeechLine = ScriptableObject.CreateInstance<SpeechLine>();
-			newSpeechLine.animations = animations.Clone() as AnimationOverrider;
+			newSpeechLine.animations = animations != null ? animations.Clone() as AnimationOverrider : null;
 			newSpeechLine.clip = clip.Clone() as string;
 			newSpeechLine.duration = duration;
 			newSpeechLine.text = text.Clone() as string;
@@ -194,6 +194,7 @@ namespace EvleNor
 								newClip
 						);
 						this.clip = newClip;
+						LoadVoice (newClip);
 
 						isChanged = false;
 						GoogleSpeechDownloader.RequestCompleted ();
