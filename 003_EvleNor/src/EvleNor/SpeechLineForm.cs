@@ -108,9 +108,9 @@ namespace EvleNor
             }
 
             // Without a matching gesture, a "no gesture" parameter is appended and the dropdown
-            // edits it by list index. This uses sl.animations directly, so a line with no
-            // overrider throws here.
-            if (!gestureAdded) {
+            // edits it by list index. A line with no overrider is left without this
+            // fallback.
+            if (!gestureAdded && animations != null) {
                 gestureDropdown.value = gestureDropdown.options.FindIndex(x => x.text == "no gesture");
 
                 sl.animations.booleanParameters.Add(new AnimParamBoolean("no gesture", false, 0.2f));
@@ -124,7 +124,7 @@ namespace EvleNor
             }
 
             // Same fallback for facial animation, using "no animation".
-            if (!facialAdded) {
+            if (!facialAdded && animations != null) {
                 facialDropdown.value = facialDropdown.options.FindIndex(x => x.text == "no animation");
 
                 sl.animations.booleanParameters.Add(new AnimParamBoolean("no animation", false, 0.2f));
