@@ -283,9 +283,10 @@ namespace EvleNor{
                     //Send the player or targeted object the shot message and they decide how to handle this.
                     targeted.SendMessage("Shot", this, SendMessageOptions.DontRequireReceiver);
                 }
-                // Both interactingEntity and the target must carry an InteractiveObject, or
-                // building this event name throws.
-                Globals.scenario.NotifyEvents(interactingEntity.GetComponent<InteractiveObject>().objectName + "." + objectName + ".Fire." + targeted.GetComponent<InteractiveObject>().objectName);
+                // interactingEntity must carry an InteractiveObject, or building this event name
+                // throws; a target without one raises the untargeted Fire event.
+                InteractiveObject targetedObject = targeted.GetComponent<InteractiveObject>();
+                Globals.scenario.NotifyEvents(interactingEntity.GetComponent<InteractiveObject>().objectName + "." + objectName + ".Fire" + (targetedObject != null ? "." + targetedObject.objectName : ""));
             }
             else {
                 Globals.scenario.NotifyEvents(interactingEntity.GetComponent<InteractiveObject>().objectName + "." + objectName + ".Fire");
