@@ -45,9 +45,9 @@ namespace EvleNor
             formData.AddField("from_version_id", scenario.derivesFromVersionId.ToString());
             formData.AddField("sims_role", manifestItem.role);
             
-            // This reads the global scenario while the rest of the form uses the passed one; "N/A"
+            // This reads the passed scenario like the rest of the form; "N/A"
             // marks a version that was never uploaded.
-            if (Globals.scenario.scenarioManifestItem.latest_simv_id != "N/A")
+            if (manifestItem.latest_simv_id != "N/A")
             {
                 formData.AddField("simv_id", manifestItem.latest_simv_id);
             }
@@ -76,7 +76,7 @@ namespace EvleNor
                     formData, 
                     bytes, 
                     manifestItem.scenarioName + "_" + manifestItem.language + "_" + manifestItem.region + ".zip", 
-                    Globals.scenario,
+                    scenario,
                     isNewScenario ? "upload_new_scenario" : "update_scenario"
                 );
             }
@@ -124,8 +124,8 @@ namespace EvleNor
                         // Share links use the scenario id from the manifest that was just updated
                         // above.
                         Menu.OpenCopyableTextfieldBox(
-                            $"<a href='pharmsim://?scenarioID={Globals.scenario.scenarioManifestItem.sims_id}'>Load scenario in Pharmacy Simulator</a>\n" +
-                            $"<a href='https://www.product-site.example/webgl?scenarioID={Globals.scenario.scenarioManifestItem.sims_id}'>Load scenario in Web Browser</a>\n"
+                            $"<a href='pharmsim://?scenarioID={_scenario.scenarioManifestItem.sims_id}'>Load scenario in Pharmacy Simulator</a>\n" +
+                            $"<a href='https://www.product-site.example/webgl?scenarioID={_scenario.scenarioManifestItem.sims_id}'>Load scenario in Web Browser</a>\n"
                         );
                         EditScenarioMenu.isTryingToShare = false;
                     }
