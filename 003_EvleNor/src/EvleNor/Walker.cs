@@ -174,21 +174,23 @@ namespace EvleNor {
 		}
 
 		public virtual void Go(MonoBehaviour requester = null ) {
-			requestingScript = requester;
+			if( requester != null ) {
+				requestingScript = requester;
+			}
 
-			// A target of Vector3.zero makes Go do nothing, including leaving requestingScript
-			// replaced.
+			// A target of Vector3.zero makes Go do nothing, apart from replacing requestingScript
+			// when a requester is given.
 			if( target != Vector3.zero ) {
 				if( rmOverride == null && useRootMotion ) {
 					rmOverride = gameObject.AddComponent<RootMotionOverride>();
 				}
+				agent.enabled = true;
 				if( !agent.SetDestination( target ) ) {
 					Debug.Log( "Walker::Go:: " + name + ":: Couldn't set destination?" );
 				}
 				targetReached = false;
 				facingTarget = null;
 				agent.isStopped = false;
-				agent.enabled = true;
 				startTime = Time.time;
 				lastPosition = transform.position;
 				// This clears any earlier CheckDistance chain, so only one runs per walk.
