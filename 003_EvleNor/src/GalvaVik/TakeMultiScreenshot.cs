@@ -73,7 +73,8 @@ namespace GalvaVik
                     // later captures.
                     overlayCanvas = GameObject.Find("CanvasUIs - Display Space").GetComponent<Canvas>();
                 }
-                overlayCanvas.renderMode = RenderMode.WorldSpace;
+                overlayCanvas.renderMode = RenderMode.ScreenSpaceCamera;
+                overlayCanvas.worldCamera = Camera.main;
                 overlayCanvas.planeDistance = uiDistance;
             }
 
@@ -146,7 +147,7 @@ namespace GalvaVik
                         // the raw RGB24 bytes.
                         string headerStr = string.Format("P6\n{0} {1}\n255\n", target.Width, target.Height);
                         fileHeader = Encoding.ASCII.GetBytes(headerStr);
-                        fileData = target.Texture2D.GetRawTextureData();
+                        fileData = flipRows(target.Texture2D.GetRawTextureData(), target.Height);
                         break;
                 }
 
@@ -204,6 +205,17 @@ namespace GalvaVik
                 filename = string.Format("{0}/screenshot_{1}_{2}x{3}.{4}", folder, counter, width, height, format.ToString().ToLower());
             }
             return filename;
+        }
+
+        private static byte[] flipRows(byte[] data, int height)
+        {
+            int stride = data.Length / height;
+            byte[] flipped = new byte[data.Length];
+            for (int y = 0; y < height; y++)
+            {
+                System.Buffer.BlockCopy(data, y * stride, flipped, (height - 1 - y) * stride, stride);
+            }
+            return flipped;
         }
 
         IEnumerator CaptureRect()
