@@ -89,15 +89,27 @@ public class HidePrefabWithinBounds : MonoBehaviour
 			{
 				// If the Main Camera is within the Collider Bounds, hide the Prefab.
 				if (colliderBounds.bounds.Contains(mainCamera.transform.position))
-					prefabToHide.SetActive(false);
+					SetPrefabVisible(false);
 
 				// Otherwise, show the Prefab.
 				else
-					prefabToHide.SetActive(true);
+					SetPrefabVisible(true);
 			}
 		}
 
 		yield return null;
+	}
+
+	// Shows or hides the Prefab; renderers are toggled when deactivating it would stop this script.
+	private void SetPrefabVisible(bool visible)
+	{
+		if (transform.IsChildOf(prefabToHide.transform))
+		{
+			foreach (Renderer r in prefabToHide.GetComponentsInChildren<Renderer>(true))
+				r.enabled = visible;
+		}
+		else
+			prefabToHide.SetActive(visible);
 	}
 
 	//#endregion
