@@ -55,8 +55,8 @@ public class SliderPercentageDisplay : MonoBehaviour
 	// Runs when the script is enabled.
 	private void OnEnable()
 	{
-		// Remove any OnValueChanged listeners (incase).
-		slider.onValueChanged.RemoveAllListeners();
+		// Remove this script's OnValueChanged listener (incase).
+		slider.onValueChanged.RemoveListener(ChangeValue);
 
 		// Set up an OnValueChanged listener to track changes to this script's slider.
 		slider.onValueChanged.AddListener(ChangeValue);
