@@ -91,9 +91,9 @@ public class Speech : ScriptableObject, System.ICloneable
         s.npcid = npcid.Clone() as string;
         s.speechLines = speechLines.ConvertAll(delegate(SpeechLine param) { return param.Clone() as SpeechLine; });
 
-        // Cloned lines point back to this source speech, not to the new copy.
+        // Cloned lines point back to the new copy.
         foreach(SpeechLine sl in s.speechLines)            
-            sl.speech = this;
+            sl.speech = s;
 
         return s;
     }
