@@ -38,8 +38,8 @@ namespace SydaNex
             currentDictionaryEntry = kvp;
             deleteButton.onClick.RemoveAllListeners();
             deleteButton.onClick.AddListener(delegate {
-                // The entry's key is the instance id of its DoseAdministration, as MoveTo inserts
-                // it.
+                // The entry's key is the one it was stored under; MoveTo puts it back under the
+                // same key.
                 pp.doseAdministration.Remove(kvp.Key);
                 Destroy(this.gameObject);
             });
@@ -154,7 +154,7 @@ namespace SydaNex
             if (b > -1)
             {
                 currentProductProvision.doseAdministration.RemoveAt(a);
-                currentProductProvision.doseAdministration.Insert(b, ((DoseAdministration)currentDictionaryEntry.Value).GetInstanceID(), currentDictionaryEntry.Value);
+                currentProductProvision.doseAdministration.Insert(b, currentDictionaryEntry.Key, currentDictionaryEntry.Value);
                 transform.SetSiblingIndex(b);
             }
         }
