@@ -148,6 +148,9 @@ namespace SydaNex
         {
             Debug.Log("PharmacyPatientNPC::NetworkLoadNPCData:: Loading NPC data for "+ npcID);
             base.NetworkLoadNPCData(xPath, npcID);
+            // A deferred base load retries through ReattemptLoad, which calls this override again.
+            if (!Globals.scenario.upToDate)
+                return;
             // ready is cleared before the coroutine runs and set again at its end, so other code
             // can tell the patient is still loading.
             ready = false;
