@@ -160,7 +160,9 @@ namespace EvleNor
                         Debug.Log("PedestrianSpawner::SetDestination::Couldn't find a suitable DefinedWaypoint destination that met the rules. Picked one at random instead! You may see strange behaviour with pedestrians walking to very nearby waypoints and disappearing quickly.");
                         waypoint = DefinedWaypoint.SelectRandomWaypoint(null, 0f, 150f, 10, 20);
                     }
-                    // This assumes the fallback search always finds a waypoint.
+                    // With no waypoint in the scene the pedestrian gets no destination.
+                    if (waypoint == null)
+                        yield break;
                     target = waypoint.transform;
                 }
                 currentWalker.SetTarget(target, null);
