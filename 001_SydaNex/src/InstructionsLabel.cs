@@ -190,7 +190,7 @@ public class InstructionsLabel : ScriptableObject
 		// If parsing fails, TryParse sets the output to 0, so a non-numeric dose counts as
 		// singular.
 		float tryDose = 2;
-		float.TryParse(dose, out tryDose);
+		float.TryParse(dose, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out tryDose);
 		if (tryDose <= 1)
 		{
 			plural = false;
@@ -204,7 +204,7 @@ public class InstructionsLabel : ScriptableObject
 
 		bool thenPlural = true;
 		tryDose = 2;
-		float.TryParse(thenDose, out tryDose);
+		float.TryParse(thenDose, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out tryDose);
 		if (tryDose <= 1)
 		{
 			thenPlural = false;

@@ -247,7 +247,7 @@ namespace EvleNor
                     // The value is taken after the operator's first character with any "="
                     // removed. For "x>=3" that is "=3", which becomes 3. For "x!=3" the atom is
                     // "x".
-                    float.TryParse(expr.Substring(index + 1).Replace("=", ""), out numericValue);
+                    float.TryParse(expr.Substring(index + 1).Replace("=", ""), System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out numericValue);
                 }
                 else
                 {
