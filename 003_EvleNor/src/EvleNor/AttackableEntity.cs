@@ -68,7 +68,7 @@ namespace EvleNor
         protected void Grunt() {
             if (voiceSource != null)
             {
-                if (gameObject.name.Contains("female") || gameObject.name.Contains("woman"))
+                if (gameObject.name.ToLowerInvariant().Contains("female") || gameObject.name.ToLowerInvariant().Contains("woman"))
                 {
                     voiceSource.clip = Globals.sfxManager.GetClip("Grunt_Female");
                 }

@@ -195,7 +195,7 @@ namespace EvleNor
 			// recursion stops.
 			if (name == "middle_aged_anglo_woman" || name == "middle_aged_man") {
 				return null;
-			} else if ((name.Contains("man") || name.Contains("male")) && !(name.Contains("woman") || name.Contains("female"))) {
+			} else if ((name.ToLowerInvariant().Contains("man") || name.ToLowerInvariant().Contains("male")) && !(name.ToLowerInvariant().Contains("woman") || name.ToLowerInvariant().Contains("female"))) {
 				return GetNPC ("middle_aged_man");
 			} else {
 				return GetNPC ("middle_aged_anglo_woman");
