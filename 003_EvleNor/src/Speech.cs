@@ -60,7 +60,7 @@ public class Speech : ScriptableObject, System.ICloneable
     {
         // Caches the first successful lookup; until then each call searches again and logs on a
         // miss.
-        if(npc == null && Conversationalist.allConversationalists.ContainsKey(npcid))
+        if(npc == null && npcid != null && Conversationalist.allConversationalists.ContainsKey(npcid))
             npc=Conversationalist.allConversationalists[npcid];
         if (npc==null)
             Debug.Log("Speech::GetNPC::Couldn't find NPC " + npcid +", are they spawned?");
@@ -88,7 +88,7 @@ public class Speech : ScriptableObject, System.ICloneable
         Speech s = ScriptableObject.CreateInstance<Speech>();
 
         s.delay = delay;
-        s.npcid = npcid.Clone() as string;
+        s.npcid = npcid;
         s.speechLines = speechLines.ConvertAll(delegate(SpeechLine param) { return param.Clone() as SpeechLine; });
 
         // Cloned lines point back to the new copy.

@@ -116,7 +116,7 @@ namespace EvleNor
         public object Clone()
         {
             VitalsModifier newVitals = CreateInstance<VitalsModifier>();
-            newVitals.npcid = this.npcid.Clone() as string;
+            newVitals.npcid = this.npcid;
             newVitals.modifierAmount = this.modifierAmount;
             newVitals.modifierTime = this.modifierTime;
             newVitals.overrideValues = this.overrideValues;

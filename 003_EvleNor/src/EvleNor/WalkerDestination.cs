@@ -276,7 +276,7 @@ namespace EvleNor
 			// The string fields must be non-null here, or Clone throws.
 			clone.destination	= this.destination.Clone () as string;
 			clone.forced		= this.forced;
-			clone.npcid			= this.npcid.Clone () as string;
+			clone.npcid			= this.npcid;
 			clone.speed			= this.speed;
 			clone.teleport		= this.teleport;
 			clone.closeDialog	= this.closeDialog;
