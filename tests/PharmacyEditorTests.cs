@@ -104,6 +104,7 @@ namespace Tests
                 $"type \"{Rule}/doseAdministrationPopulator/formPrefab(Clone)/scoreInput\" 3");
             Edit("editStartingVitalsButton", "EditStartingVitalsMenu",
                 $"type \"{Vitals}/heartRateInput\" 96",
+                $"type \"{Vitals}/bpSystolicInput\" 135",
                 $"toggle \"{Vitals}/pulseOximeterToggle\" on");
 
             SaveAndReload();
@@ -116,7 +117,7 @@ namespace Tests
             Assert.Equal("491 0 10 The reliever", $"{rule.Attribute("id").Value} {rule.Attribute("type").Value} {rule.Element("score").Attribute("modifier").Value} {rule.Element("score").Value}");
             Assert.Equal("2//prn//0//False//1//d 5", rule.Element("instructions").Element("text").Value + " " + rule.Element("instructions").Element("score").Attribute("modifier").Value);
             Assert.Equal("1.0000 2.0000 3", $"{rule.Element("doseAdministration").Attribute("minDose").Value} {rule.Element("doseAdministration").Attribute("maxDose").Value} {rule.Element("doseAdministration").Element("score").Attribute("modifier").Value}");
-            Assert.Equal("96.0", (string)npc.Element("startVitals").Attribute("heartRate"));
+            Assert.Equal("96.0 135.0", (string)npc.Element("startVitals").Attribute("heartRate") + " " + (string)npc.Element("startVitals").Attribute("bpSystolic"));
             Assert.Equal("True", (string)npc.Elements("attachment").Single(a => (string)a.Attribute("type") == "1").Attribute("isAttached"));
 
             // Read back, the menus show the same.

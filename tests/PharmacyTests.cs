@@ -330,6 +330,11 @@ namespace Tests
             Do("click \"Context Menu\" Functions/use");
             Assert.Contains(Globals.scenario.scoreEvents.Values, e => e.score.score == -3 && e.score.rationale == "ScoreCard/Youre not meant to sample");
             Assert.NotNull(Camera.main.GetComponent<CameraFilterPack_Blur_Focus>());
+            // Sampled again while the first blur lasts, each blur goes when its time is up.
+            Do("click \"Paracetamol Box\"");
+            Do("click \"Context Menu\" Functions/use");
+            Do("wait 10");
+            Assert.Null(Camera.main.GetComponent<CameraFilterPack_Blur_Focus>());
         }
 
         [Fact]
@@ -348,6 +353,11 @@ namespace Tests
             Assert.True(EvleNor.Scenario.usedEvents.ContainsKey("patient1.paracetamol.administered"));
             Patient.EvaluateProvidedProducts();
             Assert.Contains(Globals.scenario.scoreEvents.Values, e => e.score.score == 3 && e.score.rationale == "Two tablets by mouth");
+            // Once administered, the box is given as any product is.
+            Do("click \"Paracetamol Box\"");
+            Do("click \"Context Menu\" \"Functions/give to\"");
+            Do("click \"" + Patient.gameObject.name + "\"");
+            Assert.True(EvleNor.Scenario.usedEvents.ContainsKey("patient1.paracetamol.given"));
         }
     
         [Fact]
