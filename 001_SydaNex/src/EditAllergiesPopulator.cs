@@ -24,8 +24,8 @@ namespace SydaNex {
             {
                 addButton = transform.GetChild(transform.childCount - 1);
             }
-            // The first saveAmount children survive the clear, so the add button has to be among
-            // them.
+            // The last saveAmount children survive the clear, so the add button, kept last, is
+            // among them.
             ClearTransform(null, saveAmount);
             foreach (StringEncapsulator item in npc.allergies)
             {
