@@ -556,11 +556,11 @@ namespace ZenneDor.Flora
                 // Maps a tile cell to its first sub-cell on the finer local grid. Example: tile
                 // grid 4 and split 2 give a local grid of 8. Tile cell 6 gives row 1.5, so the
                 // first sub-cell is 1·8·2 + 0.5·8 = 20, covering sub-cells 20, 21, 28 and 29.
-                Single cellRow = (float)tileCells.ActiveCellsData[i].IPGEIFBAHBH / (float)tileCells.GJODKKBBEEO;
+                Single cellRow = (float)tileCells.ActiveCellsData[i].CellIndex / (float)tileCells.GJODKKBBEEO;
                 Int32 rowIndex = Mathf.FloorToInt(cellRow);
                 Single rowFraction = cellRow - rowIndex;
-                Int32 cellZ = tileCells.ActiveCellsData[i].IPGEIFBAHBH / tileCells.GJODKKBBEEO;
-                Int32 cellX = tileCells.ActiveCellsData[i].IPGEIFBAHBH - cellZ * tileCells.GJODKKBBEEO;
+                Int32 cellZ = tileCells.ActiveCellsData[i].CellIndex / tileCells.GJODKKBBEEO;
+                Int32 cellX = tileCells.ActiveCellsData[i].CellIndex - cellZ * tileCells.GJODKKBBEEO;
 
                 // A coarse reject against the tile cell comes first, so that far tile cells never
                 // get their sub-cells tested.
@@ -586,7 +586,7 @@ namespace ZenneDor.Flora
                                         m_localCameraCells.NGMOIHLKKNO * DetailData.OAODHKMIIMM))
                                 {
                                     m_localCameraCells.IAGNBICNANK++;
-                                    m_localCameraCells.ICDMMFBAHJN[m_localCameraCells.IAGNBICNANK].IPGEIFBAHBH = subCell;
+                                    m_localCameraCells.ICDMMFBAHJN[m_localCameraCells.IAGNBICNANK].CellIndex = subCell;
                                     m_localCameraCells.ICDMMFBAHJN[m_localCameraCells.IAGNBICNANK].DistSqr = distSqr;
                                     // Bit per sub-cell, cleared at the start, so membership can be
                                     // checked without scanning the list.
@@ -613,22 +613,22 @@ namespace ZenneDor.Flora
             // Inclusive bound: activeCellsLength is the index of the last entry, not a count.
             for (Int32 i = 0; i <= activeCellsLength; i++)
             {
-                if (m_cellToGpuIndex[activeCellsData[i].IPGEIFBAHBH] == -1)
+                if (m_cellToGpuIndex[activeCellsData[i].CellIndex] == -1)
                 {
                     // Slots are handed out round-robin. The newest cell overwrites whatever the
                     // slot held before.
                     IncrementGpuCellCounter();
                     Int32 layer = overrideIndex == -1 ? DetailData.APACGMNCIKK : overrideIndex;
-                    FillGpuCell(ref m_localCameraCells, layer, activeCellsData[i].IPGEIFBAHBH, CurrentGpuCellIndex(), false);
-                    m_cellToGpuIndex[activeCellsData[i].IPGEIFBAHBH] = CurrentGpuCellIndex();
-                    m_gpuCells[CurrentGpuCellIndex()].CellIndex = activeCellsData[i].IPGEIFBAHBH;
+                    FillGpuCell(ref m_localCameraCells, layer, activeCellsData[i].CellIndex, CurrentGpuCellIndex(), false);
+                    m_cellToGpuIndex[activeCellsData[i].CellIndex] = CurrentGpuCellIndex();
+                    m_gpuCells[CurrentGpuCellIndex()].CellIndex = activeCellsData[i].CellIndex;
                 }
-                else if (m_gpuCells[m_cellToGpuIndex[activeCellsData[i].IPGEIFBAHBH]].CellIndex != activeCellsData[i].IPGEIFBAHBH)
+                else if (m_gpuCells[m_cellToGpuIndex[activeCellsData[i].CellIndex]].CellIndex != activeCellsData[i].CellIndex)
                 {
                     IncrementGpuCellCounter();
-                    FillGpuCell(ref m_localCameraCells, DetailData.APACGMNCIKK, activeCellsData[i].IPGEIFBAHBH, CurrentGpuCellIndex(), false);
-                    m_cellToGpuIndex[activeCellsData[i].IPGEIFBAHBH] = CurrentGpuCellIndex();
-                    m_gpuCells[CurrentGpuCellIndex()].CellIndex = activeCellsData[i].IPGEIFBAHBH;
+                    FillGpuCell(ref m_localCameraCells, DetailData.APACGMNCIKK, activeCellsData[i].CellIndex, CurrentGpuCellIndex(), false);
+                    m_cellToGpuIndex[activeCellsData[i].CellIndex] = CurrentGpuCellIndex();
+                    m_gpuCells[CurrentGpuCellIndex()].CellIndex = activeCellsData[i].CellIndex;
                 }
             }
         }
@@ -648,10 +648,10 @@ namespace ZenneDor.Flora
             {
                 for (Int32 i = 0; i <= activeCellsLength; i++)
                 {
-                    Int32 gpuIndex = m_cellToGpuIndex[activeCellsData[i].IPGEIFBAHBH];
+                    Int32 gpuIndex = m_cellToGpuIndex[activeCellsData[i].CellIndex];
                     // Skips slots reused by another cell and slots whose last fill produced no
                     // instances.
-                    if (m_gpuCells[gpuIndex].Index == activeCellsData[i].IPGEIFBAHBH && m_gpuCells[gpuIndex].Count != -1)
+                    if (m_gpuCells[gpuIndex].Index == activeCellsData[i].CellIndex && m_gpuCells[gpuIndex].Count != -1)
                     {
                         Gizmos.DrawWireCube(m_gpuCells[gpuIndex].Bounds.center, m_gpuCells[gpuIndex].Bounds.size);
                     }
@@ -669,8 +669,8 @@ namespace ZenneDor.Flora
                     {
                         for (Int32 i = 0; i <= activeCellsLength; i++)
                         {
-                            Int32 gpuIndex = m_cellToGpuIndex[activeCellsData[i].IPGEIFBAHBH];
-                            if (m_gpuCells[gpuIndex].Index == activeCellsData[i].IPGEIFBAHBH && m_gpuCells[gpuIndex].Count != -1)
+                            Int32 gpuIndex = m_cellToGpuIndex[activeCellsData[i].CellIndex];
+                            if (m_gpuCells[gpuIndex].Index == activeCellsData[i].CellIndex && m_gpuCells[gpuIndex].Count != -1)
                             {
                                 if (activeCellsData[i].DistSqr < m_maxZprimeDistSqr)
                                 {
@@ -687,8 +687,8 @@ namespace ZenneDor.Flora
 
                     for (Int32 i = 0; i <= activeCellsLength; i++)
                     {
-                        Int32 gpuIndex = m_cellToGpuIndex[activeCellsData[i].IPGEIFBAHBH];
-                        if (m_gpuCells[gpuIndex].Index == activeCellsData[i].IPGEIFBAHBH && m_gpuCells[gpuIndex].Count != -1)
+                        Int32 gpuIndex = m_cellToGpuIndex[activeCellsData[i].CellIndex];
+                        if (m_gpuCells[gpuIndex].Index == activeCellsData[i].CellIndex && m_gpuCells[gpuIndex].Count != -1)
                         {
                             Graphics.DrawMeshInstancedIndirect(DetailData.AMGOGHINMLA, matIndex, m_mat[matIndex],
                                 m_gpuCells[gpuIndex].Bounds, m_gpuCells[gpuIndex].ArgsBuffer, matIndex * 5 * 4,

@@ -20,7 +20,7 @@ namespace ZenneDor.Flora
         /// Flag indicating if a cell is on the edge of the terrain.
         /// </summary>
         public bool BoarderCell;
-        public int IPGEIFBAHBH;
+        public int CellIndex;
 
         /// <summary>
         /// Same storage as the public Index field, so writes through either one are seen by both.
