@@ -29,21 +29,21 @@ namespace ZenneDor.Flora
         [System.NonSerialized]
         public CoreFloraCellData[] ActiveCellsData;
         [System.NonSerialized]
-        public bool PGFBJJBCHHH;
+        public bool IsBuilt;
         [System.NonSerialized]
-        public float NGMOIHLKKNO;
+        public float CellRadius;
         [System.NonSerialized]
         public float ADCDPJEDDLM;
         [System.NonSerialized]
-        public int GJODKKBBEEO;
+        public int CellsPerSide;
         [System.NonSerialized]
-        public int IAGNBICNANK;
+        public int VisibleCellsCounter;
         [System.NonSerialized]
-        public BitArray EPDFEDPNBLP;
+        public BitArray VisibleCellsBool;
         [System.NonSerialized]
-        public Vector3[,] BPOLLMNBEJP;
+        public Vector3[,] CellCentrePoints;
         [System.NonSerialized]
-        public CoreFloraCellData[] ICDMMFBAHJN;
+        public CoreFloraCellData[] VisibleCellsData;
     }
 
     [System.Serializable]

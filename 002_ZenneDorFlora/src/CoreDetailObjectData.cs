@@ -275,22 +275,22 @@ namespace ZenneDor.Flora
             // of ComputeBuffers from being made over live ones.
             if (m_gpuCells == null)
             {
-                if (cameraCells.PGFBJJBCHHH)
+                if (cameraCells.IsBuilt)
                 {
                     // Slot count is the area of a ring around the cut-off distance, divided by the
                     // cell area. Example: distance 50 and radius 10 give radii 60 and 40, so
                     // π(3600−1600)≈6283. With a cell size of 20 (area 400) that is ceil(15.7)=16,
                     // times the multiplier, capped by the grid's cell count.
-                    Single outerRadius = maxCellDistance + cameraCells.NGMOIHLKKNO;
+                    Single outerRadius = maxCellDistance + cameraCells.CellRadius;
                     // Clamped at 0 so that a radius larger than the distance does not give a
                     // negative inner ring.
-                    Single innerRadius = Mathf.Max(maxCellDistance - cameraCells.NGMOIHLKKNO, 0f);
+                    Single innerRadius = Mathf.Max(maxCellDistance - cameraCells.CellRadius, 0f);
                     Single outerArea = outerRadius * outerRadius * Mathf.PI;
                     Single innerArea = innerRadius * innerRadius * Mathf.PI;
                     Int32 cellsInRing = (Int32)Mathf.Ceil((outerArea - innerArea) /
                                                           (cameraCells.ADCDPJEDDLM * cameraCells.ADCDPJEDDLM));
                     // The cap is never below 4 slots, even on a tiny grid.
-                    Int32 maxCells = Mathf.Max(cameraCells.GJODKKBBEEO * cameraCells.GJODKKBBEEO, 4);
+                    Int32 maxCells = Mathf.Max(cameraCells.CellsPerSide * cameraCells.CellsPerSide, 4);
                     Int32 cellMultiplier = m_detailScriptableObject.INICEJINLBD;
                     Int32 gpuCellCount = Mathf.Min(cellsInRing * cellMultiplier, maxCells);
 
@@ -318,7 +318,7 @@ namespace ZenneDor.Flora
             // Starts at -1 so that the first increment selects slot 0.
             m_gpuCellCounter = -1;
             // One entry per camera grid cell. -1 means the cell has no GPU slot.
-            m_cellToGpuIndex = new Int32[cameraCells.GJODKKBBEEO * cameraCells.GJODKKBBEEO];
+            m_cellToGpuIndex = new Int32[cameraCells.CellsPerSide * cameraCells.CellsPerSide];
 
             m_cpuTempTRS = new CPUTempTRS[m_density * m_density];
             // Five uints per submesh, in the indirect-draw layout: index count, instance count,
@@ -463,7 +463,7 @@ namespace ZenneDor.Flora
         {
             if (Application.isPlaying && Application.isEditor)
             {
-                if (m_terrainTileData.GGHCOKGINDN.GJODKKBBEEO != 0)
+                if (m_terrainTileData.GGHCOKGINDN.CellsPerSide != 0)
                 {
                     if (m_detailScriptableObject.FADEPLKCAOO == null)
                     {
@@ -538,59 +538,59 @@ namespace ZenneDor.Flora
         {
             // -1 means an empty list. The list is filled with a pre-increment and read with
             // inclusive loops.
-            m_localCameraCells.IAGNBICNANK = -1;
-            m_localCameraCells.EPDFEDPNBLP.SetAll(false);
+            m_localCameraCells.VisibleCellsCounter = -1;
+            m_localCameraCells.VisibleCellsBool.SetAll(false);
             CoreCameraCellData tileCells = m_terrainTileData.GGHCOKGINDN;
             Vector3 cameraPosition = m_terrainTileData.KEPFLBFAPIA.transform.position - m_terrainTileData.OKFHPDGOFPN.GHCKLNONOHE;
             Single viewDistance = DetailData.CBMOEDNDBMD * FloraGlobals.Settings.ObjectGlobalDistanceModifier;
             Single maxCellDistance = DetailData.BNMCLCLDJKG * FloraGlobals.Settings.ObjectGlobalDistanceModifier;
-            Single maxDistSqr = new Vector2(maxCellDistance + m_localCameraCells.NGMOIHLKKNO, 0f).sqrMagnitude;
+            Single maxDistSqr = new Vector2(maxCellDistance + m_localCameraCells.CellRadius, 0f).sqrMagnitude;
             // The sign is kept so that a view distance smaller than the cell radius gives a
             // negative minimum. Every distance then passes, for example (5−10)² × −1 = −25.
-            Single minDistSign = Mathf.Sign(viewDistance - m_localCameraCells.NGMOIHLKKNO);
-            Single minDistSqr = new Vector2(viewDistance - m_localCameraCells.NGMOIHLKKNO, 0f).sqrMagnitude * minDistSign;
-            Single tileMaxDistSqr = new Vector2(maxCellDistance + tileCells.NGMOIHLKKNO, 0f).sqrMagnitude;
+            Single minDistSign = Mathf.Sign(viewDistance - m_localCameraCells.CellRadius);
+            Single minDistSqr = new Vector2(viewDistance - m_localCameraCells.CellRadius, 0f).sqrMagnitude * minDistSign;
+            Single tileMaxDistSqr = new Vector2(maxCellDistance + tileCells.CellRadius, 0f).sqrMagnitude;
 
             for (Int32 i = 0; i <= tileCells.ActiveCellsDataCounter; i++)
             {
                 // Maps a tile cell to its first sub-cell on the finer local grid. Example: tile
                 // grid 4 and split 2 give a local grid of 8. Tile cell 6 gives row 1.5, so the
                 // first sub-cell is 1·8·2 + 0.5·8 = 20, covering sub-cells 20, 21, 28 and 29.
-                Single cellRow = (float)tileCells.ActiveCellsData[i].CellIndex / (float)tileCells.GJODKKBBEEO;
+                Single cellRow = (float)tileCells.ActiveCellsData[i].CellIndex / (float)tileCells.CellsPerSide;
                 Int32 rowIndex = Mathf.FloorToInt(cellRow);
                 Single rowFraction = cellRow - rowIndex;
-                Int32 cellZ = tileCells.ActiveCellsData[i].CellIndex / tileCells.GJODKKBBEEO;
-                Int32 cellX = tileCells.ActiveCellsData[i].CellIndex - cellZ * tileCells.GJODKKBBEEO;
+                Int32 cellZ = tileCells.ActiveCellsData[i].CellIndex / tileCells.CellsPerSide;
+                Int32 cellX = tileCells.ActiveCellsData[i].CellIndex - cellZ * tileCells.CellsPerSide;
 
                 // A coarse reject against the tile cell comes first, so that far tile cells never
                 // get their sub-cells tested.
-                if ((tileCells.BPOLLMNBEJP[cellX, cellZ] - cameraPosition).sqrMagnitude < tileMaxDistSqr)
+                if ((tileCells.CellCentrePoints[cellX, cellZ] - cameraPosition).sqrMagnitude < tileMaxDistSqr)
                 {
-                    Int32 firstSubCell = rowIndex * m_localCameraCells.GJODKKBBEEO * DetailData.HBNLCPDECGF +
-                                         (Int32)(rowFraction * m_localCameraCells.GJODKKBBEEO);
+                    Int32 firstSubCell = rowIndex * m_localCameraCells.CellsPerSide * DetailData.HBNLCPDECGF +
+                                         (Int32)(rowFraction * m_localCameraCells.CellsPerSide);
                     for (Int32 subZ = 0; subZ < DetailData.HBNLCPDECGF; subZ++)
                     {
                         for (Int32 subX = 0; subX < DetailData.HBNLCPDECGF; subX++)
                         {
-                            Int32 subCell = firstSubCell + subX + subZ * m_localCameraCells.GJODKKBBEEO;
-                            cellZ = subCell / m_localCameraCells.GJODKKBBEEO;
-                            cellX = subCell - cellZ * m_localCameraCells.GJODKKBBEEO;
-                            Single distSqr = (m_localCameraCells.BPOLLMNBEJP[cellX, cellZ] - cameraPosition).sqrMagnitude;
+                            Int32 subCell = firstSubCell + subX + subZ * m_localCameraCells.CellsPerSide;
+                            cellZ = subCell / m_localCameraCells.CellsPerSide;
+                            cellX = subCell - cellZ * m_localCameraCells.CellsPerSide;
+                            Single distSqr = (m_localCameraCells.CellCentrePoints[cellX, cellZ] - cameraPosition).sqrMagnitude;
 
                             if (distSqr < maxDistSqr && distSqr > minDistSqr)
                             {
                                 // The frustum test is done in world space, so the terrain origin
                                 // is added back to the local cell centre.
                                 if (FrustumSphereTest(m_terrainTileData.FBGAFKHPJEG,
-                                        m_localCameraCells.BPOLLMNBEJP[cellX, cellZ] + m_terrainTileData.OKFHPDGOFPN.GHCKLNONOHE,
-                                        m_localCameraCells.NGMOIHLKKNO * DetailData.OAODHKMIIMM))
+                                        m_localCameraCells.CellCentrePoints[cellX, cellZ] + m_terrainTileData.OKFHPDGOFPN.GHCKLNONOHE,
+                                        m_localCameraCells.CellRadius * DetailData.OAODHKMIIMM))
                                 {
-                                    m_localCameraCells.IAGNBICNANK++;
-                                    m_localCameraCells.ICDMMFBAHJN[m_localCameraCells.IAGNBICNANK].CellIndex = subCell;
-                                    m_localCameraCells.ICDMMFBAHJN[m_localCameraCells.IAGNBICNANK].DistSqr = distSqr;
+                                    m_localCameraCells.VisibleCellsCounter++;
+                                    m_localCameraCells.VisibleCellsData[m_localCameraCells.VisibleCellsCounter].CellIndex = subCell;
+                                    m_localCameraCells.VisibleCellsData[m_localCameraCells.VisibleCellsCounter].DistSqr = distSqr;
                                     // Bit per sub-cell, cleared at the start, so membership can be
                                     // checked without scanning the list.
-                                    m_localCameraCells.EPDFEDPNBLP.Set(subCell, true);
+                                    m_localCameraCells.VisibleCellsBool.Set(subCell, true);
                                 }
                             }
                         }
@@ -739,14 +739,14 @@ namespace ZenneDor.Flora
 
                 m_CoreCameraCellsObjectData.InitCells(ref m_localCameraCells,
                     ref terrainData,
-                    m_terrainTileData.GGHCOKGINDN.GJODKKBBEEO * DetailData.HBNLCPDECGF);
+                    m_terrainTileData.GGHCOKGINDN.CellsPerSide * DetailData.HBNLCPDECGF);
 
                 m_CoreCameraCellsObjectData.BuildCameraCells(ref m_localCameraCells, ref terrainData);
 
-                m_camToGpuIndexTable = BuildIndexTable(m_terrainTileData.GGHCOKGINDN.GJODKKBBEEO, DetailData.HBNLCPDECGF);
+                m_camToGpuIndexTable = BuildIndexTable(m_terrainTileData.GGHCOKGINDN.CellsPerSide, DetailData.HBNLCPDECGF);
                 // Marks the local cells as built. InitGpuPool refuses to size the pool without
                 // this.
-                m_localCameraCells.PGFBJJBCHHH = true;
+                m_localCameraCells.IsBuilt = true;
                 return true;
             }
 
@@ -812,9 +812,9 @@ namespace ZenneDor.Flora
 
                     // The cell's offset and extent in normalised terrain UV. The column comes from
                     // the modulo, the row from the division.
-                    Single uOffset = cellIndex % cameraCells.GJODKKBBEEO * cameraCells.ADCDPJEDDLM * invSizeX;
+                    Single uOffset = cellIndex % cameraCells.CellsPerSide * cameraCells.ADCDPJEDDLM * invSizeX;
                     Single uScale = cameraCells.ADCDPJEDDLM * invSizeX;
-                    Single vOffset = cellIndex / cameraCells.GJODKKBBEEO * cameraCells.ADCDPJEDDLM * invSizeZ;
+                    Single vOffset = cellIndex / cameraCells.CellsPerSide * cameraCells.ADCDPJEDDLM * invSizeZ;
                     Single vScale = cameraCells.ADCDPJEDDLM * invSizeZ;
 
                     // Heightmap samples are spaced over resolution − 1 intervals, because the
@@ -822,9 +822,9 @@ namespace ZenneDor.Flora
                     Single heightStepX = sizeX / (m_terrainTileData.OKFHPDGOFPN.LFBNHJLLPGE - 1);
                     Single heightStepZ = sizeZ / (m_terrainTileData.OKFHPDGOFPN.LFBNHJLLPGE - 1);
 
-                    Int32 heightOffsetX = (Int32)(cellIndex % cameraCells.GJODKKBBEEO * cameraCells.ADCDPJEDDLM / heightStepX);
+                    Int32 heightOffsetX = (Int32)(cellIndex % cameraCells.CellsPerSide * cameraCells.ADCDPJEDDLM / heightStepX);
                     Int32 heightCountX = (Int32)Mathf.Ceil(cameraCells.ADCDPJEDDLM / heightStepX);
-                    Int32 heightOffsetZ = (Int32)(cellIndex / cameraCells.GJODKKBBEEO * cameraCells.ADCDPJEDDLM / heightStepZ);
+                    Int32 heightOffsetZ = (Int32)(cellIndex / cameraCells.CellsPerSide * cameraCells.ADCDPJEDDLM / heightStepZ);
                     Int32 heightCountZ = (Int32)Mathf.Ceil(cameraCells.ADCDPJEDDLM / heightStepZ);
 
                     CoreCommonFloraData.SourceDataType alphaSource = m_detailScriptableObject.FHBECLLOFKF;
@@ -997,7 +997,7 @@ namespace ZenneDor.Flora
                                     m_cpuTempTRS[lastInstance].Obj2World.m30 = Mathf.Clamp01(m_detailScriptableObject.PPGKGKJGEHI.Evaluate(
                                         scale * (1f / randomScale)) + Random.Range(-m_detailScriptableObject.ENEBPAANPGA, m_detailScriptableObject.ENEBPAANPGA));
 
-                                    if (Application.isPlaying && Application.isEditor && cameraCells.GJODKKBBEEO != 0 && m_detailScriptableObject.MKBKFLKGLOE)
+                                    if (Application.isPlaying && Application.isEditor && cameraCells.CellsPerSide != 0 && m_detailScriptableObject.MKBKFLKGLOE)
                                     {
                                         Debug.DrawRay(position, normal.normalized * scale, m_detailScriptableObject.MLHDCOMCJKA, 10f);
                                     }
@@ -1026,11 +1026,11 @@ namespace ZenneDor.Flora
                     m_indirectArgs[1 + matIndex * 5] = (UInt32)(lastInstance + 1);
                 }
 
-                Int32 cellX = cellIndex % cameraCells.GJODKKBBEEO;
-                Int32 cellZ = cellIndex / cameraCells.GJODKKBBEEO;
+                Int32 cellX = cellIndex % cameraCells.CellsPerSide;
+                Int32 cellZ = cellIndex / cameraCells.CellsPerSide;
 
                 // The bounds are centred on the cell, so the draw is culled with the cell.
-                m_gpuCells[gpuIndex].Bounds.center = cameraCells.BPOLLMNBEJP[cellX, cellZ] + terrainOrigin;
+                m_gpuCells[gpuIndex].Bounds.center = cameraCells.CellCentrePoints[cellX, cellZ] + terrainOrigin;
                 m_gpuCells[gpuIndex].ArgsComputeBuffer.SetData(m_indirectArgs);
                 // Uploads only the filled prefix. The rest of the buffer is never drawn because
                 // the instance count stops there.
