@@ -463,7 +463,7 @@ namespace ZenneDor.Flora
         {
             if (Application.isPlaying && Application.isEditor)
             {
-                if (m_terrainTileData.GGHCOKGINDN.CellsPerSide != 0)
+                if (m_terrainTileData.CameraCells.CellsPerSide != 0)
                 {
                     if (m_detailScriptableObject.FADEPLKCAOO == null)
                     {
@@ -540,8 +540,8 @@ namespace ZenneDor.Flora
             // inclusive loops.
             m_localCameraCells.VisibleCellsCounter = -1;
             m_localCameraCells.VisibleCellsBool.SetAll(false);
-            CoreCameraCellData tileCells = m_terrainTileData.GGHCOKGINDN;
-            Vector3 cameraPosition = m_terrainTileData.KEPFLBFAPIA.transform.position - m_terrainTileData.OKFHPDGOFPN.GHCKLNONOHE;
+            CoreCameraCellData tileCells = m_terrainTileData.CameraCells;
+            Vector3 cameraPosition = m_terrainTileData.ViewCamera.transform.position - m_terrainTileData.CachedTerrainData.GHCKLNONOHE;
             Single viewDistance = DetailData.CBMOEDNDBMD * FloraGlobals.Settings.ObjectGlobalDistanceModifier;
             Single maxCellDistance = DetailData.BNMCLCLDJKG * FloraGlobals.Settings.ObjectGlobalDistanceModifier;
             Single maxDistSqr = new Vector2(maxCellDistance + m_localCameraCells.CellRadius, 0f).sqrMagnitude;
@@ -581,8 +581,8 @@ namespace ZenneDor.Flora
                             {
                                 // The frustum test is done in world space, so the terrain origin
                                 // is added back to the local cell centre.
-                                if (FrustumSphereTest(m_terrainTileData.FBGAFKHPJEG,
-                                        m_localCameraCells.CellCentrePoints[cellX, cellZ] + m_terrainTileData.OKFHPDGOFPN.GHCKLNONOHE,
+                                if (FrustumSphereTest(m_terrainTileData.FrustumPlanes,
+                                        m_localCameraCells.CellCentrePoints[cellX, cellZ] + m_terrainTileData.CachedTerrainData.GHCKLNONOHE,
                                         m_localCameraCells.CellRadius * DetailData.OAODHKMIIMM))
                                 {
                                     m_localCameraCells.VisibleCellsCounter++;
@@ -739,11 +739,11 @@ namespace ZenneDor.Flora
 
                 m_CoreCameraCellsObjectData.InitCells(ref m_localCameraCells,
                     ref terrainData,
-                    m_terrainTileData.GGHCOKGINDN.CellsPerSide * DetailData.HBNLCPDECGF);
+                    m_terrainTileData.CameraCells.CellsPerSide * DetailData.HBNLCPDECGF);
 
                 m_CoreCameraCellsObjectData.BuildCameraCells(ref m_localCameraCells, ref terrainData);
 
-                m_camToGpuIndexTable = BuildIndexTable(m_terrainTileData.GGHCOKGINDN.CellsPerSide, DetailData.HBNLCPDECGF);
+                m_camToGpuIndexTable = BuildIndexTable(m_terrainTileData.CameraCells.CellsPerSide, DetailData.HBNLCPDECGF);
                 // Marks the local cells as built. InitGpuPool refuses to size the pool without
                 // this.
                 m_localCameraCells.IsBuilt = true;
@@ -791,7 +791,7 @@ namespace ZenneDor.Flora
             Boolean forceUpdate = false)
         {
             Int32 lastInstance = -1;
-            Vector3 terrainOrigin = m_terrainTileData.OKFHPDGOFPN.GHCKLNONOHE;
+            Vector3 terrainOrigin = m_terrainTileData.CachedTerrainData.GHCKLNONOHE;
             // The seed depends only on asset, layer and cell, so a refilled cell rebuilds the same
             // instances. The global Random state is saved here and restored at the end, so other
             // users of UnityEngine.Random see no change.
@@ -804,9 +804,9 @@ namespace ZenneDor.Flora
                 case CoreCommonFloraData.SourceDataType.Splat:
                 case CoreCommonFloraData.SourceDataType.Detail:
 
-                    Single sizeX = m_terrainTileData.OKFHPDGOFPN.ADCDPJEDDLM.x;
-                    Single sizeY = m_terrainTileData.OKFHPDGOFPN.ADCDPJEDDLM.y;
-                    Single sizeZ = m_terrainTileData.OKFHPDGOFPN.ADCDPJEDDLM.z;
+                    Single sizeX = m_terrainTileData.CachedTerrainData.ADCDPJEDDLM.x;
+                    Single sizeY = m_terrainTileData.CachedTerrainData.ADCDPJEDDLM.y;
+                    Single sizeZ = m_terrainTileData.CachedTerrainData.ADCDPJEDDLM.z;
                     Single invSizeX = 1f / sizeX;
                     Single invSizeZ = 1f / sizeZ;
 
@@ -819,8 +819,8 @@ namespace ZenneDor.Flora
 
                     // Heightmap samples are spaced over resolution − 1 intervals, because the
                     // first and last samples sit on the terrain edges.
-                    Single heightStepX = sizeX / (m_terrainTileData.OKFHPDGOFPN.LFBNHJLLPGE - 1);
-                    Single heightStepZ = sizeZ / (m_terrainTileData.OKFHPDGOFPN.LFBNHJLLPGE - 1);
+                    Single heightStepX = sizeX / (m_terrainTileData.CachedTerrainData.LFBNHJLLPGE - 1);
+                    Single heightStepZ = sizeZ / (m_terrainTileData.CachedTerrainData.LFBNHJLLPGE - 1);
 
                     Int32 heightOffsetX = (Int32)(cellIndex % cameraCells.CellsPerSide * cameraCells.ADCDPJEDDLM / heightStepX);
                     Int32 heightCountX = (Int32)Mathf.Ceil(cameraCells.ADCDPJEDDLM / heightStepX);
@@ -828,7 +828,7 @@ namespace ZenneDor.Flora
                     Int32 heightCountZ = (Int32)Mathf.Ceil(cameraCells.ADCDPJEDDLM / heightStepZ);
 
                     CoreCommonFloraData.SourceDataType alphaSource = m_detailScriptableObject.FHBECLLOFKF;
-                    CoreFloraTerrainData terrainData = m_terrainTileData.OKFHPDGOFPN;
+                    CoreFloraTerrainData terrainData = m_terrainTileData.CachedTerrainData;
                     ref Single[,,] alpha = ref GetAlpha(ref terrainData, alphaSource);
                     Single step = 1f / m_density;
 
@@ -1006,7 +1006,7 @@ namespace ZenneDor.Flora
                         }
 
                         // Stores terrainData back into the tile after each row.
-                        m_terrainTileData.OKFHPDGOFPN = terrainData;
+                        m_terrainTileData.CachedTerrainData = terrainData;
                     }
                     break;
                 // These sources place nothing here, so the slot is marked empty below.

@@ -6,18 +6,18 @@ namespace ZenneDor.Flora
     public partial class CoreFloraTerrainTileObjectData
     {
         [NonSerialized]
-        public CoreCameraCellData GGHCOKGINDN;
+        public CoreCameraCellData CameraCells;
         [NonSerialized]
-        public Camera KEPFLBFAPIA;
+        public Camera ViewCamera;
         [NonSerialized]
-        public CoreFloraTerrainData OKFHPDGOFPN;
+        public CoreFloraTerrainData CachedTerrainData;
         [NonSerialized]
-        public Plane[] FBGAFKHPJEG;
+        public Plane[] FrustumPlanes;
 
         /// <summary>
         /// Caches the terrain's placement, size, heights, splat, detail and tree data in pwTerrainData.
         /// </summary>
-        internal void GPDOGIIGBJF( ref Terrain terrain, ref CoreFloraTerrainData pwTerrainData )
+        internal void CacheUnityTerrain( ref Terrain terrain, ref CoreFloraTerrainData pwTerrainData )
         {
             pwTerrainData.IsReady = terrain != null && terrain.terrainData != null;
             if ( !pwTerrainData.IsReady ) {

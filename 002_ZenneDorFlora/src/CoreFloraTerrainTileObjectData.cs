@@ -102,7 +102,7 @@ namespace ZenneDor.Flora
 
         public void CaptureUnityTerrain( ref Terrain terrain, ref CoreFloraTerrainData pwTerrainData )
         {
-            GPDOGIIGBJF( ref terrain, ref pwTerrainData );
+            CacheUnityTerrain( ref terrain, ref pwTerrainData );
         }
 
         public float[,,] GetDetailMaps( TerrainData terrainData )
