@@ -541,7 +541,7 @@ namespace ZenneDor.Flora
             m_localCameraCells.VisibleCellsCounter = -1;
             m_localCameraCells.VisibleCellsBool.SetAll(false);
             CoreCameraCellData tileCells = m_terrainTileData.CameraCells;
-            Vector3 cameraPosition = m_terrainTileData.ViewCamera.transform.position - m_terrainTileData.CachedTerrainData.GHCKLNONOHE;
+            Vector3 cameraPosition = m_terrainTileData.ViewCamera.transform.position - m_terrainTileData.CachedTerrainData.Origin;
             Single viewDistance = DetailData.CBMOEDNDBMD * FloraGlobals.Settings.ObjectGlobalDistanceModifier;
             Single maxCellDistance = DetailData.BNMCLCLDJKG * FloraGlobals.Settings.ObjectGlobalDistanceModifier;
             Single maxDistSqr = new Vector2(maxCellDistance + m_localCameraCells.CellRadius, 0f).sqrMagnitude;
@@ -582,7 +582,7 @@ namespace ZenneDor.Flora
                                 // The frustum test is done in world space, so the terrain origin
                                 // is added back to the local cell centre.
                                 if (FrustumSphereTest(m_terrainTileData.FrustumPlanes,
-                                        m_localCameraCells.CellCentrePoints[cellX, cellZ] + m_terrainTileData.CachedTerrainData.GHCKLNONOHE,
+                                        m_localCameraCells.CellCentrePoints[cellX, cellZ] + m_terrainTileData.CachedTerrainData.Origin,
                                         m_localCameraCells.CellRadius * DetailData.OAODHKMIIMM))
                                 {
                                     m_localCameraCells.VisibleCellsCounter++;
@@ -791,7 +791,7 @@ namespace ZenneDor.Flora
             Boolean forceUpdate = false)
         {
             Int32 lastInstance = -1;
-            Vector3 terrainOrigin = m_terrainTileData.CachedTerrainData.GHCKLNONOHE;
+            Vector3 terrainOrigin = m_terrainTileData.CachedTerrainData.Origin;
             // The seed depends only on asset, layer and cell, so a refilled cell rebuilds the same
             // instances. The global Random state is saved here and restored at the end, so other
             // users of UnityEngine.Random see no change.
@@ -819,8 +819,8 @@ namespace ZenneDor.Flora
 
                     // Heightmap samples are spaced over resolution − 1 intervals, because the
                     // first and last samples sit on the terrain edges.
-                    Single heightStepX = sizeX / (m_terrainTileData.CachedTerrainData.LFBNHJLLPGE - 1);
-                    Single heightStepZ = sizeZ / (m_terrainTileData.CachedTerrainData.LFBNHJLLPGE - 1);
+                    Single heightStepX = sizeX / (m_terrainTileData.CachedTerrainData.HeightResolution - 1);
+                    Single heightStepZ = sizeZ / (m_terrainTileData.CachedTerrainData.HeightResolution - 1);
 
                     Int32 heightOffsetX = (Int32)(cellIndex % cameraCells.CellsPerSide * cameraCells.ADCDPJEDDLM / heightStepX);
                     Int32 heightCountX = (Int32)Mathf.Ceil(cameraCells.ADCDPJEDDLM / heightStepX);

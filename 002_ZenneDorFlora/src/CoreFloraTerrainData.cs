@@ -74,11 +74,11 @@ namespace ZenneDor.Flora
         [NonSerialized]
         public Matrix4x4[,,][] Tree;
         [NonSerialized]
-        public Vector3 GHCKLNONOHE;
+        public Vector3 Origin;
         [NonSerialized]
-        public int LFBNHJLLPGE;
+        public int HeightResolution;
         [NonSerialized]
-        public Bounds HEPLCEEPEMI;
+        public Bounds CullingBounds;
         [NonSerialized]
         public Vector3 ADCDPJEDDLM;
 

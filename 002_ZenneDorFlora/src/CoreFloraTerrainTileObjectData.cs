@@ -120,7 +120,7 @@ namespace ZenneDor.Flora
             // The planes array is filled in place and must hold exactly six entries, which
             // m_cFPlanes provides.
             GeometryUtility.CalculateFrustumPlanes( camera, planes );
-            return GeometryUtility.TestPlanesAABB( planes, m_CoreFloraTerrainData.HEPLCEEPEMI );
+            return GeometryUtility.TestPlanesAABB( planes, m_CoreFloraTerrainData.CullingBounds );
         }
 
         internal bool TestDistance(float distSqr, Vector3 posA, Vector3 posB)
