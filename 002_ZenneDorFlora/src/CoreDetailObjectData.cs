@@ -267,9 +267,9 @@ namespace ZenneDor.Flora
                 return false;
             }
 
-            Single viewDistance = DetailData.CBMOEDNDBMD * FloraGlobals.Settings.ObjectGlobalDistanceModifier;
-            Single maxCellDistance = DetailData.BNMCLCLDJKG * FloraGlobals.Settings.ObjectGlobalDistanceModifier;
-            Single zPrimeDistance = DetailData.KAMGOELFLKF * FloraGlobals.Settings.ObjectGlobalDistanceModifier;
+            Single viewDistance = DetailData.ViewDistance * FloraGlobals.Settings.ObjectGlobalDistanceModifier;
+            Single maxCellDistance = DetailData.MaxCellDistance * FloraGlobals.Settings.ObjectGlobalDistanceModifier;
+            Single zPrimeDistance = DetailData.ZprimeDistance * FloraGlobals.Settings.ObjectGlobalDistanceModifier;
 
             // An existing pool makes this call fail rather than rebuild. That stops a second set
             // of ComputeBuffers from being made over live ones.
@@ -291,7 +291,7 @@ namespace ZenneDor.Flora
                                                           (cameraCells.ADCDPJEDDLM * cameraCells.ADCDPJEDDLM));
                     // The cap is never below 4 slots, even on a tiny grid.
                     Int32 maxCells = Mathf.Max(cameraCells.CellsPerSide * cameraCells.CellsPerSide, 4);
-                    Int32 cellMultiplier = m_detailScriptableObject.INICEJINLBD;
+                    Int32 cellMultiplier = m_detailScriptableObject.CellMultiplier;
                     Int32 gpuCellCount = Mathf.Min(cellsInRing * cellMultiplier, maxCells);
 
                     m_gpuCells = new GPUCellData[gpuCellCount];
@@ -313,7 +313,7 @@ namespace ZenneDor.Flora
             // × 1 × (50/100) = 5, giving a 5×5 grid of 25 candidates per cell. That count sizes
             // both m_cpuTempTRS and each detail buffer.
             m_density = System.Math.Max(
-                (Int32)(DetailData.CJDAGHLPBOJ * FloraGlobals.Settings.ObjectGlobalDensityModifier *
+                (Int32)(DetailData.InstanceDensity * FloraGlobals.Settings.ObjectGlobalDensityModifier *
                         (cameraCells.ADCDPJEDDLM / 100f)), 2);
             // Starts at -1 so that the first increment selects slot 0.
             m_gpuCellCounter = -1;
@@ -324,14 +324,14 @@ namespace ZenneDor.Flora
             // Five uints per submesh, in the indirect-draw layout: index count, instance count,
             // start index, base vertex, start instance. The instance count is written per fill.
             // The fifth value stays 0.
-            m_indirectArgs = new UInt32[5 * DetailData.FADEPLKCAOO.Length];
+            m_indirectArgs = new UInt32[5 * DetailData.Materials.Length];
 
-            for (Int32 subMesh = 0; subMesh < DetailData.FADEPLKCAOO.Length; subMesh++)
+            for (Int32 subMesh = 0; subMesh < DetailData.Materials.Length; subMesh++)
             {
-                m_indirectArgs[subMesh * 5] = DetailData.AMGOGHINMLA.GetIndexCount(subMesh);
+                m_indirectArgs[subMesh * 5] = DetailData.DetailMesh.GetIndexCount(subMesh);
                 m_indirectArgs[1 + subMesh * 5] = 0;
-                m_indirectArgs[2 + subMesh * 5] = DetailData.AMGOGHINMLA.GetIndexStart(subMesh);
-                m_indirectArgs[3 + subMesh * 5] = DetailData.AMGOGHINMLA.GetBaseVertex(subMesh);
+                m_indirectArgs[2 + subMesh * 5] = DetailData.DetailMesh.GetIndexStart(subMesh);
+                m_indirectArgs[3 + subMesh * 5] = DetailData.DetailMesh.GetBaseVertex(subMesh);
             }
 
             for (Int32 i = 0; i < m_cpuTempTRS.Length; i++)
@@ -353,16 +353,16 @@ namespace ZenneDor.Flora
                 // Capacity is density² instances at 128 bytes each, matching the CPUTempTRS
                 // layout.
                 m_gpuCells[i].DetailComputeBuffer = new ComputeBuffer(m_density * m_density, 128, ComputeBufferType.Default);
-                m_gpuCells[i].ArgsComputeBuffer = new ComputeBuffer(DetailData.FADEPLKCAOO.Length, m_indirectArgs.Length * 4, ComputeBufferType.IndirectArguments);
+                m_gpuCells[i].ArgsComputeBuffer = new ComputeBuffer(DetailData.Materials.Length, m_indirectArgs.Length * 4, ComputeBufferType.IndirectArguments);
                 // Only the size is fixed here. The centre is set each time the slot is filled.
-                m_gpuCells[i].CellBounds = new Bounds(Vector3.zero, Vector3.one * cameraCells.ADCDPJEDDLM * DetailData.OAODHKMIIMM);
+                m_gpuCells[i].CellBounds = new Bounds(Vector3.zero, Vector3.one * cameraCells.ADCDPJEDDLM * DetailData.CellBoundsScale);
                 m_gpuCells[i].MaterialProperties = new MaterialPropertyBlock();
             }
 
-            m_mat = new Material[m_detailScriptableObject.FADEPLKCAOO.Length];
-            for (Int32 matIndex = 0; matIndex < m_detailScriptableObject.FADEPLKCAOO.Length; matIndex++)
+            m_mat = new Material[m_detailScriptableObject.Materials.Length];
+            for (Int32 matIndex = 0; matIndex < m_detailScriptableObject.Materials.Length; matIndex++)
             {
-                if (m_detailScriptableObject.FADEPLKCAOO[matIndex] == null)
+                if (m_detailScriptableObject.Materials[matIndex] == null)
                 {
                     // A null entry leaves m_mat[matIndex] null, and the draw loop skips that
                     // material.
@@ -370,25 +370,25 @@ namespace ZenneDor.Flora
                 }
                 else
                 {
-                    m_mat[matIndex] = new Material(m_detailScriptableObject.FADEPLKCAOO[matIndex]);
-                    m_mat[matIndex].shader = m_detailScriptableObject.FADEPLKCAOO[matIndex].shader;
+                    m_mat[matIndex] = new Material(m_detailScriptableObject.Materials[matIndex]);
+                    m_mat[matIndex].shader = m_detailScriptableObject.Materials[matIndex].shader;
                     // RGB is doubled and alpha is kept as is. The same colours are written to the
                     // z-prime materials so both passes shade alike.
                     m_mat[matIndex].SetColor("_ColorA", new Color(
-                        DetailData.IPCLJLLBLCK.r * 2f,
-                        m_detailScriptableObject.IPCLJLLBLCK.g * 2f,
-                        m_detailScriptableObject.IPCLJLLBLCK.b * 2f,
-                        m_detailScriptableObject.IPCLJLLBLCK.a));
+                        DetailData.MaterialColorA.r * 2f,
+                        m_detailScriptableObject.MaterialColorA.g * 2f,
+                        m_detailScriptableObject.MaterialColorA.b * 2f,
+                        m_detailScriptableObject.MaterialColorA.a));
                     m_mat[matIndex].SetColor("_ColorB", new Color(
-                        DetailData.BMEPHLAMFIN.r * 2f,
-                        m_detailScriptableObject.BMEPHLAMFIN.g * 2f,
-                        m_detailScriptableObject.BMEPHLAMFIN.b * 2f,
-                        m_detailScriptableObject.BMEPHLAMFIN.a));
+                        DetailData.MaterialColorB.r * 2f,
+                        m_detailScriptableObject.MaterialColorB.g * 2f,
+                        m_detailScriptableObject.MaterialColorB.b * 2f,
+                        m_detailScriptableObject.MaterialColorB.a));
                     m_mat[matIndex].SetVector("_detailBehaviorData", new Vector4(maxCellDistance,
                         m_detailScriptableObject.OCGJFONKLBJ, viewDistance, m_detailScriptableObject.NKLKDOEPOHG));
                     // The offset moves the detail material's render queue relative to its source
                     // material.
-                    m_mat[matIndex].renderQueue = m_detailScriptableObject.FADEPLKCAOO[matIndex].renderQueue + m_detailScriptableObject.DIJCCGHFGPH;
+                    m_mat[matIndex].renderQueue = m_detailScriptableObject.Materials[matIndex].renderQueue + m_detailScriptableObject.RenderQueueOffset;
                 }
             }
 
@@ -396,27 +396,27 @@ namespace ZenneDor.Flora
             // cleared on the asset itself, so later draws skip the z-prime pass.
             if (m_detailScriptableObject.Zprime && m_detailScriptableObject.FNGGHKNMCHH != null)
             {
-                m_zPrimeMat = new Material[m_detailScriptableObject.FADEPLKCAOO.Length];
-                for (Int32 matIndex = 0; matIndex < m_detailScriptableObject.FADEPLKCAOO.Length; matIndex++)
+                m_zPrimeMat = new Material[m_detailScriptableObject.Materials.Length];
+                for (Int32 matIndex = 0; matIndex < m_detailScriptableObject.Materials.Length; matIndex++)
                 {
-                    if (m_detailScriptableObject.FADEPLKCAOO[matIndex] != null)
+                    if (m_detailScriptableObject.Materials[matIndex] != null)
                     {
-                        m_zPrimeMat[matIndex] = new Material(m_detailScriptableObject.FADEPLKCAOO[matIndex]);
+                        m_zPrimeMat[matIndex] = new Material(m_detailScriptableObject.Materials[matIndex]);
                         m_zPrimeMat[matIndex].shader = DetailData.ZprimeShader;
                         m_zPrimeMat[matIndex].SetColor("_ColorA", new Color(
-                            DetailData.IPCLJLLBLCK.r * 2f,
-                            m_detailScriptableObject.IPCLJLLBLCK.g * 2f,
-                            m_detailScriptableObject.IPCLJLLBLCK.b * 2f,
-                            m_detailScriptableObject.IPCLJLLBLCK.a));
+                            DetailData.MaterialColorA.r * 2f,
+                            m_detailScriptableObject.MaterialColorA.g * 2f,
+                            m_detailScriptableObject.MaterialColorA.b * 2f,
+                            m_detailScriptableObject.MaterialColorA.a));
                         m_zPrimeMat[matIndex].SetColor("_ColorB", new Color(
-                            DetailData.BMEPHLAMFIN.r * 2f,
-                            m_detailScriptableObject.BMEPHLAMFIN.g * 2f,
-                            m_detailScriptableObject.BMEPHLAMFIN.b * 2f,
-                            m_detailScriptableObject.BMEPHLAMFIN.a));
+                            DetailData.MaterialColorB.r * 2f,
+                            m_detailScriptableObject.MaterialColorB.g * 2f,
+                            m_detailScriptableObject.MaterialColorB.b * 2f,
+                            m_detailScriptableObject.MaterialColorB.a));
                         m_zPrimeMat[matIndex].SetVector("_detailBehaviorData", new Vector4(maxCellDistance,
                             m_detailScriptableObject.OCGJFONKLBJ, viewDistance, m_detailScriptableObject.NKLKDOEPOHG));
                         m_zPrimeMat[matIndex].renderQueue = m_zPrimeMat[matIndex].renderQueue +
-                                                            m_detailScriptableObject.DIJCCGHFGPH +
+                                                            m_detailScriptableObject.RenderQueueOffset +
                                                             m_detailScriptableObject.ZprimeDrawBias;
                     }
                 }
@@ -428,12 +428,12 @@ namespace ZenneDor.Flora
 
             // An all-black debug colour is treated as unset. It is replaced with a random
             // unit-length RGB, which is stored back on the asset.
-            if (m_detailScriptableObject.MLHDCOMCJKA.r == 0f && m_detailScriptableObject.MLHDCOMCJKA.g == 0f &&
-                m_detailScriptableObject.MLHDCOMCJKA.b == 0f)
+            if (m_detailScriptableObject.DebugRayColor.r == 0f && m_detailScriptableObject.DebugRayColor.g == 0f &&
+                m_detailScriptableObject.DebugRayColor.b == 0f)
             {
                 Vector3 randomColor = new Vector3(Random.value, Random.value, Random.value);
                 Vector3 normalizedColor = randomColor.normalized;
-                m_detailScriptableObject.MLHDCOMCJKA = new Color(normalizedColor.x, normalizedColor.y, normalizedColor.z, 1f);
+                m_detailScriptableObject.DebugRayColor = new Color(normalizedColor.x, normalizedColor.y, normalizedColor.z, 1f);
             }
 
             // Zero is treated as unset and replaced from the cell extents, giving a value between
@@ -465,64 +465,64 @@ namespace ZenneDor.Flora
             {
                 if (m_terrainTileData.CameraCells.CellsPerSide != 0)
                 {
-                    if (m_detailScriptableObject.FADEPLKCAOO == null)
+                    if (m_detailScriptableObject.Materials == null)
                     {
                         return;
                     }
 
-                    Single viewDistance = DetailData.CBMOEDNDBMD * FloraGlobals.Settings.ObjectGlobalDistanceModifier;
-                    Single maxCellDistance = DetailData.BNMCLCLDJKG * FloraGlobals.Settings.ObjectGlobalDistanceModifier;
-                    Single zPrimeDistance = DetailData.KAMGOELFLKF * FloraGlobals.Settings.ObjectGlobalDistanceModifier;
+                    Single viewDistance = DetailData.ViewDistance * FloraGlobals.Settings.ObjectGlobalDistanceModifier;
+                    Single maxCellDistance = DetailData.MaxCellDistance * FloraGlobals.Settings.ObjectGlobalDistanceModifier;
+                    Single zPrimeDistance = DetailData.ZprimeDistance * FloraGlobals.Settings.ObjectGlobalDistanceModifier;
 
-                    m_mat = new Material[m_detailScriptableObject.FADEPLKCAOO.Length];
-                    for (Int32 matIndex = 0; matIndex < m_detailScriptableObject.FADEPLKCAOO.Length; matIndex++)
+                    m_mat = new Material[m_detailScriptableObject.Materials.Length];
+                    for (Int32 matIndex = 0; matIndex < m_detailScriptableObject.Materials.Length; matIndex++)
                     {
-                        if (m_detailScriptableObject.FADEPLKCAOO[matIndex] == null)
+                        if (m_detailScriptableObject.Materials[matIndex] == null)
                         {
                             // A null source material stops the whole rebuild. The materials after
                             // it, and the z-prime set, stay as they were.
                             return;
                         }
 
-                        m_mat[matIndex] = new Material(m_detailScriptableObject.FADEPLKCAOO[matIndex]);
-                        m_mat[matIndex].shader = m_detailScriptableObject.FADEPLKCAOO[matIndex].shader;
+                        m_mat[matIndex] = new Material(m_detailScriptableObject.Materials[matIndex]);
+                        m_mat[matIndex].shader = m_detailScriptableObject.Materials[matIndex].shader;
                         m_mat[matIndex].SetColor("_ColorA", new Color(
-                            DetailData.IPCLJLLBLCK.r * 2f,
-                            m_detailScriptableObject.IPCLJLLBLCK.g * 2f,
-                            m_detailScriptableObject.IPCLJLLBLCK.b * 2f,
-                            m_detailScriptableObject.IPCLJLLBLCK.a));
+                            DetailData.MaterialColorA.r * 2f,
+                            m_detailScriptableObject.MaterialColorA.g * 2f,
+                            m_detailScriptableObject.MaterialColorA.b * 2f,
+                            m_detailScriptableObject.MaterialColorA.a));
                         m_mat[matIndex].SetColor("_ColorB", new Color(
-                            DetailData.BMEPHLAMFIN.r * 2f,
-                            m_detailScriptableObject.BMEPHLAMFIN.g * 2f,
-                            m_detailScriptableObject.BMEPHLAMFIN.b * 2f,
-                            m_detailScriptableObject.BMEPHLAMFIN.a));
+                            DetailData.MaterialColorB.r * 2f,
+                            m_detailScriptableObject.MaterialColorB.g * 2f,
+                            m_detailScriptableObject.MaterialColorB.b * 2f,
+                            m_detailScriptableObject.MaterialColorB.a));
                         m_mat[matIndex].SetVector("_detailBehaviorData", new Vector4(maxCellDistance,
                             m_detailScriptableObject.OCGJFONKLBJ, viewDistance, m_detailScriptableObject.NKLKDOEPOHG));
-                        m_mat[matIndex].renderQueue = m_detailScriptableObject.FADEPLKCAOO[matIndex].renderQueue + m_detailScriptableObject.DIJCCGHFGPH;
+                        m_mat[matIndex].renderQueue = m_detailScriptableObject.Materials[matIndex].renderQueue + m_detailScriptableObject.RenderQueueOffset;
                     }
 
                     if (m_detailScriptableObject.Zprime && m_detailScriptableObject.FNGGHKNMCHH != null)
                     {
                         // Writes into the existing m_zPrimeMat array, so it relies on InitGpuPool
                         // having created that array.
-                        for (Int32 matIndex = 0; matIndex < m_detailScriptableObject.FADEPLKCAOO.Length; matIndex++)
+                        for (Int32 matIndex = 0; matIndex < m_detailScriptableObject.Materials.Length; matIndex++)
                         {
-                            m_zPrimeMat[matIndex] = new Material(m_detailScriptableObject.FADEPLKCAOO[matIndex]);
+                            m_zPrimeMat[matIndex] = new Material(m_detailScriptableObject.Materials[matIndex]);
                             m_zPrimeMat[matIndex].shader = DetailData.ZprimeShader;
                             m_zPrimeMat[matIndex].SetColor("_ColorA", new Color(
-                                DetailData.IPCLJLLBLCK.r * 2f,
-                                m_detailScriptableObject.IPCLJLLBLCK.g * 2f,
-                                m_detailScriptableObject.IPCLJLLBLCK.b * 2f,
-                                m_detailScriptableObject.IPCLJLLBLCK.a));
+                                DetailData.MaterialColorA.r * 2f,
+                                m_detailScriptableObject.MaterialColorA.g * 2f,
+                                m_detailScriptableObject.MaterialColorA.b * 2f,
+                                m_detailScriptableObject.MaterialColorA.a));
                             m_zPrimeMat[matIndex].SetColor("_ColorB", new Color(
-                                DetailData.BMEPHLAMFIN.r * 2f,
-                                m_detailScriptableObject.BMEPHLAMFIN.g * 2f,
-                                m_detailScriptableObject.BMEPHLAMFIN.b * 2f,
-                                m_detailScriptableObject.BMEPHLAMFIN.a));
+                                DetailData.MaterialColorB.r * 2f,
+                                m_detailScriptableObject.MaterialColorB.g * 2f,
+                                m_detailScriptableObject.MaterialColorB.b * 2f,
+                                m_detailScriptableObject.MaterialColorB.a));
                             m_zPrimeMat[matIndex].SetVector("_detailBehaviorData", new Vector4(zPrimeDistance,
                                 m_detailScriptableObject.OCGJFONKLBJ, viewDistance, m_detailScriptableObject.NKLKDOEPOHG));
                             m_zPrimeMat[matIndex].renderQueue = m_zPrimeMat[matIndex].renderQueue +
-                                                                m_detailScriptableObject.DIJCCGHFGPH -
+                                                                m_detailScriptableObject.RenderQueueOffset -
                                                                 m_detailScriptableObject.ZprimeDrawBias;
                         }
                     }
@@ -542,8 +542,8 @@ namespace ZenneDor.Flora
             m_localCameraCells.VisibleCellsBool.SetAll(false);
             CoreCameraCellData tileCells = m_terrainTileData.CameraCells;
             Vector3 cameraPosition = m_terrainTileData.ViewCamera.transform.position - m_terrainTileData.CachedTerrainData.Origin;
-            Single viewDistance = DetailData.CBMOEDNDBMD * FloraGlobals.Settings.ObjectGlobalDistanceModifier;
-            Single maxCellDistance = DetailData.BNMCLCLDJKG * FloraGlobals.Settings.ObjectGlobalDistanceModifier;
+            Single viewDistance = DetailData.ViewDistance * FloraGlobals.Settings.ObjectGlobalDistanceModifier;
+            Single maxCellDistance = DetailData.MaxCellDistance * FloraGlobals.Settings.ObjectGlobalDistanceModifier;
             Single maxDistSqr = new Vector2(maxCellDistance + m_localCameraCells.CellRadius, 0f).sqrMagnitude;
             // The sign is kept so that a view distance smaller than the cell radius gives a
             // negative minimum. Every distance then passes, for example (5−10)² × −1 = −25.
@@ -566,11 +566,11 @@ namespace ZenneDor.Flora
                 // get their sub-cells tested.
                 if ((tileCells.CellCentrePoints[cellX, cellZ] - cameraPosition).sqrMagnitude < tileMaxDistSqr)
                 {
-                    Int32 firstSubCell = rowIndex * m_localCameraCells.CellsPerSide * DetailData.HBNLCPDECGF +
+                    Int32 firstSubCell = rowIndex * m_localCameraCells.CellsPerSide * DetailData.SubCellsPerSide +
                                          (Int32)(rowFraction * m_localCameraCells.CellsPerSide);
-                    for (Int32 subZ = 0; subZ < DetailData.HBNLCPDECGF; subZ++)
+                    for (Int32 subZ = 0; subZ < DetailData.SubCellsPerSide; subZ++)
                     {
-                        for (Int32 subX = 0; subX < DetailData.HBNLCPDECGF; subX++)
+                        for (Int32 subX = 0; subX < DetailData.SubCellsPerSide; subX++)
                         {
                             Int32 subCell = firstSubCell + subX + subZ * m_localCameraCells.CellsPerSide;
                             cellZ = subCell / m_localCameraCells.CellsPerSide;
@@ -583,7 +583,7 @@ namespace ZenneDor.Flora
                                 // is added back to the local cell centre.
                                 if (FrustumSphereTest(m_terrainTileData.FrustumPlanes,
                                         m_localCameraCells.CellCentrePoints[cellX, cellZ] + m_terrainTileData.CachedTerrainData.Origin,
-                                        m_localCameraCells.CellRadius * DetailData.OAODHKMIIMM))
+                                        m_localCameraCells.CellRadius * DetailData.CellBoundsScale))
                                 {
                                     m_localCameraCells.VisibleCellsCounter++;
                                     m_localCameraCells.VisibleCellsData[m_localCameraCells.VisibleCellsCounter].CellIndex = subCell;
@@ -618,7 +618,7 @@ namespace ZenneDor.Flora
                     // Slots are handed out round-robin. The newest cell overwrites whatever the
                     // slot held before.
                     IncrementGpuCellCounter();
-                    Int32 layer = overrideIndex == -1 ? DetailData.APACGMNCIKK : overrideIndex;
+                    Int32 layer = overrideIndex == -1 ? DetailData.LayerIndex : overrideIndex;
                     FillGpuCell(ref m_localCameraCells, layer, activeCellsData[i].CellIndex, CurrentGpuCellIndex(), false);
                     m_cellToGpuIndex[activeCellsData[i].CellIndex] = CurrentGpuCellIndex();
                     m_gpuCells[CurrentGpuCellIndex()].CellIndex = activeCellsData[i].CellIndex;
@@ -626,7 +626,7 @@ namespace ZenneDor.Flora
                 else if (m_gpuCells[m_cellToGpuIndex[activeCellsData[i].CellIndex]].CellIndex != activeCellsData[i].CellIndex)
                 {
                     IncrementGpuCellCounter();
-                    FillGpuCell(ref m_localCameraCells, DetailData.APACGMNCIKK, activeCellsData[i].CellIndex, CurrentGpuCellIndex(), false);
+                    FillGpuCell(ref m_localCameraCells, DetailData.LayerIndex, activeCellsData[i].CellIndex, CurrentGpuCellIndex(), false);
                     m_cellToGpuIndex[activeCellsData[i].CellIndex] = CurrentGpuCellIndex();
                     m_gpuCells[CurrentGpuCellIndex()].CellIndex = activeCellsData[i].CellIndex;
                 }
@@ -676,7 +676,7 @@ namespace ZenneDor.Flora
                                 {
                                     // The byte offset into the args buffer is five uints of 4
                                     // bytes per submesh.
-                                    Graphics.DrawMeshInstancedIndirect(DetailData.AMGOGHINMLA, matIndex, m_zPrimeMat[matIndex],
+                                    Graphics.DrawMeshInstancedIndirect(DetailData.DetailMesh, matIndex, m_zPrimeMat[matIndex],
                                         m_gpuCells[gpuIndex].Bounds, m_gpuCells[gpuIndex].ArgsBuffer, matIndex * 5 * 4,
                                         m_gpuCells[gpuIndex].MaterialProperties, ShadowCastingMode.Off, true, 0, null,
                                         LightProbeUsage.BlendProbes);
@@ -690,9 +690,9 @@ namespace ZenneDor.Flora
                         Int32 gpuIndex = m_cellToGpuIndex[activeCellsData[i].CellIndex];
                         if (m_gpuCells[gpuIndex].Index == activeCellsData[i].CellIndex && m_gpuCells[gpuIndex].Count != -1)
                         {
-                            Graphics.DrawMeshInstancedIndirect(DetailData.AMGOGHINMLA, matIndex, m_mat[matIndex],
+                            Graphics.DrawMeshInstancedIndirect(DetailData.DetailMesh, matIndex, m_mat[matIndex],
                                 m_gpuCells[gpuIndex].Bounds, m_gpuCells[gpuIndex].ArgsBuffer, matIndex * 5 * 4,
-                                m_gpuCells[gpuIndex].MaterialProperties, DetailData.JJLEHDHJHGP, true, 0, null,
+                                m_gpuCells[gpuIndex].MaterialProperties, DetailData.ShadowCasting, true, 0, null,
                                 LightProbeUsage.BlendProbes);
                         }
                     }
@@ -739,11 +739,11 @@ namespace ZenneDor.Flora
 
                 m_CoreCameraCellsObjectData.InitCells(ref m_localCameraCells,
                     ref terrainData,
-                    m_terrainTileData.CameraCells.CellsPerSide * DetailData.HBNLCPDECGF);
+                    m_terrainTileData.CameraCells.CellsPerSide * DetailData.SubCellsPerSide);
 
                 m_CoreCameraCellsObjectData.BuildCameraCells(ref m_localCameraCells, ref terrainData);
 
-                m_camToGpuIndexTable = BuildIndexTable(m_terrainTileData.CameraCells.CellsPerSide, DetailData.HBNLCPDECGF);
+                m_camToGpuIndexTable = BuildIndexTable(m_terrainTileData.CameraCells.CellsPerSide, DetailData.SubCellsPerSide);
                 // Marks the local cells as built. InitGpuPool refuses to size the pool without
                 // this.
                 m_localCameraCells.IsBuilt = true;
@@ -795,7 +795,7 @@ namespace ZenneDor.Flora
             // The seed depends only on asset, layer and cell, so a refilled cell rebuilds the same
             // instances. The global Random state is saved here and restored at the end, so other
             // users of UnityEngine.Random see no change.
-            Int32 seed = m_detailScriptableObject.DMDIELGHOHM + layer + cellIndex;
+            Int32 seed = m_detailScriptableObject.BaseSeed + layer + cellIndex;
             m_previousRandomState = Random.state;
             Random.InitState(seed);
 
@@ -827,7 +827,7 @@ namespace ZenneDor.Flora
                     Int32 heightOffsetZ = (Int32)(cellIndex / cameraCells.CellsPerSide * cameraCells.ADCDPJEDDLM / heightStepZ);
                     Int32 heightCountZ = (Int32)Mathf.Ceil(cameraCells.ADCDPJEDDLM / heightStepZ);
 
-                    CoreCommonFloraData.SourceDataType alphaSource = m_detailScriptableObject.FHBECLLOFKF;
+                    CoreCommonFloraData.SourceDataType alphaSource = m_detailScriptableObject.AlphaSource;
                     CoreFloraTerrainData terrainData = m_terrainTileData.CachedTerrainData;
                     ref Single[,,] alpha = ref GetAlpha(ref terrainData, alphaSource);
                     Single step = 1f / m_density;
@@ -838,7 +838,7 @@ namespace ZenneDor.Flora
                         {
                             // Jitter stays within a fraction of half a grid step, scaled by an
                             // asset value.
-                            Vector2 jitter = m_detailScriptableObject.AEGDHPDIJMF * step * 0.5f * Random.insideUnitCircle;
+                            Vector2 jitter = m_detailScriptableObject.JitterScale * step * 0.5f * Random.insideUnitCircle;
                             // Kept strictly inside 0..1 so sample indices stay inside this cell
                             // and the lerp stays below 1.
                             Single u = Mathf.Clamp(column * step + jitter.x, 0.00001f, 0.99999f);
@@ -860,13 +860,13 @@ namespace ZenneDor.Flora
                             // Only placed instances consume further random values.
                             if (!(weight < 0.01))
                             {
-                                Single curveScale = m_detailScriptableObject.IBOMEGJEJOK.Evaluate(weight);
-                                Single randomScale = Random.Range(m_detailScriptableObject.JNKMPDFLANA, m_detailScriptableObject.KOEEANEEHFH);
+                                Single curveScale = m_detailScriptableObject.WeightScaleCurve.Evaluate(weight);
+                                Single randomScale = Random.Range(m_detailScriptableObject.RandomScaleMin, m_detailScriptableObject.RandomScaleMax);
                                 Single scale = Mathf.Max(curveScale * randomScale, 0f);
 
                                 // Each later factor (noise, height, slope) can only shrink the
                                 // scale, so each is followed by the same minimum-scale reject.
-                                if (!(scale < m_detailScriptableObject.ILIEEPICKBF))
+                                if (!(scale < m_detailScriptableObject.MinScale))
                                 {
                                     Int32 heightX = (Int32)(u * heightCountX);
                                     Single heightLerpX = u * heightCountX - heightX;
@@ -878,24 +878,24 @@ namespace ZenneDor.Flora
 
                                     Single noise = 0f;
 
-                                    if (m_detailScriptableObject.CAEDACJPKEC)
+                                    if (m_detailScriptableObject.NoiseEnabled)
                                     {
                                         // Noise is sampled in terrain-space distance, so it is
                                         // continuous across neighbouring cells.
-                                        Single noiseX = (heightX + heightLerpX) * heightStepX * m_detailScriptableObject.LLFENNADDOA;
-                                        Single noiseZ = (heightZ + heightLerpZ) * heightStepZ * m_detailScriptableObject.LLFENNADDOA;
+                                        Single noiseX = (heightX + heightLerpX) * heightStepX * m_detailScriptableObject.NoiseFrequency;
+                                        Single noiseZ = (heightZ + heightLerpZ) * heightStepZ * m_detailScriptableObject.NoiseFrequency;
                                         noise = Mathf.PerlinNoise(noiseX, noiseZ);
 
-                                        Single noiseFactor = Mathf.Clamp01(noise * m_detailScriptableObject.IBFHGEKKIKA + m_detailScriptableObject.DFLEABKBAKG);
+                                        Single noiseFactor = Mathf.Clamp01(noise * m_detailScriptableObject.NoiseFactorMultiplier + m_detailScriptableObject.NoiseFactorOffset);
 
-                                        if (m_detailScriptableObject.LEDLOOIMFMM)
+                                        if (m_detailScriptableObject.FlipNoise)
                                         {
                                             noiseFactor = 1f - noiseFactor;
                                         }
 
                                         scale *= noiseFactor;
 
-                                        if (scale < m_detailScriptableObject.ILIEEPICKBF)
+                                        if (scale < m_detailScriptableObject.MinScale)
                                         {
                                             continue;
                                         }
@@ -903,11 +903,11 @@ namespace ZenneDor.Flora
 
                                     Single height = BilinearSample(ref terrainData.Height, heightLerpZ, heightLerpX, heightZ, heightX);
 
-                                    if (m_detailScriptableObject.LKOMHFMODAG)
+                                    if (m_detailScriptableObject.HeightScaleEnabled)
                                     {
-                                        scale *= m_detailScriptableObject.HHICIMCKNKB.Evaluate(height);
+                                        scale *= m_detailScriptableObject.HeightScaleCurve.Evaluate(height);
 
-                                        if (scale < m_detailScriptableObject.ILIEEPICKBF)
+                                        if (scale < m_detailScriptableObject.MinScale)
                                         {
                                             continue;
                                         }
@@ -917,10 +917,10 @@ namespace ZenneDor.Flora
                                         v, heightCountZ, heightOffsetZ, heightZ, heightLerpZ, height, sizeX,
                                         sizeY, sizeZ, ref terrainData.Height);
 
-                                    if (m_detailScriptableObject.JADFJEKIMMG)
+                                    if (m_detailScriptableObject.SlopeScaleEnabled)
                                     {
-                                        scale *= m_detailScriptableObject.LPCMHDJHAPH.Evaluate(Vector3.Dot(normal.normalized, Vector3.up));
-                                        if (scale < m_detailScriptableObject.ILIEEPICKBF)
+                                        scale *= m_detailScriptableObject.SlopeScaleCurve.Evaluate(Vector3.Dot(normal.normalized, Vector3.up));
+                                        if (scale < m_detailScriptableObject.MinScale)
                                         {
                                             continue;
                                         }
@@ -933,12 +933,12 @@ namespace ZenneDor.Flora
 
                                     Quaternion rotation;
 
-                                    if (m_detailScriptableObject.IAKAKHJKDLP)
+                                    if (m_detailScriptableObject.SlopeRotationEnabled)
                                     {
                                         Vector3 slope;
                                         Vector3 downhill = Vector3.down;
 
-                                        switch (m_detailScriptableObject.DLPPNCHPHEA)
+                                        switch (m_detailScriptableObject.SlopeSource)
                                         {
                                             case SlopeType.Splat:
                                                 slope = SplatNormal(u, uScale, uOffset, alphaIndexX, alphaLerpX, v,
@@ -951,7 +951,7 @@ namespace ZenneDor.Flora
                                                 downhill = Vector3.down - Vector3.Dot(Vector3.down, slope) * slope;
                                                 break;
                                             case SlopeType.Noise:
-                                                if (m_detailScriptableObject.CAEDACJPKEC)
+                                                if (m_detailScriptableObject.NoiseEnabled)
                                                 {
                                                     slope = NoiseNormal(heightStepX, heightX, heightLerpX, heightStepZ, heightZ,
                                                         heightLerpZ, noise, sizeX, sizeY) * (1f / (0.001f * cameraCells.ADCDPJEDDLM));
@@ -972,14 +972,14 @@ namespace ZenneDor.Flora
                                         // Tilt blends from the surface normal toward straight up
                                         // by an asset factor. The facing then blends from forward
                                         // toward downhill, and a random yaw is added last.
-                                        rotation = Quaternion.FromToRotation(Vector3.up, Vector3.Slerp(normal, Vector3.up, m_detailScriptableObject.BOOLPCKNEOA));
-                                        rotation *= Quaternion.LookRotation(Vector3.Slerp(Vector3.forward, new Vector3(downhill.x, 0f, downhill.z), m_detailScriptableObject.IJDEECCGKHA), Vector3.up);
-                                        rotation *= Quaternion.Euler(0f, Random.Range(-180f, 180f) * m_detailScriptableObject.NCJCPHCKODM + m_detailScriptableObject.CPJBGFDOIOH, 0f);
+                                        rotation = Quaternion.FromToRotation(Vector3.up, Vector3.Slerp(normal, Vector3.up, m_detailScriptableObject.NormalToUpBlend));
+                                        rotation *= Quaternion.LookRotation(Vector3.Slerp(Vector3.forward, new Vector3(downhill.x, 0f, downhill.z), m_detailScriptableObject.ForwardToDownhillBlend), Vector3.up);
+                                        rotation *= Quaternion.Euler(0f, Random.Range(-180f, 180f) * m_detailScriptableObject.RandomYawScale + m_detailScriptableObject.YawOffset, 0f);
                                     }
                                     else
                                     {
                                         rotation = Quaternion.FromToRotation(Vector3.up, normal)
-                                                   * Quaternion.Euler(0f, Random.Range(-180f, 180f) * m_detailScriptableObject.NCJCPHCKODM + m_detailScriptableObject.CPJBGFDOIOH, 0f);
+                                                   * Quaternion.Euler(0f, Random.Range(-180f, 180f) * m_detailScriptableObject.RandomYawScale + m_detailScriptableObject.YawOffset, 0f);
                                     }
 
                                     Vector3 scaleVector = Vector3.one * scale;
@@ -994,12 +994,12 @@ namespace ZenneDor.Flora
                                     // The bottom-row m30 slot, zero in a TRS matrix, carries an
                                     // extra 0..1 per-instance value from a curve of the normalised
                                     // scale plus random noise.
-                                    m_cpuTempTRS[lastInstance].Obj2World.m30 = Mathf.Clamp01(m_detailScriptableObject.PPGKGKJGEHI.Evaluate(
-                                        scale * (1f / randomScale)) + Random.Range(-m_detailScriptableObject.ENEBPAANPGA, m_detailScriptableObject.ENEBPAANPGA));
+                                    m_cpuTempTRS[lastInstance].Obj2World.m30 = Mathf.Clamp01(m_detailScriptableObject.InstanceValueCurve.Evaluate(
+                                        scale * (1f / randomScale)) + Random.Range(-m_detailScriptableObject.InstanceValueNoise, m_detailScriptableObject.InstanceValueNoise));
 
-                                    if (Application.isPlaying && Application.isEditor && cameraCells.CellsPerSide != 0 && m_detailScriptableObject.MKBKFLKGLOE)
+                                    if (Application.isPlaying && Application.isEditor && cameraCells.CellsPerSide != 0 && m_detailScriptableObject.DrawDebugRays)
                                     {
-                                        Debug.DrawRay(position, normal.normalized * scale, m_detailScriptableObject.MLHDCOMCJKA, 10f);
+                                        Debug.DrawRay(position, normal.normalized * scale, m_detailScriptableObject.DebugRayColor, 10f);
                                     }
                                 }
                             }
@@ -1052,8 +1052,8 @@ namespace ZenneDor.Flora
         private Vector3 NoiseNormal(float stepX, int heightX, float heightLerpX, float stepZ, int heightZ,
             float heightLerpZ, float noise, float multiplierX, float multiplierZ)
         {
-            Single px = (heightX + heightLerpX) * stepX * m_detailScriptableObject.LLFENNADDOA;
-            Single pz = (heightZ + heightLerpZ) * stepZ * m_detailScriptableObject.LLFENNADDOA;
+            Single px = (heightX + heightLerpX) * stepX * m_detailScriptableObject.NoiseFrequency;
+            Single pz = (heightZ + heightLerpZ) * stepZ * m_detailScriptableObject.NoiseFrequency;
 
             Single heightLeftRight = Mathf.PerlinNoise(px + 0.001f * m_localCameraCells.ADCDPJEDDLM, pz);
             Single heightFrontBack = Mathf.PerlinNoise(px, pz + 0.001f * m_localCameraCells.ADCDPJEDDLM);
@@ -1064,7 +1064,7 @@ namespace ZenneDor.Flora
             // (d,0,0) = (0,d²,0).
             Vector3 normal = Vector3.Cross(tangentZ, tangentX);
 
-            if (m_detailScriptableObject.LEDLOOIMFMM)
+            if (m_detailScriptableObject.FlipNoise)
             {
                 normal = -normal;
             }
