@@ -77,7 +77,8 @@ namespace SydaNex
                 // "man", so the second check in each pair keeps them from counting as male. A name
                 // with neither word falls back to female ranges, and any name that just contains
                 // "man", such as "Roman", counts as male.
-                if ((currentNPC.name.ToLowerInvariant().Contains("male") && !currentNPC.name.ToLowerInvariant().Contains("female")) || (currentNPC.name.ToLowerInvariant().Contains("man") && !currentNPC.name.ToLowerInvariant().Contains("woman")))
+                string lowerName = currentNPC.name.ToLowerInvariant();
+                if ((lowerName.Contains("male") && !lowerName.Contains("female")) || (lowerName.Contains("man") && !lowerName.Contains("woman")))
                 {
                     male = true;
                 }

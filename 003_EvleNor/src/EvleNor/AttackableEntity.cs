@@ -68,7 +68,8 @@ namespace EvleNor
         protected void Grunt() {
             if (voiceSource != null)
             {
-                if (gameObject.name.ToLowerInvariant().Contains("female") || gameObject.name.ToLowerInvariant().Contains("woman"))
+                string lowerName = gameObject.name.ToLowerInvariant();
+                if (lowerName.Contains("female") || lowerName.Contains("woman"))
                 {
                     voiceSource.clip = Globals.sfxManager.GetClip("Grunt_Female");
                 }

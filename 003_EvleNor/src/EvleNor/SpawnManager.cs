@@ -191,11 +191,12 @@ namespace EvleNor
 				+ " " + name +
 				". " + SafeLocalize.Localize("ErrorMessage/It may still be downloading"));
 
+			string lowerName = name.ToLowerInvariant();
 			// These two names are the fallbacks. If they are also missing, null is returned so the
 			// recursion stops.
 			if (name == "middle_aged_anglo_woman" || name == "middle_aged_man") {
 				return null;
-			} else if ((name.ToLowerInvariant().Contains("man") || name.ToLowerInvariant().Contains("male")) && !(name.ToLowerInvariant().Contains("woman") || name.ToLowerInvariant().Contains("female"))) {
+			} else if ((lowerName.Contains("man") || lowerName.Contains("male")) && !(lowerName.Contains("woman") || lowerName.Contains("female"))) {
 				return GetNPC ("middle_aged_man");
 			} else {
 				return GetNPC ("middle_aged_anglo_woman");
