@@ -55,8 +55,6 @@ namespace SydaNex
                     }
                 }
 
-                //Remove previous listeners
-                dateFields[i].onValueChanged.RemoveAllListeners();
                 // Copies the index so each listener writes its own row; capturing i would write to
                 // the value the loop ends on.
                 int newI = i;
