@@ -83,10 +83,10 @@ namespace EvleNor
 			// This assignment, or the direct call when the value stays the same, fires the listener
 			// above, which is what fills the command dropdown for the saved object; it must therefore
 			// come after the listener is added.
-			int previousObjectIndex = this.objectNameDropdown.value;
-			this.objectNameDropdown.value = this.objectNameDropdown.options.FindIndex( x => x.text == e.objectName );
-			if ( ( this.objectNameDropdown.value == previousObjectIndex ) && ( this.objectNameDropdown.options.Count > 0 ) )
-				this.objectNameDropdown.onValueChanged.Invoke( this.objectNameDropdown.value );
+			int objectIndex = this.objectNameDropdown.options.FindIndex( x => x.text == e.objectName );
+			if ( objectIndex == this.objectNameDropdown.value )
+				this.objectNameDropdown.onValueChanged.Invoke( objectIndex );
+			this.objectNameDropdown.value = objectIndex;
 
 			this.objectCommandDropdown.onValueChanged.AddListener(
 				( i ) =>
