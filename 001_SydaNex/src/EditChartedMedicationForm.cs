@@ -231,6 +231,7 @@ namespace SydaNex {
                 {
                     dependencyInput.onValueChanged.AddListener((string s) =>
                     {
+                        if (item.dependency == null) item.dependency = ScriptableObject.CreateInstance<Expression>();
                         item.dependency.original = dependencyInput.text;
                     });
                 }

@@ -47,6 +47,7 @@ namespace SydaNex {
                 {
                     dependency.onValueChanged.AddListener((string s) =>
                     {
+                        if (item.dependency == null) item.dependency = ScriptableObject.CreateInstance<Expression>();
                         item.dependency.original = s;
                     });
                 }

@@ -47,10 +47,10 @@ namespace SydaNex
                 dependency.interactable = canEdit;
                 if (canEdit)
                 {
-                    // This writes through item.dependency, so it needs the dependency that existed
-                    // at setup.
+                    // An item without a dependency gets an empty one before the text is stored.
                     dependency.onValueChanged.AddListener(delegate (string s)
                     {
+                        if (item.dependency == null) item.dependency = ScriptableObject.CreateInstance<Expression>();
                         item.dependency.original = s;
                     });
                 }
