@@ -107,8 +107,8 @@ namespace SydaNex
             respiratoryRate.onValueChanged.AddListener((string s) =>
             {
                 float val = 0;
-                // Each accepted value is stored and the field is then retinted. Setting the text
-                // inside this callback fires the listener again with the same value.
+                // Each accepted value is stored and the field is then retinted. While the user
+                // types, the text stays as typed; it is formatted when set up again.
                 if (FormValidation.ValidateAsFloat(s, out val))
                 {
                     obs.respiratoryRate.f = val;
@@ -261,7 +261,7 @@ namespace SydaNex
         /// </summary>
         private void SetRespiratoryRate(float f)
         {
-            respiratoryRate.text = f.ToString("f0");
+            if (!respiratoryRate.isFocused) respiratoryRate.text = f.ToString("f0");
             //Scoring for Respiratory Rate per the MEWS
             if (f >= 35f) SetFieldColor(respiratoryRate, emergencyColor);
 
@@ -280,7 +280,7 @@ namespace SydaNex
         /// </summary>
         private void SetO2Sat(float f)
         {
-            O2Sat.text = f.ToString("f1");
+            if (!O2Sat.isFocused) O2Sat.text = f.ToString("f1");
             if (f <= 84f) SetFieldColor(O2Sat, emergencyColor);
 
             else if (f <= 89f) SetFieldColor(O2Sat, highRiskColor);
@@ -295,7 +295,7 @@ namespace SydaNex
         /// </summary>
         private void SetO2Flow(float f)
         {
-            O2Flow.text = f.ToString("f0");
+            if (!O2Flow.isFocused) O2Flow.text = f.ToString("f0");
             if (f >= 13f) SetFieldColor(O2Flow, highRiskColor);
             else if (f >= 10f) SetFieldColor(O2Flow, moderateRiskColor);
             else if (f >= 7f) SetFieldColor(O2Flow, lowRiskColor);
@@ -326,7 +326,7 @@ namespace SydaNex
         /// </summary>
         private void SetHeartRate(float f)
         {
-            heartRate.text = f.ToString("f0");
+            if (!heartRate.isFocused) heartRate.text = f.ToString("f0");
             //Scoring for Heart Rate per the MEWS
             if (f >= 140f) SetFieldColor(heartRate, emergencyColor);
             else if (f >= 130f) SetFieldColor(heartRate, highRiskColor);
@@ -343,7 +343,7 @@ namespace SydaNex
         /// </summary>
         private void SetTemperature(float f)
         {
-            temperature.text = f.ToString("f2");
+            if (!temperature.isFocused) temperature.text = f.ToString("f2");
 
             //Scoring for Temperature per the MEWS
             if (f > 38.5f) SetFieldColor(temperature, moderateRiskColor);
