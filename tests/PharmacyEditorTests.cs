@@ -194,6 +194,9 @@ namespace Tests
                 Do($"call \"{Chart}/{list}\" {add}");
                 Do($"type \"{Chart}/{list}/{field}\" \"{value}\"");
             }
+            // A decimal typed key by key, and a dependency for a new entry, which has none yet.
+            Do($"type \"{Chart}/editObservationsPopulator/prefab(Clone)/temperature\" 37.5");
+            Do($"type \"{Chart}/chartedMedicinesPopulator/itemPrefab(Clone)/dependencyInput\" patient1.paracetamol.given");
             Do("call \"Main Menu\" EditPatientChartMenu.openLastMenu");
 
             SaveAndReload();
@@ -206,6 +209,8 @@ namespace Tests
             Assert.Equal("Haemoglobin", (string)npc.Element("laboratoryResults").Element("labResult").Attribute("test"));
             Assert.Equal("Admitted with a cough", (string)npc.Element("patientNotes").Element("patientNote").Attribute("note"));
             Assert.Equal("96.000", (string)npc.Element("chartedObservations").Element("observation").Element("heartRate").Element("value"));
+            Assert.Equal("37.500", (string)npc.Element("chartedObservations").Element("observation").Element("temperature").Element("value"));
+            Assert.Equal("patient1.paracetamol.given", (string)npc.Element("chartedMedications").Element("chartedMedication").Element("dependencies"));
             Assert.Equal("chest-xray.png", (string)npc.Element("imageAttachments").Element("imageAttachment").Element("image").Attribute("imageName"));
 
             // Read back, the chart editor shows the same; what is read back is written the same.
