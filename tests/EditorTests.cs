@@ -212,6 +212,11 @@ namespace Tests
             // Another class is another component on the renamed actor, and the editor is redrawn for it.
             Do("call \"Main Menu\" EventLogMenu.openLastMenu");
             Do("call \"Main Menu\" EditResponsesMenu.openLastMenu");
+            // Opened again with nothing changed, the options' forms are kept, not rebuilt.
+            var form = GameObject.Find("Main Menu/DialogOptionsMenu/populator/dialogOptionFormPrefab(Clone)");
+            Do("call \"Main Menu\" DialogOptionsMenu.openLastMenu");
+            Do("click \"Main Menu/EditScenarioMenu/Actors/editDialogOptionsButton\"");
+            Assert.Same(form, GameObject.Find("Main Menu/DialogOptionsMenu/populator/dialogOptionFormPrefab(Clone)"));
             Do("call \"Main Menu\" DialogOptionsMenu.openLastMenu");
             Do("pick \"Main Menu/EditScenarioMenu/Actors/NPC/editNPCPrefab(Clone)/npcClassDropdown\" 2");
             WaitFor(() => Conversationalist.allConversationalists["patient1"] is SydaNex.HospitalPatientNPC h && h.objectName == "Mr Smith" && h.allDialogOptions.Count == 1, "the actor as a hospital patient");

@@ -40,9 +40,10 @@ namespace EvleNor
                         go.GetComponentInChildren<Accordion>().isOpen = true;
                     }
                 }
-                previousPreselectedDialogOption = preselectedDialogOption;
-                // The preselection lasts for one populate only.
+                // The preselection lasts for one populate only; the next populate without one
+                // then finds nothing changed.
                 preselectedDialogOption = null;
+                previousPreselectedDialogOption = preselectedDialogOption;
                 buttonObject.SetAsLastSibling();
             }
         }
