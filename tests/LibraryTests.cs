@@ -132,6 +132,11 @@ namespace Tests
             WaitFor(() => File.Exists(ScenarioXml("Hospital Tutorial Scenario_en_au")), "the unzipped scenario");
             Assert.Contains("<version>1.00</version>", File.ReadAllText(ScenarioXml("Hospital Tutorial Scenario_en_au")));
             Assert.False(File.Exists(ScenarioXml("Hospital Tutorial Scenario_en_au").Replace("/scenario.xml", ".zip")));
+            // A download that is no archive is refused and left in place.
+            var broken = ScenarioXml("Broken_en_au").Replace("/scenario.xml", ".zip");
+            File.WriteAllText(broken, "<html>Internal Server Error</html>");
+            Assert.False(EvleNor.Helpers.DownloadHelper.DoUnzip(broken, ScenarioManager.scenarioFolder));
+            Assert.True(File.Exists(broken));
 
             // The server has a newer version: the copy on disk is stale and is fetched again.
             Stored(4, "Stale Copy");

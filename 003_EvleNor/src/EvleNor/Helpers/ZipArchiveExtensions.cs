@@ -16,9 +16,9 @@ namespace EvleNor.Helpers
             // Opening the file sits outside the try, so a missing file throws to the caller
             // instead of returning an error code.
             System.IO.FileStream fs = new System.IO.FileStream(zipFileName, System.IO.FileMode.Open);
-            System.IO.Compression.ZipArchive zipFile = new System.IO.Compression.ZipArchive(fs, System.IO.Compression.ZipArchiveMode.Read, false, System.Text.Encoding.UTF8);
             try
             {
+                System.IO.Compression.ZipArchive zipFile = new System.IO.Compression.ZipArchive(fs, System.IO.Compression.ZipArchiveMode.Read, false, System.Text.Encoding.UTF8);
                 if (!overwrite)
                 {
                     zipFile.ExtractToDirectory(destinationDirectoryName);
