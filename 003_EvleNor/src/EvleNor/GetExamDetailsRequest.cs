@@ -37,13 +37,13 @@ namespace EvleNor
 			CompleteRequest(unityWebRequest, false);
 			
 			var content = unityWebRequest.downloadHandler.text;
-			var response = JsonUtility.FromJson<SuccessfulResponse>(content);
 
 			switch (status)
 			{
 				case SC.OK:
 					Debug.Log("Exam Details Received");
 					Debug.Log(content);
+					var response = JsonUtility.FromJson<SuccessfulResponse>(content);
 					var examDetails = JsonUtility.FromJson<ExamDetails>(response.response);
 					Globals.examManager.CommenceExam(examDetails);
 					break;
