@@ -139,10 +139,9 @@ namespace EvleNor
             // If we are near the bottom of the screen, put the tooltip above the cursor
             if ( mousePositionAtHoverStart.y < 0.3 * Screen.height ) { y = yOffsetAmount; }
 
-            toolTipPanel.transform.position = mousePositionAtHoverStart + new Vector2(x, y);
-            // This resets the local position to zero straight after the world position is set, so
-            // the panel stays at its parent's origin.
+            // The local position is reset first, then the world position beside the cursor is set.
             toolTipPanel.transform.localPosition = Vector3.zero;
+            toolTipPanel.transform.position = mousePositionAtHoverStart + new Vector2(x, y);
         }
 
         /// <summary>
