@@ -107,6 +107,8 @@ public class PharmacyMainNPCForm : MainNPCForm
 
         if(hp != null)
         {
+            // An earlier patient's listener goes first, so setting the value below cannot write to it.
+            npcBedAssigned.onValueChanged.RemoveAllListeners();
             npcBedAssigned.ClearOptions();
             // Option 0 is "none", so bed names follow from index 1 on. FindIndex gives -1 when the
             // saved bed is not in the list.
@@ -118,8 +120,6 @@ public class PharmacyMainNPCForm : MainNPCForm
 
             npcBedAssigned.value = npcBedAssigned.options.FindIndex(x => x.text == hp.bedAssigned);
             npcBedAssigned.RefreshShownValue();
-            // This listener is added without removing earlier ones, so it stays on the dropdown
-            // for as long as the dropdown exists.
             npcBedAssigned.onValueChanged.AddListener(i =>
             {
                 hp.bedAssigned = npcBedAssigned.options[i].text;
