@@ -302,9 +302,9 @@ namespace EvleNor {
 
             // Iterate all speechlines and generate audio.
             foreach (SpeechLine spl in SpeechLine.allSpeechLines) {
-                // Lines whose speaker's voice gender is unspecified get no new audio. GetNPC() and
-                // gcVoice are dereferenced without null checks.
-                if (spl.speech.GetNPC().gcVoice.ssmlGender == global::FrostweepGames.Plugins.GoogleCloud.TextToSpeech.Enumerators.SsmlVoiceGender.SSML_VOICE_GENDER_UNSPECIFIED) {
+                // Lines whose speaker has no voice, or a voice of unspecified gender, get no new
+                // audio. GetNPC() is dereferenced without a null check.
+                if (spl.speech.GetNPC().gcVoice == null || spl.speech.GetNPC().gcVoice.ssmlGender == global::FrostweepGames.Plugins.GoogleCloud.TextToSpeech.Enumerators.SsmlVoiceGender.SSML_VOICE_GENDER_UNSPECIFIED) {
                     Debug.Log("GeneralContentForm::GenerateAllDialogAudio::No google voice set for " + spl.speech.GetNPC().npcID + ", skipping.");
                 } else {
                     spl.GenerateAudio(true);
